@@ -1,0 +1,10 @@
+namespace selnoTo.Teldarix
+{
+    /// <summary>
+    /// Holds the URL of one endpoint.
+    /// </summary>
+    public class EndpointSettings
+    {
+        public string Url { get; set; }
+    }
+}

@@ -1,0 +1,56 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace ZonalOCR.Behaviors
+{
+    public static class ListBoxCheckSelectedItemBehavior
+    {
+        public static readonly DependencyProperty CheckSelectedItemCommandProperty =
+            DependencyProperty.RegisterAttached("CheckSelectedItemCommand", typeof(ICommand), typeof(ListBoxCheckSelectedItemBehavior), new PropertyMetadata(OnCheckSelectedItemCommandChanged));
+
+        public static void SetCheckSelectedItemCommand(DependencyObject o, ICommand value) { o.SetValue(CheckSelectedItemCommandProperty, value); }
+
+        public static ICommand GetCheckSelectedItemCommand(DependencyObject o) { return (ICommand)o.GetValue(CheckSelectedItemCommandProperty); }
+
+        /// <summary>
+        /// Each non-null assignment subscribes again without unsubscribing, so setting it twice
+        /// runs the command twice per selection.
+        /// </summary>
+        private static void OnCheckSelectedItemCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var item = d as ListBox;
+            if (item != null)
+            {
+                var ic = e.NewValue as ICommand;
+                if (ic != null)
+                {
+                    // The command is stored in Tag, so any other use of the ListBox Tag overwrites
+                    // it.
+                    item.Tag = ic;
+                    item.SelectionChanged += OnSelectionChanged;
+                }
+            }
+        }
+
+        private static void OnSelectionChanged(object s, SelectionChangedEventArgs a)
+        {
+            var lbi = s as ListBox;
+            // Deselections carry no added items and are ignored; only the first added item is
+            // passed on.
+            if (lbi != null && a != null && a.AddedItems.Count > 0)
+            {
+                ICommand ic = lbi.Tag as ICommand;
+                if (ic != null && ic.CanExecute(a.AddedItems[0]))
+                {
+                    // Unhooking during Execute stops a selection change made by the command from
+                    // re-entering this handler.
+                    lbi.SelectionChanged -= OnSelectionChanged;
+                    ic.Execute(a.AddedItems[0]);
+                    lbi.SelectionChanged += OnSelectionChanged;
+                    a.Handled = true;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+
+namespace ZonalOCR.IO
+{
+    /// <summary>
+    /// Returns a standalone copy of one frame so the caller can keep it after the loader is
+    /// cleared.
+    /// </summary>
+    public class ImagePageReader : ImageFileLoader, IPageReader
+    {
+        public int CurrentPageIndex { get; set; }
+
+        public Bitmap GetPageBitmap(int pageNumber, bool autoBinarizePdf = false)
+        {
+            // pageNumber is a zero-based frame index.
+            bitmap.SelectActiveFrame(FrameDimension.Page, pageNumber);
+            using (MemoryStream pageImageStream = new MemoryStream())
+            {
+                bitmap.Save(pageImageStream, ImageFormat.Bmp);
+                return (Bitmap)Image.FromStream(pageImageStream);
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace weldeRel.Classes
+{
+    /// <summary>
+    /// None is the default value zero.
+    /// </summary>
+    public enum ClientType
+    {
+        None,
+        Desktop,
+        WorkflowHost
+    }
+}

@@ -1,0 +1,11 @@
+namespace weldeRel.Classes.Util.MelreRa.Utopia
+{
+    /// <summary>
+    /// Default value is CheckIn.
+    /// </summary>
+    public enum CheckInOutOperationEnum
+    {
+        CheckIn,
+        CheckOut
+    }
+}

@@ -1,0 +1,18 @@
+using System.Runtime.InteropServices;
+
+namespace QBFC10Lib
+{
+    /// <summary>
+    /// Values must equal the type library constants, since they are passed to COM as integers.
+    /// </summary>
+    [TypeIdentifier( "a8794a33-4648-4735-9ca8-65cd56ebbb84", "QBFC10Lib.ENAddToMenu" )]
+    public enum ENAddToMenu
+    {
+        atmFile = 0,
+        atmCompany = 1,
+        atmCustomers = 2,
+        atmVendors = 3,
+        atmEmployees = 4,
+        atmBanking = 5,
+    }
+}

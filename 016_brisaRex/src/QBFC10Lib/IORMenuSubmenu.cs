@@ -1,0 +1,24 @@
+namespace QBFC10Lib
+{
+    using System;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// Embedded COM interop type; the Guid and TypeIdentifier must stay as they are so the runtime
+    /// can match it to the SDK's type.
+    /// </summary>
+    [Guid("089A0422-58A7-48AE-B17E-297095B9E311"), TypeIdentifier]
+    [ComImport]
+    public interface IORMenuSubmenu : IQBBase
+    {
+        [DispId(4)]
+        ISubmenu Submenu
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(4)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using Microsoft.Win32;
+using System.IO;
+
+namespace RegistryAndPathUtils
+{
+    public class Pdf2ZonalOcrPath
+    {
+        public const string Pdf2ZonalOcrExeName = "Pdf2ZonalOcr.exe";
+
+        private static string GetPdf2ZonalOcrLocation(string zonalOcrPath)
+        {
+            var installLocation = Path.Combine(zonalOcrPath, Pdf2ZonalOcrExeName);
+            return installLocation;
+        }
+
+        /// <summary>
+        /// Path.Combine throws ArgumentNullException when neither the uninstall entry nor the
+        /// assembly folder yields an install location.
+        /// </summary>
+        public static string GetPdf2ZonalOcrLocation()
+        {
+            return GetPdf2ZonalOcrLocation(ZonalOcrPath.GetZonalOcrInstallLocation());
+        }
+    }
+}
