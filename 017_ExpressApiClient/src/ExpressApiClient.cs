@@ -574,19 +574,19 @@ namespace ExpressApiClient
                 FileUploadPut(postRes[0].nodeID, postRes[0].uploadIdentifier, 0, false, barcodeStream);
             }
 
+            readLength = bytesRead;
             bytesRead = fileStream.Read(buffer, 0, buffer.Length);
 
             while (bytesRead > 0)
             {
-                // The index advances by the full chunk size rather than by bytesRead. This is
-                // correct only when every Read except the last fills the buffer.
-                readLength = readLength + maxFileChunkSize;
-
+                // The index is the count of bytes already sent, so a short Read is not followed
+                // by a gap.
                 using (var fileStreamPartial = new MemoryStream(bytesRead < maxFileChunkSize ? buffer.Take(bytesRead).ToArray() : buffer))
                 {
                     FileUploadPut(postRes[0].nodeID, postRes[0].uploadIdentifier, readLength, false, fileStreamPartial);
                 }
 
+                readLength = readLength + bytesRead;
                 bytesRead = fileStream.Read(buffer, 0, buffer.Length);
             }
 

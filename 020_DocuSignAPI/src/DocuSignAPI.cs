@@ -159,18 +159,16 @@ namespace DocuSignAPI
             // Also sets up the shared default configuration that TemplatesApi relies on below.
             string accountId = GetAccountId(oauth);
             TemplatesApi templatesApi = new TemplatesApi();
-            EnvelopeTemplateDefinition newTemplateFullDefinition = new EnvelopeTemplateDefinition();
             EnvelopeTemplate newTemplateDefinition = new EnvelopeTemplate()
             {
-                EnvelopeTemplateDefinition = newTemplateFullDefinition,
                 Status = "created",
                 Documents = new List<Document>(),
                 EmailSubject = "",
                 Recipients = new Recipients()
             };
 
-            newTemplateFullDefinition.Description = "NewTemplate";
-            newTemplateFullDefinition.Name = "NewTemplate";
+            newTemplateDefinition.Description = "NewTemplate";
+            newTemplateDefinition.Name = "NewTemplate";
 
             return templatesApi.CreateTemplate(accountId, newTemplateDefinition).TemplateId;
         }
@@ -194,7 +192,7 @@ namespace DocuSignAPI
             // List items in the folder
             var searchItemsResponse = folderApi.ListItems(accountId, searchFolderId);
 
-            return searchItemsResponse.FolderItems.Select(folders => folders.EnvelopeId).ToList();
+            return searchItemsResponse.Folders.SelectMany(folder => folder.FolderItems).Select(folders => folders.EnvelopeId).ToList();
         }
 
         public string GetTemplateCreateUrl(string accountId, string templateId)
@@ -278,7 +276,6 @@ namespace DocuSignAPI
                 EnvelopeId = x.EnvelopeId,
                 EnvelopeUri = x.EnvelopeUri,
                 Status = x.Status,
-                LastModifiedDateTime = x.LastModifiedDateTime,
                 SenderUserId = x.SenderUserId,
                 SenderName = x.SenderName,
                 SenderEmail = x.SenderEmail,
@@ -329,7 +326,7 @@ namespace DocuSignAPI
                Type = x.Type,
                Uri = x.Uri,
                Order = x.Order,
-               Pages = x.Pages,
+               Pages = x.Pages == null ? null : x.Pages.Count.ToString(),
                ContainsPdfFormFields = x.ContainsPdfFormFields
             });
 

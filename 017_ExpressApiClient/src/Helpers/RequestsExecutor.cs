@@ -104,22 +104,22 @@ namespace ExpressApiClient.Helpers
         /// <summary>
         /// Gives the response on success, otherwise null, except for UpgradeRequiredException.
         /// </summary>
-        public HttpResponseMessage ExecutePostRequest(string requestUrl, Dictionary<string, string> headers, string jsonContent, string authToken)
+        public HttpResponseMessage ExecutePostRequest(string requestUrl, Dictionary<string, string> headers = null, string content = null, string authToken = null)
         {
             HttpResponseMessage response = null;
 
             try
             {
                 SetRequestHeaders(headers, authToken);
-                if (jsonContent == null)
+                if (content == null)
                 {
                     // A null body is sent as empty JSON content instead of throwing.
-                    jsonContent = string.Empty;
+                    content = string.Empty;
                 }
 
-                using (StringContent content = new StringContent(jsonContent, Encoding.UTF8, "application/json"))
+                using (StringContent jsonContent = new StringContent(content, Encoding.UTF8, "application/json"))
                 {
-                    response = httpClient.PostAsync(requestUrl, content).Result;
+                    response = httpClient.PostAsync(requestUrl, jsonContent).Result;
                     if (response.IsSuccessStatusCode)
                     {
                         return response;
@@ -161,7 +161,7 @@ namespace ExpressApiClient.Helpers
                 {
                     // Each retry calls the refresh again, so a server that keeps answering 401
                     // while refresh succeeds makes this recurse without end.
-                    return this.ExecutePostRequest(requestUrl, headers, jsonContent, newToken);
+                    return this.ExecutePostRequest(requestUrl, headers, content, newToken);
                 }
             }
             catch (Exception e)
@@ -182,7 +182,7 @@ namespace ExpressApiClient.Helpers
         /// <summary>
         /// Uploads the stream as a single part of a multipart form.
         /// </summary>
-        public HttpResponseMessage ExecutePostRequest(string requestUrl, Dictionary<string, string> headers, System.IO.Stream streamContent, string authToken)
+        public HttpResponseMessage ExecutePostRequest(string requestUrl, Dictionary<string, string> headers = null, System.IO.Stream content = null, string authToken = null)
         {
             HttpResponseMessage response = null;
             try
@@ -204,7 +204,7 @@ namespace ExpressApiClient.Helpers
                 {
                     // Disposing the StreamContent also disposes the caller's stream, so a retry
                     // after refresh reads an already disposed stream.
-                    using (var stream = new StreamContent(streamContent))
+                    using (var stream = new StreamContent(content))
                     {
                         formData.Add(stream);
                         response = httpClient.PostAsync(requestUrl, formData).Result;
@@ -223,7 +223,7 @@ namespace ExpressApiClient.Helpers
                 string newToken = null;
                 if (this.HandleUnauthorizedException(uex, out newToken))
                 {
-                    return this.ExecutePostRequest(requestUrl, headers, streamContent, newToken);
+                    return this.ExecutePostRequest(requestUrl, headers, content, newToken);
                 }
             }
             catch (Exception e)
@@ -243,7 +243,7 @@ namespace ExpressApiClient.Helpers
         /// <summary>
         /// Gives the response on success, otherwise null, except for UpgradeRequiredException.
         /// </summary>
-        public HttpResponseMessage ExecuteGetRequest(string requestUrl, Dictionary<string, string> headers, string authToken)
+        public HttpResponseMessage ExecuteGetRequest(string requestUrl, Dictionary<string, string> headers = null, string authToken = null)
         {
             HttpResponseMessage response = null;
 
@@ -304,20 +304,20 @@ namespace ExpressApiClient.Helpers
         /// <summary>
         /// Same flow as the JSON POST but without the 404 upgrade check.
         /// </summary>
-        public HttpResponseMessage ExecutePutRequest(string requestUrl, Dictionary<string, string> headers, string jsonContent, string authToken)
+        public HttpResponseMessage ExecutePutRequest(string requestUrl, Dictionary<string, string> headers = null, string content = null, string authToken = null)
         {
             HttpResponseMessage response = null;
 
             try
             {
                 SetRequestHeaders(headers, authToken);
-                if (jsonContent == null)
+                if (content == null)
                 {
-                    jsonContent = string.Empty;
+                    content = string.Empty;
                 }
-                using (StringContent content = new StringContent(jsonContent, Encoding.UTF8, "application/json"))
+                using (StringContent jsonContent = new StringContent(content, Encoding.UTF8, "application/json"))
                 {
-                    response = httpClient.PutAsync(requestUrl, content).Result;
+                    response = httpClient.PutAsync(requestUrl, jsonContent).Result;
                     if (response.IsSuccessStatusCode)
                     {
                         return response;
@@ -334,7 +334,7 @@ namespace ExpressApiClient.Helpers
                 string newToken = null;
                 if (this.HandleUnauthorizedException(uex, out newToken))
                 {
-                    return this.ExecutePutRequest(requestUrl, headers, jsonContent, newToken);
+                    return this.ExecutePutRequest(requestUrl, headers, content, newToken);
                 }
             }
             catch (Exception e)
@@ -354,7 +354,7 @@ namespace ExpressApiClient.Helpers
         /// <summary>
         /// Sends the stream as the raw PUT body, not as multipart.
         /// </summary>
-        public HttpResponseMessage ExecutePutRequest(string requestUrl, Dictionary<string, string> headers, System.IO.Stream streamContent, string authToken)
+        public HttpResponseMessage ExecutePutRequest(string requestUrl, Dictionary<string, string> headers = null, System.IO.Stream content = null, string authToken = null)
         {
             HttpResponseMessage response = null;
             try
@@ -364,7 +364,7 @@ namespace ExpressApiClient.Helpers
 
                 // Disposing this content disposes the caller's stream, which the retry below
                 // reuses.
-                using (var stream = new StreamContent(streamContent))
+                using (var stream = new StreamContent(content))
                 {
                     response = httpClient.PutAsync(requestUrl, stream).Result;
                     if (response.IsSuccessStatusCode)
@@ -381,7 +381,7 @@ namespace ExpressApiClient.Helpers
                 string newToken = null;
                 if (this.HandleUnauthorizedException(uex, out newToken))
                 {
-                    return this.ExecutePutRequest(requestUrl, headers, streamContent, newToken);
+                    return this.ExecutePutRequest(requestUrl, headers, content, newToken);
                 }
             }
             catch (Exception e)
