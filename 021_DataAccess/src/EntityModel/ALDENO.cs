@@ -15,7 +15,7 @@ namespace DataAccess.EntityModel {
     /// <summary>
     /// Registers the SQL Server Compact 4.0 provider factory, provider services and execution
     /// strategy under the provider invariant name, so Entity Framework can open the store without
-    /// provider entries in the config file.
+    /// provider entries in the config file, and the initializer that makes a new store.
     /// </summary>
     public class ZonalDbConfiguration : DbConfiguration {
 
@@ -26,6 +26,7 @@ namespace DataAccess.EntityModel {
                 () => new DefaultExecutionStrategy());
             SetProviderFactory("System.Data.SqlServerCe.4.0", new SqlCeProviderFactory());
             SetProviderServices("System.Data.SqlServerCe.4.0", SqlCeProviderServices.Instance);
+            SetDatabaseInitializer(new ZonalOcrDbInitializer());
         }
     }
 
@@ -322,9 +323,10 @@ namespace DataAccess.EntityModel {
         public DbSet<Configuration> Configurations { get; set; }
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder) {
-            // The model comes from an existing mapping, so building one from these classes is
-            // refused.
-            throw new UnintentionalCodeFirstException();
+            // The model is built from these classes; the table names are the plural DbSet names, and
+            // the in-memory properties have no column.
+            modelBuilder.Entity<Field>().Ignore(f => f.OcrText);
+            modelBuilder.Entity<Form>().Ignore(f => f.IsNewlyCreated);
         }
 
     }
