@@ -426,8 +426,8 @@ namespace Drarivan.FormDirectorSdk
 				info.bpp = bpp;
 				info.planes = 1;
 				info.stride = bitmapData.Stride;
-				info.xres = (double)bitmap.HorizontalResolution;
-				info.yres = (double)bitmap.VerticalResolution;
+				info.xres = (float)bitmap.HorizontalResolution;
+				info.yres = (float)bitmap.VerticalResolution;
 				info.width = bitmapData.Width;
 				info.height = bitmapData.Height;
 				info.zeroColor = zeroColor;

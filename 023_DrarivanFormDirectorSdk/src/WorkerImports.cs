@@ -29,6 +29,12 @@ namespace Drarivan.FormDirectorSdk
         {
         }
 
+        // Open mode of the worker's form definition files; FormSetFile passes 0 for the same parameter.
+        internal enum WorkerXffOpenFileMode
+        {
+            PRIVATE = 0
+        }
+
         #region Callback Import Imports
         /// Worker.FormSetEvent
         internal delegate void FormSetEvent(

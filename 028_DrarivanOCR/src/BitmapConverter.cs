@@ -134,7 +134,7 @@ namespace DrarivanOCR
             {
                 imagXpress.SetLicense(license);
                 using (var currentImage = ImageX.FromBitmap(imagXpress, bmp))
-                using (var implicitProc = new Processor(imagXpress))
+                using (var implicitProc = new Drarivan.ImagXpressSdk.Processor(imagXpress))
                 {
                     /* Setup up the processor..... these settings could 
                     have been done in the Runtime Settings dialog*/

@@ -38,7 +38,7 @@ namespace DrarivanOCR
             var formSetCreator = new FormsetCreator(componentManager);
             using (FormDirector formDirector = componentManager.CreateFormDirector())
             {
-                using (TemplateImage templateImage = new TemplateImage(formDirector))
+                using (Drarivan.FormDirectorSdk.TemplateImage templateImage = new Drarivan.FormDirectorSdk.TemplateImage(formDirector))
                 {
                     // The flags record whether conversion made a new 1-bit bitmap; only those are
                     // disposed, never the caller's bitmaps.
