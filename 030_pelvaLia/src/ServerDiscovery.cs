@@ -165,6 +165,30 @@ namespace pelvaLia
         }
 
         /// <summary>
+        /// The default instance (from 005), apart from the per-port ones. It advertises TCP port 4329
+        /// unless TCPPort is set.
+        /// </summary>
+        private static ServerDiscovery _instance = null;
+        public static ServerDiscovery Instance
+        {
+            get
+            {
+                if (_instance == null)
+                    _instance = new ServerDiscovery(4329, string.Empty);
+                return _instance;
+            }
+        }
+
+        /// <summary>
+        /// The old instance's threads and sockets are not stopped here, so call StopListening
+        /// and StopDiscoveringServers first.
+        /// </summary>
+        public static void ResetInstance()
+        {
+            _instance = null;
+        }
+
+        /// <summary>
         /// Returns -1 when every candidate is bound on this address.
         /// </summary>
         private int getNextAvailableClientPort(IPAddress ip)
@@ -443,7 +467,7 @@ namespace pelvaLia
             var updated = new List<ServerInfo>();
             foreach (var serverInfo in _servers)
             {
-                if (!((DateTime.Now - serverInfo.LastResponse).Seconds > 5))
+                if (!((DateTime.Now - serverInfo.LastResponse).TotalSeconds > 5))
                 {
                     //updated list containing all the servers that are still alive
                     //after 5 seconds
@@ -476,7 +500,7 @@ namespace pelvaLia
             var host = Dns.GetHostEntry(Dns.GetHostName());
             // Skipped when already listening, or when loopback is the host's only address.
             if (serverListening.Count == 0 && !(host.AddressList.Length == 1
-                && host.AddressList[0] == IPAddress.Loopback))
+                && host.AddressList[0].Equals(IPAddress.Loopback)))
             {
                 //instead of making multiple servers, just create a new listener that takes in client class
                 //requests and sends them back.  so you need two ports for one sever per network interface.
@@ -513,7 +537,7 @@ namespace pelvaLia
         {
             var host = Dns.GetHostEntry(Dns.GetHostName());
             if (serverListening.Count == 0 && !(host.AddressList.Length == 1
-                && host.AddressList[0] == IPAddress.Loopback))
+                && host.AddressList[0].Equals(IPAddress.Loopback)))
             {
                 //instead of making multiple servers, just create a new listener that takes in client class
                 //requests and sends them back.  so you need two ports for one sever per network interface.
@@ -545,7 +569,8 @@ namespace pelvaLia
 
         public static void StartInstance(int port, string serverName)
         {
-            var d = new ServerDiscovery(port, serverName);
+            var d = GetInstance(port);
+            d.ServerName = serverName;
             d.StartListening();
         }
 
