@@ -211,7 +211,7 @@ namespace BusinessLogic
                     switch (actionType)
                     {
                         // A drawer is never created without a cabinet.
-                        case ActionType.Create: { if (cabinetId != 0) { doc = drawerManager.CreateByName(cabinetId, route.Name); } break; }
+                        case ActionType.Create: { if (cabinetId != 0) { doc = drawerManager.CreateByName(cabinetId, route.Name, false, null, null); } break; }
                         case ActionType.ExactLocation:
                             if (route.AldenoRouteId.HasValue)
                             {
@@ -353,7 +353,7 @@ namespace BusinessLogic
         private bool DefineDefaultRoute(Route route, out AldenoDoc doc)
         {
             doc = null;
-            if (route != null && route.RouteTypeId == (int)RouteType.Drectory && route.IsEnabled)
+            if (route != null && route.RouteTypeId == (int)RouteType.Default && route.IsEnabled)
             {
                 doc = drawerManager.GetByPath(route.Path, route.CreateNonExistent.GetValueOrDefault());
                 if (doc == null)

@@ -81,6 +81,94 @@ public interface ServerTasks {
     [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
     bool DocDeleteMelreRaFolder(long currentUserID, long drawerID, long cabinetID);
     
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/DocGetShareFileFolder", ReplyAction="http://tempuri.org/ServerTasks/DocGetShareFileFolderResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    weldeRel.GUI.Client.AldenoShareFileFolder DocGetShareFileFolder(long currentUserID, long drawerID);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/DocCreateShareFileFolder", ReplyAction="http://tempuri.org/ServerTasks/DocCreateShareFileFolderResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    weldeRel.GUI.Client.AldenoShareFileFolder DocCreateShareFileFolder(long currentUserID, weldeRel.GUI.Client.AldenoShareFileFolder folder);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/DocImportShareFile", ReplyAction="http://tempuri.org/ServerTasks/DocImportShareFileResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    void DocImportShareFile(long currentUserID, string fileGuid, long destinationID);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/DocImportShareFolder", ReplyAction="http://tempuri.org/ServerTasks/DocImportShareFolderResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    void DocImportShareFolder(long currentUserID, string folderGuid, long destinationID);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/DocGetShareFileImportStatus", ReplyAction="http://tempuri.org/ServerTasks/DocGetShareFileImportStatusResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    int DocGetShareFileImportStatus(long currentUserID, string fileID);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/CabinetsRetrieve", ReplyAction="http://tempuri.org/ServerTasks/CabinetsRetrieveResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    System.Collections.Generic.List<weldeRel.Data.AldenoCabinet> CabinetsRetrieve(long currentUserID, System.Collections.Generic.List<long> cabinetIDs);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/DocGetChildrenByParentBatch", ReplyAction="http://tempuri.org/ServerTasks/DocGetChildrenByParentBatchResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    weldeRel.Data.AldenoDirectoriesAndFiles DocGetChildrenByParentBatch(long currentUserID, System.Collections.Generic.List<long> parentDocIDs, bool applyPermissions);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/DocSavePermissionsBatch", ReplyAction="http://tempuri.org/ServerTasks/DocSavePermissionsBatchResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    bool DocSavePermissionsBatch(long currentUserID, System.Collections.Generic.List<long> docIDs, System.Collections.Generic.List<weldeRel.Classes.AldenoDocPermissions> permissions);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/PushDownPermissions", ReplyAction="http://tempuri.org/ServerTasks/PushDownPermissionsResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    System.Collections.Generic.List<string> PushDownPermissions(long currentUserID, System.Collections.Generic.List<weldeRel.Data.AldenoDoc> docs, System.Collections.Generic.List<weldeRel.Classes.AldenoDocPermissions> permissions);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/UserSaveProperties", ReplyAction="http://tempuri.org/ServerTasks/UserSavePropertiesResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    void UserSaveProperties(long currentUserID, long userID, string propertiesXml);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/ServerLegacyViewerValid", ReplyAction="http://tempuri.org/ServerTasks/ServerLegacyViewerValidResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    bool ServerLegacyViewerValid(long currentUserID);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/UpdateRetentionItems", ReplyAction="http://tempuri.org/ServerTasks/UpdateRetentionItemsResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    void UpdateRetentionItems(long currentUserID);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/SDGetUtopiaMfaToken", ReplyAction="http://tempuri.org/ServerTasks/SDGetUtopiaMfaTokenResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    string SDGetUtopiaMfaToken(long currentUserID);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/DocusignLogIn", ReplyAction="http://tempuri.org/ServerTasks/DocusignLogInResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    weldeRel.Data.AldenoDocusignUser DocusignLogIn(long currentUserID, string userName, string password);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/DocusignLogOut", ReplyAction="http://tempuri.org/ServerTasks/DocusignLogOutResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    bool DocusignLogOut(long currentUserID);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/DocusignSendDocument", ReplyAction="http://tempuri.org/ServerTasks/DocusignSendDocumentResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    string DocusignSendDocument(long currentUserID, long docID);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/GetDocusignTemplateUrl", ReplyAction="http://tempuri.org/ServerTasks/GetDocusignTemplateUrlResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    string GetDocusignTemplateUrl(long currentUserID, string templateID);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/DocSendToShareFile", ReplyAction="http://tempuri.org/ServerTasks/DocSendToShareFileResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    void DocSendToShareFile(long currentUserID, long[] docIDs, string folderGuid);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/ShareFileSendFileWithLink", ReplyAction="http://tempuri.org/ServerTasks/ShareFileSendFileWithLinkResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    string ShareFileSendFileWithLink(long currentUserID, int maxDownloads, bool requireSecurity, bool notify, int expirationMinutes, long[] docIDs, string folderGuid);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/ShareFileSendFileWithEmail", ReplyAction="http://tempuri.org/ServerTasks/ShareFileSendFileWithEmailResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    bool ShareFileSendFileWithEmail(long currentUserID, string subject, string message, System.Collections.Generic.List<string> recipients, int maxDownloads, bool requireSecurity, bool notify, int expirationMinutes, long[] docIDs, string folderGuid);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/ShareFileRequestWithLink", ReplyAction="http://tempuri.org/ServerTasks/ShareFileRequestWithLinkResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    string ShareFileRequestWithLink(long currentUserID, int maxDownloads, bool requireSecurity, bool notify, int expirationMinutes, string folderGuid);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/ShareFileRequestWithEmail", ReplyAction="http://tempuri.org/ServerTasks/ShareFileRequestWithEmailResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    bool ShareFileRequestWithEmail(long currentUserID, string subject, string body, System.Collections.Generic.List<string> recipients, int maxDownloads, bool requireSecurity, bool notify, int expirationMinutes, string folderGuid);
+    
     [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/GetMelreRaDrawersByAccount", ReplyAction="http://tempuri.org/ServerTasks/GetMelreRaDrawersByAccountResponse")]
     [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
     System.Collections.Generic.List<weldeRel.Classes.Util.MelreRa.SdFolder> GetMelreRaDrawersByAccount(long currentUserID, string authToken);

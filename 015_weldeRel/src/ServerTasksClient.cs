@@ -228,6 +228,116 @@ public partial class ServerTasksClient : ClientBase<ServerTasks>
             return Channel.DocDeleteMelreRaFolder(AldenoUser.Current.UserID, drawerID, cabinetID);
         }
 
+        public weldeRel.GUI.Client.AldenoShareFileFolder DocGetShareFileFolder(long drawerID)
+        {
+            return Channel.DocGetShareFileFolder(AldenoUser.Current.UserID, drawerID);
+        }
+
+        public weldeRel.GUI.Client.AldenoShareFileFolder DocCreateShareFileFolder(weldeRel.GUI.Client.AldenoShareFileFolder folder)
+        {
+            return Channel.DocCreateShareFileFolder(AldenoUser.Current.UserID, folder);
+        }
+
+        public void DocImportShareFile(string fileGuid, long destinationID)
+        {
+            Channel.DocImportShareFile(AldenoUser.Current.UserID, fileGuid, destinationID);
+        }
+
+        public void DocImportShareFolder(string folderGuid, long destinationID)
+        {
+            Channel.DocImportShareFolder(AldenoUser.Current.UserID, folderGuid, destinationID);
+        }
+
+        public int DocGetShareFileImportStatus(string fileID)
+        {
+            return Channel.DocGetShareFileImportStatus(AldenoUser.Current.UserID, fileID);
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoCabinet> CabinetsRetrieve(System.Collections.Generic.List<long> cabinetIDs)
+        {
+            return Channel.CabinetsRetrieve(AldenoUser.Current.UserID, cabinetIDs);
+        }
+
+        public weldeRel.Data.AldenoDirectoriesAndFiles DocGetChildrenByParentBatch(System.Collections.Generic.List<long> parentDocIDs, bool applyPermissions)
+        {
+            return Channel.DocGetChildrenByParentBatch(AldenoUser.Current.UserID, parentDocIDs, applyPermissions);
+        }
+
+        public bool DocSavePermissionsBatch(System.Collections.Generic.List<long> docIDs, System.Collections.Generic.List<weldeRel.Classes.AldenoDocPermissions> permissions)
+        {
+            return Channel.DocSavePermissionsBatch(AldenoUser.Current.UserID, docIDs, permissions);
+        }
+
+        public System.Collections.Generic.List<string> PushDownPermissions(System.Collections.Generic.List<weldeRel.Data.AldenoDoc> docs, System.Collections.Generic.List<weldeRel.Classes.AldenoDocPermissions> permissions)
+        {
+            return Channel.PushDownPermissions(AldenoUser.Current.UserID, docs, permissions);
+        }
+
+        public void UserSaveProperties(long userID, string propertiesXml)
+        {
+            Channel.UserSaveProperties(AldenoUser.Current.UserID, userID, propertiesXml);
+        }
+
+        public bool ServerLegacyViewerValid()
+        {
+            return Channel.ServerLegacyViewerValid(AldenoUser.Current.UserID);
+        }
+
+        public void UpdateRetentionItems()
+        {
+            Channel.UpdateRetentionItems(AldenoUser.Current.UserID);
+        }
+
+        public string SDGetUtopiaMfaToken()
+        {
+            return Channel.SDGetUtopiaMfaToken(AldenoUser.Current.UserID);
+        }
+
+        public weldeRel.Data.AldenoDocusignUser DocusignLogIn(string userName, string password)
+        {
+            return Channel.DocusignLogIn(AldenoUser.Current.UserID, userName, password);
+        }
+
+        public bool DocusignLogOut()
+        {
+            return Channel.DocusignLogOut(AldenoUser.Current.UserID);
+        }
+
+        public string DocusignSendDocument(long docID)
+        {
+            return Channel.DocusignSendDocument(AldenoUser.Current.UserID, docID);
+        }
+
+        public string GetDocusignTemplateUrl(string templateID)
+        {
+            return Channel.GetDocusignTemplateUrl(AldenoUser.Current.UserID, templateID);
+        }
+
+        public void DocSendToShareFile(long[] docIDs, string folderGuid)
+        {
+            Channel.DocSendToShareFile(AldenoUser.Current.UserID, docIDs, folderGuid);
+        }
+
+        public string ShareFileSendFileWithLink(int maxDownloads, bool requireSecurity, bool notify, int expirationMinutes, long[] docIDs, string folderGuid)
+        {
+            return Channel.ShareFileSendFileWithLink(AldenoUser.Current.UserID, maxDownloads, requireSecurity, notify, expirationMinutes, docIDs, folderGuid);
+        }
+
+        public bool ShareFileSendFileWithEmail(string subject, string message, System.Collections.Generic.List<string> recipients, int maxDownloads, bool requireSecurity, bool notify, int expirationMinutes, long[] docIDs, string folderGuid)
+        {
+            return Channel.ShareFileSendFileWithEmail(AldenoUser.Current.UserID, subject, message, recipients, maxDownloads, requireSecurity, notify, expirationMinutes, docIDs, folderGuid);
+        }
+
+        public string ShareFileRequestWithLink(int maxDownloads, bool requireSecurity, bool notify, int expirationMinutes, string folderGuid)
+        {
+            return Channel.ShareFileRequestWithLink(AldenoUser.Current.UserID, maxDownloads, requireSecurity, notify, expirationMinutes, folderGuid);
+        }
+
+        public bool ShareFileRequestWithEmail(string subject, string body, System.Collections.Generic.List<string> recipients, int maxDownloads, bool requireSecurity, bool notify, int expirationMinutes, string folderGuid)
+        {
+            return Channel.ShareFileRequestWithEmail(AldenoUser.Current.UserID, subject, body, recipients, maxDownloads, requireSecurity, notify, expirationMinutes, folderGuid);
+        }
+
         public System.Collections.Generic.List<SdFolder> GetMelreRaDrawersByAccount(string authToken)
         {
             return Channel.GetMelreRaDrawersByAccount(AldenoUser.Current.UserID, authToken);

@@ -33,7 +33,7 @@ namespace BusinessLogic.Account
         public override AldenoAccount GetById(long nodeId)
         {
             var acct = apiClient.GetNode(nodeId);
-            if(acct == null || acct.systemType != ExpressNodeType.account)
+            if(acct == null || acct.systemType != ExpressNodeType.Account)
             {
                 return GetAccountWthoutPermissions(nodeId);
             }
@@ -44,7 +44,7 @@ namespace BusinessLogic.Account
         {
             var nodes = apiClient.GetNodes();
             // Matches on the string form of the id, so "7" matches 7 but "007" does not.
-            var acct = nodes?.FirstOrDefault(n => n.id == nodeId.ToString() && n.systemType == ExpressNodeType.account);
+            var acct = nodes?.FirstOrDefault(n => n.id == nodeId.ToString() && n.systemType == ExpressNodeType.Account);
             if(acct == null)
             {
                 return null;

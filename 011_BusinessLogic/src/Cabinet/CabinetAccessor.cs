@@ -1,7 +1,6 @@
 using weldeRel.Classes;
 using weldeRel.Commands;
 using weldeRel.Data;
-using weldeRel.Exceptions;
 using gardeNix;
 using gardeNix.Models;
 using ExpressApiClient;
@@ -226,7 +225,7 @@ namespace BusinessLogic.Cabinet
             }
             // Only cabinet-type children of the account are kept. The query is lazy, so it filters
             // again on each enumeration.
-            return from n in nodes where n.systemType == ExpressApiClient.Models.ExpressNodeType.cabinet select new AldenoCabinet { CabinetID = Convert.ToInt64(n.id), Name = n.name, HasChildren = n.hasChildren };
+            return from n in nodes where n.systemType == ExpressApiClient.Models.ExpressNodeType.Cabinet select new AldenoCabinet { CabinetID = Convert.ToInt64(n.id), Name = n.name, HasChildren = n.hasChildren };
 
         }
 
@@ -241,7 +240,7 @@ namespace BusinessLogic.Cabinet
             // cast.
             var cab = apiClient.GetNode((int)cabinetId);
             // Nodes of any other type are treated as not found.
-            if(cab == null || cab.systemType != ExpressApiClient.Models.ExpressNodeType.cabinet)
+            if(cab == null || cab.systemType != ExpressApiClient.Models.ExpressNodeType.Cabinet)
             {
                 return null;
             }
@@ -272,7 +271,7 @@ namespace BusinessLogic.Cabinet
                 id = cabinet.CabinetID.ToString(),
                 name = cabinet.Name,
                 parentID = accountId.ToString(),
-                systemType = ExpressApiClient.Models.ExpressNodeType.cabinet,
+                systemType = ExpressApiClient.Models.ExpressNodeType.Cabinet,
                 accountID = apiClient.CurrentAccount.accountID,
                createdBy = apiClient.UserName
             };
@@ -335,7 +334,7 @@ namespace BusinessLogic.Cabinet
             {
                 try
                 {
-                    IEnumerable<AldenoCabinet> cabinets = client.CabinetGetList(isSchema: true, GetCabinetsOption.ValidCabinets);
+                    IEnumerable<AldenoCabinet> cabinets = client.CabinetGetList(applyPermissions: true, GetCabinetsOption.ValidCabinets);
                     return cabinets.Where(c => c.CabinetID != 0);
                 }
                 catch (EndpointNotFoundException epnfe)
@@ -369,7 +368,7 @@ namespace BusinessLogic.Cabinet
         private void AddPermissions(AldenoCabinet cabinet, ServerTasksClient client)
         {
             List<AldenoCabinetPermissions> permissions = new List<AldenoCabinetPermissions>();
-            permissions.Add(new AldenoCabinetPermissions { UserID = AldenoUser.Current.UserID, UserCanOpen = true, UserCanEdit = true, UserCanDelete = true, UserCanAdmin = true, UserCanViewCabinet = true, UserCanEditCabinet = true, UserCanPurgeItemsInCabinet = true });
+            permissions.Add(new AldenoCabinetPermissions { UserID = weldeRel.Data.AldenoUser.Current.UserID, UserCanOpen = true, UserCanEdit = true, UserCanDelete = true, UserCanAdmin = true, UserCanViewCabinet = true, UserCanEditCabinet = true, UserCanPurgeItemsInCabinet = true });
             client.CabinetSavePermissions(cabinet.CabinetID, permissions);
         }
 

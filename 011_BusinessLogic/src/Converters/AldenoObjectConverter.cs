@@ -137,7 +137,7 @@ namespace BusinessLogic.Converters
 
         /// <summary>
         /// Unknown types fall back to Text in both directions, so the two mappings round-trip only
-        /// for the five listed types.
+        /// for the four listed types.
         /// </summary>
         public static TypeEnum AldenoAttributeTypeToApiTypeEnum(AldenoAttributeType attributeType)
         {
@@ -145,14 +145,12 @@ namespace BusinessLogic.Converters
             {
                 case AldenoAttributeType.Text:
                     return TypeEnum.Text;
-                case AldenoAttributeType.Numeric:
+                case AldenoAttributeType.Number:
                     return TypeEnum.Number;
                 case AldenoAttributeType.Date:
                     return TypeEnum.Date;
                 case AldenoAttributeType.List:
                     return TypeEnum.List;
-                case AldenoAttributeType.PresetValues:
-                    return TypeEnum.PresetValues;
                 default:
                     return TypeEnum.Text;
             }
@@ -164,13 +162,11 @@ namespace BusinessLogic.Converters
                 case TypeEnum.Text:
                     return AldenoAttributeType.Text;
                 case TypeEnum.Number:
-                    return AldenoAttributeType.Numeric;
+                    return AldenoAttributeType.Number;
                 case TypeEnum.Date:
                     return AldenoAttributeType.Date;
                 case TypeEnum.List:
                     return AldenoAttributeType.List;
-                case TypeEnum.PresetValues:
-                    return AldenoAttributeType.PresetValues;
                 default:
                     return AldenoAttributeType.Text;
             }
@@ -184,7 +180,7 @@ namespace BusinessLogic.Converters
                 Type = ApiTypeEnumToAldenoAttributeType(profileItem.TypeEnum),
                 Value = profileItem.Value,
                 Required = profileItem.IsRequired,
-                Data = profileItem.TypeEnum == TypeEnum.PresetValues ? PresetValuesToListData(profileItem) : ""
+                Data = profileItem.TypeEnum == TypeEnum.List ? PresetValuesToListData(profileItem) : ""
             };
 
             return attr;
@@ -192,8 +188,8 @@ namespace BusinessLogic.Converters
 
         public static string TypeEnumToString(TypeEnum typeEnum)
         {
-            // Only PresetValues gets a spaced display name; other types use the enum name.
-            if (typeEnum == TypeEnum.PresetValues)
+            // Only List gets a spaced display name; other types use the enum name.
+            if (typeEnum == TypeEnum.List)
                 return "Preset Values";
             return typeEnum.ToString();
         }

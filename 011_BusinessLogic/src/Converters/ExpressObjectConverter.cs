@@ -60,33 +60,31 @@ namespace BusinessLogic.Converters
         }
 
        /// <summary>
-       /// Every core type, including Select and MultiSelect, currently maps to the web-service
-       /// String type.
+       /// Every core type, including List, currently maps to the web-service Text type.
        /// </summary>
        public static ExpressAttributeTypeEnum AldenoAttributeTypeToApiTypeEnum(AldenoAttributeType attributeType)
        {
             switch (attributeType)
             {
-                case AldenoAttributeType.String:
-                    return ExpressAttributeTypeEnum.String;
-                case AldenoAttributeType.Select:
-                case AldenoAttributeType.MultiSelect:
+                case AldenoAttributeType.Text:
+                    return ExpressAttributeTypeEnum.Text;
+                case AldenoAttributeType.List:
                 default:
-                return ExpressAttributeTypeEnum.String;
+                return ExpressAttributeTypeEnum.Text;
 
 
             }
         }
 
        /// <summary>
-       /// Every numeric type code maps to String; the value of type is never inspected.
+       /// Every numeric type code maps to Text; the value of type is never inspected.
        /// </summary>
        public static AldenoAttributeType ApiTypeEnumToAldenoAttributeType(int type)
        {
             switch (type)
             {
                 default:
-                    return AldenoAttributeType.String;
+                    return AldenoAttributeType.Text;
             }
        }
 
@@ -102,11 +100,11 @@ namespace BusinessLogic.Converters
        {
             switch (node.systemType)
             {
-                case ExpressNodeType.drawer:
+                case ExpressNodeType.Drawer:
                     return AldenoObjectToAldenoDrawer(node);
-                case ExpressNodeType.directory:
+                case ExpressNodeType.Folder:
                     return AldenoObjectToAldenoDirectory(node);
-                case ExpressNodeType.file:
+                case ExpressNodeType.File:
                     return AldenoObjectToAldenoFile(node);
             }
        return null;

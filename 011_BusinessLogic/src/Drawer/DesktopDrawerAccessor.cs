@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
-using weldeRel.Authorization;
 using weldeRel.Classes;
 using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
-using weldeRel.Enums;
-using weldeRel.Interface;
 using ZonalOcrLogger;
 
 namespace BusinessLogic.Drawer

@@ -1,5 +1,4 @@
 using weldeRel.Data;
-using BusinessLogic.UtpiaSVC;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,10 +7,9 @@ using BusinessLogic.Cabinet;
 using BusinessLogic.Profile;
 using System.ServiceModel;
 using DataAccess.EntityModel;
-using DataAccess.DataAccess;
 using BusinessLogic.Helpers;
 using DataAccess;
-using ZonalLogger;
+using ZonalOcrLogger;
 
 namespace BusinessLogic.Drawer
 {

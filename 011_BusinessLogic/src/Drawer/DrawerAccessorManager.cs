@@ -1,18 +1,12 @@
 using System;
 using System.Collections.Generic;
 using BusinessLogic.Enums;
-using BusinessLogic.UtpiaSVC;
 using weldeRel.Data;
-using WraperWCF;
 using BusinessLogic.Helpers;
 using DataAccess.EntityModel;
-using DataAccess.DataAccess;
 using DataAccess;
 using BusinessLogic.Cabinet;
-using BusinessLogic.ObjHelper;
-using ObjHelper = BusinessLogic.ObjHelper.ObjHelper;
-using BusinessLogic.Logger;
-using ZonalLogger;
+using ZonalOcrLogger;
 
 namespace BusinessLogic.Drawer
 {
@@ -45,7 +39,7 @@ namespace BusinessLogic.Drawer
         /// </summary>
         public DrawerAccessorManager(LoginMode loginMode)
         {
-            if (loginMode == LoginMode.DESKTOP)
+            if (loginMode == LoginMode.Desktop)
                 this.drawerAccessor = new DesktopDrawerAccessor();
             if (loginMode == LoginMode.Utopia)
                 this.drawerAccessor = new ExpressDrawerAccessor();

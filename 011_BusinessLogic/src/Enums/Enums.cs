@@ -41,11 +41,11 @@ namespace BusinessLogic.Enums
 
     /// <summary>
     /// Utopia is the mode that selects the web-service accessors; Desktop uses the local server and
-    /// AldenoOnline the online service.
+    /// AldenoOnline the online service. Off means no server is signed in to; no manager acts on it.
     /// </summary>
     public enum LoginMode
     {
-        Desktop, AldenoOnline, Utopia
+        Desktop, AldenoOnline, Utopia, Off
     }
 
     public enum RouteType

@@ -5,17 +5,13 @@ using System.Linq;
 using System.ServiceModel;
 using System.Windows;
 using System.Xml.Serialization;
-using BusinessLogic.Exceptions;
 using BusinessLogic.Folder;
 using BusinessLogic.Profile;
-using BusinessLogic.Utils;
 using weldeRel.Classes;
-using weldeRel.Classes.Fields;
 using weldeRel.Classes.Util;
 using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
-using weldeRel.Extensions;
 using ZonalOcrLogger;
 
 namespace BusinessLogic.File

@@ -5,11 +5,9 @@ using System.IO;
 using BusinessLogic.Cabinet;
 using BusinessLogic.Converters;
 using BusinessLogic.Drawer;
-using BusinessLogic.Exceptions;
 using BusinessLogic.Folder;
 using BusinessLogic.Profile;
 using weldeRel.Data.Profiling;
-using BusinessLogic.Utils;
 
 using weldeRel.Data;
 using weldeRel.Commands;

@@ -20,7 +20,7 @@ namespace BusinessLogic.File
             folderAccessor = new OnlineFolderAccessor();
         }
 
-        public override void StoreFileWithDialog(string file, AldenoProfile profile, string defaultPath = "")
+        public override void StoreFileWithDialog(string file, weldeRel.Data.Profiling.AldenoProfile profile, string defaultPath = "")
         {
             throw new NotSupportedException();
         }
@@ -98,7 +98,7 @@ namespace BusinessLogic.File
             {
                 Name = file.DisplayName.Substring(0, file.DisplayName.LastIndexOf('.')),
                 Extension = file.DisplayName.Substring(file.DisplayName.LastIndexOf('.') + 1),
-                TypeEnum = AldenoObjectType.FileDefinition,
+                TypeEnum = AldenoObjectType.File,
                 ParentAldenoObjectId = file.ParentID,
                 CreatedByUser = apiClient.GetCurrentUser(),
             };

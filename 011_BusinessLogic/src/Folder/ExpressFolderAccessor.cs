@@ -71,7 +71,7 @@ namespace BusinessLogic.Folder
             // Only FOLDER nodes are kept; files and other node types under the same parent are
             // dropped here.
             var results = apiClient.GetChildrens(parentDocID)
-                .Where(item => item.systemType == ExpressNodeType.FOLDER)
+                .Where(item => item.systemType == ExpressNodeType.Folder)
                 .Select(o => ExpressObjectConverter.AldenoObjectToAldenoDirectory(o))
                 .ToList();
 
@@ -90,8 +90,8 @@ namespace BusinessLogic.Folder
                 return null;
             }
             return apiClient.GetChildrens(folderDocID)
-                .Where(item => item.systemType == ExpressNodeType.FILE)
-                .Select(o => ExpressObjectConverter.AldenoObjectToAldenoFile(o)).ToList();
+                .Where(item => item.systemType == ExpressNodeType.File)
+                .Select(o => ExpressObjectConverter.AldenoObjectToAldenoFile(o)).ToList<AldenoDoc>();
         }
 
         public override AldenoDirectory SaveDirectory(AldenoDirectory directory)
@@ -105,7 +105,7 @@ namespace BusinessLogic.Folder
                 id = directory.DocID.ToString(),
                 name = directory.DisplayName,
                 parentID = directory.ParentID.ToString(),
-                systemType = ExpressNodeType.FOLDER
+                systemType = ExpressNodeType.Folder
             };
 
             AldenoDirectory.createdBy = apiClient.UserName;
@@ -153,11 +153,11 @@ namespace BusinessLogic.Folder
             var result = apiClient.GetNode(id);
             switch (result.systemType)
             {
-                case ExpressNodeType.DRAWER:
+                case ExpressNodeType.Drawer:
                     return ExpressObjectConverter.AldenoObjectToAldenoDrawer(result);
-                case ExpressNodeType.FOLDER:
+                case ExpressNodeType.Folder:
                     return ExpressObjectConverter.AldenoObjectToAldenoDirectory(result);
-                case ExpressNodeType.FILE:
+                case ExpressNodeType.File:
                     return ExpressObjectConverter.AldenoObjectToAldenoFile(result);
             }
             // Any other node type is converted as a file.

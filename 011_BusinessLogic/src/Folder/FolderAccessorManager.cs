@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using DataAccess;
 using DataAccess.EntityModel;
 using BusinessLogic.Converters;
-using BusinessLogic.Exceptions;
-using BusinessLogic.Utils;
 using weldeRel.Classes;
-using weldeRel.Classes.Fields;
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
 using gardeNix;
 using gardeNix.Models;
 using ZonalOcrLogger;
-using Constants = BusinessLogic.Utils.Constants;
 
 namespace BusinessLogic.Folder
 {

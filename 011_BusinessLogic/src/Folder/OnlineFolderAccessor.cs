@@ -3,9 +3,7 @@ using System.Linq;
 using BusinessLogic.Cabinet;
 using BusinessLogic.Converters;
 using BusinessLogic.Drawer;
-using BusinessLogic.Exceptions;
 using BusinessLogic.Profile;
-using BusinessLogic.Utils;
 using weldeRel.Classes;
 using weldeRel.Data;
 using gardeNix;
@@ -44,7 +42,7 @@ namespace BusinessLogic.Folder
         public override List<AldenoDoc> GetFilesByFolderDocId(long folderDocID)
         {
             return onlineApiClient.GetFilesByFolderId(folderDocID)
-                .Select(o => AldenoObjectConverter.AldenoObjectToAldenoFile(o, false)).ToList();
+                .Select(o => AldenoObjectConverter.AldenoObjectToAldenoFile(o, false)).ToList<AldenoDoc>();
         }
 
         /// <summary>
@@ -63,7 +61,7 @@ namespace BusinessLogic.Folder
                 Name = directory.DisplayName,
                 ParentAldenoObjectId = directory.ParentID,
                 Extension = "",
-                TypeEnum = AldenoObjectType.Directory
+                TypeEnum = AldenoObjectType.Folder
             };
 
             directoryObj.CreatedByUser = onlineApiClient.GetCurrentUser();
@@ -124,7 +122,7 @@ namespace BusinessLogic.Folder
             {
                 case AldenoObjectType.Drawer:
                     return AldenoObjectConverter.AldenoObjectToAldenoDrawer(obj);
-                case AldenoObjectType.Directory:
+                case AldenoObjectType.Folder:
                     return AldenoObjectConverter.AldenoObjectToAldenoDirectory(obj);
 
             }

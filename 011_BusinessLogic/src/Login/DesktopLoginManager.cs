@@ -45,7 +45,7 @@ namespace BusinessLogic.Login
                     ZonalOcrLogger.Logger.Error(ex);
                     return new LogInResult
                         {
-                            Result = LogInResultStatus.FailedGeneral
+                            Result = LogInResultStatus.ERROR
                         };
                 }
             }

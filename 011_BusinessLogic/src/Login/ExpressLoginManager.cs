@@ -7,8 +7,7 @@ using BusinessLogic.Enums;
 using ExpressApiClient;
 using weldeRel.Commands;
 using weldeRel.Data;
-using gardeNix.Exceptions;
-using gardeNix.Models;
+using ExpressApiClient.Exceptions;
 using ZonalOcrLogger;
 
 namespace BusinessLogic.Login
@@ -114,7 +113,7 @@ namespace BusinessLogic.Login
 
         /// <summary>
         /// The single-account form wins; otherwise First throws when accountId is not in the list,
-        /// ending as FailedGeneral.
+        /// ending as ERROR.
         /// </summary>
         public static LogInResult Login(string username, string password, int accountId, string apiUrl, string token, string refreshToken)
         {
@@ -133,14 +132,14 @@ namespace BusinessLogic.Login
                 {
                     return new LogInResult
                     {
-                        Result = LogInResultStatus.Successful
+                        Result = LogInResultStatus.OK
                     };;
                 }
                 else
                 {
                     return new LogInResult
                     {
-                        Result = LogInResultStatus.FailedGeneral
+                        Result = LogInResultStatus.ERROR
                     };
                 }
             }
@@ -151,12 +150,12 @@ namespace BusinessLogic.Login
                 {
                     return new LogInResult
                         {
-                            Result = LogInResultStatus.NoLicenseExist
+                            Result = LogInResultStatus.NoLicenseAssigned
                         };;
                 }
                 return new LogInResult
                 {
-                    Result = LogInResultStatus.FailedWrongCredentials 
+                    Result = LogInResultStatus.InvalidPassword 
                 };
             }
             catch (AggregateException aggregateException)
@@ -173,17 +172,17 @@ namespace BusinessLogic.Login
                     {
                         return new LogInResult
                             {
-                                Result = LogInResultStatus.NoLicenseExist
+                                Result = LogInResultStatus.NoLicenseAssigned
                             };;
                     }
                     return new LogInResult {
-                        Result = LogInResultStatus.FailedWrongCredentials
+                        Result = LogInResultStatus.InvalidPassword
                     };
                 }
 
                 return new LogInResult
                             {
-                                Result = LogInResultStatus.FailedGeneral 
+                                Result = LogInResultStatus.ERROR 
                             };
             }
             catch (Exception ex)
@@ -191,7 +190,7 @@ namespace BusinessLogic.Login
                 Logger.Error(ex);
                 return new LogInResult
                 {
-                    Result = LogInResultStatus.FailedGeneral
+                    Result = LogInResultStatus.ERROR
                 };
             }
         }

@@ -50,7 +50,7 @@ namespace BusinessLogic.Login
                 {
                     rs = new LogInResult
                         {
-                            Result = LogInResultStatus.Successful
+                            Result = LogInResultStatus.OK
                         };
                     // On success the user id is taken from the client's current user rather than
                     // from the userId argument.
@@ -60,7 +60,7 @@ namespace BusinessLogic.Login
                 {
                     rs = new LogInResult
                         {
-                            Result = LogInResultStatus.FailedGeneral
+                            Result = LogInResultStatus.ERROR
                         };
                 }
                 return rs;
@@ -72,12 +72,12 @@ namespace BusinessLogic.Login
                 {
                     return new LogInResult
                         {
-                            Result = LogInResultStatus.NoLicenseExist
+                            Result = LogInResultStatus.NoLicenseAssigned
                         };
                 }
                 return new LogInResult
                     {
-                        Result = LogInResultStatus.FailedWrongCredentials
+                        Result = LogInResultStatus.InvalidPassword
                     };
             }
             catch (AggregateException aggregateException)
@@ -92,13 +92,13 @@ namespace BusinessLogic.Login
                 // AggregateException.
                 if (aggregateException.InnerException is UnauthorizedException)
                 {
-                    // A second-factor prompt is reported as FailedGeneral here; IsUserCanConnect
+                    // A second-factor prompt is reported as ERROR here; IsUserCanConnect
                     // is where the factor type gets detected.
                     if (IsMfaException(aggregateException.InnerException))
                     {
                         return new LogInResult 
                                 {
-                                    Result = LogInResultStatus.FailedGeneral
+                                    Result = LogInResultStatus.ERROR
                                 };
                     }
 
@@ -106,20 +106,20 @@ namespace BusinessLogic.Login
                     {
                         return new LogInResult
                         {
-                            Result = LogInResultStatus.NoLicenseExist
+                            Result = LogInResultStatus.NoLicenseAssigned
                         };
                     }
 
 
                     return new LogInResult
                                 {
-                                    Result = LogInResultStatus.FailedWrongCredentials
+                                    Result = LogInResultStatus.InvalidPassword
                                 };
                 }
 
                 return new LogInResult
                             {
-                                Result = LogInResultStatus.FailedGeneral
+                                Result = LogInResultStatus.ERROR
                             };
 
             }
@@ -128,7 +128,7 @@ namespace BusinessLogic.Login
                 Logger.Error(ex);
                 return new LogInResult
                 {
-                    Result = LogInResultStatus.FailedGeneral
+                    Result = LogInResultStatus.ERROR
                 };                
             }
         }
@@ -144,7 +144,7 @@ namespace BusinessLogic.Login
         public bool UserCanAdminProfiles()
         {
             return OnlineApiClient.GetInstance().GetCurrentUser().Role ==
-                                                AldenoUserRoleType.Administrator;
+                                                AldenoUserRoleType.Admin;
         }
 
 
@@ -180,7 +180,7 @@ namespace BusinessLogic.Login
                 {
                     Name = u.AccountHolder,
                     UserID = u.AldenoUserId,
-                    Role = u.Role
+                    Role = (UserRole)u.Role
                 }).ToList();
             }
             catch (Exception ex)

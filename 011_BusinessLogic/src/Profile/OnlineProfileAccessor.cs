@@ -103,7 +103,7 @@ namespace BusinessLogic.Profile
                     var apiProfileItem = new gardeNix.Models.AldenoProfileItem
                     {
                         AldenoProfileItemId = attr.AttributeID,
-                        Name = attr.Type == AldenoAttributeType.ListData ? AldenoObjectConverter.ListDataToPresetValuesName(attr.DisplayName, attr.Data) : attr.DisplayName,
+                        Name = attr.Type == AldenoAttributeType.List ? AldenoObjectConverter.ListDataToPresetValuesName(attr.DisplayName, attr.Data) : attr.DisplayName,
                         TypeEnum = AldenoObjectConverter.AldenoAttributeTypeToApiTypeEnum(attr.Type),
                         Value = attr.Value == null ? string.Empty : attr.Value,
                         IsRequired = attr.Required

@@ -98,7 +98,7 @@ namespace BusinessLogic.Profile
 
                         // A new attribute keeps its default AttributeID; SaveProfile decides
                         // whether it is created on the server.
-                        attr = new AldenoAttribute() { DisplayName = field.Name, Type = AldenoAttributeType.String };
+                        attr = new AldenoAttribute() { DisplayName = field.Name, Type = AldenoAttributeType.Text };
                         profile.Attributes.Add(attr);
                         needSave = true;
                     }
@@ -166,7 +166,7 @@ namespace BusinessLogic.Profile
                     attribute = new AldenoAttribute()
                     {
                         DisplayName = field.Name,
-                        Type = AldenoAttributeType.String
+                        Type = AldenoAttributeType.Text
                     };
                 }
                 profile.Attributes.Add(attribute);

@@ -13,23 +13,23 @@ namespace ZonalOCR.Constants
             // Any status not listed, including ones added later, maps to LogInResult.Error.
             switch (result.Result)
             {
-                case LogInResultStatus.InvalidNoLicense:
+                case LogInResultStatus.NoLicenseAssigned:
                     return LogInResult.NoLicense;
-                case LogInResultStatus.InvalidUserAlreadyAuthenticated:
+                case LogInResultStatus.UserAlreadyAuthenticated:
                     return LogInResult.UserAlreadyAuthenticated;
                 // A Windows user that cannot be found is reported as an import failure, distinct
                 // from a user that exists but was not imported.
-                case LogInResultStatus.InvalidWindowsUserNotFound:
+                case LogInResultStatus.FailedToImportWindowsUser:
                     return LogInResult.FailedToImportWindowsUser;
-                case LogInResultStatus.InvalidWindowsUserNotImported:
+                case LogInResultStatus.WindowsUserNotImported:
                     return LogInResult.WindowsUserNotImported;
-                case LogInResultStatus.InvalidSessionLimitExceeded:
+                case LogInResultStatus.SessionsFull:
                     return LogInResult.SessionsFull;
                 case LogInResultStatus.InvalidPassword:
                     return LogInResult.InvalidPassword;
-                case LogInResultStatus.ErrorInvalidUserName:
+                case LogInResultStatus.InvalidUserName:
                     return LogInResult.InvalidUserName;
-                case LogInResultStatus.ErrorContactingServer:
+                case LogInResultStatus.ERROR:
                     return LogInResult.ErrorContactingServer;
                 case LogInResultStatus.OK:
                     return LogInResult.OK;

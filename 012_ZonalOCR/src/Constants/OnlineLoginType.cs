@@ -16,6 +16,8 @@ namespace ZonalOCR.Constants
         [Description("Teldarix UK")]
         TeldarixUK,
         [Description("Custom")]
-        Custom
+        Custom,
+        [Description("None")]
+        None
     }
 }

@@ -6,6 +6,7 @@ namespace ZonalOCR.Constants
     public enum VeilControlType
     {
         MainWindow,
-        Dialog
+        Dialog,
+        ImageEditor
     }
 }

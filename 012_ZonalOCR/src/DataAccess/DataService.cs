@@ -5,14 +5,14 @@ using weldeRel.Data.Profiling;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZonalOCR.BusinessLogic;
-using ZonalOCR.BusinessLogic.Account;
-using ZonalOCR.BusinessLogic.Cabinet;
-using ZonalOCR.BusinessLogic.Drawer;
-using ZonalOCR.BusinessLogic.Enums;
-using ZonalOCR.BusinessLogic.File;
-using ZonalOCR.BusinessLogic.Folder;
-using ZonalOCR.BusinessLogic.Profile;
+using BusinessLogic;
+using BusinessLogic.Account;
+using BusinessLogic.Cabinet;
+using BusinessLogic.Drawer;
+using BusinessLogic.Enums;
+using BusinessLogic.File;
+using BusinessLogic.Folder;
+using BusinessLogic.Profile;
 using ZonalOCR.Constants;
 using ZonalOCR.Helpers;
 using ZonalOCR.Properties;
@@ -58,14 +58,14 @@ namespace ZonalOCR.DataAccess
         {
             if (isOnline)
             {
-                return LoginMode.Online;
+                return LoginMode.Utopia;
             }
-            return LoginMode.LocalEmbedded;
+            return LoginMode.Desktop;
         }
 
         public bool IsAccountUsed()
         {
-            return LoginMode == LoginMode.Online;
+            return LoginMode == LoginMode.Utopia;
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace ZonalOCR.DataAccess
             LoginMode mode = GetLoginMode(isOnline, onlineType);
             // The account manager instance is only obtained in online mode, before the other
             // managers are set up.
-            if (mode == LoginMode.Online)
+            if (mode == LoginMode.Utopia)
             {
                 AccountAccessorManager.GetInstance(mode);
             }

@@ -172,7 +172,7 @@ namespace ZonalOCR.Helpers
                             IsSelected = false,
                             IdentificationResult = result
                         };
-                fileView.FileState = fileView.IsIdentified ? FileState.Identified : ((result.BestTemplate != null && result.BestTemplate.IsPartialMatch) ? FileState.PartialMatch : FileState.NotMatch);
+                fileView.FileState = fileView.IsIdentified ? FileState.NotSaved : ((result.BestTemplate != null && result.BestTemplate.IsPartialMatch) ? FileState.PartialMatch : FileState.NotIdentified);
                 fileView.Name = FileNameHelper.GetFileName(fileView);
                 selectedFile.AddPart(fileView);
 

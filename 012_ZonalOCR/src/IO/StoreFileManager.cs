@@ -1,4 +1,5 @@
 using DrarivanOCR;
+using Drarivan.Forms;
 using BusinessLogic.File;
 using DataAccess.EntityModel;
 using weldeRel.Data;
@@ -194,7 +195,7 @@ namespace ZonalOCR.IO
                 AldenoDoc notIdentifiedFilesRoute = dataService.DefineNotIndetifiedFilesRoute(notIdentifiedFilesLocation);
                 if (notIdentifiedFilesRoute != null)
                 {
-                    if (dataService.StoreFileWithoutDialog(tempFile, profile, notIdentifiedFilesRoute))
+                    if (dataService.StoreFileWithoutDialog(tempFile, profile, notIdentifiedFilesRoute, new StoreFileOptions()))
                     {
                         LogHelper.Info("StoreNotIdentifiedResults successful");
                         FileListHelper.SetFileSaved(file, files);

@@ -24,7 +24,7 @@ namespace ZonalOCR.Messaging
         public DialogActivity(string dialogName, bool isOpened, VeilControlType veilControl)
             : this(dialogName, isOpened)
         {
-            this.VeilControl = VeilControlType.Dialog;
+            this.VeilControl = veilControl;
         }
 
         public string DialogName { get; set; }

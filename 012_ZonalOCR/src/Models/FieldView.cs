@@ -7,7 +7,7 @@ namespace ZonalOCR.Models
     using DrarivanOCR;
     using BarcodeReader;
     using GalaSoft.MvvmLight.Messaging;
-    using DataAccess.EntityModel;
+    using global::DataAccess.EntityModel;
     using ZonalOCR.Constants;
 
     /// <summary>

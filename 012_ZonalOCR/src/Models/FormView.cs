@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using DataAccess.EntityModel;
-using DataAccess.ConcreteModels;
 using ZonalOCR.Constants;
 
 namespace ZonalOCR.Models

@@ -11,7 +11,7 @@ namespace ZonalOCR.Models
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public RouteFieldView(DataAccess.EntityModel.Route route, DataAccess.EntityModel.Field field)
+        public RouteFieldView(global::DataAccess.EntityModel.Route route, global::DataAccess.EntityModel.Field field)
         {
             this.route = route;
             this.field = field;
@@ -25,7 +25,7 @@ namespace ZonalOCR.Models
         /// <summary>
         /// Returns null when the route has no mapping for this field.
         /// </summary>
-        public DataAccess.EntityModel.RouteField RouteField { get { return route.RouteFields.FirstOrDefault(f => f.FieldId == field.Id); } }
+        public global::DataAccess.EntityModel.RouteField RouteField { get { return route.RouteFields.FirstOrDefault(f => f.FieldId == field.Id); } }
         public string Name { get { return field.Name; } }
 
         bool isChecked;
@@ -39,8 +39,8 @@ namespace ZonalOCR.Models
             }
         }
 
-        DataAccess.EntityModel.Route route;
-        DataAccess.EntityModel.Field field;
+        global::DataAccess.EntityModel.Route route;
+        global::DataAccess.EntityModel.Field field;
         private void NotifyPropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)

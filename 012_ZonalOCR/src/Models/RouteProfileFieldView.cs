@@ -5,7 +5,7 @@ namespace ZonalOCR.Models
     using System.ComponentModel;
     using System.Collections.Generic;
 
-    using DataAccess.EntityModel;
+    using global::DataAccess.EntityModel;
 
     using weldeRel.Data.Profiling;
 

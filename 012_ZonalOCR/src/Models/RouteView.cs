@@ -3,14 +3,11 @@ using ZonalOCR.Converters;
 using ZonalOCR.Validation;
 using System.Collections.Generic;
 using System.Linq;
-using BusinessLogic.DataContracts;
 using System;
-using BusinessLogic.Persistence;
 using System.ComponentModel;
 using System.Windows.Controls;
 using System.Windows;
 using ZonalOCR.Common;
-using DataAccess.ConcreteModels;
 using BusinessLogic.Enums;
 using weldeRel.Data.Profiling;
 using DataAccess.EntityModel;
@@ -97,9 +94,9 @@ namespace ZonalOCR.Models
                                 string describeSearchMethod = "";
                                 switch (SearchMethod)
                                 {
-                                    case SearchMethod.Name: describeSearchMethod = "by name"; break;
-                                    case SearchMethod.NameFields: describeSearchMethod = "by name with fields"; break;
-                                    case SearchMethod.ProfileFields: describeSearchMethod = "by profile fields"; break;
+                                    case SearchMethod.ByName: describeSearchMethod = "by name"; break;
+                                    case SearchMethod.ByFormFields: describeSearchMethod = "by name with fields"; break;
+                                    case SearchMethod.ByProfileFields: describeSearchMethod = "by profile fields"; break;
                                 }
                                 actionDescription = string.Format("Find {0} {1}", entity, describeSearchMethod); break;
                         }
@@ -147,9 +144,9 @@ namespace ZonalOCR.Models
                                 string describeSearchMethod = "";
                                 switch (SearchMethod)
                                 {
-                                    case SearchMethod.Name:
+                                    case SearchMethod.ByName:
                                         describeSearchMethod = string.Format("named \"{0}\"", Name); break;
-                                    case SearchMethod.NameFields:
+                                    case SearchMethod.ByFormFields:
                                         // With no checked fields the join gives "[]". That is
                                         // removed and the trailing space trimmed, so only "by name
                                         // with fields" remains.
@@ -157,7 +154,7 @@ namespace ZonalOCR.Models
                                             string.Join(", ", FormFields.Where(f => f.IsChecked).Select(f => f.Name)))
                                             .Replace("[]", "").Trim(); 
                                         break;
-                                    case SearchMethod.ProfileFields:
+                                    case SearchMethod.ByProfileFields:
                                         describeSearchMethod = string.Format("by profile fields [{0}]",
                                             string.Join(", ", ProfileFields.Where(f => f.FieldId > 0).Select(f => f.AttributeName)))
                                             .Replace("[]", "").Trim(); ;
@@ -359,7 +356,7 @@ namespace ZonalOCR.Models
             // The replacements work on a copy, so the stored value is not touched.
             string str = string.Copy(inputStr);
             //replace all correct keys with empty string
-            foreach (DataAccess.EntityModel.Field field in Form.TextFields)
+            foreach (global::DataAccess.EntityModel.Field field in Form.TextFields)
             {
                 str = str.Replace("%" + field.Name + "%", "");
             }

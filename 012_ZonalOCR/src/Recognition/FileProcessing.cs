@@ -242,7 +242,7 @@ namespace ZonalOCR.Recognition
         private void StoreFile(FileView selectedFile)
         {
             LogHelper.Info("StoreFile is started. FileView: " + selectedFile.Name);
-            using (StoreFileManager storeFileManager = new StoreFileManager(dataService, files, isOnline, license, SettingsModel.GeneralSettingsModel, forOcrTemplateEditor: false))
+            using (StoreFileManager storeFileManager = new StoreFileManager(dataService, files, isOnline, license, SettingsModel.GeneralSettingsModel, false))
             {
                 string savedFilePath = String.Empty;
                 storeFileManager.LoadFile(selectedFile);
@@ -362,7 +362,7 @@ namespace ZonalOCR.Recognition
                 // not be empty.
                 var templates = forms.Select(item => item.Form);
                 FileListHelper.ClearFileIndetificationResult(selectedFile, files);
-                List<IdentificationResult> identificationResult = mode == Constants.OcrMode.OneForm
+                List<IdentificationResult> identificationResult = mode == Constants.OcrMode.Single
                     ? IdentifyFileInSingleFormMode(selectedFile, templates.First())
                     : IdentifyFile(selectedFile, templates);
                 SaveIdentificationResult(selectedFile, identificationResult, identificationConfidence);
@@ -456,7 +456,7 @@ namespace ZonalOCR.Recognition
                 FileListHelper.AddIdentifiedParts(identificationResult, selectedFile, identificationConfidence, files);
                 selectedFile.IsIdentified = selectedFile.Parts.All(part => part.IsIdentified);
             }
-            selectedFile.FileState = selectedFile.IsIdentified ? Constants.FileState.Identified : Constants.FileState.NotIdentified;
+            selectedFile.FileState = selectedFile.IsIdentified ? Constants.FileState.NotSaved : Constants.FileState.NotIdentified;
             LogHelper.Info(String.Format("FileState={0}", selectedFile.FileState.ToString()));
             LogHelper.Info("SaveIdentificationResult is finished");
         }
@@ -785,7 +785,7 @@ namespace ZonalOCR.Recognition
                         // Finished tasks are pruned first so that the limit counts only running
                         // work; at most one task per processor core runs at once, and the loop
                         // blocks until one ends.
-                        tasksList.Remove(task => task.IsCompleted || task.IsCanceled || task.IsFaulted);
+                        tasksList.RemoveAll(task => task.IsCompleted || task.IsCanceled || task.IsFaulted);
                         if (tasksList.Count >= cpuCoresCount)
                         {
                             LogHelper.Info("WaitAny tasks");

@@ -280,7 +280,7 @@ namespace ZonalOCR.Recognition
 
                 if (identificationResult.BestTemplate.Form.OcrMode == (int)TemplateOcrMode.SingleDocument)
                     return RemainderBehavior.ProcessingFinished;
-                else if (identificationResult.BestTemplate.Form.OcrMode == (int)TemplateOcrMode.MultipleDocument)
+                else if (identificationResult.BestTemplate.Form.OcrMode == (int)TemplateOcrMode.SplitDocument)
                     return RemainderBehavior.AttachUnrecognizedPages;
                 else
                     return RemainderBehavior.NotAttachUnrecognizedPages;
@@ -303,8 +303,8 @@ namespace ZonalOCR.Recognition
             {
                 TemplateOcrMode mode = (TemplateOcrMode)lastResult.BestTemplate.Form.OcrMode;
 
-                // MostCompleted forms never stop early; every page must be seen.
-                if (mode == TemplateOcrMode.MostCompleted)
+                // Standard forms never stop early; every page must be seen.
+                if (mode == TemplateOcrMode.Standard)
                     return false;
 
                 return

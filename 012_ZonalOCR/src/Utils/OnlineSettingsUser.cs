@@ -19,6 +19,8 @@ namespace ZonalOCR.Utils
         OnlineMfaToken = 5,
         /// <summary>Label to indicate multi factor authentication should not be used on this machine for this user</summary>
         OnlineMfaIsRememeberedHash = 6,
+        /// <summary>Remember the user on this machine</summary>
+        RememberMeFlag = 7,
         /// <summary>count of the online user settings (see the enum above)</summary>
         Count
     }

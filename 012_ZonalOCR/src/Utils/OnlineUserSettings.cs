@@ -372,7 +372,7 @@ namespace ZonalOCR.Utils
         {
             bool dbCreated = Util.SQLiteSharedDAO.CreateDBAndTables(false, false, dbName, tableName,
                 new string[]{tableName, "Setting INTEGER, Value TEXT"});
-            Util.SQLiteSharedDAO.CreateSystemStateTable(tableName, dbName: dbName, alsoReturnSQLConnStr: false);
+            Util.SQLiteSharedDAO.CreateSystemStateTable(tableName, dbName, false);
 
             // Update the dbversion in the db
             if (Util.SQLiteSharedDAO.GetDatabaseVersion(dbName, tableName, false) != "16.3.215")

@@ -567,7 +567,7 @@ namespace ZonalOCR.Utils
             if (!ReinstallZonalOcrPrinter())
             {
                 LogHelper.Info("Finish post install actions ErrorReinstallPrinter");
-                return PostInstallResult.ErrorUpdateRegistry;
+                return PostInstallResult.ErrorReinstallPrinter;
             }
 
             // The result is ignored, so a failed settings copy still lets the first-run flag be

@@ -12,7 +12,7 @@ namespace ZonalOCR.Validation
         {
             // Cabinet name is checked only for cabinet routes that go to a user-defined folder;
             // every other route passes.
-            if(sourceItem.RouteType == RouteType.Cabinet && sourceItem.ActionType == ActionType.OD_RouteToUserDefinedFolder)
+            if(sourceItem.RouteType == RouteType.Cabinet && sourceItem.ActionType == ActionType.Create)
                 return base.Validate(sourceItem, propertyName, sourceValue, cultureInfo);
 
             return ValidationResult.ValidResult;

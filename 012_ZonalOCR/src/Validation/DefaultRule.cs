@@ -32,7 +32,7 @@ namespace ZonalOCR.Validation
         {
             // Only the Path of an enabled default-folder route is checked, using the name rule
             // applied to Name.
-            if (routeView.RouteType == RouteType.DefaultFolder && routeView.IsEnabled && propertyName == nameof(RouteView.Path))
+            if (routeView.RouteType == RouteType.Default && routeView.IsEnabled && propertyName == nameof(RouteView.Path))
                 return base.Validate(routeView, propertyName, sourceValue, cultureInfo);
 
             return ValidationResult.ValidResult;

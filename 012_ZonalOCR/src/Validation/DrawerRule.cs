@@ -13,7 +13,7 @@ namespace ZonalOCR.Validation
         {
             // A negative AldenoRouteId means no drawer is selected for a route-to-drawer action.
             if (sourceItem.RouteType == RouteType.Drawer && 
-                sourceItem.ActionType == ActionType.OD_RouteToDrawer && 
+                sourceItem.ActionType == ActionType.ExactLocation && 
                 sourceItem.AldenoRouteId < 0)
             {
                 return new ValidationResult(false, Resources.ValidationDrawerRoutePathRequiredMessage);

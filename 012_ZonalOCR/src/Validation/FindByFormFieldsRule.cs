@@ -23,7 +23,7 @@ namespace ZonalOCR.Validation
             {
                 if ((routeView.RouteType == RouteType.Drawer ||
                      routeView.RouteType == RouteType.Folder) &&
-                     routeView.ActionType == ActionType.OD_RouteToExistingFolder &&
+                     routeView.ActionType == ActionType.Find &&
                      routeView.SearchMethod == SearchMethod.ByFormFields)
                 {
                     // Finding by form fields needs at least one checked field.

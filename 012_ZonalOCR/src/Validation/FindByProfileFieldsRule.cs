@@ -21,7 +21,7 @@ namespace ZonalOCR.Validation
             {
                 if ((routeView.RouteType == RouteType.Drawer ||
                      routeView.RouteType == RouteType.Folder) &&
-                     routeView.ActionType == ActionType.OD_RouteToExistingFolder &&
+                     routeView.ActionType == ActionType.Find &&
                      routeView.SearchMethod == SearchMethod.ByProfileFields)
                 {
                     // Zero ProfileId is taken as no profile and is reported before the field

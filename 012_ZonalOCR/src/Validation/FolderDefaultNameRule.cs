@@ -13,7 +13,7 @@ namespace ZonalOCR.Validation
             // The default name matters only when missing folders are created during the find.
             if ((sourceItem.RouteType == RouteType.Drawer
                 || sourceItem.RouteType == RouteType.Folder)
-                && sourceItem.ActionType == ActionType.OD_RouteToExistingFolder
+                && sourceItem.ActionType == ActionType.Find
                 && sourceItem.CreateNonExistent)
             {
                 var errorMessage = WindowsNameValidator.CheckWindowsPath(sourceItem.DefaultName);

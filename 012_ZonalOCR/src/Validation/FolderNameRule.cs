@@ -15,11 +15,11 @@ namespace ZonalOCR.Validation
             // file name for any route type.
             if (((sourceItem.RouteType == RouteType.Drawer
                  || sourceItem.RouteType == RouteType.Folder) 
-                && sourceItem.ActionType == ActionType.OD_RouteToUserDefinedFolder) 
+                && sourceItem.ActionType == ActionType.Create) 
 
                 ||                  
-                (sourceItem.ActionType == ActionType.OD_RouteToExistingFolder
-                && sourceItem.SearchMethod == SearchMethod.ByFileName))
+                (sourceItem.ActionType == ActionType.Find
+                && sourceItem.SearchMethod == SearchMethod.ByName))
             {
                 return base.Validate(sourceItem, propertyName, sourceValue, cultureInfo);
             }

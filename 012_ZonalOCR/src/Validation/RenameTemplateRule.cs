@@ -35,7 +35,7 @@ namespace ZonalOCR.Validation
         /// <inheritdoc />
         protected override ValidationResult Validate(RouteView sourceItem, string propertyName, object sourceValue, CultureInfo cultureInfo)
         {
-            if (sourceItem.RouteType == BusinessLogic.Enums.RouteType.RecoEngine)
+            if (sourceItem.RouteType == BusinessLogic.Enums.RouteType.Store)
             {
                 // The template is checked only when renaming is required for a recognition engine
                 // route.

@@ -33,7 +33,7 @@ namespace ZonalOCR.ViewModels
             if (element != null)
                 switch (element.Type)
                 {
-                    case AldenoAttributeType.String:
+                    case AldenoAttributeType.Text:
                         return AttributeString;
                     case AldenoAttributeType.Currency:
                         return AttributeCurrency;

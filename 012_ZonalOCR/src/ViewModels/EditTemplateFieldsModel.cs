@@ -230,7 +230,7 @@ namespace ZonalOCR.ViewModels
         private void ZoneSelected(RectangleTool zone)
         {
             // Matches by zone identity. A field without a zone is never selected this way.
-            var selectedObject = FieldList.FirstOrDefault(f => f.Zone.Is(zone));
+            var selectedObject = FieldList.FirstOrDefault(f => ReferenceEquals(f.Zone, zone));
             if (selectedObject != null)
             {
                 CurrentFieldIndex = FieldList.IndexOf(selectedObject);

@@ -182,12 +182,12 @@ namespace ZonalOCR.ViewModels
                 bool cabinet = !String.IsNullOrEmpty(Cabinet.RouteView.Name);
                 // The drawer must have an action, or an existing drawer with a name must be
                 // selected.
-                bool drawer = Drawer.RouteView.ActionType != ActionType.None ||
-                    (Drawer.RouteView.ActionType == ActionType.None && !String.IsNullOrEmpty(Drawer.RouteView.Name));
+                bool drawer = Drawer.RouteView.ActionType != ActionType.ExactLocation ||
+                    (Drawer.RouteView.ActionType == ActionType.ExactLocation && !String.IsNullOrEmpty(Drawer.RouteView.Name));
                 // Every existing folder must either have an action or point to an existing path.
                 // With no folders, this condition is met.
                 bool folders = RouteFolders == null || RouteFolders.Count == 0 || RouteFolders.All(folder =>
-                    folder.RouteView.ActionType != ActionType.None ||
+                    folder.RouteView.ActionType != ActionType.ExactLocation ||
                     (!String.IsNullOrEmpty(folder.RouteView.Path)));
                 return cabinet && drawer && folders;
             }
@@ -249,7 +249,7 @@ namespace ZonalOCR.ViewModels
                 Route route = new Route
                 {
                     FormId = currentForm.Form.Id,
-                    RouteTypeId = (long)BusinessLogic.Enums.RouteType.Folder,
+                    RouteTypeId = (int)BusinessLogic.Enums.RouteType.Folder,
                     Index = dataService.GetMaxFolderIndex(currentForm.Form.Id) + currentForm.NotSavedFolders.Count + 1
                 };
                 // The route is written to the database before it is added to NotSavedFolders and
@@ -272,11 +272,11 @@ namespace ZonalOCR.ViewModels
         /// <param name="routeView">The route view to remove its route fields.</param>
         public void RemoveConnectedRouteFields(RouteView routeView)
         {
-            if (routeView.ActionType == BusinessLogic.Enums.ActionType.Action)
+            if (routeView.ActionType == BusinessLogic.Enums.ActionType.Find)
             {
-                if (routeView.SearchMethod == BusinessLogic.Enums.SearchMethod.ConnectToProfiles)
+                if (routeView.SearchMethod == BusinessLogic.Enums.SearchMethod.ByProfileFields)
                 {
-                    // Profile-connected route fields are removed only for routes using the Action
+                    // Profile-connected route fields are removed only for routes using the Find
                     // type with a profile search.
                     dataService.DeleteRouteFields(routeView.Route.RouteFields);
                 }
@@ -522,7 +522,7 @@ namespace ZonalOCR.ViewModels
 
             // Only routes still searching by profiles get their profile mapping back. A route
             // whose search method changed keeps its reloaded values.
-            if (Drawer.RouteView.SearchMethod == BusinessLogic.Enums.SearchMethod.ConnectToProfiles)
+            if (Drawer.RouteView.SearchMethod == BusinessLogic.Enums.SearchMethod.ByProfileFields)
             {
                 SetProfileConnectedFieldsAfterRefresh(Drawer.RouteView.ProfileFields, drawerProfileFields);
             }
@@ -535,7 +535,7 @@ namespace ZonalOCR.ViewModels
                 int i = 0;
                 foreach (ActionEditorModel item in RouteFolders)
                 {
-                    if (item.RouteView.SearchMethod == BusinessLogic.Enums.SearchMethod.ConnectToProfiles)
+                    if (item.RouteView.SearchMethod == BusinessLogic.Enums.SearchMethod.ByProfileFields)
                     {
                         List<RouteProfileFieldView> routeFields = foldersProfileFields[i];
                         SetProfileConnectedFieldsAfterRefresh(item.RouteView.ProfileFields, routeFields);
@@ -559,7 +559,7 @@ namespace ZonalOCR.ViewModels
 
             // The same rule applies to form fields: they are restored only for routes that search
             // by fields defined in the template.
-            if (Drawer.RouteView.SearchMethod == BusinessLogic.Enums.SearchMethod.DefinedInTemplate)
+            if (Drawer.RouteView.SearchMethod == BusinessLogic.Enums.SearchMethod.ByFormFields)
             {
                 SetFormConnectedFieldsAfterRefresh(Drawer.RouteView.FormFields, drawerFields);
             }
@@ -569,7 +569,7 @@ namespace ZonalOCR.ViewModels
                 int i = 0;
                 foreach (ActionEditorModel item in RouteFolders)
                 {
-                    if (item.RouteView.SearchMethod == BusinessLogic.Enums.SearchMethod.DefinedInTemplate)
+                    if (item.RouteView.SearchMethod == BusinessLogic.Enums.SearchMethod.ByFormFields)
                     {
                         List<RouteFieldView> routeFields = foldersFields[i];
                         SetFormConnectedFieldsAfterRefresh(item.RouteView.FormFields, routeFields);
@@ -699,8 +699,8 @@ namespace ZonalOCR.ViewModels
                     route = new Route
                         {
                             FormId = form.Form.Id,
-                            RouteTypeId = (long)BusinessLogic.Enums.RouteType.Account,
-                            ActionTypeId = (long)ActionType.None
+                            RouteTypeId = (int)BusinessLogic.Enums.RouteType.Account,
+                            ActionTypeId = (int)ActionType.ExactLocation
                         };
                     dataService.SaveRoute(route);
                     Account = new RouteView(route, aldenoProfiles);
@@ -710,8 +710,8 @@ namespace ZonalOCR.ViewModels
                 route = new Route
                 {
                     FormId = form.Form.Id,
-                    RouteTypeId = (long)BusinessLogic.Enums.RouteType.Cabinet,
-                    ActionTypeId = (long)ActionType.None
+                    RouteTypeId = (int)BusinessLogic.Enums.RouteType.Cabinet,
+                    ActionTypeId = (int)ActionType.ExactLocation
                 };
                 dataService.SaveRoute(route);
                 routeView = new RouteView(route, aldenoProfiles);
@@ -722,7 +722,7 @@ namespace ZonalOCR.ViewModels
                 route = new Route
                 {
                     FormId = form.Form.Id,
-                    RouteTypeId = (long)BusinessLogic.Enums.RouteType.Drawer
+                    RouteTypeId = (int)BusinessLogic.Enums.RouteType.Drawer
                 };
                 dataService.SaveRoute(route);
                 // A new drawer defaults to being created rather than selected.
@@ -736,7 +736,7 @@ namespace ZonalOCR.ViewModels
                 route = new Route
                 {
                     FormId = form.Form.Id,
-                    RouteTypeId = (long)BusinessLogic.Enums.RouteType.FileStore
+                    RouteTypeId = (int)BusinessLogic.Enums.RouteType.Store
                 };
                 dataService.SaveRoute(route);
                 FileStore = new RouteView(route, aldenoProfiles);
@@ -745,7 +745,7 @@ namespace ZonalOCR.ViewModels
                 route = new Route
                 {
                     FormId = form.Form.Id,
-                    RouteTypeId = (long)BusinessLogic.Enums.RouteType.DefaultLocation,
+                    RouteTypeId = (int)BusinessLogic.Enums.RouteType.Default,
                     IsEnabled = false
                 };
                 dataService.SaveRoute(route);
@@ -796,8 +796,8 @@ namespace ZonalOCR.ViewModels
                         Route route = new Route
                         {
                             FormId = form.Form.Id,
-                            RouteTypeId = (long)BusinessLogic.Enums.RouteType.Account,
-                            ActionTypeId = (long)ActionType.None
+                            RouteTypeId = (int)BusinessLogic.Enums.RouteType.Account,
+                            ActionTypeId = (int)ActionType.ExactLocation
                         };
                         dataService.SaveRoute(route);
                         Account = new RouteView(route, aldenoProfiles);
@@ -833,11 +833,11 @@ namespace ZonalOCR.ViewModels
                                 .ToList()
                                 .ForEach(f => RouteFolders.Add(f));
                 // get route for the file store
-                FileStore = form.Form.Routes.Where(r => r.RouteTypeId == (long)BusinessLogic.Enums.RouteType.FileStore)
+                FileStore = form.Form.Routes.Where(r => r.RouteTypeId == (long)BusinessLogic.Enums.RouteType.Store)
                                             .Select(r => new RouteView(r, aldenoProfiles)).First();
 
                 // get route for the default
-                DefaultRoute = form.Form.Routes.Where(r => r.RouteTypeId == (long)BusinessLogic.Enums.RouteType.DefaultLocation)
+                DefaultRoute = form.Form.Routes.Where(r => r.RouteTypeId == (long)BusinessLogic.Enums.RouteType.Default)
                                                .Select(r => new RouteView(r, aldenoProfiles)).First();
 
                 // load webserver lists based on routes' values
@@ -957,9 +957,9 @@ namespace ZonalOCR.ViewModels
                     // delete old route fields
                     dataService.DeleteRouteFields(routeView.Route.RouteFields);
 
-                    if (routeView.ActionType == BusinessLogic.Enums.ActionType.Action)
+                    if (routeView.ActionType == BusinessLogic.Enums.ActionType.Find)
                     {
-                        if (routeView.SearchMethod == BusinessLogic.Enums.SearchMethod.DefinedInTemplate)
+                        if (routeView.SearchMethod == BusinessLogic.Enums.SearchMethod.ByFormFields)
                         {
                             // save all defined in template route fields
                             List<RouteField> routeFields = routeView.FormFields.Where(ff => ff.IsChecked).Select(ff => new RouteField
@@ -970,7 +970,7 @@ namespace ZonalOCR.ViewModels
 
                             dataService.SaveRouteFields(routeFields);
                         }
-                        else if (routeView.SearchMethod == BusinessLogic.Enums.SearchMethod.ConnectToProfiles)
+                        else if (routeView.SearchMethod == BusinessLogic.Enums.SearchMethod.ByProfileFields)
                         {
                             // save new route fields
                             IEnumerable<RouteField> routeFields = routeView.ProfileFields.Where(pf => pf.FieldId >= 0).Select(pf => new RouteField
@@ -1067,10 +1067,10 @@ namespace ZonalOCR.ViewModels
             // update fields with path
             foreach (ActionEditorModel folder in RouteFolders)
             {
-                // Folders that point to an existing location (action None) hold a path under the
+                // Folders that point to an existing location (action ExactLocation) hold a path under the
                 // old cabinet, so their selection and path are cleared. Folders set to create or
                 // act keep their settings.
-                if (folder.RouteView.ActionType == ActionType.None)
+                if (folder.RouteView.ActionType == ActionType.ExactLocation)
                 {
                     folder.RouteView.AldenoRouteId = -1;
                     folder.RouteView.Path = null;
@@ -1106,7 +1106,7 @@ namespace ZonalOCR.ViewModels
             // update folders with path
             foreach (ActionEditorModel folder in RouteFolders)
             {
-                if (folder.RouteView.ActionType == ActionType.None)
+                if (folder.RouteView.ActionType == ActionType.ExactLocation)
                 {
                     folder.RouteView.AldenoRouteId = -1;
                     folder.RouteView.Path = null;
@@ -1132,7 +1132,7 @@ namespace ZonalOCR.ViewModels
             while (currentFolder.Next != null)
             {
                 currentFolder = currentFolder.Next;
-                if (currentFolder.RouteView.ActionType == ActionType.None)
+                if (currentFolder.RouteView.ActionType == ActionType.ExactLocation)
                 {
                     currentFolder.RouteView.AldenoRouteId = -1;
                     currentFolder.RouteView.Path = null;

@@ -169,7 +169,7 @@ namespace ZonalOCR.ViewModels
 
         public bool IsNormalOcrMode {
             get {
-                return (OcrMode)SettingsModel.GeneralSettingsModel.OcrMode != OcrMode.Light;
+                return (OcrMode)SettingsModel.GeneralSettingsModel.OcrMode != OcrMode.Single;
             }
         }
 

@@ -440,7 +440,7 @@ namespace ZonalOCR.ViewModels
         private void AddFormCommand()
         {
             // Outside Express login there is no licensed quota, and the form is created directly.
-            if (dataService.LoginMode != LoginMode.Express) 
+            if (dataService.LoginMode != LoginMode.Utopia) 
             {
                 DisplayForm();
 
@@ -1012,7 +1012,7 @@ namespace ZonalOCR.ViewModels
                         UpdateFieldList();
                     }
                 });
-            });
+            }, null);
         }
 
         private void RestoreFieldsCommand(FormView formToEdit)
@@ -1041,10 +1041,10 @@ namespace ZonalOCR.ViewModels
         }
 
         private void FixRoutings(FormView formToEdit) {
-            // Only Velsalor login relinks routes. It matches the cabinet route (type 0) and then
+            // Only AldenoOnline login relinks routes. It matches the cabinet route (type 0) and then
             // the drawer route (type 1) by name, and only for action type 1. A zero id means no
             // match, and the route is left as it was.
-            if (dataService.LoginMode == LoginMode.Velsalor) {
+            if (dataService.LoginMode == LoginMode.AldenoOnline) {
                 var cabinetRoute = formToEdit.Form.Routes.Where(c => c.RouteTypeId == 0).FirstOrDefault();
                 if (cabinetRoute == null || cabinetRoute.ActionTypeId != 1) {
                     return;
@@ -1086,7 +1086,7 @@ namespace ZonalOCR.ViewModels
                     }
                     UpdateFieldList();
                 });
-            });
+            }, null);
         }
 
         private void RefreshCommand() {

@@ -95,7 +95,7 @@ namespace ZonalOCR.ViewModels
         {
             get
             {
-                if (SettingsModel.GeneralSettingsModel.OcrMode == OcrMode.OneTemplateForAll
+                if (SettingsModel.GeneralSettingsModel.OcrMode == OcrMode.Template
                     && SingleFormModeForm != null)
                     return new ObservableCollection<FormView>() { SingleFormModeForm };
                 return ActiveFormList;
@@ -361,7 +361,7 @@ namespace ZonalOCR.ViewModels
                 SelectedIndex = FileList.IndexOf(file);
 
                 sourceTypeMask = SourceType.User | SourceType.Peripherals | SourceType.WatchedFolder;
-                if (SettingsModel.GeneralSettingsModel.OcrMode == OcrMode.OneTemplateForAll
+                if (SettingsModel.GeneralSettingsModel.OcrMode == OcrMode.Template
                     && !SelectTemplate(false))
                     return;
 
@@ -617,7 +617,7 @@ namespace ZonalOCR.ViewModels
                     this.SelectedIndex = 0;
                 }
 
-                if (SettingsModel.GeneralSettingsModel.OcrMode == OcrMode.OneTemplateForAll)
+                if (SettingsModel.GeneralSettingsModel.OcrMode == OcrMode.Template)
                 {
                     if (!SelectTemplate(isPeripheralsCall))
                     {
@@ -628,7 +628,7 @@ namespace ZonalOCR.ViewModels
 
                 // In step-by-step modes only one file is processed now. The remaining files follow
                 // through NextStep as each result is saved.
-                if (SettingsModel.GeneralSettingsModel.ProcessingBehavior == ProcessingBehavior.StepByStep
+                if (SettingsModel.GeneralSettingsModel.ProcessingBehavior == ProcessingBehavior.StepByStepAutomatedRouting
                     || SettingsModel.GeneralSettingsModel.ProcessingBehavior == ProcessingBehavior.StepByStepManualRouting)
                 {
                     var file = fileProcessing.GetNextFileForStepByStep(CurrentFile, sourceTypeMask);

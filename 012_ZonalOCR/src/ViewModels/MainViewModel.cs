@@ -23,7 +23,6 @@ using ZonalOCR.Models;
 using ZonalOCR.Peripherals;
 using ZonalOCR.Views;
 using ZonalOCR.Views.UserControls;
-using ZonalOcrLogger.Service;
 using Default = ZonalOCR.Properties.Settings;
 using Resources = ZonalOCR.Properties.Resources;
 
@@ -75,7 +74,7 @@ namespace ZonalOCR.ViewModels
                 // also sets the shared busy flag.
                 Messenger.Default.Register<DialogActivity>(this, (message) =>
                 {
-                    if (message.VeilControl == VeilUiElement.MainWindow)
+                    if (message.VeilControl == VeilControlType.MainWindow)
                     {
                         IsDialogMode = message.IsOpened;
                     }
@@ -500,7 +499,7 @@ namespace ZonalOCR.ViewModels
             // registered handlers.
             Messenger.Default.Unregister<DialogActivity>(this, (message) =>
             {
-                if (message.VeilControl == VeilUiElement.MainWindow)
+                if (message.VeilControl == VeilControlType.MainWindow)
                 {
                     IsDialogMode = message.IsOpened;
                 }

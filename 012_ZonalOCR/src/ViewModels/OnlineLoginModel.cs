@@ -22,6 +22,7 @@ namespace ZonalOCR.ViewModels
     using ZonalOCR.Properties;
     using ZonalOCR.Utils;
     using ZonalOCR.Views;
+    using LogInResult = ZonalOCR.Constants.LogInResult;
 
     public class OnlineLoginModel : ViewModelBase, INotifyPropertyChanged
     {
@@ -110,7 +111,7 @@ namespace ZonalOCR.ViewModels
         {
             get
             {
-                return this.loginStrategy.MfaType == EfcoMfaType.Application;
+                return this.loginStrategy.MfaType == EfcoMfaType.MobileAuthenticaton;
             }
         }
 
@@ -118,7 +119,7 @@ namespace ZonalOCR.ViewModels
         {
             get
             {
-                return this.loginStrategy.MfaType == EfcoMfaType.Email || this.loginStrategy.MfaType == EfcoMfaType.EmailOrSMS;
+                return this.loginStrategy.MfaType == EfcoMfaType.EmailAuthentication;
             }
         }
 

@@ -7,6 +7,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using ZonalOCR.Helpers;
+using ZonalOCR.Constants;
 using ZonalOCR.Messaging;
 using ZonalOCR.Models;
 
@@ -76,7 +77,7 @@ namespace ZonalOCR.ViewModels
             {
                 // Only the image editor dialog toggles IsDialogMode; dialogs of other veil types
                 // leave it unchanged.
-                if (message.VeilControl == VeilControlsType.ImageEditor)
+                if (message.VeilControl == VeilControlType.ImageEditor)
                     IsDialogMode = message.IsOpened;
             });
         }

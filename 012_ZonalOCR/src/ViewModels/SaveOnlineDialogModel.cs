@@ -1,7 +1,6 @@
 using BusinessLogic.Drawer;
 using BusinessLogic.File;
 using BusinessLogic.Folder;
-using BusinessLogic.Profiling;
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
 using GalaSoft.MvvmLight;
@@ -236,11 +235,11 @@ namespace ZonalOCR.ViewModels
             AldenoDoc drawer = null;
             if (this.SelectLocationModel.SelectedItem is HierarchicalDrawer)
             {
-                drawer = DrawerAccessorManager.GetInstance(BusinessLogic.Enums.LoginMode.Test).GetDrawerById((this.SelectLocationModel.SelectedItem as HierarchicalDrawer).Drawer.DocID);
+                drawer = DrawerAccessorManager.GetInstance().GetDrawerById((this.SelectLocationModel.SelectedItem as HierarchicalDrawer).Drawer.DocID);
             }
             else if (this.SelectLocationModel.SelectedItem is HierarchicalDirectory)
             {
-                drawer = FolderAccessorManager.GetInstance(BusinessLogic.Enums.LoginMode.Test).GetById((this.SelectLocationModel.SelectedItem as HierarchicalDirectory).Directory.DocID);
+                drawer = FolderAccessorManager.GetInstance().GetById((this.SelectLocationModel.SelectedItem as HierarchicalDirectory).Directory.DocID);
             }
 
             return drawer;

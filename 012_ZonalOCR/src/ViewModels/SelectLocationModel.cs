@@ -342,11 +342,11 @@ namespace ZonalOCR.ViewModels
         }
 
         /// <summary>
-        /// Searching mode lists accounts; any other login mode lists cabinets.
+        /// Utopia (Express) mode lists accounts; any other login mode lists cabinets.
         /// </summary>
         public void InitViewModel(string selectedPath = null, bool showOnlySelectedBranch = false, bool isParentPath = false)
         {
-            if (dataService.LoginMode == LoginMode.Searching)
+            if (dataService.LoginMode == LoginMode.Utopia)
             {
                 GetAccounts(selectedPath, showOnlySelectedBranch, isParentPath);
             }                

@@ -102,14 +102,14 @@ namespace ZonalOCR.ViewModels
         }
 
         /// <summary>
-        /// Minimal display mode is allowed only with fully automatic processing. Any other behavior
+        /// Silent display mode is allowed only with fully automatic processing. Any other behavior
         /// forces Full mode and saves it right away, so the stored setting follows the rule without
         /// asking.
         /// </summary>
         private static void SetSettingsAccording(bool showMessage = false)
         {
             if (GeneralSettingsModel.ProcessingBehavior != ProcessingBehavior.FullyAutomatic &&
-                PrinterSettingsModel.DisplayMode == MainWindowMode.Minimal)
+                PrinterSettingsModel.DisplayMode == MainWindowMode.Silent)
             {
                 PrinterSettingsModel.DisplayMode = MainWindowMode.Full;
                 StorePrinterSettingsModel();

@@ -1,6 +1,6 @@
 using DataAccess;
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using ZonalOCR.DataAccess;
 
 namespace ZonalOCR.ViewModels

@@ -4,7 +4,6 @@ using weldeRel.Ext;
 using weldeRel.Util;
 using weldeRel.Commands;
 using weldeRel.Settings;
-using weldeRel.Sessions;
 using System.Windows;
 using weldeRel.Data.Profiling;
 

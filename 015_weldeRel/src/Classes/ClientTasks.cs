@@ -83,5 +83,14 @@ namespace weldeRel.Classes
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ClientTasks/IsClientAuthenticated", ReplyAction="http://tempuri.org/ClientTasks/IsClientAuthenticatedResponse")]
         [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
         bool IsClientAuthenticated(long userId);
+
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ClientTasks/ShowMessage", ReplyAction="http://tempuri.org/ClientTasks/ShowMessageResponse")]
+        void ShowMessage(string message, bool isShareFile);
+
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ClientTasks/ShowAdobeWarning", ReplyAction="http://tempuri.org/ClientTasks/ShowAdobeWarningResponse")]
+        void ShowAdobeWarning(string message, string title);
+
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ClientTasks/StoreItemWithProfile", ReplyAction="http://tempuri.org/ClientTasks/StoreItemWithProfileResponse")]
+        void StoreItemWithProfile(string itemName, string itemXml, long parentId, string storePath);
     }
 }

@@ -8,8 +8,6 @@ using weldeRel.Util;
 using System.Windows.Threading;
 using System.Windows.Controls;
 using weldeRel.Data.Profiling;
-using weldeRel.Auth;
-using weldeRel.Data.Blueprinting;
 namespace weldeRel.Classes {
     /// <summary>
     /// Worker class provides asynchronous services for the client app
@@ -71,6 +69,18 @@ namespace weldeRel.Classes {
                 base(binding, remoteAddress) {
         }        
         
+        public void ShowMessage(string message, bool isShareFile) {
+            base.Channel.ShowMessage(message, isShareFile);
+        }
+
+        public void ShowAdobeWarning(string message, string title) {
+            base.Channel.ShowAdobeWarning(message, title);
+        }
+
+        public void StoreItemWithProfile(string itemName, string itemXml, long parentId = -1, string storePath = "") {
+            base.Channel.StoreItemWithProfile(itemName, itemXml, parentId, storePath);
+        }
+
         public void LogIn(string userName, string password, string serverAddress, int serverPort, string serverName) {
             base.Channel.LogIn(userName, password, serverAddress, serverPort, serverName);
         }

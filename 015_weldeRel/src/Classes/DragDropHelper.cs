@@ -10,7 +10,6 @@ using weldeRel.Data;
 using weldeRel.Ext;
 using weldeRel.GUI;
 using weldeRel.Settings;
-using weldeRel.Toolkit;
 using weldeRel.Util;
 
 namespace weldeRel.Classes

@@ -18,5 +18,5 @@ namespace weldeRel.Classes {
     /// <summary>
     /// None is 0, so an unset status reads as None.
     /// </summary>
-    public enum WizardItemStatus { None = 0, Alert = 1, Finished = 2 }
+    public enum WizardItemStatus { None = 0, Alert = 1, Finished = 2, Complete = Finished, Completed = Finished, Pass = None }
 }

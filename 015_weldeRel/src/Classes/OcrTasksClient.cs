@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel;
 using weldeRel.Data;
-using weldeRel.Data.Events;
 using weldeRel.Commands;
 using weldeRel.Classes;
 using weldeRel.Data.FolderTemplates;

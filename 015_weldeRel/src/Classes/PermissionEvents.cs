@@ -1,4 +1,3 @@
-using weldeRel.GUI.Client;
 namespace weldeRel.Classes {
     /// <summary>
     /// Implemented by items that carry document-level permissions.

@@ -43,6 +43,9 @@ namespace weldeRel.Classes {
         AdminImportExport = 0x400,
         [System.Runtime.Serialization.EnumMemberAttribute]
         AdminRetentionItems = 0x800,
+        // other names the callers use (not separate wire values)
+        NoAccess = None,
+        Guest = Restricted,
     }
     /// <summary>
     /// Cabinet rights as flags; View | Edit is 0x03.

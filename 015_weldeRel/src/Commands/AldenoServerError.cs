@@ -169,6 +169,11 @@ namespace weldeRel.Commands
             RightSignatureError = 45,
             [EnumMember]
             MelreRaError = 46, 
+            /// <summary>
+            /// Appended: the server did not know a legacy API request.
+            /// </summary>
+            [EnumMember]
+            UnknownApiRequest = 47,
         }
 
     }

@@ -31,7 +31,36 @@ namespace weldeRel.Commands
         [EnumMember]
         OcrNotRunning = 9,
         [EnumMember]
-        BackupNotRunning = 10
+        BackupNotRunning = 10,
+        // appended: the other message types the clients show
+        [EnumMember]
+        RetainedDocRemoved = 11,
+        [EnumMember]
+        NewVersionFieldData = 12,
+        [EnumMember]
+        TrusteeRemovedForFolder = 13,
+        [EnumMember]
+        AdvancedWorkflowCanceled = 14,
+        [EnumMember]
+        NewWorkflowNotification = 15,
+        [EnumMember]
+        WorkflowPending = 16,
+        [EnumMember]
+        WorkflowAssignedCount = 17,
+        [EnumMember]
+        ReportComplete = 18,
+        [EnumMember]
+        DecryptionComplete = 19,
+        [EnumMember]
+        EncryptionComplete = 20,
+        [EnumMember]
+        AldenoGenericException = 21,
+        // other names the callers use for the same types (not separate wire values)
+        RetentionAssignmentAlert = RetentionItems,
+        WorkflowAvailable = WorflowItems,
+        AdvancedWorkflowAvailable = AdvancedWorkflow,
+        AccessRequestAccepted = Alert,
+        User = UserMessage
     }
 
     /// <summary>

@@ -21,7 +21,20 @@ namespace weldeRel.Commands
         [System.Runtime.Serialization.EnumMemberAttribute]
         NewVersion,
         [System.Runtime.Serialization.EnumMemberAttribute]
-        CheckInAsNewVersion
+        CheckInAsNewVersion,
+        /// <summary>
+        /// Appended: the server stores the file under a free name beside the existing one.
+        /// </summary>
+        [System.Runtime.Serialization.EnumMemberAttribute]
+        Rename,
+        /// <summary>
+        /// Appended: no choice made yet (the store dialog loops while the action is Default).
+        /// </summary>
+        [System.Runtime.Serialization.EnumMemberAttribute]
+        Default,
+        // other names the callers use (not separate wire values)
+        Store = None,
+        Version = NewVersion
     }
 
     /// <summary>
@@ -57,7 +70,12 @@ namespace weldeRel.Commands
         Size = 5,
         RetentionDate = 6,
         HasComments = 7,
-        WorkflowStatus = 8
+        WorkflowStatus = 8,
+        // other names the callers use (not separate wire values)
+        CheckOut = CheckOutStatus,
+        Tag = TagStatus,
+        Comment = HasComments,
+        Workflow = WorkflowStatus
     };
 
     /// <summary>
@@ -120,7 +138,23 @@ namespace weldeRel.Commands
         [System.Runtime.Serialization.EnumMemberAttribute]
         Deleted,
         [System.Runtime.Serialization.EnumMemberAttribute]
-        NonDeleted
+        NonDeleted,
+        // other names the callers use (not separate wire values)
+        AllForMaintenance = All,
+        Archived = All,
+        IncludeDeletedOnly = Deleted,
+        ValidCabinets = NonDeleted,
+        ExsitingCabinets = NonDeleted,
+        AccessibleOnly = NonDeleted,
+        VisibleForAll = NonDeleted,
+        OpenIfAdmin = NonDeleted,
+        AllForUser = NonDeleted,
+        GetTopLest = NonDeleted,
+        IncludeUserAndInheritedGroupsOnly = NonDeleted,
+        Main = NonDeleted,
+        List = NonDeleted,
+        USER = NonDeleted,
+        NoAutoIndex = NonDeleted
     }
 
     /// <summary>
@@ -140,7 +174,20 @@ namespace weldeRel.Commands
         [System.Runtime.Serialization.EnumMemberAttribute]
         OnlyUsers,
         [System.Runtime.Serialization.EnumMemberAttribute]
-        OnlyGroups
+        OnlyGroups,
+        // other names the callers use (not separate wire values)
+        UserOnly = OnlyUsers,
+        None = Both,
+        flNone = Both,
+        eAllUsers = Both,
+        ActiveOnly = Both,
+        ActiveUsers = Both,
+        FullUser = Both,
+        LocalUsers = Both,
+        IgnoreDefaultUser = Both,
+        IncludeWorkflowFilterUsersOnly = Both,
+        ListForServerUsers = Both,
+        ReturnIfDeleted = Both
     }
 
 
@@ -178,7 +225,10 @@ namespace weldeRel.Commands
         [System.Runtime.Serialization.EnumMemberAttribute]
         UserAlreadyAuthenticated=-8,
         [System.Runtime.Serialization.EnumMemberAttribute]
-        NoLicenseAssigned=-9
+        NoLicenseAssigned=-9,
+        // other names the callers use (not separate wire values)
+        Success = OK,
+        PasswordExpiredSoon = SuggestedPasswordUpdate
     }
 
     /// <summary>
@@ -194,7 +244,14 @@ namespace weldeRel.Commands
         [System.Runtime.Serialization.EnumMemberAttribute]
         Move = 1,
         [System.Runtime.Serialization.EnumMemberAttribute]
-        Copy
+        Copy,
+        /// <summary>
+        /// Appended: a file brought home from a melrera into a cabinet.
+        /// </summary>
+        [System.Runtime.Serialization.EnumMemberAttribute]
+        HomeMelreRaToCabinet,
+        // other names the callers use (not separate wire values)
+        MoveCabinetDrawerDirFile = Move
     }
 
     /// <summary>

@@ -14,6 +14,13 @@ namespace weldeRel.Commands
         [System.Runtime.Serialization.EnumMemberAttribute]
         Move,
         [System.Runtime.Serialization.EnumMemberAttribute]
-        Copy
+        Copy,
+        // the names 006 uses for these actions (not separate wire values)
+        No_ = None,
+        Delay = None,
+        MoveToInactive = Move,
+        CopyToInactive = Copy,
+        PurgeAfterConfirming = Purge,
+        Delete = Purge
     }
 }

@@ -77,6 +77,22 @@ namespace weldeRel.Data
 		}
 
         /// <summary>
+        /// The user ID of the built-in administrator (the root user).
+        /// </summary>
+        public const long UserID_Admin = 1;
+
+        /// <summary>
+        /// The DocuSign account this user signed in to in this session; null when signed out.
+        /// Not sent.
+        /// </summary>
+        public AldenoDocusignUser DocusignUser { get; set; }
+
+        public bool DocusignLoggedIn()
+        {
+            return DocusignUser != null && !string.IsNullOrEmpty(DocusignUser.DocusignOAuth);
+        }
+
+        /// <summary>
         /// A user is protected when its ID is 1, the ID GetRootUser uses, or when its name is
         /// exactly "x-Link". The comparison is case-sensitive.
         /// </summary>

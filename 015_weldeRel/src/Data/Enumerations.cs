@@ -68,7 +68,16 @@ namespace weldeRel.Data
         [EnumMember]
         Drawer = 3,
         [EnumMember]
-        Temporary = 4
+        Temporary = 4,
+        [EnumMember]
+        ShareFileFolder = 5,
+        [EnumMember]
+        Cabinet = 6,
+        // other names the callers use (not separate wire values)
+        Folder = Directory,
+        Drawerr = Drawer,
+        aldenoFile = File,
+        aldenoShareFileFolder = ShareFileFolder
     }
 
     [System.Reflection.Obfuscation(Exclude = true)]
@@ -79,7 +88,9 @@ namespace weldeRel.Data
         /// zCount must stay last; with 17 fields before it, it equals 17, and adding a field before
         /// it raises that count.
         /// </summary>
-        PhoneHome, PhoneWork, PhoneFax, PhoneCell, Notes, CustomerID, FederalID, Email, zCount      //zCount simply returns value for number of items in enum
+        PhoneHome, PhoneWork, PhoneFax, PhoneCell, Notes, CustomerID, FederalID, Email, zCount,      //zCount simply returns value for number of items in enum
+        // an attribute mapped to no drawer field
+        None = -1
     };
    
     /// <summary>
@@ -226,7 +237,28 @@ namespace weldeRel.Data
         /// stored in audit records.
         /// </summary>
         [EnumMember]
-        CloudViewRemoveFromQueue = 67
+        CloudViewRemoveFromQueue = 67,
+        [EnumMember]
+        BackupDate = 68,
+        [EnumMember]
+        ViewDocAlerts = 69,
+        // other names the callers use for the same actions (not separate wire values)
+        AddComment = CreateComment,
+        AssignWorkflowToUser = AssignWorkflow,
+        ViewDocComments = ViewCommentsTab,
+        ViewDocProfile = ViewProfileTab,
+        ViewDocRetention = ViewRetentionTab,
+        ViewDocSecurity = ViewSecurityTab,
+        ViewDocument = ViewViewTab,
+        aldenoInsert = Create,
+        aldenoModify = Edit,
+        AddTemplateLibrary = Create,
+        ExportCabinet = Export,
+        CheckSecurity = SetPermissions,
+        CheckRetention = Retention,
+        Notify = SendMessage,
+        AlertsEdited = SetAlerts,
+        CHECK_IN_COMPLETE = CheckIn
     }
 
     /// <summary>
@@ -310,7 +342,21 @@ namespace weldeRel.Data.Profiling
         [EnumMember]
         Currency = 5,
         [EnumMember]
-        HiddenText = 6
+        HiddenText = 6,
+        // appended: the other kinds 006 handles
+        [EnumMember]
+        Year = 7,
+        [EnumMember]
+        CheckBox = 8,
+        [EnumMember]
+        NoType = -1,
+        // other names the callers use (not separate wire values)
+        String = Text,
+        Double = Number,
+        DateTime = Date,
+        Percent = Percentage,
+        Obscured = HiddenText,
+        KeyValue = List
     }
 }
 
@@ -358,6 +404,10 @@ namespace weldeRel.Data
         Quick = 1,
         [EnumMember]
         QuickBooks = 2,
+        // other names the callers use (not separate wire values)
+        AdvancedSearch = Advanced,
+        Profile = Advanced,
+        QuickSearch = Quick
     }
 
     /// <summary>
@@ -404,7 +454,34 @@ namespace weldeRel.Data
         [EnumMember]
         Comment = 11,
         [EnumMember]
-        SetAlerts = 12
+        SetAlerts = 12,
+        // appended from the second WorkflowActionType (Data/WorkflowActionType.cs) and the names 006 reads
+        [EnumMember]
+        Process = 13,
+        [EnumMember]
+        If = 14,
+        [EnumMember]
+        Finish = 15,
+        [EnumMember]
+        Wait = 16,
+        [EnumMember]
+        UpdateIndex = 17,
+        [EnumMember]
+        Unknown = 18,
+        // other names the readers use for the same actions (not separate wire values)
+        NA = Nothing,
+        STORE = Store,
+        AssignUser = Assign,
+        Copy = CopyFiles,
+        Move = MoveFiles,
+        Delete = DeleteFiles,
+        SendMessages = SendMessage,
+        RouteOnProfile = ProfileRouting,
+        StartProfile = SetProfile,
+        AddComment = Comment,
+        SetAlert = SetAlerts,
+        ConditionalRoute = If,
+        Finished = Finish
     }
 
     /// <summary>
@@ -417,7 +494,12 @@ namespace weldeRel.Data
         LessThan,
         LessThanOrEqual,
         GreaterThan,
-        GreaterThanOrEqual
+        GreaterThanOrEqual,
+        // other names the callers use
+        Equal = Equals,
+        EqualTo = Equals,
+        LessThanOrEqualTo = LessThanOrEqual,
+        GreaterThanOrEqualTo = GreaterThanOrEqual
     }
 
     /// <summary>
@@ -435,7 +517,14 @@ namespace weldeRel.Data
         [EnumMember]
         Assign = 3,
         [EnumMember]
-        Finish = 4
+        Finish = 4,
+        [EnumMember]
+        View = 5,
+        // other names the callers use for the same rights (not separate wire values)
+        Read = View,
+        Editing = Edit,
+        AssignToUser = Assign,
+        FinishWorkflowItem = Finish
     }
 
 }

@@ -18,5 +18,24 @@ namespace weldeRel.Ext
         {
             return that.Any() ? that.Min() : (T?)null;
         }
+
+        public static void ForEach<T>(this IEnumerable<T> that, System.Action<T> action)
+        {
+            foreach (T item in that.ToList())
+            {
+                action(item);
+            }
+        }
+
+        /// <summary>
+        /// Moves item from where it is in the list to index
+        /// </summary>
+        public static void MoveItemToIndex<T>(this List<T> that, T item, int index)
+        {
+            if (that.Remove(item))
+            {
+                that.Insert(index, item);
+            }
+        }
     }
 }

@@ -31,6 +31,17 @@ namespace weldeRel.Ext
             tList.Add(toInsert);
         }
 
+        /// <summary>
+        /// Add toInsert to the list if no item in it Equals it
+        /// </summary>
+        public static void AddIfUnique<T>(this IList<T> tList, T toInsert)
+        {
+            if (!tList.Contains(toInsert))
+            {
+                tList.Add(toInsert);
+            }
+        }
+
 
         /// <summary>
         /// Using Linq to sort the collection

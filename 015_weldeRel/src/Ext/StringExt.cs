@@ -28,7 +28,7 @@ namespace weldeRel.Ext
         /// </summary>
         /// <param name="sID"></param>
         /// <returns></returns>
-        public static string GetStringFromResource(string sID)
+        public static string GetStringFromResource(this string sID)
         {
             // Resource lookup is skipped in the designer, so design views always show the key
             // itself.
@@ -204,6 +204,14 @@ namespace weldeRel.Ext
                 return text;
             }
             return text.Substring(0, pos) + replace + text.Substring(pos + search.Length);
+        }
+
+        /// <summary>
+        /// Replaces every run of white space with a single space
+        /// </summary>
+        public static string ReplaceMultipleWhiteSpace(this string text)
+        {
+            return Regex.Replace(text, @"\s+", " ");
         }
     }
 }

@@ -6,8 +6,6 @@ namespace weldeRel.GUI
 
     using Ext;
 
-    using MelreRaMessageType = weldeRel.Classes.MelreRaMessageType;
-
     /// <summary>
     /// Grid row for a file in a melrera. Its values come from the wrapped secure file, not
     /// from the empty AldenoFile passed to the base.

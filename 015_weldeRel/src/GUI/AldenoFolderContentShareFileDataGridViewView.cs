@@ -7,20 +7,8 @@ using System.Windows.Threading;
 using weldeRel.Data;
 using weldeRel.GUI.Client;
 using weldeRel.Classes;
-using weldeRel.Classes.Helper;
 using weldeRel.Classes.Data;
-using weldeRel.Classes.Util.Zip;
-using weldeRel.Classes.Util.Document;
-using weldeRel.GUI.Client.DialogMes;
-using weldeRel.Classes.DTO;
-using weldeRel.Classes.Util.Spread;
 using weldeRel;
-using weldeRel.Data.Util;
-using weldeRel.GUI.Client.Views.Dtos;
-using weldeRel.GUI.Controls;
-using weldeRel.Classes.Util.Email;
-using weldeRel.Controls;
-using weldeRel.Localization;
 using weldeRel.Ext;
 
 namespace weldeRel.GUI

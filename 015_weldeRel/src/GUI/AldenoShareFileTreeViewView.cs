@@ -6,21 +6,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using weldeRel.Data;
-using weldeRel.GUI.Client.DialogMes;
-using weldeRel.GUI.Controls;
-using weldeRel.Classes.Interaces;
-using weldeRel.Classes.DTO;
-using weldeRel.GUI.Dialogs;
 using weldeRel.Classes;
 using weldeRel.Util;
 using weldeRel.Classes.Data;
-using weldeRel.Data.Util;
-using weldeRel.Localization;
 using pelvaLia;
 using System.Xml.Serialization;
 using aldenoShareFileApi;
 using weldeRel.Classes.Util.ShareFile;
-using weldeRel.Node;
 
 namespace weldeRel.GUI
 {
@@ -307,6 +299,14 @@ namespace weldeRel.GUI
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Adds one folder node built by the initial load; ids already present are skipped.
+        /// </summary>
+        private void AddShareFileFolder(AldenoShareFileTreeViewView folder)
+        {
+            AddItemsToChildren(new AldenoShareFileTreeViewView[] { folder });
         }
 
         protected override void BeforeLoadChildren()

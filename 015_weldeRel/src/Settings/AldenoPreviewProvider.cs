@@ -17,6 +17,11 @@ namespace weldeRel.Settings
         [EnumMember]
         Drarivan,
         [EnumMember]
-        CefSharp
+        CefSharp,
+        /// <summary>
+        /// Names the client pages use for Legacy and Adobe; not wire members of their own.
+        /// </summary>
+        Classic = Legacy,
+        Acrobat = Adobe
     }
 }

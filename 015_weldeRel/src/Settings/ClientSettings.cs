@@ -26,10 +26,10 @@ namespace weldeRel.Settings
             // Replaces the dictionary built by the field initializer, so the DatabasePath default
             // given there is discarded before any key is read.
             _cache = new Dictionary<SettingsClient, String>();
-            // Every key from 0 up to, but not including, SettingsClient.Next gets an entry, so the
+            // Every key from 0 up to, but not including, SettingsClient.Count gets an entry, so the
             // getters below only throw SettingMissingException when a caller has removed a key or
             // replaced AllSettings.
-            for (int i = 0; i < (int)SettingsClient.Next; ++i)
+            for (int i = 0; i < (int)SettingsClient.Count; ++i)
             {
                 _cache[(SettingsClient)i] = string.Empty;
             }
@@ -66,7 +66,7 @@ namespace weldeRel.Settings
 
         /// <summary>
         /// The setter swaps in the caller's dictionary as it is and rewrites every key from it, so
-        /// it must contain all keys below SettingsClient.Next or the indexer throws
+        /// it must contain all keys below SettingsClient.Count or the indexer throws
         /// KeyNotFoundException.
         /// </summary>
         public Dictionary<SettingsClient, string> AllSettings
@@ -266,7 +266,7 @@ namespace weldeRel.Settings
                     SQLiteParameter keyParam = new SQLiteParameter("@key");
                     cmd.Parameters.Add(keyParam);
 
-                    for (int i = 0; i < (int)SettingsClient.Next; ++i)
+                    for (int i = 0; i < (int)SettingsClient.Count; ++i)
                     {
                         keyParam.Value = i;
                         try
@@ -372,7 +372,7 @@ namespace weldeRel.Settings
                         cmd.Parameters.Add(keyParam);
                         cmd.Parameters.Add(valParam);
 
-                        for (int i = 0; i < (int)SettingsClient.Next; ++i)
+                        for (int i = 0; i < (int)SettingsClient.Count; ++i)
                         {
                             keyParam.Value = i;
                             valParam.Value = _cache[(SettingsClient)i];
@@ -426,7 +426,7 @@ namespace weldeRel.Settings
                         cmd.Parameters.Add(keyParam);
                         cmd.Parameters.Add(valParam);
 
-                        for (int i = 0; i < (int)SettingsClient.Next; ++i)
+                        for (int i = 0; i < (int)SettingsClient.Count; ++i)
                         {
                             keyParam.Value = i;
                             valParam.Value = _cache[(SettingsClient)i];

@@ -37,7 +37,11 @@ namespace weldeRel.Settings
         [EnumMember]
         SQLite = 0,
         [EnumMember]
-        MsSql = 1
+        MsSql = 1,
+        /// <summary>
+        /// The name the server settings page uses; not a wire member of its own.
+        /// </summary>
+        SqlServer = MsSql
     }
 
     /// <summary>
@@ -61,7 +65,11 @@ namespace weldeRel.Settings
         [EnumMember]
         FullTextIndexingSettings = 1,
         [EnumMember]
-        OcrSettings = 2
+        OcrSettings = 2,
+        /// <summary>
+        /// The name the key assignment page uses; not a wire member of its own.
+        /// </summary>
+        ServerOnly = ServerSettings
     }
 
 

@@ -108,7 +108,7 @@ namespace weldeRel.Settings
 		[EnumMember] KeyEnabledVersioning = 90,
 
 		/// <summary>
-		/// Gaps in the listing are only blank lines; the numbers stay contiguous from 1 to 117.
+		/// Gaps in the listing are only blank lines; the numbers stay contiguous from 1 to 133.
 		/// </summary>
 		[EnumMember] ServerId = 91,
 		[EnumMember] KeyEnabledAlerts = 92,
@@ -146,7 +146,27 @@ namespace weldeRel.Settings
 		[EnumMember] InstanceNumber = 117,
 
 		/// <summary>
-		/// Count is not a stored key. It takes the next value after the last member (118 here) and
+		/// Keys of the settings that ServerSettings carries and no key above stored.
+		/// </summary>
+		[EnumMember] KeyEnabledAutomatedWorkflow = 118,
+		[EnumMember] AutomatedWorkflowLicenses = 119,
+		[EnumMember] AutomatedWorkflowUserIds = 120,
+		[EnumMember] SelectedPreviewProvider = 121,
+		[EnumMember] TeldarixMigrationCompleted = 122,
+		[EnumMember] TeldarixMigrationInProgress = 123,
+		[EnumMember] WorkflowServerPort = 124,
+		[EnumMember] WorkflowMsSqlServerAddress = 125,
+		[EnumMember] WorkflowMsSqlServerDatabaseName = 126,
+		[EnumMember] WorkflowMsSqlIntegratedAuthentication = 127,
+		[EnumMember] WorkflowMsSqlUserName = 128,
+		[EnumMember] WorkflowMsSqlUserPassword = 129,
+		[EnumMember] WorkflowMsSqlUseCustomConnectionString = 130,
+		[EnumMember] WorkflowMsSqlCustomConnectionString = 131,
+		[EnumMember] ShareFileAccount = 132,
+		[EnumMember] AccpacFolderPath = 133,
+
+		/// <summary>
+		/// Count is not a stored key. It takes the next value after the last member (134 here) and
 		/// moves whenever a key is appended, so never persist it.
 		/// </summary>
 		[EnumMember] Count

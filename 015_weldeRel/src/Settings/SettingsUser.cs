@@ -149,8 +149,9 @@ namespace weldeRel.Settings
 		[EnumMember] ConnectedPort = 126,
 		[EnumMember] DatabasePath = 127,
 		[EnumMember] UserIdsWhoHaveAcceptedEULA = 128,
+		[EnumMember] ShareFileAccessToken = 129,
 		/// <summary>
-		/// Count follows the last key (129 here) and is not itself a setting; append new keys above
+		/// Count follows the last key (130 here) and is not itself a setting; append new keys above
 		/// it so existing numbers stay put.
 		/// </summary>
 		[EnumMember] Count

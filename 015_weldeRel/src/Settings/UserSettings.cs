@@ -1022,6 +1022,21 @@ namespace weldeRel.Settings
             }
         }
 
+        /// <summary>
+        /// The access token of the user's ShareFile sign-in.
+        /// </summary>
+        public string ShareFileAccessToken
+        {
+            get
+            {
+                return UserSettingStringValueRetrieve(SettingsUser.ShareFileAccessToken);
+            }
+            set
+            {
+                UserSettingStringValueSet(SettingsUser.ShareFileAccessToken, value);
+            }
+        }
+
         public string FishbowlUsername
         {
             get
@@ -1909,7 +1924,7 @@ namespace weldeRel.Settings
 
                         lock (_cacheLock)
                         {
-                            for (int i = 0; i < 129; i++)
+                            for (int i = 0; i < (int)SettingsUser.Count; i++)
                             {
                                 // Only pull local settings from db
                                 if (!localSettings.Contains((SettingsUser)i)) { continue; }
@@ -1960,7 +1975,7 @@ namespace weldeRel.Settings
 
             lock (_cacheLock)
             {
-                for (int i = 0; i < 129; i++)
+                for (int i = 0; i < (int)SettingsUser.Count; i++)
                 {
                     _cache.Add((SettingsUser)i, string.Empty);
                 }

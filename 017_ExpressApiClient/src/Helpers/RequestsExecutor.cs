@@ -70,7 +70,8 @@ namespace ExpressApiClient.Helpers
 
         /// <summary>
         /// Returns true only when a 401 gave a non-empty new token, so the caller retries. A 409
-        /// fails quietly; every other failure is shown to the user.
+        /// fails quietly; every other failure is shown to the user, or, with no one to show it
+        /// (the sign-in calls of Authentication), thrown to the caller.
         /// </summary>
         private bool HandleUnauthorizedException(UnauthorizedException uex, out string newToken)
         {
@@ -93,10 +94,11 @@ namespace ExpressApiClient.Helpers
                 return false;
             }
 
-            if (ShowError != null)
+            if (ShowError == null)
             {
-                ShowError(uex.Message, uex.StatusCode.ToString());
+                throw uex;
             }
+            ShowError(uex.Message, uex.StatusCode.ToString());
             return false;
         }
 

@@ -24,7 +24,8 @@ namespace ExpressApiClient.Models
 
     /// <summary>
     /// Numeric ids of account features from the server. Values must match the server, so existing
-    /// numbers must not be changed; 18 is not defined.
+    /// numbers must not be changed; UniqueDocTypes (the template quota ZonalOCR meters) takes 18,
+    /// the one gap in the numbering, which is inferred, not confirmed by the server.
     /// </summary>
     public enum AccountFeatureEnum
     {
@@ -45,6 +46,7 @@ namespace ExpressApiClient.Models
         DocumentRequests = 15,
         RetentionLockFeature = 16,
         DrarivanOCR = 17,
+        UniqueDocTypes = 18,
         Workflow = 19,
         SalesForce = 20,
         ItemStatus = 21,

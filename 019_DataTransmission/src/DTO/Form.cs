@@ -50,13 +50,13 @@ namespace DataTransmission.DTO
             List<Route> orderedRoutes = new List<Route>();
 
             //accounts go first because to search a cabinet, we need to know the parent account
-            Route account = routes.Where(r => r.RouteTypeId == (int)BusinessLogic.Enums.RouteType.AccountSearch).FirstOrDefault();
+            Route account = routes.Where(r => r.RouteTypeId == (int)BusinessLogic.Enums.RouteType.Account).FirstOrDefault();
             if (account != null)
             {
                 orderedRoutes.Add(account);
             }
 
-            var res = routes.Where(r => r.RouteTypeId != (int)BusinessLogic.Enums.RouteType.AccountSearch).OrderBy(r=>r.RouteTypeId).ThenBy(r=>r.Index);
+            var res = routes.Where(r => r.RouteTypeId != (int)BusinessLogic.Enums.RouteType.Account).OrderBy(r=>r.RouteTypeId).ThenBy(r=>r.Index);
 
             orderedRoutes.AddRange(res);
 

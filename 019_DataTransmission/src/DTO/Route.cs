@@ -14,14 +14,14 @@ namespace DataTransmission.DTO
     {
         public Route() { }
         /// <summary>
-        /// Cabinet and store-drawer targets get their names recorded; other route types keep only
+        /// Cabinet and exact-location drawer targets get their names recorded; other route types keep only
         /// the copied AldenoRouteId.
         /// </summary>
         public Route(DataAccess.EntityModel.Route route) : base(route)
         {
             switch ((RouteType)route.RouteTypeId)
             {
-                case RouteType.CabinetSearch:
+                case RouteType.Cabinet:
                     {
                         // A missing id looks up 0, which is expected to find nothing and leaves
                         // Name empty.
@@ -34,7 +34,7 @@ namespace DataTransmission.DTO
                     }
                 case RouteType.Drawer:
                     {
-                        if (route.ActionTypeId == (int)RouteActionType.Store)
+                        if (route.ActionTypeId == (int)ActionType.ExactLocation)
                         {
                             var drawer = BusinessLogic.Drawer.DrawerAccessorManager.GetInstance().GetDrawerById(route.AldenoRouteId ?? 0);
                            if (drawer!=null)
@@ -98,7 +98,7 @@ namespace DataTransmission.DTO
             var entityObject = base.ToEntityObject();
             switch ((RouteType)RouteTypeId)
             {
-                case RouteType.AccountSearch:
+                case RouteType.Account:
                     {
                         BusinessLogic.Account.AldenoAccount acc = null;
                         // Any lookup failure is reported as not found, so the original exception
@@ -122,14 +122,14 @@ namespace DataTransmission.DTO
                         }
                         break;
                     }
-                case RouteType.CabinetSearch:
+                case RouteType.Cabinet:
                     {
                         // The cabinet is searched inside an account only when the route just
                         // before it was an account route with an id.
                         int? parentAccountId = null;
                         if (parent != null)
                         {
-                            if (parent.RouteTypeId == (int)RouteType.AccountSearch)
+                            if (parent.RouteTypeId == (int)RouteType.Account)
                             {
                                 if (parent.AldenoRouteId.HasValue)
                                 {
@@ -153,7 +153,7 @@ namespace DataTransmission.DTO
                     }
                 case RouteType.Drawer:
                     {
-                        if (ActionTypeId == (int)RouteActionType.Store)
+                        if (ActionTypeId == (int)ActionType.ExactLocation)
                         {
                             // parent must not be null here; a drawer route with no route before it
                             // fails.
@@ -169,12 +169,12 @@ namespace DataTransmission.DTO
                         }
                         break;
                     }
-                case RouteType.DefaultPath:
+                case RouteType.Default:
                     {
                         if (IsEnabled)
                         {
                             // The path is tried as a drawer first and then as a folder.
-                            var linkedDoc = BusinessLogic.Drawer.DrawerAccessorManager.GetInstance().GetByPath(this.Path, false);
+                            weldeRel.Data.AldenoDoc linkedDoc = BusinessLogic.Drawer.DrawerAccessorManager.GetInstance().GetByPath(this.Path, false);
                             if (linkedDoc==null)
                             {
                                 linkedDoc = BusinessLogic.Folder.FolderAccessorManager.GetInstance().GetByPath(this.Path, false);
@@ -197,9 +197,9 @@ namespace DataTransmission.DTO
             IEnumerable<weldeRel.Data.Profiling.AldenoAttribute> attributes = new List<weldeRel.Data.Profiling.AldenoAttribute>();
             // The profile is resolved only for profile searches; otherwise the attribute list
             // stays empty and route fields get no attribute.
-            if (ActionTypeId == (int)RouteActionType.Search)
+            if (ActionTypeId == (int)ActionType.Find)
             {
-               if (SearchMethodId==(int)RouteSearchMethod.ProfileSearch && !string.IsNullOrEmpty(ProfileName))
+               if (SearchMethodId==(int)SearchMethod.ByProfileFields && !string.IsNullOrEmpty(ProfileName))
                 {
                      prof = BusinessLogic.Profile.ProfileAccessorManager.GetInstance().GetAllProfiles(true).FirstOrDefault(p => p.DisplayName == this.ProfileName);
                     if (prof!=null)

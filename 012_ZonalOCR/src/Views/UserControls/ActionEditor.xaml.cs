@@ -38,10 +38,10 @@ namespace ZonalOCR.Views.UserControls
 			// Must come first, or checks would see stale validation state.
 			UpdateSource();
 
-			if (!Validation.GetHasError(tbFolderName)
-				&& (!Validation.GetHasError(tbPath) || pnlSelectFolderLocation.Visibility != Visibility.Visible)
-				&& (!Validation.GetHasError(tbDefaultName) || !tbDefaultName.IsEnabled)
-				&& !Validation.GetHasError(cbDrawer)
+			if (!System.Windows.Controls.Validation.GetHasError(tbFolderName)
+				&& (!System.Windows.Controls.Validation.GetHasError(tbPath) || pnlSelectFolderLocation.Visibility != Visibility.Visible)
+				&& (!System.Windows.Controls.Validation.GetHasError(tbDefaultName) || !tbDefaultName.IsEnabled)
+				&& !System.Windows.Controls.Validation.GetHasError(cbDrawer)
 				&& !lbZonalOcrFields.BindingGroup.HasValidationError
 				&& !lbProfileFields.BindingGroup.HasValidationError)
 				return true;

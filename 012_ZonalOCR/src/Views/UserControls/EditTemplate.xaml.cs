@@ -22,19 +22,19 @@ namespace ZonalOCR.Views.UserControls
             if (cbProfiles.SelectedIndex < cbProfiles.Items.Count - 1)
             {
                 cbProfiles.GetBindingExpression(Selector.SelectedIndexProperty).UpdateSource();
-                profileComponentsValid = !Validation.GetHasError(cbProfiles);
+                profileComponentsValid = !System.Windows.Controls.Validation.GetHasError(cbProfiles);
             }
             else
             {
                 tbNewProfile.GetBindingExpression(TextBox.TextProperty).UpdateSource();
-                profileComponentsValid = !Validation.GetHasError(tbNewProfile);
+                profileComponentsValid = !System.Windows.Controls.Validation.GetHasError(tbNewProfile);
             }
 
             tbTemplateFileName.GetBindingExpression(TextBox.TextProperty).UpdateSource();
 
-            return !Validation.GetHasError(tbFormName) 
+            return !System.Windows.Controls.Validation.GetHasError(tbFormName) 
                 && profileComponentsValid
-                && !Validation.GetHasError(tbTemplateFileName);
+                && !System.Windows.Controls.Validation.GetHasError(tbTemplateFileName);
         }
     }
 }

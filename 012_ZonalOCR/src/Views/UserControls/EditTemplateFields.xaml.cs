@@ -30,7 +30,7 @@ namespace ZonalOCR.Views.UserControls
                             // The name is looked up inside the item's data template, so a template
                             // without a tbFieldName simply passes.
                             TextBox tbFieldName = (TextBox)dataTemplate.FindName("tbFieldName", userControlContent);
-                            if (tbFieldName != null && Validation.GetHasError(tbFieldName))
+                            if (tbFieldName != null && System.Windows.Controls.Validation.GetHasError(tbFieldName))
                             {
                                 // Stops at the first field with an error, unlike the other views
                                 // that check every control.

@@ -1,4 +1,3 @@
-using ZonalOCR.Interfaces;
 
 namespace ZonalOCR.Views.UserControls
 {

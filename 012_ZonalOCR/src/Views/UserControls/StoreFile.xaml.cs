@@ -19,7 +19,7 @@ namespace ZonalOCR.Views.UserControls
             // Pushes the textbox value through the binding first, so its validation rules run even
             // if the user never left the field.
             UpdateSource();
-            return !Validation.GetHasError(tbDefaultNameForFile);
+            return !System.Windows.Controls.Validation.GetHasError(tbDefaultNameForFile);
         }
     }
 }

@@ -5,7 +5,6 @@ using System.Xml.Linq;
 using weldeRel.Ext;
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
-using weldeRel.Misc;
 
 namespace weldeRel.Classes.Data
 {

@@ -58,10 +58,9 @@ namespace weldeRel.Classes.Util
                     var endsRegex = new Regex(@"(^|\s)[a-z0-9_@]{2,}(\s|$)");
                     foreach (Match match in endsRegex.Matches(tmpSearchText.ToString()))
                     {
-                        // The match loses its surrounding spaces and none is added back. With the
-                        // doubled spacing, the other space of the pair still keeps the words
-                        // apart.
-                        tmpSearchText.Replace(match.Value, @"*" + match.Value.Trim());
+                        // The match loses its surrounding spaces, so one is added back after the
+                        // word, as "Begins With" does, to keep it apart from the next word.
+                        tmpSearchText.Replace(match.Value, @"*" + match.Value.Trim() + " ");
                     }
                     break;
                 case "Contains":
@@ -275,16 +274,16 @@ namespace weldeRel.Classes.Util
         private static string RemoveWordsFromNoiseList(StringBuilder newSearchText)
         {
             StringBuilder tmpSearchText = new StringBuilder(newSearchText.ToString());
-            if (Data.NoiseWords.List().Count > 0)
+            if (weldeRel.Data.NoiseWords.List().Count > 0)
             {
                 var regexString = new StringBuilder();
                 var cnt = 0;
-                foreach (var word in Data.NoiseWords.List())
+                foreach (var word in weldeRel.Data.NoiseWords.List())
                 {
                     ++cnt;
                     // "|" is placed between the alternatives but not after the last one. The list
                     // is fetched again for every word.
-                    regexString.Append(string.Format(@"((^|\s){0}(\s|$))" + (cnt != Data.NoiseWords.List().Count ? @"|" : string.Empty), word));
+                    regexString.Append(string.Format(@"((^|\s){0}(\s|$))" + (cnt != weldeRel.Data.NoiseWords.List().Count ? @"|" : string.Empty), word));
                 }
 
                 var regex = new Regex(regexString.ToString());

@@ -6,7 +6,6 @@ using System.Threading;
 using weldeRel.Ext;
 using weldeRel.Install;
 using weldeRel.Data;
-using weldeRel.Resources;
 
 namespace weldeRel.Classes.Util
 {

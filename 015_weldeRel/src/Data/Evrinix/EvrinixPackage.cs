@@ -21,6 +21,10 @@ namespace weldeRel.Data.Evrinix
         private string _UserName = string.Empty;
         private string _Password = string.Empty;
 
+        public EvrinixPackage()
+        {
+        }
+
         public EvrinixPackage(int instancePort)
         {
             InstancePort=instancePort;

@@ -12,7 +12,8 @@ namespace weldeRel.Data.Evrinix
         {
             OK,
             BadPassword,
-            NoNetwork
+            NoNetwork,
+            NoNet = NoNetwork
         }
         private const string countyTag = "County";
         private static EvrinixSettings _instance = new EvrinixSettings();

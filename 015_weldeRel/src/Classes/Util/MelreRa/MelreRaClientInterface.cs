@@ -22,7 +22,7 @@ namespace weldeRel.Classes.Util.MelreRa
         {
             // A new client is created per call, so these methods share no channel state and can be
             // called from separate threads.
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
@@ -63,7 +63,7 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static bool CreateMelreRaFolder(long cabinetId, long drawerId)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
@@ -103,7 +103,7 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static bool DeleteMelreRaFolder(long cabinetId, long drawerId)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
@@ -141,7 +141,7 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static bool SaveMapping(AldenoMelreRaFolder folder)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
@@ -178,11 +178,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static void LoadAccountDrawers(string errorId)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    Data.AldenoUser.Current.MelreRaAccountData.AccessableDrawers = eht.GetMelreRaDrawersByAccount(Data.AldenoUser.Current.MelreRaAccountData.AuthToken);
+                    weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AccessableDrawers = eht.GetMelreRaDrawersByAccount(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken);
                     return;
                 }
                 catch (EndpointNotFoundException ex)
@@ -225,7 +225,7 @@ namespace weldeRel.Classes.Util.MelreRa
         {
             List<SdAccountLogin> accountList = new List<SdAccountLogin>();
 
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
@@ -268,7 +268,7 @@ namespace weldeRel.Classes.Util.MelreRa
         {
             AldenoMelreRaAccountData accountData = new AldenoMelreRaAccountData();
 
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
@@ -306,11 +306,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static List<SdUserGroupInfo> GetAccountAdminGroups(string errorId)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetMelreRaAccountAdminGroups(Data.AldenoUser.Current.MelreRaAccountData.AuthToken);
+                    return eht.GetMelreRaAccountAdminGroups(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -344,11 +344,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static SdGuestUser CreateGuestUser(string errorId, SdNewGuestUser newGuestUser)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.CreateMelreRaGuestUser(Data.AldenoUser.Current.MelreRaAccountData.AuthToken, newGuestUser);
+                    return eht.CreateMelreRaGuestUser(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, newGuestUser);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -387,11 +387,11 @@ namespace weldeRel.Classes.Util.MelreRa
             // false.
             success = false;
 
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    var value = eht.GetMelreRaFolderMappingIdentifier(Data.AldenoUser.Current.MelreRaAccountData.AuthToken, folderId);
+                    var value = eht.GetMelreRaFolderMappingIdentifier(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, folderId);
                     // Set only after the server call returns, so an exception thrown by the call
                     // leaves it false.
                     success = true;
@@ -431,11 +431,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static SdFile CreateFile(string errorId, SdFileUpload fileUpload)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.MelreRaCreateFile(Data.AldenoUser.Current.MelreRaAccountData.AuthToken, fileUpload);
+                    return eht.MelreRaCreateFile(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, fileUpload);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -469,11 +469,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static SdFolder GetFolderByMappingIdentifier(string errorId, string mappingUid)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetMelreRaFolderByMappingIdentifier(Data.AldenoUser.Current.MelreRaAccountData.AuthToken, mappingUid);
+                    return eht.GetMelreRaFolderByMappingIdentifier(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, mappingUid);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -506,11 +506,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static SdFolder GetFolderById(string errorId, int folderId)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetMelreRaFolderById(Data.AldenoUser.Current.MelreRaAccountData.AuthToken, folderId);
+                    return eht.GetMelreRaFolderById(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, folderId);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -544,11 +544,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static List<SdFolder> GetFoldersByParentId(string errorId, int folderId)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetMelreRaFoldersByParentId(Data.AldenoUser.Current.MelreRaAccountData.AuthToken, folderId);
+                    return eht.GetMelreRaFoldersByParentId(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, folderId);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -583,11 +583,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static void ExportToMelreRa(FileToSend fileToSend, AldenoFile file)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    eht.ExportFileToMelreRa(Data.AldenoUser.Current.MelreRaAccountData.AuthToken, file, fileToSend.fileID, fileToSend.password, fileToSend.fileUniqueId);
+                    eht.ExportFileToMelreRa(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, file, fileToSend.fileID, fileToSend.password, fileToSend.fileUniqueId);
                     return;
                 }
                 catch (EndpointNotFoundException ex)
@@ -619,11 +619,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static List<SdGuestUser> GetGuestUsersByAccount(string errorId)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetMelreRaGuestUsersByAccount(Data.AldenoUser.Current.MelreRaAccountData.AuthToken);
+                    return eht.GetMelreRaGuestUsersByAccount(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -657,11 +657,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static SdGuestUser GetGuestUserByLoginId(string errorId, int loginId)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetMelreRaGuestUserByLoginId(Data.AldenoUser.Current.MelreRaAccountData.AuthToken, loginId);
+                    return eht.GetMelreRaGuestUserByLoginId(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, loginId);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -696,7 +696,7 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static string GetImportError(string fileId)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
@@ -731,7 +731,7 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static int GetImportStatus(string fileId)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
@@ -769,7 +769,7 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static string GetExportError(string fileId)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
@@ -804,7 +804,7 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static int GetExportStatus(string fileId)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
@@ -843,11 +843,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static void ImportFile(string fileUniqueId, AldenoMelreRaFile file, long destinationParentId, List<AldenoDocPermissions> newPermissions)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    eht.ImportMelreRaFile(fileUniqueId, Data.AldenoUser.Current.MelreRaAccountData.AuthToken, file, destinationParentId, newPermissions, Settings.UserSettings.Instance.MelreRaUsername);
+                    eht.ImportMelreRaFile(fileUniqueId, weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, file, destinationParentId, newPermissions, Settings.UserSettings.Instance.MelreRaUsername);
                     return;
                 }
                 catch (EndpointNotFoundException ex)
@@ -878,17 +878,17 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static void LoadAccountPermissions(string errorId)
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
                     // The response is unpacked field by field. If sdAdminInfo is missing, the
                     // first assignment throws, and the general handler catches it before any field
                     // has changed.
-                    var adminData = eht.GetMelreRaAccountPermissions(Data.AldenoUser.Current.MelreRaAccountData.AuthToken, Data.AldenoUser.Current.MelreRaAccountData.LoginId);
-                    Data.AldenoUser.Current.MelreRaAccountData.AllDrawers = adminData.sdAdminInfo.permissionAllDrawers;
-                    Data.AldenoUser.Current.MelreRaAccountData.AllGuestUsers = adminData.sdAdminInfo.permissionAllGuestUsers;
-                    Data.AldenoUser.Current.MelreRaAccountData.FolderPermissions = adminData.sdFolderPermissions;
+                    var adminData = eht.GetMelreRaAccountPermissions(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, weldeRel.Data.AldenoUser.Current.MelreRaAccountData.LoginId);
+                    weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AllDrawers = adminData.sdAdminInfo.permissionAllDrawers;
+                    weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AllGuestUsers = adminData.sdAdminInfo.permissionAllGuestUsers;
+                    weldeRel.Data.AldenoUser.Current.MelreRaAccountData.FolderPermissions = adminData.sdFolderPermissions;
                     return;
                 }
                 catch (EndpointNotFoundException ex)
@@ -921,11 +921,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static bool RemapMelreRaMappingsByLogin()
         {
-            using (ServerTasksClient eht = Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.RemapMelreRaMappingsByLogin(Data.AldenoUser.Current.MelreRaAccountData.AuthToken, Settings.UserSettings.Instance.MelreRaAdminAccountUid);
+                    return eht.RemapMelreRaMappingsByLogin(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, Settings.UserSettings.Instance.MelreRaAdminAccountUid);
                 }
                 catch (EndpointNotFoundException ex)
                 {

@@ -1,0 +1,21 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace weldeRel.Classes.AldenoTool
+{
+    /// <summary>
+    /// A server registered to an account (IAldenoService.GetServers).
+    /// </summary>
+    [DataContract(Name = "AldenoServerRegistration", Namespace = "http://tempuri.org/")]
+    public class AldenoServerRegistration
+    {
+        [DataMember]
+        public string ServerName { get; set; }
+
+        [DataMember]
+        public string Address { get; set; }
+
+        [DataMember]
+        public int Port { get; set; }
+    }
+}

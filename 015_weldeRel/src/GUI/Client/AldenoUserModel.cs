@@ -1,0 +1,93 @@
+using System.ComponentModel;
+using System.ServiceModel;
+using weldeRel.Commands;
+using weldeRel.Data;
+using weldeRel.Ext;
+using weldeRel.Util;
+
+namespace weldeRel.GUI.Client
+{
+    /// <summary>
+    /// A user or group as a list row or an editor's subject; SaveToServer stores it.
+    /// </summary>
+    public class AldenoUserModel : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public AldenoUserModel()
+            : this(new AldenoUser())
+        {
+        }
+
+        public AldenoUserModel(AldenoUser user)
+        {
+            User = user;
+        }
+
+        public AldenoUser User { get; private set; }
+
+        public long UserID => User.UserID;
+
+        public string Name
+        {
+            get { return User.Name; }
+            set
+            {
+                if (User.Name != value)
+                {
+                    User.Name = value;
+                    Changed("Name");
+                }
+            }
+        }
+
+        public bool IsGroup => User.IsGroup;
+
+        /// <summary>
+        /// Stores the user; the server's copy (with its UserID for a new one) replaces the one held.
+        /// </summary>
+        public void SaveToServer()
+        {
+            using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
+            {
+                try
+                {
+                    AldenoUser saved = client.UserSaveToDB(User);
+                    if (saved != null)
+                    {
+                        User = saved;
+                        Changed("User");
+                    }
+                }
+                catch (EndpointNotFoundException ex)
+                {
+                    DebugLogger.WriteLine("AldenoUserModel", "Failed to talk to server in SaveToServer");
+                    DebugLogger.WriteException(ex);
+                }
+                catch (FaultException<AldenoServerError> ex)
+                {
+                    AldenoUtil.RunServerErrorHandler(ex.Detail);
+                }
+                finally
+                {
+                    if (client != null)
+                        client.Close();
+                }
+            }
+        }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+
+        protected void Changed(string propertyName)
+        {
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+}
