@@ -2,7 +2,6 @@ namespace welteRen {
     using weldeRel;
     using weldeRel.Ext;
     using weldeRel.Install;
-    using weldeRel.Install.Detection;
     using weldeRel.Util;
     using System;
     using System.IO;

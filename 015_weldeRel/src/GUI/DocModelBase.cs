@@ -47,6 +47,11 @@ namespace weldeRel.GUI
         /// </summary>
         public IRefreshable ParentFolder { get; set; }
 
+        /// <summary>
+        /// Whether a paste of the item from the clipboard moves it (cut) or copies it.
+        /// </summary>
+        public Commands.MoveType MoveAction { get; set; }
+
         protected void Changed(string propertyName)
         {
             PropertyChangedEventHandler handler = PropertyChanged;

@@ -224,6 +224,161 @@ namespace weldeRel.Util
         }
         #endregion
 
+        #region Clipboard
+        private List<DocModelBase> clipboardItems = new List<DocModelBase>();
+        private List<AldenoMelreRaFileModel> clipboardMelreRaFiles = new List<AldenoMelreRaFileModel>();
+
+        /// <summary>
+        /// Raised when a paste has finished (on a worker thread), so the trees can be refreshed.
+        /// </summary>
+        public event Action OnPasteItem;
+
+        /// <summary>
+        /// Cut or copied cabinet items; each item's MoveAction says which. Replaces what the
+        /// clipboard held.
+        /// </summary>
+        public void PutItemsOnClipboard(List<DocModelBase> items)
+        {
+            lock (_lock)
+            {
+                clipboardItems = new List<DocModelBase>(items);
+                clipboardMelreRaFiles = new List<AldenoMelreRaFileModel>();
+            }
+        }
+
+        /// <summary>
+        /// Copied MelreRa files. Replaces what the clipboard held.
+        /// </summary>
+        public void PutMelreRaFilesOnClipboard(List<AldenoMelreRaFileModel> files)
+        {
+            lock (_lock)
+            {
+                clipboardMelreRaFiles = new List<AldenoMelreRaFileModel>(files);
+                clipboardItems = new List<DocModelBase>();
+            }
+        }
+
+        public List<DocModelBase> GetClipboardItems()
+        {
+            lock (_lock)
+            {
+                return new List<DocModelBase>(clipboardItems);
+            }
+        }
+
+        public List<AldenoMelreRaFileModel> GetClipboardMelreRaFiles()
+        {
+            lock (_lock)
+            {
+                return new List<AldenoMelreRaFileModel>(clipboardMelreRaFiles);
+            }
+        }
+
+        /// <summary>
+        /// True when files or folders (not drawers) are on the clipboard; they paste into a drawer
+        /// or folder.
+        /// </summary>
+        public bool DoesClipboardHaveFilesOrFolders()
+        {
+            return GetClipboardItems().Exists(i => i is AldenoFileModel || (i is AldenoDirectoryModel && !(i is AldenoDrawerModel)));
+        }
+
+        /// <summary>
+        /// True when drawers are on the clipboard; they paste into a cabinet.
+        /// </summary>
+        public bool DoesClipboardHaveDrawers()
+        {
+            return GetClipboardItems().Exists(i => i is AldenoDrawerModel);
+        }
+
+        public bool DoesClipboardHaveAldenoFiles()
+        {
+            return GetClipboardItems().Exists(i => i is AldenoFileModel);
+        }
+
+        /// <summary>
+        /// Moves or copies the clipboard's files and folders into parent, with the permissions a new
+        /// item there gets. Drawers and the parent itself are skipped. Cut items leave the
+        /// clipboard once moved.
+        /// </summary>
+        public void PasteItemsToParent(AldenoDirectoryModel parent)
+        {
+            List<DocModelBase> items = GetClipboardItems().FindAll(i => !(i is AldenoDrawerModel) && i.DocID != parent.DocID);
+            Paste(items, parent.DocID, (client, item, permissions) => client.DocMoveItem(item.Doc, parent.DocID, item.MoveAction, permissions));
+        }
+
+        /// <summary>
+        /// Moves or copies the clipboard's drawers into cabinet. Drawers already in it are skipped.
+        /// </summary>
+        public void PasteDrawersToCabinet(AldenoCabinetModel cabinet)
+        {
+            List<DocModelBase> items = GetClipboardItems().FindAll(i => i is AldenoDrawerModel && i.CabID != cabinet.CabID);
+            Paste(items, cabinet.DocID, (client, item, permissions) => client.DocMoveDrawer(item.Doc as AldenoDrawer, cabinet.CabID, item.MoveAction, permissions));
+        }
+
+        /// <summary>
+        /// Imports the clipboard's MelreRa files into parent.
+        /// </summary>
+        public void PasteMelreRaFilesToParent(AldenoDirectoryModel parent)
+        {
+            List<AldenoMelreRaFileModel> files = GetClipboardMelreRaFiles();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                foreach (AldenoMelreRaFileModel file in files)
+                {
+                    file.Import(parent.DocID, false);
+                }
+                RaisePasted();
+            });
+        }
+
+        private void Paste(List<DocModelBase> items, long targetID, Action<ServerTasksClient, DocModelBase, List<AldenoDocPermissions>> move)
+        {
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
+                {
+                    try
+                    {
+                        List<AldenoDocPermissions> permissions = ClientPermissionsManager
+                            .GetInstance(UserSettings.Instance.MostRecentServer.Port)
+                            .GetPermissionsSetForNewItem(targetID, AldenoUser.Current.UserID);
+                        foreach (DocModelBase item in items)
+                        {
+                            move(client, item, permissions);
+                            if (item.MoveAction == MoveType.Move)
+                            {
+                                lock (_lock)
+                                {
+                                    clipboardItems.Remove(item);
+                                }
+                            }
+                        }
+                    }
+                    catch (EndpointNotFoundException exception)
+                    {
+                        DebugLogger.WriteLine("ClientFileManager", "Failed to talk to server in Paste");
+                        DebugLogger.WriteException(exception);
+                    }
+                    catch (FaultException<AldenoServerError> exception)
+                    {
+                        AldenoUtil.RunServerErrorHandler(exception.Detail);
+                    }
+                }
+                RaisePasted();
+            });
+        }
+
+        private void RaisePasted()
+        {
+            Action handler = OnPasteItem;
+            if (handler != null)
+            {
+                handler();
+            }
+        }
+        #endregion
+
         #region Several files at once
         /// <summary>
         /// Saves copies of the files into folder; a name already there gets a number.

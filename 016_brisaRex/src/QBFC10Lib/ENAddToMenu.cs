@@ -5,7 +5,6 @@ namespace QBFC10Lib
     /// <summary>
     /// Values must equal the type library constants, since they are passed to COM as integers.
     /// </summary>
-    [TypeIdentifier( "a8794a33-4648-4735-9ca8-65cd56ebbb84", "QBFC10Lib.ENAddToMenu" )]
     public enum ENAddToMenu
     {
         atmFile = 0,

@@ -9,7 +9,6 @@ namespace QBFC10Lib
     /// </summary>
     [ComImport]
     [Guid( "089A0782-58A7-48AE-B17E-297095B9E311" )]
-    [TypeIdentifier]
     public interface ICOMCallbackInfo : IQBBase
     {
         /// <summary>

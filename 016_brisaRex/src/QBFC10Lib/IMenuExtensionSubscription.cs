@@ -8,7 +8,6 @@ namespace QBFC10Lib
     /// </summary>
     [ComImport]
     [Guid( "089A0731-58A7-48AE-B17E-297095B9E311" )]
-    [TypeIdentifier]
     public interface IMenuExtensionSubscription : IQBBase
     {
         /// <summary>

@@ -5,10 +5,10 @@ namespace QBFC10Lib
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// Embedded COM interop type; the Guid and TypeIdentifier must stay as they are so the runtime
-    /// can match it to the SDK's type.
+    /// COM interop type, compiled into the QBFC10Lib stand-in; the Guid must stay as it is so the
+    /// runtime can match it to the SDK's type.
     /// </summary>
-    [Guid("089A0422-58A7-48AE-B17E-297095B9E311"), TypeIdentifier]
+    [Guid("089A0422-58A7-48AE-B17E-297095B9E311")]
     [ComImport]
     public interface IORMenuSubmenu : IQBBase
     {

@@ -4,7 +4,7 @@ namespace QBFC10Lib
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [Guid("089A0425-58A7-48AE-B17E-297095B9E311"), TypeIdentifier]
+    [Guid("089A0425-58A7-48AE-B17E-297095B9E311")]
     [ComImport]
     public interface IQBENSubscriptionTypeType : IBasicPropertyType
     {

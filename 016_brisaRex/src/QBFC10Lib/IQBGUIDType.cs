@@ -4,7 +4,7 @@ namespace QBFC10Lib
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [Guid("1ECE6404-DE66-42B4-9452-335B563FA7EA"), TypeIdentifier]
+    [Guid("1ECE6404-DE66-42B4-9452-335B563FA7EA")]
     [ComImport]
     public interface IQBGUIDType : IBasicPropertyType
     {

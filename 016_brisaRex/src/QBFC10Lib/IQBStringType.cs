@@ -4,7 +4,7 @@ namespace QBFC10Lib
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [TypeIdentifier, Guid("2078D7D5-1EC6-4914-BF41-4110278B1911")]
+    [Guid("2078D7D5-1EC6-4914-BF41-4110278B1911")]
     [ComImport]
     public interface IQBStringType : IBasicPropertyType
     {

@@ -4,7 +4,7 @@ namespace QBFC10Lib
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [TypeIdentifier, Guid("2475747D-40F6-4A01-9C08-972785744D4E")]
+    [Guid("2475747D-40F6-4A01-9C08-972785744D4E")]
     [ComImport]
     public interface ISubscriptionMsgSetRequest
     {

@@ -8,7 +8,7 @@ namespace QBFC10Lib
     /// Only the request kinds this add-in appends are declared; each DispId must match the type
     /// library's dispatch ID, so reordering methods is harmless but changing an ID breaks the call.
     /// </summary>
-    [TypeIdentifier, ComImport, Guid("48D843C6-B041-40C9-9049-AA1C5A48FDF0")]
+    [ComImport, Guid("48D843C6-B041-40C9-9049-AA1C5A48FDF0")]
     public interface IMsgSetRequest
     {
         /// <summary>
@@ -34,10 +34,9 @@ namespace QBFC10Lib
     }
 
     /// <summary>
-    /// TypeIdentifier with this Guid lets the embedded type unify with the interop assembly's type;
-    /// the Guid must stay identical.
+    /// This Guid lets the type match the interop assembly's type; the Guid must stay identical.
     /// </summary>
-    [ComImport, Guid("089A0248-58A7-48AE-B17E-297095B9E311"), TypeIdentifier]
+    [ComImport, Guid("089A0248-58A7-48AE-B17E-297095B9E311")]
     public interface IORBillQuery : IQBBase
     {
         /// <summary>
@@ -48,42 +47,42 @@ namespace QBFC10Lib
         IBSTRList TxnIDList { [DispId(4), MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
-    [Guid("089A0115-58A7-48AE-B17E-297095B9E311"), ComImport, TypeIdentifier]
+    [Guid("089A0115-58A7-48AE-B17E-297095B9E311"), ComImport]
     public interface IORCustomerListQuery : IQBBase
     {
         [DispId(4)]
         IBSTRList ListIDList { [DispId(4), MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
-    [ComImport, TypeIdentifier, Guid("089A0216-58A7-48AE-B17E-297095B9E311")]
+    [ComImport, Guid("089A0216-58A7-48AE-B17E-297095B9E311")]
     public interface IORInvoiceQuery : IQBBase
     {
         [DispId(4)]
         IBSTRList TxnIDList { [MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.Interface)][DispId(4)] get; }
     }
 
-    [ComImport, Guid("089A0121-58A7-48AE-B17E-297095B9E311"), TypeIdentifier]
+    [ComImport, Guid("089A0121-58A7-48AE-B17E-297095B9E311")]
     public interface IORListQuery : IQBBase
     {
         [DispId(4)]
         IBSTRList ListIDList { [DispId(4), MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
-    [ComImport, TypeIdentifier, Guid("089A0227-58A7-48AE-B17E-297095B9E311")]
+    [ComImport, Guid("089A0227-58A7-48AE-B17E-297095B9E311")]
     public interface IORTxnNoAccountQuery : IQBBase
     {
         [DispId(4)]
         IBSTRList TxnIDList { [DispId(4), MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
-    [Guid("089A0222-58A7-48AE-B17E-297095B9E311"), TypeIdentifier, ComImport]
+    [Guid("089A0222-58A7-48AE-B17E-297095B9E311"), ComImport]
     public interface IORTxnQuery : IQBBase
     {
         [DispId(4)]
         IBSTRList TxnIDList { [DispId(4)][return: MarshalAs(UnmanagedType.Interface)][MethodImpl(MethodImplOptions.InternalCall)] get; }
     }
 
-    [ComImport, TypeIdentifier, Guid("089A0125-58A7-48AE-B17E-297095B9E311")]
+    [ComImport, Guid("089A0125-58A7-48AE-B17E-297095B9E311")]
     public interface IORVendorListQuery : IQBBase
     {
         [DispId(4)]
@@ -94,7 +93,7 @@ namespace QBFC10Lib
     /// Purchase orders and received payments use the IORTxnQuery filter, sales orders use
     /// IORTxnNoAccountQuery, so the same ID list code cannot be typed against one interface.
     /// </summary>
-    [TypeIdentifier, ComImport, Guid("089A0244-58A7-48AE-B17E-297095B9E311")]
+    [ComImport, Guid("089A0244-58A7-48AE-B17E-297095B9E311")]
     public interface IPurchaseOrderQuery : IQBBase
     {
         /// <summary>
@@ -108,28 +107,28 @@ namespace QBFC10Lib
     /// <summary>
     /// Only SetValue is declared; the other members live on IBasicPropertyType.
     /// </summary>
-    [Guid("62D82840-4E5D-4003-9BD7-1B0C6931383A"), ComImport, TypeIdentifier]
+    [Guid("62D82840-4E5D-4003-9BD7-1B0C6931383A"), ComImport]
     public interface IQBBoolType : IBasicPropertyType
     {
         [DispId(5), MethodImpl(MethodImplOptions.InternalCall)]
         void SetValue(bool val);
     }
 
-    [Guid("089A0236-58A7-48AE-B17E-297095B9E311"), ComImport, TypeIdentifier]
+    [Guid("089A0236-58A7-48AE-B17E-297095B9E311"), ComImport]
     public interface IReceivePaymentQuery : IQBBase
     {
         [DispId(7)]
         IORTxnQuery ORTxnQuery { [DispId(7), MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
-    [Guid("089A0228-58A7-48AE-B17E-297095B9E311"), TypeIdentifier, ComImport]
+    [Guid("089A0228-58A7-48AE-B17E-297095B9E311"), ComImport]
     public interface ISalesOrderQuery : IQBBase
     {
         [DispId(7)]
         IORTxnNoAccountQuery ORTxnNoAccountQuery { [MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.Interface)][DispId(7)] get; }
     }
 
-    [ComImport, TypeIdentifier, Guid("089A0126-58A7-48AE-B17E-297095B9E311")]
+    [ComImport, Guid("089A0126-58A7-48AE-B17E-297095B9E311")]
     public interface IVendorQuery : IQBBase
     {
         [DispId(7)]

@@ -3,7 +3,6 @@ namespace QBFC10Lib {
     
     
     // Defines values for ENOpenMode.
-    [TypeIdentifier("a8794a33-4648-4735-9ca8-65cd56ebbb84", "QBFC10Lib.ENOpenMode")]
     public enum ENOpenMode {
         /// <summary>
         /// These values must match the COM type library, because they cross the interop boundary as
@@ -15,7 +14,6 @@ namespace QBFC10Lib {
     }
     
     // Defines values for ENConnectionType.
-    [TypeIdentifier("a8794a33-4648-4735-9ca8-65cd56ebbb84", "QBFC10Lib.ENConnectionType")]
     public enum ENConnectionType {
         /// <summary>
         /// These values must match the COM type library and must not be renumbered.
@@ -30,7 +28,6 @@ namespace QBFC10Lib {
     // Interface definition for BSTRList
     [ComImport()]
     [System.Runtime.InteropServices.GuidAttribute("7ACA7F17-9AAF-4FD7-A91C-BB23E5738028")]
-    [TypeIdentifier]
     public interface IBSTRList : IQBBase {
         
         
@@ -43,7 +40,6 @@ namespace QBFC10Lib {
     // Interface definition for IBillQuery
     [ComImport()]
     [System.Runtime.InteropServices.GuidAttribute("089A0249-58A7-48AE-B17E-297095B9E311")]
-    [TypeIdentifier]
     public interface IBillQuery : IQBBase {
         
         // Specifies OR conditions for specific bill fields.
@@ -80,7 +76,6 @@ namespace QBFC10Lib {
     // Interface definition for ICustomerQuery
     [ComImport()]
     [System.Runtime.InteropServices.GuidAttribute("089A0116-58A7-48AE-B17E-297095B9E311")]
-    [TypeIdentifier]
     public interface ICustomerQuery : IQBBase {
         
         // Returns manual query parameters if set.
@@ -96,7 +91,6 @@ namespace QBFC10Lib {
     // Interface definition for IEmployeeQuery
     [ComImport()]
     [System.Runtime.InteropServices.GuidAttribute("089A0122-58A7-48AE-B17E-297095B9E311")]
-    [TypeIdentifier]
     public interface IEmployeeQuery : IQBBase {
         
         // Specifies OR conditions for EmployeeList fields.
@@ -112,7 +106,6 @@ namespace QBFC10Lib {
     // Interface definition for IInvoiceQuery
     [ComImport()]
     [System.Runtime.InteropServices.GuidAttribute("089A0217-58A7-48AE-B17E-297095B9E311")]
-    [TypeIdentifier]
     public interface IInvoiceQuery : IQBBase {
         
         // Specifies OR conditions for Invoice and refund fields.

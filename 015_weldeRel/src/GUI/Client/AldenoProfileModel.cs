@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using weldeRel.Commands;
+using weldeRel.Data.Profiling;
+
+namespace weldeRel.GUI.Client
+{
+    /// <summary>
+    /// A profile (a named set of index attributes with default retention) as a list row or an
+    /// editor's subject. Attributes mirror the profile's attribute list.
+    /// </summary>
+    public class AldenoProfileModel : ModelBase
+    {
+        public AldenoProfileModel(AldenoProfile profile)
+        {
+            Profile = profile;
+            if (Profile.Attributes == null)
+                Profile.Attributes = new List<AldenoAttribute>();
+            Attributes = Profile.Attributes.ConvertAll(a => new AldenoAttributeModel(a));
+        }
+
+        public AldenoProfile Profile { get; private set; }
+
+        public List<AldenoAttributeModel> Attributes { get; private set; }
+
+        public string Name
+        {
+            get { return Profile.DisplayName; }
+            set
+            {
+                if (Profile.DisplayName != value)
+                {
+                    Profile.DisplayName = value;
+                    Changed("Name");
+                }
+            }
+        }
+
+        public int RetentionDateYears
+        {
+            get { return Profile.RetentionDateYears; }
+            set { Profile.RetentionDateYears = value; Changed("RetentionDateYears"); }
+        }
+
+        public int RetentionDateMonths
+        {
+            get { return Profile.RetentionDateMonths; }
+            set { Profile.RetentionDateMonths = value; Changed("RetentionDateMonths"); }
+        }
+
+        public int RetentionDateDays
+        {
+            get { return Profile.RetentionDateDays; }
+            set { Profile.RetentionDateDays = value; Changed("RetentionDateDays"); }
+        }
+
+        /// <summary>
+        /// Adds the attribute once (by AttributeID).
+        /// </summary>
+        public void AddAttribute(AldenoAttributeModel attribute)
+        {
+            if (attribute == null || Attributes.Exists(a => a.AttributeID == attribute.AttributeID))
+                return;
+            Attributes.Add(attribute);
+            Profile.Attributes.Add(attribute.Attribute);
+            Changed("Attributes");
+        }
+
+        public void RemoveAttribute(AldenoAttributeModel attribute)
+        {
+            Attributes.RemoveAll(a => a.AttributeID == attribute.AttributeID);
+            Profile.Attributes.RemoveAll(a => a.AttributeID == attribute.AttributeID);
+            Changed("Attributes");
+        }
+
+        public void ClearAttributes()
+        {
+            Attributes.Clear();
+            Profile.Attributes.Clear();
+            Changed("Attributes");
+        }
+
+        /// <summary>
+        /// Stores the profile; the server's copy (with its ProfileID for a new one) replaces it.
+        /// </summary>
+        public void SaveToServer()
+        {
+            AldenoProfile saved = GuiServer.Call("AldenoProfileModel", c => c.DocSaveProfile(Profile), null);
+            if (saved != null)
+            {
+                Profile = saved;
+                if (Profile.Attributes == null)
+                    Profile.Attributes = new List<AldenoAttribute>();
+                Attributes = Profile.Attributes.ConvertAll(a => new AldenoAttributeModel(a));
+                Changed("Profile");
+                Changed("Attributes");
+            }
+        }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.ServiceModel;
+using weldeRel.Commands;
+using weldeRel.Ext;
+using weldeRel.Util;
+
+namespace weldeRel.GUI
+{
+    /// <summary>
+    /// One call to the server the way the view models make it: a lost connection is logged, a
+    /// server fault goes to the shared error handler, and the client is closed afterwards.
+    /// </summary>
+    internal static class GuiServer
+    {
+        public static T Call<T>(string caller, Func<ServerTasksClient, T> call, T fallback)
+        {
+            using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
+            {
+                try
+                {
+                    return call(client);
+                }
+                catch (EndpointNotFoundException ex)
+                {
+                    DebugLogger.WriteLine(caller, "Failed to talk to server");
+                    DebugLogger.WriteException(ex);
+                }
+                catch (FaultException<AldenoServerError> ex)
+                {
+                    AldenoUtil.RunServerErrorHandler(ex.Detail);
+                }
+                finally
+                {
+                    if (client != null)
+                        client.Close();
+                }
+            }
+            return fallback;
+        }
+
+        public static bool Call(string caller, Action<ServerTasksClient> call)
+        {
+            return Call(caller, c => { call(c); return true; }, false);
+        }
+    }
+}
