@@ -109,41 +109,54 @@ namespace weldeRel.GUI
     }
 
     /// <summary>
-    /// A folder of the tree the apply-template dialog shows: the target's folders merged with the
-    /// template's.
+    /// A node of the tree the apply-template dialog shows: the target's folders merged with the
+    /// template's folders, and the names the template suggests.
     /// </summary>
-    public class AldenoTemplateFolderTreeViewApplyDialogView : AldenoTemplateFolderTreeViewView
+    public class AldenoTemplateFolderTreeViewApplyDialogView : BasicTreeViewBase
     {
         public AldenoTemplateFolderTreeViewApplyDialogView(string dName)
             : base(dName)
         {
+            ChildNodes = new ObservableCollection<AldenoTemplateFolderTreeViewApplyDialogView>();
         }
 
+        public ObservableCollection<AldenoTemplateFolderTreeViewApplyDialogView> ChildNodes { get; private set; }
+
+        public override bool HasChildren => ChildNodes.Count > 0;
+
         /// <summary>
-        /// Adds folder and its sub-folders (by name; a folder already here is merged into).
+        /// Adds a template folder and what is below it; a folder of the same name already here is
+        /// merged into. A defined name is added as a suggested name.
         /// </summary>
-        public void AddFolder(AldenoTemplateFolderTreeViewView folder)
+        public void AddFolder(BasicTreeViewBase folder)
         {
-            var existing = ChildNodes.OfType<AldenoTemplateFolderTreeViewApplyDialogView>()
-                .FirstOrDefault(c => string.Equals(c.DisplayName, folder.DisplayName, StringComparison.OrdinalIgnoreCase));
+            var templateFolder = folder as AldenoTemplateFolderTreeViewView;
+            if (templateFolder == null)
+            {
+                if (folder != null)
+                    AddSuggestedName(folder.DisplayName);
+                return;
+            }
+            var existing = Find(templateFolder.DisplayName);
             if (existing == null)
             {
-                existing = NewNode(folder.DisplayName);
-                AddItemToNode(existing);
+                existing = NewNode(templateFolder.DisplayName);
+                existing.Parent = this;
+                ChildNodes.Add(existing);
             }
-            foreach (var child in folder.ChildNodes)
-            {
-                if (child is AldenoTemplateFolderTreeViewView)
-                    existing.AddFolder((AldenoTemplateFolderTreeViewView)child);
-                else
-                    existing.AddSuggestedName(child.DisplayName);
-            }
+            foreach (var child in templateFolder.ChildNodes)
+                existing.AddFolder(child);
         }
 
         public void AddSuggestedName(string name)
         {
-            if (!ChildNodes.Any(c => string.Equals(c.DisplayName, name, StringComparison.OrdinalIgnoreCase)))
-                AddItemToNode(new AldenoTemplateDefinedNameTreeViewView(name));
+            if (Find(name) == null)
+                ChildNodes.Add(new AldenoTemplateFolderTreeViewApplyDialogView(name) { Parent = this });
+        }
+
+        private AldenoTemplateFolderTreeViewApplyDialogView Find(string name)
+        {
+            return ChildNodes.FirstOrDefault(c => string.Equals(c.DisplayName, name, StringComparison.OrdinalIgnoreCase));
         }
 
         protected virtual AldenoTemplateFolderTreeViewApplyDialogView NewNode(string name)

@@ -76,6 +76,24 @@ namespace weldeRel.GUI
             }
         }
 
+        /// <summary>
+        /// Marks a node cut to the clipboard, until it is pasted or the cut is cancelled.
+        /// </summary>
+        public bool IsCut
+        {
+            get { return _isCut; }
+            set
+            {
+                if (_isCut != value)
+                {
+                    _isCut = value;
+                    Changed("IsCut");
+                }
+            }
+        }
+
+        private bool _isCut;
+
         public virtual bool HasChildren => false;
 
         public virtual bool AllowDrop => true;

@@ -37,7 +37,11 @@ namespace weldeRel.GUI
             }
         }
 
-        public long Id => _instance.Id;
+        public long Id
+        {
+            get { return _instance.Id; }
+            set { _instance.Id = value; }
+        }
 
         public string Name
         {

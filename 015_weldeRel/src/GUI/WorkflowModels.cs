@@ -72,13 +72,15 @@ namespace weldeRel.GUI
             }
         }
 
+        public WorkflowActionModel StartingAction => Actions.FirstOrDefault(a => a.Id == StartingActionId);
+
         /// <summary>
         /// True when the workflow starts with a Store action, so it is started by storing a file
         /// rather than from an existing document.
         /// </summary>
         public bool IsStoreStartingAction()
         {
-            WorkflowActionModel start = Actions.FirstOrDefault(a => a.Id == StartingActionId);
+            WorkflowActionModel start = StartingAction;
             return start != null && start.Type == WorkflowActionType.Store;
         }
 
@@ -139,6 +141,11 @@ namespace weldeRel.GUI
             ActionData = action;
             _properties = new XmlProperties(action.PropertiesXml, "Properties");
             ToActions = new List<WorkflowActionModel>();
+        }
+
+        public WorkflowActionModel(WorkflowActionType type)
+            : this(new WorkflowAction { Type = type })
+        {
         }
 
         public WorkflowAction ActionData { get; private set; }
@@ -220,6 +227,12 @@ namespace weldeRel.GUI
             set { _properties.Set("AssignMessage", value); }
         }
 
+        public string SetProfileInstructions
+        {
+            get { return _properties.Get("SetProfileInstructions", string.Empty); }
+            set { _properties.Set("SetProfileInstructions", value); }
+        }
+
         public string CommentText
         {
             get { return _properties.Get("CommentText", string.Empty); }
@@ -235,10 +248,20 @@ namespace weldeRel.GUI
         /// <summary>
         /// The users and groups a Send Message action writes to, kept comma separated.
         /// </summary>
-        public List<string> SendMessageRecipientIds
+        public List<long> SendMessageRecipientIds
         {
-            get { return new List<string>(_properties.Get("SendMessageRecipientIds", string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)); }
-            set { _properties.Set("SendMessageRecipientIds", string.Join(",", value ?? new List<string>())); }
+            get
+            {
+                var ids = new List<long>();
+                foreach (string s in _properties.Get("SendMessageRecipientIds", string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    long id;
+                    if (long.TryParse(s, out id))
+                        ids.Add(id);
+                }
+                return ids;
+            }
+            set { _properties.Set("SendMessageRecipientIds", string.Join(",", value ?? new List<long>())); }
         }
 
         public long StoreLocationDocId
@@ -326,13 +349,15 @@ namespace weldeRel.GUI
         }
 
         /// <summary>
-        /// The cabinet path of the folder a Store action stores into, as the server names it.
+        /// The cabinet path of the folder a Store action stores into (or of docId when one is
+        /// given), as the server names it.
         /// </summary>
-        public string GetStoreLocationFullPath()
+        public string GetStoreLocationFullPath(long docId = -1)
         {
-            if (StoreLocationDocId < 1)
+            long id = docId > 0 ? docId : StoreLocationDocId;
+            if (id < 1)
                 return string.Empty;
-            return GuiServer.Call("WorkflowActionModel", c => c.DocGetLogicalPath(StoreLocationDocId, true), string.Empty);
+            return GuiServer.Call("WorkflowActionModel", c => c.DocGetLogicalPath(id, true), string.Empty);
         }
 
         /// <summary>
@@ -357,6 +382,11 @@ namespace weldeRel.GUI
     /// </summary>
     public class WorkflowConnectionModel : ModelBase
     {
+        public WorkflowConnectionModel()
+            : this(new WorkflowConnection())
+        {
+        }
+
         public WorkflowConnectionModel(WorkflowConnection connection)
         {
             ConnectionData = connection;
@@ -425,8 +455,10 @@ namespace weldeRel.GUI
         /// Reads a route stored by ToXml, joining it to the profile, attribute and action it names
         /// when they are in the lists given.
         /// </summary>
-        public void LoadFromXml(XElement node, List<AldenoProfileModel> profiles, List<WorkflowActionModel> actions)
+        public void LoadFromXml(XElement node, List<AldenoProfileModel> profiles = null, List<WorkflowActionModel> actions = null)
         {
+            profiles = profiles ?? new List<AldenoProfileModel>();
+            actions = actions ?? new List<WorkflowActionModel>();
             var p = new XmlProperties(node.ToString(), "Route");
             ProfileId = p.GetLong("ProfileId", 0);
             AttributeId = p.GetLong("AttributeId", 0);

@@ -13,12 +13,23 @@ namespace weldeRel.GUI.Client
         public AldenoProfileModel(AldenoProfile profile)
         {
             Profile = profile;
-            if (Profile.Attributes == null)
-                Profile.Attributes = new List<AldenoAttribute>();
-            Attributes = Profile.Attributes.ConvertAll(a => new AldenoAttributeModel(a));
         }
 
-        public AldenoProfile Profile { get; private set; }
+        public AldenoProfile Profile
+        {
+            get { return _profile; }
+            set
+            {
+                _profile = value;
+                if (_profile.Attributes == null)
+                    _profile.Attributes = new List<AldenoAttribute>();
+                Attributes = _profile.Attributes.ConvertAll(a => new AldenoAttributeModel(a));
+                Changed("Profile");
+                Changed("Attributes");
+            }
+        }
+
+        private AldenoProfile _profile;
 
         public List<AldenoAttributeModel> Attributes { get; private set; }
 
@@ -81,19 +92,15 @@ namespace weldeRel.GUI.Client
 
         /// <summary>
         /// Stores the profile; the server's copy (with its ProfileID for a new one) replaces it.
+        /// False when it could not be stored.
         /// </summary>
-        public void SaveToServer()
+        public bool SaveToServer()
         {
             AldenoProfile saved = GuiServer.Call("AldenoProfileModel", c => c.DocSaveProfile(Profile), null);
-            if (saved != null)
-            {
-                Profile = saved;
-                if (Profile.Attributes == null)
-                    Profile.Attributes = new List<AldenoAttribute>();
-                Attributes = Profile.Attributes.ConvertAll(a => new AldenoAttributeModel(a));
-                Changed("Profile");
-                Changed("Attributes");
-            }
+            if (saved == null)
+                return false;
+            Profile = saved;
+            return true;
         }
 
         public override string ToString()

@@ -10,7 +10,7 @@ namespace weldeRel.GUI.Client
     /// <summary>
     /// A user or group as a list row or an editor's subject; SaveToServer stores it.
     /// </summary>
-    public class AldenoUserModel : INotifyPropertyChanged
+    public class AldenoUserModel : INotifyPropertyChanged, System.IComparable
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -74,6 +74,15 @@ namespace weldeRel.GUI.Client
                         client.Close();
                 }
             }
+        }
+
+        /// <summary>
+        /// Users sort by name, ignoring case.
+        /// </summary>
+        public int CompareTo(object obj)
+        {
+            var other = obj as AldenoUserModel;
+            return other == null ? -1 : string.Compare(Name, other.Name, System.StringComparison.OrdinalIgnoreCase);
         }
 
         public override string ToString()
