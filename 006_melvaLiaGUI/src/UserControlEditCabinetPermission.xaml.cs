@@ -6,11 +6,8 @@ using System.ComponentModel;
 
 using weldeRel.GUI;
 using weldeRel.GUI.Client;
-using weldeRel.Services;
 using weldeRel.Ext;
 using weldeRel.Classes;
-using weldeRel.Globals;
-using weldeRel.WPF8.Converters;
 
 namespace melvaLia.GUI
 {

@@ -7,8 +7,6 @@ using System.ComponentModel;
 
 using weldeRel;
 using weldeRel.Ext;
-using weldeRel.GUI.Base;
-using weldeRel.Globals;
 using weldeRel.GUI;
 using weldeRel.Classes;
 using System.Windows.Threading;

@@ -10,7 +10,6 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using weldeRel.Data.FolderTemplates;
 using weldeRel.Ext;
-using weldeRel.Data.FolderTemplates.Elements;
 using weldeRel.Settings;
 using melvaLia.GUI.Client;
 using melvaLia.GUI.Client.Utilities;

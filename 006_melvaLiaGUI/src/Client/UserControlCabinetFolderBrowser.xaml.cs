@@ -22,8 +22,6 @@ using System.Threading.Tasks;
 using weldeRel.Classes.Data;
 using System.Reflection;
 using System.Windows.Shapes;
-using Infragistics.Windows.Tiles;
-using Infragistics.Windows.TreeNavigator;
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows;
 using Microsoft.Windows.Themes;
@@ -1404,7 +1402,7 @@ namespace melvaLia.GUI.Client
         {
             if (!(e.OriginalSource is Grid || e.OriginalSource is ScrollViewer || e.OriginalSource is Border))
             {
-                System.Windows.Controls.Border b = Utilities.GetAncestorFromType(e.OriginalSource as DependencyObject, typeof(System.Windows.Controls.Border), true) as System.Windows.Controls.Border;
+                System.Windows.Controls.Border b = Infragistics.Windows.Utilities.GetAncestorFromType(e.OriginalSource as DependencyObject, typeof(System.Windows.Controls.Border), true) as System.Windows.Controls.Border;
                 if (b != null && b.Name == "Bd")
                 {
                     b.TemplatedParent.SetValue(Control.BackgroundProperty, null);
@@ -1466,10 +1464,10 @@ namespace melvaLia.GUI.Client
             var context = fe.DataContext as XamDataTreeNodeDataContext;
             if (context != null && context.Data is TreeViewViewBase)
             {
-                FrameworkElement main = Utilities.GetAncestorFromName(fe, "main");
+                FrameworkElement main = Infragistics.Windows.Utilities.GetAncestorFromName(fe, "main");
                 if (main != null)
                 {
-                    FrameworkElement border = Utilities.GetDescendantFromName(main, "dragHoverBorder");
+                    FrameworkElement border = Infragistics.Windows.Utilities.GetDescendantFromName(main, "dragHoverBorder");
                     if (border != null)
                     {
                         CreateHoverBackgroundFade(border);
@@ -1488,10 +1486,10 @@ namespace melvaLia.GUI.Client
                 TreeViewViewBase node = context.Data as TreeViewViewBase;
                 if (node != null && CanDropOnTarget(node, e))
                 {
-                    FrameworkElement main = Utilities.GetAncestorFromName(fe, "main");
+                    FrameworkElement main = Infragistics.Windows.Utilities.GetAncestorFromName(fe, "main");
                     if (main != null)
                     {
-                        FrameworkElement border = Utilities.GetDescendantFromName(main, "dragHoverBorder");
+                        FrameworkElement border = Infragistics.Windows.Utilities.GetDescendantFromName(main, "dragHoverBorder");
                         if (border != null)
                         {
                             CreateHoverBackgroundFade(border);
@@ -1712,7 +1710,7 @@ namespace melvaLia.GUI.Client
 
         private ScrollBar GetTreeViewScrollBar()
         {
-            return Utilities.GetDescendantFromName(this.treeViewCabinetAndFolders, "VerticalScrollBar") as ScrollBar;
+            return Infragistics.Windows.Utilities.GetDescendantFromName(this.treeViewCabinetAndFolders, "VerticalScrollBar") as ScrollBar;
         }
 
         public ObservableCollection<CabinetTreeViewView> CabinetCollection { get; set; }

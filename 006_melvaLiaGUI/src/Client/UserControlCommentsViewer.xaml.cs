@@ -13,7 +13,6 @@ using weldeRel.Commands;
 using weldeRel.Classes.Util;
 using weldeRel.Ext;
 using weldeRel.Util;
-using weldeRel.Windows;
 using Keys = System.Windows.Forms.Keys;
 using System.Windows.Interop;
 using System.Windows.Input;
@@ -74,7 +73,7 @@ namespace melvaLia.GUI.Client {
 
         private void bgwLoadDocumentComments() {
             this.Dispatcher.BeginInvoke(new Action(delegate() {
-                Comments.Clear();
+                this.Comments.Clear();
                 txtblkLoadingComments.Visibility = Visibility.Visible;
                 List<AldenoCommentModel> Comments = DocumentComments();
                 txtblkLoadingComments.Visibility = Visibility.Collapsed;

@@ -180,7 +180,7 @@ namespace melvaLia.GUI.Client
             testGUI.validateInput = CheckDuplicatePredefinedNames;
             dlg.ShowDialog(CurentWindow);
 
-            if (testGUI.ImpResponseCode == ResponseCode.OK)
+            if (testGUI.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
                 returnString = testGUI.ImpInputText;
             }
@@ -236,7 +236,7 @@ namespace melvaLia.GUI.Client
             WindowModalDialog dlg = new WindowModalDialog(testGUI, testGUI.ImpTitelText);
             dlg.ShowDialog(CurentWindow);
 
-            if (testGUI.ImpResponseCode == ResponseCode.OK)
+            if (testGUI.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
                 returnString = testGUI.ImpInputText;
             }
@@ -505,7 +505,7 @@ namespace melvaLia.GUI.Client
 
             // Null on cancel, whereas GetDefaultName returns an empty string.
             string returnString = null;
-            if (testGUI.ImpResponseCode == ResponseCode.OK)
+            if (testGUI.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
                 returnString = testGUI.ImpInputText;
             }
@@ -924,7 +924,7 @@ namespace melvaLia.GUI.Client
             WindowModalDialog dlg = new WindowModalDialog(testGUI, testGUI.ImpTitelText);
             dlg.ShowDialog(CurentWindow);
 
-            if (testGUI.ImpResponseCode == ResponseCode.OK)
+            if (testGUI.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
                 item.DisplayName = testGUI.ImpInputText;
             }
@@ -946,7 +946,7 @@ namespace melvaLia.GUI.Client
             WindowModalDialog dlg = new WindowModalDialog(testGUI, testGUI.ImpTitelText);
             dlg.ShowDialog(CurentWindow);
 
-            if (testGUI.ImpResponseCode == ResponseCode.OK)
+            if (testGUI.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
                 item.DisplayName = testGUI.ImpInputText;
             }
@@ -1014,7 +1014,7 @@ namespace melvaLia.GUI.Client
             };
             var dlg = new WindowModalDialog(testGUI, testGUI.ImpTitelText);
             dlg.ShowDialog(Application.Current.MainWindow);
-            if (testGUI.ImpResponseCode == ResponseCode.OK)
+            if (testGUI.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
                 tPlate.DisplayName = testGUI.ImpInputText;
                 return true;

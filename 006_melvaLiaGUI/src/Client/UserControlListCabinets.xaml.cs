@@ -135,7 +135,7 @@ namespace melvaLia.GUI.Client
                     return;
                 if (o is CellValuePresenter || o is Image || o is TextBlock)
                 {
-                    var dr = Utilities.GetAncestorFromType(o, typeof(DataRecordPresenter), true);
+                    var dr = Infragistics.Windows.Utilities.GetAncestorFromType(o, typeof(DataRecordPresenter), true);
                     var dataRecordPresenter = dr as DataRecordPresenter;
 
                     if (dataRecordPresenter == null)

@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using weldeRel.Ext;
 using weldeRel.GUI.Client;
-using weldeRel.GUI.aldenoCommands;
+using static weldeRel.GUI.aldenoCommands;
 using weldeRel.Util;
 using Infragistics.Windows.DataPresenter;
 using System.ServiceModel;

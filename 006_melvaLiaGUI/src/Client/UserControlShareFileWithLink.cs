@@ -6,12 +6,12 @@ using System.Windows;
 using System.Windows.Controls;
 using weldeRel.Classes;
 using weldeRel.Data;
-using pelvaLia.Data;
 using weldeRel.GUI;
 using weldeRel.Settings;
 
 using aldenoShareFileApi.Api;
 using aldenoShareFileApi.Classes;
+using aldenoShareFileApi.Models.Items;
 
 using System.Threading.Tasks;
 using weldeRel.Ext;

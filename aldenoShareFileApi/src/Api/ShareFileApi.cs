@@ -10,7 +10,7 @@ namespace aldenoShareFileApi.Api
     /// <summary>
     /// Client of the ShareFile REST API (OData, bearer token).
     /// </summary>
-    public class ShareFileApi
+    public partial class ShareFileApi
     {
         private readonly string baseAddress;
 

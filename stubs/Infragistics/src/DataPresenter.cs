@@ -452,6 +452,34 @@ namespace Infragistics.Windows.DataPresenter
             }
         }
 
+        /// <summary>The field widths, as "name=width" pairs separated by ';'.</summary>
+        public string SaveCustomizations()
+        {
+            var layout = _records.FieldLayout;
+            if (layout == null)
+                return string.Empty;
+            return string.Join(";", layout.Fields.Where(f => f.Column != null)
+                .Select(f => f.Name + "=" + f.Column.ActualWidth.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+        }
+
+        /// <summary>Sets the field widths that SaveCustomizations wrote; unknown fields are skipped.</summary>
+        public void LoadCustomizations(string customizations)
+        {
+            var layout = _records.FieldLayout;
+            if (layout == null || string.IsNullOrEmpty(customizations))
+                return;
+            foreach (var pair in customizations.Split(';'))
+            {
+                var parts = pair.Split('=');
+                double width;
+                if (parts.Length != 2 || !double.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out width) || width <= 0)
+                    continue;
+                var field = layout.Fields[parts[0]];
+                if (field != null && field.Column != null)
+                    field.Column.Width = new DataGridLength(width);
+            }
+        }
+
         protected override void OnInitialized(EventArgs e)
         {
             base.OnInitialized(e);

@@ -1,9 +1,6 @@
 using System.Linq;
 using weldeRel.Data;
-using weldeRel.Properties;
-using weldeRel.GUI.Client.Utilities;
 using System.Windows;
-using melvaLia.Properties;
 using weldeRel.GUI;
 using CefSharp;
 

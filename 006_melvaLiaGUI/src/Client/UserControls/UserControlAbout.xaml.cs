@@ -5,7 +5,6 @@ using System.Windows.Input;
 
 using weldeRel.Ext;
 using weldeRel.GUI;
-using weldeRel.GUI.SaveState;
 
 using melvaLia.GUI;
 

@@ -6,7 +6,6 @@ using Infragistics.Windows.Controls;
 using System;
 using System.Collections.Generic;
 using Infragistics.Windows.DataPresenter;
-using weldeRel.GUI.Client.Wrapers;
 
 namespace melvaLia.GUI.Client.UserControls
 {

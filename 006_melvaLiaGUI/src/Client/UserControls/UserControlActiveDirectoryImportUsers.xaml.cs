@@ -17,7 +17,6 @@ using weldeRel.Data;
 using weldeRel.Ext;
 using weldeRel.GUI;
 using weldeRel.GUI.Client;
-using weldeRel.GUI.Client.Wrapers;
 using weldeRel.Settings;
 using weldeRel.Util;
 using Infragistics.Windows.DataPresenter;

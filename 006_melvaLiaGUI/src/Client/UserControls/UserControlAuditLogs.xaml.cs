@@ -11,8 +11,6 @@ using System.Windows.Threading;
 using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Ext;
-using weldeRel.GUI.Client.Resource;
-using weldeRel.GUI.Client.Views;
 using weldeRel.Util;
 using Infragistics.Windows.Controls;
 using Infragistics.Windows.DataPresenter;

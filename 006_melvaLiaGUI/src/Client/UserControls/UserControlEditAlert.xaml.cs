@@ -90,10 +90,10 @@ namespace melvaLia.GUI.Client.UserControls
         private void UpdateSelectedDate()
         {
             // The cast assumes AlertDateSelectionType values follow the item order in
-            // cmbDateSelect: index 0 is None, 1 is Custom, 2 is OneHour and so on.
+            // cmbDateSelect: index 0 is NA, 1 is Custom, 2 is OneHour and so on.
             var selectionType = (AlertDateSelectionType) cmbDateSelect.SelectedIndex;
 
-            // Hidden first so every choice except Custom leaves the picker collapsed; None also
+            // Hidden first so every choice except Custom leaves the picker collapsed; NA also
             // keeps the previous value.
             ShowHideDateTimePicker(false);
 
@@ -277,7 +277,7 @@ namespace melvaLia.GUI.Client.UserControls
                 return false;
             }
 
-            if (cmbDateSelect.SelectedIndex == (int) AlertDateSelectionType.None)
+            if (cmbDateSelect.SelectedIndex == (int) AlertDateSelectionType.NA)
             {
                 ShowErrorMessage("Please select a date and time for this alert.");
                 return false;

@@ -648,7 +648,7 @@ namespace melvaLia.GUI.Client.UserControls
 
             if (_newConnector != null)
             {
-                UserControlWorkflowAction actionControl = Utilities.GetAncestorFromType(e.OriginalSource as DependencyObject, typeof(UserControlWorkflowAction), true) as UserControlWorkflowAction;
+                UserControlWorkflowAction actionControl = Infragistics.Windows.Utilities.GetAncestorFromType(e.OriginalSource as DependencyObject, typeof(UserControlWorkflowAction), true) as UserControlWorkflowAction;
 
                 if ((actionControl != null) && _newConnector.ConnectTo(actionControl))
                 {
@@ -923,7 +923,7 @@ namespace melvaLia.GUI.Client.UserControls
                     this._startPoint = e.GetPosition(this.grdMain);
                     this._originalElement = null;
 
-                    this._actionBeingDragged = Utilities.GetAncestorFromType(e.OriginalSource as DependencyObject, typeof(UserControlWorkflowAction), true) as UserControlWorkflowAction;
+                    this._actionBeingDragged = Infragistics.Windows.Utilities.GetAncestorFromType(e.OriginalSource as DependencyObject, typeof(UserControlWorkflowAction), true) as UserControlWorkflowAction;
 
                     // The grab point inside the action becomes the offset, so the control does not
                     // jump under the pointer.
@@ -941,7 +941,7 @@ namespace melvaLia.GUI.Client.UserControls
         {
             // Remembers which action was right-clicked, because the shared context menu cannot
             // tell its owner otherwise.
-            _lastClickedAction = Utilities.GetAncestorFromType(e.OriginalSource as DependencyObject, typeof(UserControlWorkflowAction), true) as UserControlWorkflowAction;
+            _lastClickedAction = Infragistics.Windows.Utilities.GetAncestorFromType(e.OriginalSource as DependencyObject, typeof(UserControlWorkflowAction), true) as UserControlWorkflowAction;
         }
 
         private void Border_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -950,7 +950,7 @@ namespace melvaLia.GUI.Client.UserControls
             {
                 this._isMouseDown = true;
                 this._startPoint = e.GetPosition(this.grdMain);
-                this._originalElement = Utilities.GetAncestorFromType(e.OriginalSource as DependencyObject, typeof(Border), true) as Border;
+                this._originalElement = Infragistics.Windows.Utilities.GetAncestorFromType(e.OriginalSource as DependencyObject, typeof(Border), true) as Border;
 
                 // Set drag offset near center, as per design
                 this._offsetTop = this._offsetLeft = DefaultOffset;

@@ -10,11 +10,9 @@ using weldeRel.GUI;
 using weldeRel.Util;
 using weldeRel.Data;
 using weldeRel.Ext;
-using weldeRel.GUI.WorkArea;
 using weldeRel.Classes;
 using weldeRel.Commands;
 using weldeRel.Settings;
-using weldeRel.GUI.dataGridFilters;
 
 using Infragistics.Windows;
 using Infragistics.Controls.Menus;
@@ -22,7 +20,6 @@ using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.Controls;
 using Infragistics.Windows.DataPresenter.Events;
 using Infragistics.Windows.OutlookBar;
-using Infragistics.Collections;
 using System.ComponentModel;
 
 namespace melvaLia.GUI.Client.UserControls
@@ -196,7 +193,7 @@ namespace melvaLia.GUI.Client.UserControls
         // headers or empty space do nothing.
         if (dep is CellValuePresenter || dep is Image || dep is TextBlock)
         {
-          if (Utilities.GetAncestorFromType(dep, typeof(DataRecordPresenter), true) as DataRecordPresenter == null)
+          if (Infragistics.Windows.Utilities.GetAncestorFromType(dep, typeof(DataRecordPresenter), true) as DataRecordPresenter == null)
             return;
           
           SelectedDoc = GetSelectedAldenoDoc();

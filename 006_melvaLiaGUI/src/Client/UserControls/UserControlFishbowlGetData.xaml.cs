@@ -8,7 +8,6 @@ using weldeRel;
 using weldeRel.Ext;
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
-using weldeRel.Data.Service.ServerTaskClient;
 using weldeRel.GUI;
 using weldeRel.Util;
 using weldeRel.Classes.Integrations.Fishbowl;

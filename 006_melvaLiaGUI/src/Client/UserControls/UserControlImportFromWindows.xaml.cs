@@ -14,8 +14,6 @@ using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
 using weldeRel.Ext;
-using weldeRel.GUI.Client.UserControls;
-using weldeRel.Data.DAO;
 using weldeRel.Util;
 using System.ServiceModel;
 using System.Threading;

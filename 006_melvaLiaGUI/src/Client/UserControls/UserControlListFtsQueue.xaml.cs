@@ -11,8 +11,6 @@ using weldeRel.GUI;
 using weldeRel.Util;
 using weldeRel.Data;
 using weldeRel.Classes;
-using weldeRel.Commands.Data;
-using weldeRel.GUI.Client.Wrapers;
 using weldeRel.Commands;
 using Infragistics.Windows.DataPresenter;
 

@@ -12,9 +12,7 @@ using weldeRel.Ext;
 using weldeRel.GUI;
 using weldeRel.Util;
 using weldeRel.Commands;
-using weldeRel.Commands.Data;
 using weldeRel.Classes.Data;
-using weldeRel.GUI.Client.Wrapers;
 using Infragistics.Windows;
 using Infragistics.Windows.DataPresenter;
 
@@ -204,7 +202,7 @@ namespace melvaLia.GUI.Client.UserControls
 
             // Only double-clicks that land inside a data record open the editor, so header and
             // scrollbar clicks are ignored.
-            if (!(Utilities.GetAncestorFromType(originalSource, typeof(DataRecordPresenter), true) is DataRecordPresenter)) return;
+            if (!(Infragistics.Windows.Utilities.GetAncestorFromType(originalSource, typeof(DataRecordPresenter), true) is DataRecordPresenter)) return;
             EditSelected();
         }
 

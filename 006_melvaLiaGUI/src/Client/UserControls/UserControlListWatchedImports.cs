@@ -166,7 +166,7 @@ namespace melvaLia.GUI.Client.UserControls
                 return;
             // Opens the editor only when the double-click landed inside a data row, not on headers
             // or empty grid space.
-            var dpElement = Utilities.GetAncestorFromType(dp, typeof(DataRecordPresenter), true) as DataRecordPresenter;
+            var dpElement = Infragistics.Windows.Utilities.GetAncestorFromType(dp, typeof(DataRecordPresenter), true) as DataRecordPresenter;
             if (dpElement == null)
                 return;
             EditSelected();

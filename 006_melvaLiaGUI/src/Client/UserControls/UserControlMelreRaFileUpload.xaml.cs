@@ -9,8 +9,6 @@ using System.Windows.Media;
 using Infragistics.Windows.DataPresenter;
 using System.Threading;
 using System.ServiceModel;
-using weldeRel.Client;
-using weldeRel.Security.Authentication;
 using System.Collections.ObjectModel;
 using weldeRel.GUI;
 using System.Windows.Media.Animation;
@@ -19,7 +17,6 @@ using weldeRel.Classes.Util.MelreRa;
 using weldeRel.Util;
 using weldeRel.Settings;
 using weldeRel.Data;
-using weldeRel.Controllers;
 using weldeRel.Commands;
 using weldeRel.GUI.Client;
 

@@ -1,14 +1,10 @@
-using weldeRel.Common;
 using weldeRel.Data;
 using weldeRel.Ext;
 using weldeRel.GUI;
-using melvaLia.GUI.Client.Pages;
-using weldeRel.ServerCtlr;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using weldeRel.GUI.Preferences;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace melvaLia.GUI.Client.UserControls

@@ -1,4 +1,5 @@
 using weldeRel.Classes;
+using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Ext;
 using weldeRel.GUI;

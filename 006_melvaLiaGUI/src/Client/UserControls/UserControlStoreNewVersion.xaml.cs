@@ -2,12 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using weldeRel.GUI;
-using weldeRel.GUI.Outlook;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using weldeRel.Util;
 using weldeRel.Settings;
-using melvaLia.Effects;
 
 namespace melvaLia.GUI.Client.UserControls
 {

@@ -18,8 +18,6 @@ using weldeRel.Util;
 using weldeRel.Settings;
 using weldeRel.Data.FolderTemplates;
 using System.ServiceModel;
-using Microsoft.Windows.Controls;
-using Microsoft.Windows.Controls.Primitives;
 using System.Linq;
 using System.Windows.Threading;
 using melvaLia.GUI.Client.Utilities;
@@ -125,7 +123,7 @@ namespace melvaLia.GUI.Client.UserControls
 		}
 
 		/// <summary>
-		/// Ok merges the imported library into the existing one of the same name. Rename asks for a
+		/// Merge merges the imported library into the existing one of the same name. Rename asks for a
 		/// new name and retries the whole save, which may collide again. Any other result drops the
 		/// import.
 		/// </summary>
@@ -136,7 +134,7 @@ namespace melvaLia.GUI.Client.UserControls
 
 			dlg.ShowDialog(CurentWindow);
 
-			if (impColl.ReturnCode == ColisionResults.Ok)
+			if (impColl.ReturnCode == ColisionResults.Merge)
 				tLibDeq.MergeToExsisting();
 			else if (impColl.ReturnCode == ColisionResults.Rename)
 				if (LibRename(tLibDeq))
@@ -157,7 +155,7 @@ namespace melvaLia.GUI.Client.UserControls
 
 			dlg.ShowDialog(Application.Current.MainWindow);
 
-			if (ucipd.ImpResponseCode == InputDialogResponceCodes.Ok)
+			if (ucipd.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
 			{
 				// The library being renamed is excluded, so keeping its own name is not a
 				// collision. On a clash the prompt repeats recursively until the name is unique or
@@ -467,7 +465,7 @@ namespace melvaLia.GUI.Client.UserControls
 			WindowModalDialog dlg = new WindowModalDialog(ucipd, ucipd.ImpTitelText);
 
 			dlg.ShowDialog(Application.Current.MainWindow);
-			if (ucipd.ImpResponseCode == InputDialogResponceCodes.Ok)
+			if (ucipd.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
 			{
 				string LibName = ucipd.ImpInputText;
 
@@ -489,7 +487,7 @@ namespace melvaLia.GUI.Client.UserControls
 
 		/// <summary>
 		/// Returns true only for Rename, meaning "ask for a name again"; every other result,
-		/// including Ok, abandons the operation.
+		/// including Merge, abandons the operation.
 		/// </summary>
 		private bool HandleLibraryNameColision()
 		{
@@ -499,7 +497,7 @@ namespace melvaLia.GUI.Client.UserControls
 
 			dlg.ShowDialog(Application.Current.MainWindow);
 
-			if (impColl.ReturnCode == ColisionResults.Ok || impColl.ReturnCode == ColisionResults.Cancel || impColl.ReturnCode == ColisionResults.Close || impColl.ReturnCode == ColisionResults.Yes || impColl.ReturnCode == ColisionResults.No)
+			if (impColl.ReturnCode == ColisionResults.Merge || impColl.ReturnCode == ColisionResults.Cancel)
 				return false;
 			else if (impColl.ReturnCode == ColisionResults.Rename)
 				return true;

@@ -177,7 +177,7 @@ namespace melvaLia.GUI.Client.Utilities
             var wd = new WindowModalDialog(dialog, dialog.ImpTitelText);
             wd.ShowDialog(Application.Current.MainWindow);
             // Only OK changes the name; cancel returns false and leaves DisplayName untouched.
-            if (dialog.ImpResponseCode == UserControlInputDialog.ResponseCode.OK)
+            if (dialog.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
                 tPlate.DisplayName = dialog.ImpInputText;
                 return true;

@@ -1,6 +1,5 @@
 using weldeRel.GUI;
 using weldeRel.Settings;
-using melvaLia.GUI.Client.ModalDialogue;
 using melvaLia.GUI.Client.UserControls.Templates;
 using System;
 using System.Windows;

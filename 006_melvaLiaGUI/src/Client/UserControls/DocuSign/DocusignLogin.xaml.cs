@@ -11,7 +11,6 @@ using weldeRel.Ext;
 using System.Windows.Navigation;
 using weldeRel.Data;
 using weldeRel.Settings;
-using melvaLia.GUI.Client.ModalDialogue;
 using melvaLia.GUI.Client.UserControls.Templates;
 
 namespace melvaLia.GUI.Client.UserControls.DocuSign

@@ -2,8 +2,6 @@ using weldeRel.Commands;
 using weldeRel.Data.Evrinix;
 using weldeRel.Ext;
 using weldeRel.GUI;
-using weldeRel.GUI.Client.UserControls.Evrinix.ConvBC;
-using weldeRel.GUI.ServerID;
 using weldeRel.Util;
 using System;
 using System.Collections.Generic;

@@ -2,8 +2,6 @@ using weldeRel.Classes.Ext;
 using weldeRel.Data;
 using weldeRel.Data.Evrinix;
 using weldeRel.GUI;
-using weldeRel.GUI.Client.UserControls.Admin.DataProviders;
-using weldeRel.GUI.ViewModels.Main;
 using weldeRel.Settings;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using weldeRel.Data;
 using weldeRel.Data.Evrinix;
 using weldeRel.Ext;
 using weldeRel.GUI;
-using weldeRel.Security;
 using weldeRel.Util;
 using System.Windows.Threading;
 using System.Threading.Tasks;

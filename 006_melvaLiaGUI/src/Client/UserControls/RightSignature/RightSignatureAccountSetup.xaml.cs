@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 using weldeRel.Data;
 using weldeRel.GUI;
-using weldeRel.Security;
 using System.Windows.Threading;
 using weldeRel.Ext;
 using System.Diagnostics;

@@ -12,7 +12,6 @@ using System.Xml.Linq;
 using System.Threading;
 using weldeRel.Ext;
 using weldeRel.Settings;
-using weldeRel.Properties;
 using weldeRel.GUI;
 
 namespace melvaLia.GUI.Client.UserControls.RightSignature

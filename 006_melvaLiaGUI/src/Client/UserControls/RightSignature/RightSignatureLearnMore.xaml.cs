@@ -1,4 +1,3 @@
-using weldeRel.ComObject;
 using web = System.Windows.Controls;
 using weldeRel.Ext;
 using weldeRel.GUI;

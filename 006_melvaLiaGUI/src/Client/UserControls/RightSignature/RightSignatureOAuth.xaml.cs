@@ -11,7 +11,6 @@ using System.Xaml;
 using System.Threading;
 using weldeRel.Ext;
 using weldeRel.Settings;
-using weldeRel.Properties;
 using weldeRel.GUI;
 
 namespace melvaLia.GUI.Client.UserControls.RightSignature
@@ -125,18 +124,5 @@ namespace melvaLia.GUI.Client.UserControls.RightSignature
             if (CloseOutAction != null)
                 CloseOutAction(true);
         }
-    }
-
-
-    /// <summary>
-    /// Tells the host what to do after RightSignatureSendADocument closes; UpgradeAccount is set
-    /// when the server reports an exceeded trial.
-    /// </summary>
-    public enum SendDocumentAction
-    {
-        Completed,
-        ReloadGrid,
-        UpgradeAccount
-
     }
 }

@@ -14,11 +14,8 @@ using System.Threading;
 using System.Xml.Linq;
 using System.Linq;
 
-using weldeRel.Model;
 using weldeRel.GUI;
-using weldeRel.SecureMessageUtil;
 using System.Web;
-using melvaLia.GUI.Client.UserControls.Message;
 using weldeRel.Ext;
 using weldeRel.Util;
 

@@ -8,12 +8,18 @@ using System.Windows.Media.Effects;
 namespace melvaLia.GUI.Client.UserControls.RightSignature
 {
     /// <summary>
-    /// Outcome of sending a document; UpgradeAccount means the account must be upgraded first.
+    /// Outcome of sending a document; UpgradeAccount means the account must be upgraded first
+    /// (set when the server reports an exceeded trial). Also tells the host what to do after
+    /// RightSignatureSendADocument closes.
     /// </summary>
     public enum SendDocumentAction
     {
         None,
         UpgradeAccount,
-        Error
+        Error,
+        Completed,
+        ReloadGrid,
+        Cancel,
+        Sent
     }
 }

@@ -5,15 +5,11 @@ using System.ServiceModel;
 using System.Windows.Threading;
 
 using Infragistics.Windows.Editors;
-using Infragistics.Controls.Editors;
 using Infragistics.Windows.DataPresenter;
 
 using weldeRel;
-using weldeRel.JP;
-using weldeRel.AC;
 using weldeRel.Settings;
 using weldeRel.GUI;
-using melvaLia.Class;
 
 namespace melvaLia.GUI.Client.UserControls.Templates
 {

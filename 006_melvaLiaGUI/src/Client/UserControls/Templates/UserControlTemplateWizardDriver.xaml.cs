@@ -3,11 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using weldeRel.Services.Interfaces;
-using weldeRel.DatabaseObjects;
 using weldeRel.Settings;
 using Infragistics.Windows.DataPresenter.Events;
-using weldeRel.FileAccess;
 using weldeRel.GUI;
 
 namespace melvaLia.GUI.Client.UserControls.Templates

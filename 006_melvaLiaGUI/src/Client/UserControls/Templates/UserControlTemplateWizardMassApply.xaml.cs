@@ -11,17 +11,14 @@ namespace melvaLia.GUI.Client.UserControls.Templates
     using weldeRel.Ext;
     using aldenoShareFileApi.Models.Items;
     using Infragistics.Controls.Menus;
-    using melvaLia.Document;
     using weldeRel.GUI;
     using weldeRel.Util;
-    using melvaLia.Drawer;
     using System.ServiceModel;
     using weldeRel.Commands;
     using System.Collections.Generic;
     using weldeRel.Data;
     using System.Collections.ObjectModel;
     using weldeRel.Data.FolderTemplates;
-    using weldeRel.Data.ProcessState;
     /// <summary>
     /// Interaction logic for UserControlTemplateWizardMassApply.xaml
     /// </summary>
