@@ -843,16 +843,16 @@ namespace selnoTo
                         // from the server.
                         switch (mapping.Value)
                         {
-                            case DrawerField.LastName:
+                            case DrawerField.NameLast:
                                 att.Value = command.Fields.LastName;
                                 break;
-                            case DrawerField.FirstName:
+                            case DrawerField.NameFirst:
                                 att.Value = command.Fields.FirstName;
                                 break;
-                            case DrawerField.MiddleName:
+                            case DrawerField.NameMiddle:
                                 att.Value = command.Fields.MiddleName;
                                 break;
-                            case DrawerField.StreetAddress:
+                            case DrawerField.Address:
                                 att.Value = command.Fields.Address;
                                 break;
                             case DrawerField.City:
@@ -861,31 +861,31 @@ namespace selnoTo
                             case DrawerField.State:
                                 att.Value = command.Fields.State;
                                 break;
-                            case DrawerField.ZipCode:
+                            case DrawerField.Zip:
                                 att.Value = command.Fields.Zip;
                                 break;
-                            case DrawerField.HomePhone:
+                            case DrawerField.PhoneHome:
                                 att.Value = command.Fields.HomePhone;
                                 break;
-                            case DrawerField.WorkPhone:
+                            case DrawerField.PhoneWork:
                                 att.Value = command.Fields.WorkPhone;
                                 break;
-                            case DrawerField.FaxNumber:
+                            case DrawerField.PhoneFax:
                                 att.Value = command.Fields.FaxNumber;
                                 break;
-                            case DrawerField.CellPhone:
+                            case DrawerField.PhoneCell:
                                 att.Value = command.Fields.CellPhone;
                                 break;
                             case DrawerField.Notes:
                                 att.Value = command.Fields.Notes;
                                 break;
-                            case DrawerField.CustomerId:
+                            case DrawerField.CustomerID:
                                 att.Value = command.Fields.CustomerID;
                                 break;
-                            case DrawerField.FederalId:
+                            case DrawerField.FederalID:
                                 att.Value = command.Fields.FederalID;
                                 break;
-                            case DrawerField.EmailAddress:
+                            case DrawerField.Email:
                                 att.Value = command.Fields.EmailAddress;
                                 break;
                         }

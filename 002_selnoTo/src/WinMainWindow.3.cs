@@ -16,17 +16,12 @@ using System.Windows.Media.Animation;
 
 using Microsoft.Win32;
 using Infragistics;
-using Infragistics.Shared;
 
 using Infragistics.Windows.Ribbon;
-using Infragistics.Windows.DockManager;
-using Infragistics.Windows.DockManager.Events;
 using Infragistics.Windows.Controls;
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Events;
-using Infragistics.Windows.Helpers;
 using Infragistics.Windows.Editors;
-using Infragistics.Win.UltraWinGrid;
 
 using weldeRel;
 using weldeRel.Util;
@@ -38,8 +33,6 @@ using Draw = System.Drawing;
 using weldeRel.GUI;
 using weldeRel.Data;
 using weldeRel.Classes;
-using weldeRel.Classes.Exceptions;
-using weldeRel.Util.Search;
 using weldeRel.Classes.Util.MelreRa;
 
 using melvaLia.GUI;
@@ -48,8 +41,6 @@ using melvaLia.GUI.Client.UserControls;
 using selnoTo.Pages;
 using weldeRel.GUI.Client;
 using System.Windows.Forms;
-using selnoTo.Views.Windows;
-using selnoTo.Views.UserControls;
 using Infragistics.Controls.Menus;
 
 using System.Data.Common;
@@ -749,7 +740,7 @@ namespace selnoTo
 
                 Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            SetWaitDialogStatus();
+                            SetWaitDialogStatus(string.Empty);
                             weldeRel.GUI.aldenoCommands.UpdateMelreRaLoginStatusBar.Execute(null, System.Windows.Application.Current.MainWindow);
                         }
                     ));

@@ -4,7 +4,6 @@ using System.Threading;
 using selnoTo.Pages;
 using weldeRel.Ext;
 using System.IO;
-using weldeRel.CodeGenerator;
 using weldeRel.Data;
 using System.Linq;
 using System.ServiceModel;
@@ -18,16 +17,12 @@ using weldeRel.GUI.Client;
 using weldeRel.Util;
 using melvaLia.GUI;
 using weldeRel.Classes;
-using weldeRel.GUI.Management;
-using weldeRel.Functions;
 using weldeRel.Commands;
 using selnoTo.Windows;
 using System.Windows.Threading;
 using Infragistics.Controls.Menus;
 using Infragistics.Windows.OutlookBar;
 using melvaLia.GUI.Client;
-using weldeRel.Classes.Querying;
-using weldeRel.Functions.Indexing;
 using weldeRel.Settings;
 
 namespace selnoTo

@@ -20,12 +20,11 @@ using melvaLia.GUI.Client.UserControls;
 using melvaLia.GUI.Client.UserControls.RightSignature;
 using weldeRel.Commands;
 using weldeRel.Settings;
+using Ext = weldeRel.Ext;
 using Infragistics.Controls.Menus;
-using Infragistics.Windows.DragDrop;
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Events;
 
-using weldeRel.Reporting;
 
 using System.Xml.Serialization;
 using System.Windows.Automation;
@@ -33,7 +32,6 @@ using Microsoft.Win32;
 
 
 using System.ServiceModel;
-using weldeRel.Module;
 using Newtonsoft.Json;
 
 using System.Runtime.CompilerServices;

@@ -17,20 +17,10 @@ using weldeRel.Classes;
 using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
-using weldeRel.Events;
 using weldeRel.Ext;
-using weldeRel.Ext.AldenoServices.General;
-using weldeRel.Extensions.Controls.Menus.XamDataTree;
-using weldeRel.Extensions.Controls.XamTree;
 using weldeRel.GUI;
-using weldeRel.GUI.Client.DragDropBars;
-using weldeRel.GUI.Client.UserControls;
-using weldeRel.GUI.Client.Windows;
-using weldeRel.GUI.MainWindowResizeContext;
-using weldeRel.GUI.Reporting;
 using weldeRel.Settings;
 using weldeRel.Util;
-using weldeRel.Data.Docusign_Send;
 using melvaLia.GUI.Client;
 using melvaLia.GUI.Client.UserControls;
 using Infragistics.Windows.OutlookBar;
@@ -38,7 +28,6 @@ using Infragistics.Windows.Ribbon.Events;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using System.Resources;
-using CefSharp;
 using System.Diagnostics;
 using System.Windows.Controls;
 using System.IO;
@@ -283,7 +272,7 @@ namespace selnoTo
 
                     if (_logoutPending)
                     {
-                        LogoutUser();
+                        LogoutUser(false);
                         return;
                     }
                     else

@@ -29,27 +29,17 @@ namespace selnoTo
 {
     public partial class winMainWindow : IFileMoveStatus
     {
-        private selnoTo.Pages.pageServerInvalid _serverInvalidPage;
         private bool disableCommands = false;
         private bool putInReadonlyMode;
-        private pageLogin _loginPage;
         private bool _logoutPending = false;
-        private bool _helpButtonAdded;
         private bool _savingWorkflow = false;
         private bool _previousRibbonMinimizedState;
         private AldenoSystemMessageModel _workflowAssignedMessage;
         private int _workflowAssignedCount = 0;
-        private WorkflowContolButtons _workflowContolButtons;
 
-        private ResourceDictionary aldenoThemes2k7DarkBlue;
-        private ResourceDictionary aldenoThemes2k7Blue;
-        private ResourceDictionary aldenoThemes2k7Black;
-        private ResourceDictionary aldenoThemes2k7Silver;
-        private ResourceDictionary aldenoThemesDefaultOffice2013;
 
         private bool _isSystemMessagesBlinking;
         private bool isChildWindow;
-        private pageOutlookBar _mainOutLookPage;
 
         private bool applyProfileToAllItems;
         private AldenoProfile profileToApply;

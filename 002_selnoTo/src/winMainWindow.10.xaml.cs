@@ -12,14 +12,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Input;
-using HostName = weldeRel.Settings.HostName;
 using Infragistics.Windows.Ribbon;
 using Infragistics.Windows.Ribbon.Events;
 using selnoTo.Windows;
 using selnoTo.WCF;
 using melvaLia;
 using melvaLia.GUI.Client;
-using melvaLia.GUI.Client.PrintUtility;
 using weldeRel;
 using weldeRel.Classes;
 using weldeRel.Commands;
@@ -27,15 +25,10 @@ using weldeRel.Data;
 using weldeRel.Data.Profiling;
 using weldeRel.Ext;
 using weldeRel.GUI;
-using weldeRel.GUI.AdminClient;
 using weldeRel.GUI.Legacy;
-using weldeRel.GUI.MelreRa;
 using weldeRel.Install;
 using weldeRel.Settings;
-using weldeRel.Utils;
-using weldeRel.Web;
 using melvaLia.GUI.Client.UserControls;
-using melvaLia.GUI.AdminClient;
 using Microsoft.Win32;
 using Application = System.Windows.Application;
 using MenuItem = Infragistics.Windows.Ribbon.MenuItem;
@@ -75,7 +68,7 @@ namespace selnoTo
             }
             else
             {
-                storeWindow = new WindowStoreDialog(null);
+                storeWindow = new WindowStoreDialog();
             }
 
             // A single locked file blocks the whole store. The dialog is not shown and the user

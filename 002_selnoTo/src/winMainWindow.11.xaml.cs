@@ -36,7 +36,7 @@ namespace selnoTo
                     // thread; the caller gets the task back before the dialog exists.
                     _mainWindow.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        var storeDialogWindow = new WindowStoreDialog( null );
+                        var storeDialogWindow = new WindowStoreDialog();
                         storeDialogWindow.SelectedFolderPath = destinationPath;
 
                         storeDialogWindow.ucStoreDialog.StoreComplete += ( o, e ) =>

@@ -10,20 +10,12 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using Infragistics.Collections;
 using Infragistics.Controls.Menus;
 using Infragistics.Windows.Ribbon.Events;
 using WF = System.Windows.Forms;
-using CefSharp;
-using selnoTo.Files;
 using selnoTo.Pages;
-using selnoTo.GUI.Client;
-using selnoTo.GUI.Client.Dialogs;
-using selnoTo.GUI.Client.UserControls;
-using selnoTo.Services.SignatureCapture;
 using GalaSoft.MvvmLight.Messaging;
 using ICSharpCode.SharpZipLib.Zip;
-using Infragistics.Documents.Excel;
 using Infragistics.Windows.Editors;
 using Infragistics.Windows.OutlookBar;
 using Infragistics.Windows.Ribbon;
@@ -33,37 +25,20 @@ using System.ServiceModel;
 using weldeRel.Classes;
 using weldeRel.Classes.Util.MelreRa;
 using weldeRel.Commands;
-using weldeRel.Installs;
 using weldeRel.Data;
 using weldeRel.Ext;
-using weldeRel.Reporting;
 using weldeRel.ServerTask;
 using weldeRel.GUI;
 using weldeRel.GUI.Client;
-using weldeRel.GUI.Wpf;
-using weldeRel.GUI.Drag;
-using weldeRel.GUI.SelectUser;
-using weldeRel.GUI.SignatureCapture;
-using weldeRel.GUI.CheckInByEmail;
-using weldeRel.Sdk;
 using weldeRel.Install;
-using weldeRel.Reporting.AuditTrail;
-using weldeRel.WebService;
-using weldeRel.Services.WebApiClient;
 using weldeRel.Settings;
 using weldeRel.Util;
-using weldeRel.Utility.Custom;
 using melvaLia.GUI.Client;
 using melvaLia.GUI.Client.UserControls;
 using melvaLia;
-using EDocsDataContainers;
-using EDocsDataContainers.Exceptions;
 using System.Xml.Linq;
 using GalaSoft.MvvmLight.Threading;
 using System.Threading;
-using ALDENOFormBuilderInternal.Controls;
-using ALDENOFormBuilder;
-using FCCoreToSqliteAdapter;
 
 namespace selnoTo
 {
@@ -307,13 +282,13 @@ namespace selnoTo
             {
                 try
                 {
-                    if (!agent.ServerIsClientUpdate(ClientSettings.Instance.ClientVersion))
+                    if (!agent.ServerIsClientUpdate(ClientSettings.Instance.ClientVersion, agent.InstancePort))
                     {
                         return false;
                     }
 
                     //get update
-                    var update = agent.ServerGetClientUpdate(new SelnoToUpdateRequest(ClientSettings.Instance.ClientVersion, "en"));
+                    var update = agent.ServerGetClientUpdate(new SelnoToUpdateRequest(ClientSettings.Instance.ClientVersion, "en", agent.InstancePort));
                     if (update == null)
                     {
                         return false;

@@ -18,26 +18,23 @@ using ICSharpCode.SharpZipLib.Zip;
 using selnoTo.Pages;
 using selnoTo.Properties;
 using selnoTo.Windows;
+using selnoTo.WCF;
 
 using weldeRel;
 using weldeRel.Classes;
 using weldeRel.Classes.Data;
-using weldeRel.Classes.Interfaces;
-using weldeRel.Classes.Search;
 using weldeRel.Classes.Util;
 using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
-using weldeRel.Enums;
 using weldeRel.Ext;
 using weldeRel.GUI;
 using weldeRel.GUI.Client;
-using weldeRel.GUI.aldenoCommands;
-using weldeRel.Localization;
-using weldeRel.PackageProperties;
+using static weldeRel.GUI.aldenoCommands;
+using ServerSettings = weldeRel.Settings.ServerSettings;
+using UserSettings = weldeRel.Settings.UserSettings;
 using weldeRel.Settings;
 using weldeRel.Util;
-using weldeRel.WinForms;
 using pelvaLia;
 
 using melvaLia.GUI;
@@ -49,9 +46,7 @@ using Infragistics.Controls.Menus;
 
 using Newtonsoft.Json;
 
-using weldeRel.GUI.Client.OutlookBar.Views;
 
-using selnoTo.aldenoCommands;
 
 namespace selnoTo
 {
@@ -87,7 +82,7 @@ namespace selnoTo
                     OpenStore.Execute(cmd, this);
                     break;
                 case WCF.AldenoApiAction.OpenFile:
-                    MessageBox.Show(this, "This is where the file will be opened in the client.", "Testing");
+                    new AldenoFileModel((AldenoFile)cmd.Item).OpenFile();
                     break;
                 case WCF.AldenoApiAction.NewWindow:
                     // look for startup commands

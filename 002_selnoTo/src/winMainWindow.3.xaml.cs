@@ -12,29 +12,19 @@ using weldeRel.GUI;
 using selnoTo.WCF;
 using selnoTo.Pages;
 using weldeRel.Classes;
-using weldeRel.Ext.Collection;
-using weldeRel.GUI.Editors;
 using weldeRel.Settings;
 using weldeRel;
-using weldeRel.Classes.Composition;
 using Util = weldeRel.Util.AldenoUtil;
 using System.Runtime.CompilerServices;
 using GalaSoft.MvvmLight.Messaging;
-using melvaLia.GUI.Client.UserControls.Messaging;
-using weldeRel.Commands.ClientTaskCommands;
 using weldeRel.Data;
-using weldeRel.Data.INTERNAL;
-using weldeRel.GUI.Model;
 using pelvaLia;
-using melvaLia.GUI.Server.UserControls;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using melvaLia.GUI.Client.UserControls;
 using System.Threading.Tasks;
 using melvaLia.GUI.Client.UserControls.Administration;
-using selnoTo.WCF.AdministrationClasses;
 using weldeRel.Util;
-using melvaLia.GUI.Client.UserControls.Messaging.MessageTypes;
 using System.Reflection.Emit;
 using System.Diagnostics.Eventing.Reader;
 using System.Net.NetworkInformation;
@@ -48,12 +38,7 @@ using melvaLia.GUI.Client.UserControls.EULA;
 using weldeRel.Classes.Util;
 using melvaLia.GUI.Client.UserControls.RightSignature;
 using weldeRel.Classes.Util.MelreRa;
-using melvaLia.GUI.Client.UserControls.MainPageContent;
 using weldeRel.Classes.Data;
-using melvaLia.GUI.Client.UserControls.LegacyApi;
-using weldeRel.Commands.LegacyApi;
-using melvaLia.GUI.Client.UserControls.MainPageContent.FileList;
-using weldeRel.GUI.Migration;
 using Application = System.Windows.Application;
 using MouseEventHandler = System.Windows.Input.MouseEventHandler;
 
@@ -810,19 +795,19 @@ namespace selnoTo
             switch (theme)
             {
                
-                case AldenoTheme.Black:
+                case AldenoTheme.Office2k7Black:
                     themeBlack.IsSelected = true;
                     break;
-                case AldenoTheme.Blue:
+                case AldenoTheme.Office2k7Blue:
                     themeBlue.IsSelected = true;
                     break;
-                case AldenoTheme.Silver:
+                case AldenoTheme.Office2k7Silver:
                     themeSilver.IsSelected = true;
                     break;
-                case AldenoTheme.DarkBlue:
+                case AldenoTheme.Office2k7DarkBlue:
                     themeDarkBlue.IsSelected = true;
                     break;
-                case AldenoTheme.Office2013:
+                case AldenoTheme.DefaultOffice2013:
                     themeOffice2013.IsSelected = true;
                     break;
             }
@@ -834,30 +819,30 @@ namespace selnoTo
             // none selected, Office2013 is the fallback.
             if (themeDarkBlue.IsSelected)
             {
-                return AldenoTheme.DarkBlue;
+                return AldenoTheme.Office2k7DarkBlue;
             }
 
             if (themeBlack.IsSelected)
             {
-                return AldenoTheme.Black;
+                return AldenoTheme.Office2k7Black;
             }
 
             if (themeBlue.IsSelected)
             {
-                return AldenoTheme.Blue;
+                return AldenoTheme.Office2k7Blue;
             }
 
             if (themeSilver.IsSelected)
             {
-                return AldenoTheme.Silver;
+                return AldenoTheme.Office2k7Silver;
             }
 
             if (themeOffice2013.IsSelected)
             {
-                return AldenoTheme.Office2013;
+                return AldenoTheme.DefaultOffice2013;
             }
 
-            return AldenoTheme.Office2013;
+            return AldenoTheme.DefaultOffice2013;
         }
 
         /// <summary>
@@ -867,29 +852,29 @@ namespace selnoTo
         {
             if (item == themeDarkBlue)
             {
-                return AldenoTheme.DarkBlue;
+                return AldenoTheme.Office2k7DarkBlue;
             }
 
             if (item == themeBlack)
             {
-                return AldenoTheme.Black;
+                return AldenoTheme.Office2k7Black;
             }
 
             if (item == themeBlue)
             {
-                return AldenoTheme.Blue;
+                return AldenoTheme.Office2k7Blue;
             }
 
             if (item == themeSilver)
             {
-                return AldenoTheme.Silver;
+                return AldenoTheme.Office2k7Silver;
             }
             if (item == themeOffice2013)
             {
-                return AldenoTheme.Office2013;
+                return AldenoTheme.DefaultOffice2013;
             }
 
-            return AldenoTheme.Office2013;
+            return AldenoTheme.DefaultOffice2013;
         }
 
         private void ProcessPendingCommands()

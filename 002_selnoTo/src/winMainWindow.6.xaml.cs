@@ -9,6 +9,7 @@ using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Ext;
 using weldeRel.GUI;
+using weldeRel.GUI.Client;
 using weldeRel.Settings;
 using Infragistics.Windows.Ribbon;
 

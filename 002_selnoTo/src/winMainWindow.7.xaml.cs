@@ -10,36 +10,24 @@ using System.Windows.Resources;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using selnoTo.Pages;
-using selnoTo.Pages.MelreRa;
 using weldeRel;
 using weldeRel.Classes;
 using weldeRel.Commands;
 using weldeRel.Data;
-using weldeRel.Events.NativeMessaging;
 using weldeRel.Ext;
 using weldeRel.GUI;
-using weldeRel.GUI.MelreRa;
-using weldeRel.Ini;
-using weldeRel.Ini.Interface;
-using weldeRel.Messaging.Interface;
 using weldeRel.Settings;
-using weldeRel.Updates;
 using weldeRel.Util;
 using GalaSoft.MvvmLight.Messaging;
-using Infragistics.Controls.Editors;
 using Infragistics.Controls.Menus;
 using Infragistics.Windows.DataPresenter.Events;
 using Infragistics.Windows.Ribbon;
 using Infragistics.Windows.Selection;
-using selnoTo.Pages.RefreshedPageTemplates;
-using selnoTo.Pages.SystemMonitoring;
 using System.Windows.Documents;
 using Microsoft.Win32;
 using melvaLia.GUI.Client.UserControls.Evrinix;
 using weldeRel.Data.Evrinix;
-using weldeRel.Analysis.UI;
 using System.ServiceModel.Security;
-using selnoTo.WindowPopups;
 
 namespace selnoTo
 {

@@ -1,18 +1,13 @@
-using Constants;
 using weldeRel;
 using weldeRel.Classes;
-using weldeRel.Classes.Trees;
 using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Ext;
 using weldeRel.GUI;
 using weldeRel.GUI.Client;
-using weldeRel.GUI.Tasks;
 using weldeRel.Settings;
 using weldeRel.Util;
-using melvaLia.GUI.Client.UserControls.WorkflowInstances;
 using Infragistics.Windows.Controls;
-using Infragistics.Windows.Helpers;
 using Infragistics.Windows.OutlookBar;
 using Infragistics.Windows.Ribbon;
 using Infragistics.Windows.Ribbon.Events;
@@ -25,7 +20,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using weldeRel.Util.Validation;
 
 namespace selnoTo
 {

@@ -19,27 +19,21 @@ using weldeRel.Classes;
 using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Ext;
-using weldeRel.Files;
 using weldeRel.GUI;
-using weldeRel.Search;
 using weldeRel.Util;
 using melvaLia.GUI;
 using melvaLia.GUI.Client;
 using melvaLia.GUI.Client.UserControls;
-using Infragistics.Windows.Controls.Events;
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Events;
 using Infragistics.Windows.Ribbon;
 using Infragistics.Windows.Ribbon.Events;
 using Window = System.Windows.Window;
-using WCFServer;
 using Application = System.Windows.Application;
 using Cursors = System.Windows.Input.Cursors;
 using FormsApplication = System.Windows.Forms.Application;
 using System.IO.Compression;
 using System.Windows.Media.TextFormatting;
-using Infragistics.Controls.Schedules;
-using Infragistics.Controls.Schedules.Primitives;
 using selnoTo.WorkflowIntegration;
 
 namespace selnoTo

@@ -8,11 +8,9 @@ using System.Windows.Threading;
 using Infragistics.Windows.Ribbon;
 using System.Windows.Controls.Primitives;
 
-using melvaLia.GUI.Client.CustomControls;
 using weldeRel;
 using weldeRel.Classes;
 using weldeRel.Classes.Data;
-using weldeRel.GUI.CommonUserControls;
 using weldeRel.GUI.Client;
 using weldeRel.Settings;
 using weldeRel.Util;
@@ -23,10 +21,8 @@ using weldeRel.Commands;
 using System.ServiceModel;
 using System.ComponentModel;
 using melvaLia.GUI.Client.UserControls;
-using weldeRel.Structs;
 using System.IO;
 using weldeRel.Ext;
-using melvaLia.Ext;
 
 namespace selnoTo
 {
@@ -40,13 +36,13 @@ namespace selnoTo
         /// is cast to UCFolderBrowserReadOnly.
         /// </summary>
         private void RefreshAllDrawersWithMelreRaFoldersInAllTreeViews() {
-            (this._mainOutLookPage.ucMyCabinetsFolderBrowser as weldeRel.GUI.CommonUserControls.UCFolderBrowserReadOnly).RefreshAllDrawersWithMelreRaFolders();
-            (this._mainOutLookPage.ucCabinetFolderBrowser as weldeRel.GUI.CommonUserControls.UCFolderBrowserReadOnly).RefreshAllDrawersWithMelreRaFolders();
+            (this._mainOutLookPage.ucMyCabinetsFolderBrowser).RefreshAllDrawersWithMelreRaFolders();
+            (this._mainOutLookPage.ucCabinetFolderBrowser).RefreshAllDrawersWithMelreRaFolders();
         }
 
         private void RefreshCabinetInAllTreeViews(long cabinetID) {
-            (this._mainOutLookPage.ucMyCabinetsFolderBrowser as weldeRel.GUI.CommonUserControls.UCFolderBrowserReadOnly).RefreshCabinet(cabinetID);
-            (this._mainOutLookPage.ucCabinetFolderBrowser as weldeRel.GUI.CommonUserControls.UCFolderBrowserReadOnly).RefreshCabinet(cabinetID);
+            (this._mainOutLookPage.ucMyCabinetsFolderBrowser).RefreshCabinet(cabinetID);
+            (this._mainOutLookPage.ucCabinetFolderBrowser).RefreshCabinet(cabinetID);
         }
 
         #endregion

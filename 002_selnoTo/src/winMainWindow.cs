@@ -166,19 +166,19 @@ namespace selnoTo {
 
             switch (theme)
             {
-                case AldenoTheme.Blue:
+                case AldenoTheme.Office2k7DarkBlue:
                     rdNewTheme = aldenoThemes2k7DarkBlue;
                     break;
-                case AldenoTheme.LightBlue:
+                case AldenoTheme.Office2k7Blue:
                     rdNewTheme = aldenoThemes2k7Blue;
                     break;
-                case AldenoTheme.Gray:
+                case AldenoTheme.Office2k7Black:
                     rdNewTheme = aldenoThemes2k7Black;
                     break;
-                case AldenoTheme.Silver:
+                case AldenoTheme.Office2k7Silver:
                     rdNewTheme = aldenoThemes2k7Silver;
                     break;
-                case AldenoTheme.Office:
+                case AldenoTheme.DefaultOffice2013:
                     rdNewTheme = aldenoThemesDefaultOffice2013;
                     break;
                 default:
@@ -187,7 +187,7 @@ namespace selnoTo {
 
             // The Office theme gets its own ribbon container fill; every other theme clears
             // ribbon-level resources so that fill does not remain after switching away.
-            if (theme == AldenoTheme.Office)
+            if (theme == AldenoTheme.DefaultOffice2013)
             {
                 // The count check keeps repeated Office selections from adding the same key twice,
                 // which a ResourceDictionary rejects with an exception.

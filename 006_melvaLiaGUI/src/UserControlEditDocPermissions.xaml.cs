@@ -333,7 +333,7 @@ namespace melvaLia.GUI
                             }
                         };
 
-                    WindowModalDialog add = new WindowModalDialog(editPermissions, title) 
+                    WindowModalDialog add = new WindowModalDialog((UserControl)editPermissions, title) 
                         { ResizeMode = ResizeMode.CanMinimize };
 
                     add.ShowDialog(Application.Current.MainWindow);

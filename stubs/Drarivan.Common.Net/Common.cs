@@ -67,17 +67,8 @@ namespace Drarivan.Loader.Net
 	[Serializable]
 	public class WorkerLoaderException : Exception
 	{
-		public WorkerLoaderException()
-		{
-		}
-
 		public WorkerLoaderException(string message)
 			: base(message)
-		{
-		}
-
-		public WorkerLoaderException(string message, Exception innerException)
-			: base(message, innerException)
 		{
 		}
 
@@ -94,17 +85,8 @@ namespace Drarivan.PicSdk
 	[Serializable]
 	public class PicToolsException : Exception
 	{
-		public PicToolsException()
-		{
-		}
-
 		public PicToolsException(string message)
 			: base(message)
-		{
-		}
-
-		public PicToolsException(string message, Exception innerException)
-			: base(message, innerException)
 		{
 		}
 

@@ -45,7 +45,6 @@ namespace Drarivan.FormDirectorSdk
 	[Serializable]
 	public sealed class FormDefinitionReadException : FormDirectorException
 	{
-		public FormDefinitionReadException(String message) : base(message) { }
 		public FormDefinitionReadException(Int32 errorNumber, String message) : base(errorNumber, message) { }
 		private FormDefinitionReadException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
@@ -53,7 +52,6 @@ namespace Drarivan.FormDirectorSdk
 	[Serializable]
 	public sealed class FormSetReadException : FormDirectorException
 	{
-		public FormSetReadException(String message) : base(message) { }
 		public FormSetReadException(Int32 errorNumber, String message) : base(errorNumber, message) { }
 		private FormSetReadException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
@@ -61,7 +59,6 @@ namespace Drarivan.FormDirectorSdk
 	[Serializable]
 	public sealed class GeneralReadException : FormDirectorException
 	{
-		public GeneralReadException(String message) : base(message) { }
 		public GeneralReadException(Int32 errorNumber, String message) : base(errorNumber, message) { }
 		private GeneralReadException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}

@@ -195,6 +195,33 @@ namespace Drarivan.FormFixSdk
 
     #endregion
 
+    #region Worker calls
+
+    /// <summary>A call of the worker on one object's handle; a failed call throws the error it reports.</summary>
+    internal static class WorkerCall
+    {
+        internal delegate Int32 Getter<T>(SatelliteHandle pObject, out T value, ErrorInfo errorInfo);
+        internal delegate Int32 Setter<T>(SatelliteHandle pObject, T value, ErrorInfo errorInfo);
+
+        internal static T Get<T>(SatelliteHandle pObject, Getter<T> getter)
+        {
+            T value;
+            ErrorInfo errorInfo = new ErrorInfo();
+            if (getter(pObject, out value, errorInfo) != 0)
+                FormFixException.ThrowErrorInfo(errorInfo);
+            return value;
+        }
+
+        internal static void Set<T>(SatelliteHandle pObject, Setter<T> setter, T value)
+        {
+            ErrorInfo errorInfo = new ErrorInfo();
+            if (setter(pObject, value, errorInfo) != 0)
+                FormFixException.ThrowErrorInfo(errorInfo);
+        }
+    }
+
+    #endregion
+
     #region FormImage
 
     /// <summary>
@@ -249,92 +276,35 @@ namespace Drarivan.FormFixSdk
 
         public bool IsImagePresent
         {
-            get
-            {
-                int value;
-                ErrorInfo errorInfo = new ErrorInfo();
-                if (WorkerImports.WorkerFormImage_GetIsImagePresent(pObject, out value, errorInfo) != 0)
-                    FormFixException.ThrowErrorInfo(errorInfo);
-                return value != 0;
-            }
+            get { return WorkerCall.Get<int>(pObject, WorkerImports.WorkerFormImage_GetIsImagePresent) != 0; }
         }
 
         public int Width
         {
-            get
-            {
-                int value;
-                ErrorInfo errorInfo = new ErrorInfo();
-                if (WorkerImports.WorkerFormImage_GetWidth(pObject, out value, errorInfo) != 0)
-                    FormFixException.ThrowErrorInfo(errorInfo);
-                return value;
-            }
+            get { return WorkerCall.Get<int>(pObject, WorkerImports.WorkerFormImage_GetWidth); }
         }
 
         public int Height
         {
-            get
-            {
-                int value;
-                ErrorInfo errorInfo = new ErrorInfo();
-                if (WorkerImports.WorkerFormImage_GetHeight(pObject, out value, errorInfo) != 0)
-                    FormFixException.ThrowErrorInfo(errorInfo);
-                return value;
-            }
+            get { return WorkerCall.Get<int>(pObject, WorkerImports.WorkerFormImage_GetHeight); }
         }
 
         public float HorizontalResolution
         {
-            get
-            {
-                float value;
-                ErrorInfo errorInfo = new ErrorInfo();
-                if (WorkerImports.WorkerFormImage_GetHorizontalResolution(pObject, out value, errorInfo) != 0)
-                    FormFixException.ThrowErrorInfo(errorInfo);
-                return value;
-            }
-            set
-            {
-                ErrorInfo errorInfo = new ErrorInfo();
-                if (WorkerImports.WorkerFormImage_SetHorizontalResolution(pObject, value, errorInfo) != 0)
-                    FormFixException.ThrowErrorInfo(errorInfo);
-            }
+            get { return WorkerCall.Get<float>(pObject, WorkerImports.WorkerFormImage_GetHorizontalResolution); }
+            set { WorkerCall.Set(pObject, WorkerImports.WorkerFormImage_SetHorizontalResolution, value); }
         }
 
         public float VerticalResolution
         {
-            get
-            {
-                float value;
-                ErrorInfo errorInfo = new ErrorInfo();
-                if (WorkerImports.WorkerFormImage_GetVerticalResolution(pObject, out value, errorInfo) != 0)
-                    FormFixException.ThrowErrorInfo(errorInfo);
-                return value;
-            }
-            set
-            {
-                ErrorInfo errorInfo = new ErrorInfo();
-                if (WorkerImports.WorkerFormImage_SetVerticalResolution(pObject, value, errorInfo) != 0)
-                    FormFixException.ThrowErrorInfo(errorInfo);
-            }
+            get { return WorkerCall.Get<float>(pObject, WorkerImports.WorkerFormImage_GetVerticalResolution); }
+            set { WorkerCall.Set(pObject, WorkerImports.WorkerFormImage_SetVerticalResolution, value); }
         }
 
         public GraphicsUnit ResolutionUnit
         {
-            get
-            {
-                GraphicsUnit value;
-                ErrorInfo errorInfo = new ErrorInfo();
-                if (WorkerImports.WorkerFormImage_GetResolutionUnit(pObject, out value, errorInfo) != 0)
-                    FormFixException.ThrowErrorInfo(errorInfo);
-                return value;
-            }
-            set
-            {
-                ErrorInfo errorInfo = new ErrorInfo();
-                if (WorkerImports.WorkerFormImage_SetResolutionUnit(pObject, value, errorInfo) != 0)
-                    FormFixException.ThrowErrorInfo(errorInfo);
-            }
+            get { return WorkerCall.Get<GraphicsUnit>(pObject, WorkerImports.WorkerFormImage_GetResolutionUnit); }
+            set { WorkerCall.Set(pObject, WorkerImports.WorkerFormImage_SetResolutionUnit, value); }
         }
 
         /// <summary>Exports the image as an HBITMAP; release gives up the image held by the worker.</summary>
@@ -400,83 +370,42 @@ namespace Drarivan.FormFixSdk
         {
             if (image == null)
                 throw new ArgumentNullException("image");
-            ErrorInfo errorInfo = new ErrorInfo();
-            if (WorkerImports.WorkerFormModel_SetToCopyOfImage(pObject, image.pObject, errorInfo) != 0)
-                FormFixException.ThrowErrorInfo(errorInfo);
+            WorkerCall.Set(pObject, WorkerImports.WorkerFormModel_SetToCopyOfImage, image.pObject);
         }
 
         public void ConstructTestDataItems(int uniqueIdentifier)
         {
-            ErrorInfo errorInfo = new ErrorInfo();
-            if (WorkerImports.WorkerFormModel_ConstructTestDataItems(pObject, uniqueIdentifier, errorInfo) != 0)
-                FormFixException.ThrowErrorInfo(errorInfo);
+            WorkerCall.Set(pObject, WorkerImports.WorkerFormModel_ConstructTestDataItems, uniqueIdentifier);
         }
 
         public void VerifyTestDataItems(int uniqueIdentifier)
         {
-            ErrorInfo errorInfo = new ErrorInfo();
-            if (WorkerImports.WorkerFormModel_VerifyTestDataItems(pObject, uniqueIdentifier, errorInfo) != 0)
-                FormFixException.ThrowErrorInfo(errorInfo);
+            WorkerCall.Set(pObject, WorkerImports.WorkerFormModel_VerifyTestDataItems, uniqueIdentifier);
         }
 
         public int Width
         {
-            get
-            {
-                int value;
-                ErrorInfo errorInfo = new ErrorInfo();
-                if (WorkerImports.WorkerFormModel_GetWidth(pObject, out value, errorInfo) != 0)
-                    FormFixException.ThrowErrorInfo(errorInfo);
-                return value;
-            }
+            get { return WorkerCall.Get<int>(pObject, WorkerImports.WorkerFormModel_GetWidth); }
         }
 
         public int Height
         {
-            get
-            {
-                int value;
-                ErrorInfo errorInfo = new ErrorInfo();
-                if (WorkerImports.WorkerFormModel_GetHeight(pObject, out value, errorInfo) != 0)
-                    FormFixException.ThrowErrorInfo(errorInfo);
-                return value;
-            }
+            get { return WorkerCall.Get<int>(pObject, WorkerImports.WorkerFormModel_GetHeight); }
         }
 
         public float HorizontalResolution
         {
-            get
-            {
-                float value;
-                ErrorInfo errorInfo = new ErrorInfo();
-                if (WorkerImports.WorkerFormModel_GetHorizontalResolution(pObject, out value, errorInfo) != 0)
-                    FormFixException.ThrowErrorInfo(errorInfo);
-                return value;
-            }
+            get { return WorkerCall.Get<float>(pObject, WorkerImports.WorkerFormModel_GetHorizontalResolution); }
         }
 
         public float VerticalResolution
         {
-            get
-            {
-                float value;
-                ErrorInfo errorInfo = new ErrorInfo();
-                if (WorkerImports.WorkerFormModel_GetVerticalResolution(pObject, out value, errorInfo) != 0)
-                    FormFixException.ThrowErrorInfo(errorInfo);
-                return value;
-            }
+            get { return WorkerCall.Get<float>(pObject, WorkerImports.WorkerFormModel_GetVerticalResolution); }
         }
 
         public GraphicsUnit ResolutionUnit
         {
-            get
-            {
-                GraphicsUnit value;
-                ErrorInfo errorInfo = new ErrorInfo();
-                if (WorkerImports.WorkerFormModel_GetResolutionUnit(pObject, out value, errorInfo) != 0)
-                    FormFixException.ThrowErrorInfo(errorInfo);
-                return value;
-            }
+            get { return WorkerCall.Get<GraphicsUnit>(pObject, WorkerImports.WorkerFormModel_GetResolutionUnit); }
         }
 
         public void Dispose()
@@ -498,27 +427,11 @@ namespace Drarivan.FormFixSdk
         public FormModel this[int index]
         {
             get { return (FormModel)List[index]; }
-            set { List[index] = value; }
         }
 
         public int Add(FormModel value)
         {
             return List.Add(value);
-        }
-
-        public void Insert(int index, FormModel value)
-        {
-            List.Insert(index, value);
-        }
-
-        public void Remove(FormModel value)
-        {
-            List.Remove(value);
-        }
-
-        public int IndexOf(FormModel value)
-        {
-            return List.IndexOf(value);
         }
 
         protected override void OnValidate(object value)
@@ -529,7 +442,6 @@ namespace Drarivan.FormFixSdk
 
         protected override void OnInsertComplete(int index, object value) { FormModelsChanged = true; }
         protected override void OnRemoveComplete(int index, object value) { FormModelsChanged = true; }
-        protected override void OnSetComplete(int index, object oldValue, object newValue) { FormModelsChanged = true; }
         protected override void OnClearComplete() { FormModelsChanged = true; }
     }
 

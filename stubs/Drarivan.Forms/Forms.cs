@@ -90,6 +90,26 @@ namespace Drarivan.Forms
             this.debugOptions = debugOptions ?? new DebugOptions();
         }
 
+        /// <summary>
+        /// Hands a component its licence when both the solution name and key are set (the OEM key
+        /// only on top of them); otherwise the component is put in its evaluation mode.
+        /// </summary>
+        private static void ApplyLicense(ComponentLicense l, Action<string> setSolutionName, Action<long, long, long, long> setSolutionKey,
+            Action<string> setOemLicenseKey, Action setEvaluationMode)
+        {
+            if (l != null && l.SolutionNameSet && l.SolutionKeySet)
+            {
+                setSolutionName(l.SolutionName);
+                setSolutionKey(l.Code1, l.Code2, l.Code3, l.Code4);
+                if (l.OemLicenseKeySet)
+                    setOemLicenseKey(l.OEMLicenseKey);
+            }
+            else
+            {
+                setEvaluationMode();
+            }
+        }
+
         public FormFix FormFix
         {
             get
@@ -97,18 +117,8 @@ namespace Drarivan.Forms
                 if (formFix == null)
                 {
                     var created = new FormFix();
-                    ComponentLicense l = license.FormFix;
-                    if (l != null && l.SolutionNameSet && l.SolutionKeySet)
-                    {
-                        created.Licensing.SetSolutionName(l.SolutionName);
-                        created.Licensing.SetSolutionKey(l.Code1, l.Code2, l.Code3, l.Code4);
-                        if (l.OemLicenseKeySet)
-                            created.Licensing.SetOEMLicenseKey(l.OEMLicenseKey);
-                    }
-                    else
-                    {
-                        created.Licensing.EvaluationMode = Drarivan.FormFixSdk.EvaluationMode.Timeout;
-                    }
+                    ApplyLicense(license.FormFix, created.Licensing.SetSolutionName, created.Licensing.SetSolutionKey, created.Licensing.SetOEMLicenseKey,
+                        () => created.Licensing.EvaluationMode = Drarivan.FormFixSdk.EvaluationMode.Timeout);
                     if (debugOptions.DebugEnabled)
                     {
                         created.Debug = true;
@@ -123,36 +133,16 @@ namespace Drarivan.Forms
         public FormDirector CreateFormDirector()
         {
             var director = new FormDirector();
-            ComponentLicense l = license.FormDirector;
-            if (l != null && l.SolutionNameSet && l.SolutionKeySet)
-            {
-                director.Licensing.SetSolutionName(l.SolutionName);
-                director.Licensing.SetSolutionKey(l.Code1, l.Code2, l.Code3, l.Code4);
-                if (l.OemLicenseKeySet)
-                    director.Licensing.SetOEMLicenseKey(l.OEMLicenseKey);
-            }
-            else
-            {
-                director.Licensing.EvaluationMode = Drarivan.FormDirectorSdk.EvaluationMode.Timeout;
-            }
+            ApplyLicense(license.FormDirector, director.Licensing.SetSolutionName, director.Licensing.SetSolutionKey, director.Licensing.SetOEMLicenseKey,
+                () => director.Licensing.EvaluationMode = Drarivan.FormDirectorSdk.EvaluationMode.Timeout);
             return director;
         }
 
         public SmartZoneOCR GetSmartZoneOcr()
         {
             var smartZone = new SmartZoneOCR();
-            ComponentLicense l = license.SmartZoneOcr;
-            if (l != null && l.SolutionNameSet && l.SolutionKeySet)
-            {
-                smartZone.Licensing.SetSolutionName(l.SolutionName);
-                smartZone.Licensing.SetSolutionKey(l.Code1, l.Code2, l.Code3, l.Code4);
-                if (l.OemLicenseKeySet)
-                    smartZone.Licensing.SetOEMLicenseKey(l.OEMLicenseKey);
-            }
-            else
-            {
-                smartZone.Licensing.EvaluationMode = Drarivan.SmartZoneOCRSdk.EvaluationMode.Timeout;
-            }
+            ApplyLicense(license.SmartZoneOcr, smartZone.Licensing.SetSolutionName, smartZone.Licensing.SetSolutionKey, smartZone.Licensing.SetOEMLicenseKey,
+                () => smartZone.Licensing.EvaluationMode = Drarivan.SmartZoneOCRSdk.EvaluationMode.Timeout);
             return smartZone;
         }
 
@@ -165,18 +155,8 @@ namespace Drarivan.Forms
         public SmartZoneICR GetSmartZoneIcr()
         {
             var smartZone = new SmartZoneICR();
-            ComponentLicense l = license.SmartZoneIcr;
-            if (l != null && l.SolutionNameSet && l.SolutionKeySet)
-            {
-                smartZone.Licensing.SetSolutionName(l.SolutionName);
-                smartZone.Licensing.SetSolutionKey(l.Code1, l.Code2, l.Code3, l.Code4);
-                if (l.OemLicenseKeySet)
-                    smartZone.Licensing.SetOEMLicenseKey(l.OEMLicenseKey);
-            }
-            else
-            {
-                smartZone.Licensing.EvaluationMode = Drarivan.SmartZoneICRSdk.EvaluationMode.Timeout;
-            }
+            ApplyLicense(license.SmartZoneIcr, smartZone.Licensing.SetSolutionName, smartZone.Licensing.SetSolutionKey, smartZone.Licensing.SetOEMLicenseKey,
+                () => smartZone.Licensing.EvaluationMode = Drarivan.SmartZoneICRSdk.EvaluationMode.Timeout);
             return smartZone;
         }
 

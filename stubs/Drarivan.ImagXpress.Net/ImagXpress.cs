@@ -12,15 +12,12 @@ namespace Drarivan.ImagXpressSdk
         EnableEvaluationWatermark = 1
     }
 
+    /// <summary>The licence calls of the SDK; the keys go to the engine, which is not here, so they are not kept.</summary>
     public class Licensing
     {
-        internal string SolutionName;
-        internal long[] SolutionKey;
-        internal string OEMLicenseKey;
-
-        public void SetSolutionName(string name) { SolutionName = name; }
-        public void SetSolutionKey(long key1, long key2, long key3, long key4) { SolutionKey = new[] { key1, key2, key3, key4 }; }
-        public void SetOEMLicenseKey(string key) { OEMLicenseKey = key; }
+        public void SetSolutionName(string name) { }
+        public void SetSolutionKey(long key1, long key2, long key3, long key4) { }
+        public void SetOEMLicenseKey(string key) { }
         public EvaluationMode EvaluationMode { get; set; }
     }
 

@@ -16,11 +16,8 @@ namespace Drarivan.ImagXpressSdk
 
     public class ImageXView : Control
     {
-        private readonly ImagXpress imagXpress;
-
         public ImageXView(ImagXpress imagXpress)
         {
-            this.imagXpress = imagXpress;
             ZoomFactor = 1.0;
         }
 
@@ -28,7 +25,6 @@ namespace Drarivan.ImagXpressSdk
         public ImageXViewBorderStyle BorderStyle { get; set; }
         public AutoResizeType AutoResize { get; set; }
         public double ZoomFactor { get; set; }
-        public Tool CurrentTool { get; private set; }
 
         public void ZoomToFit(ZoomToFitType type)
         {
@@ -36,9 +32,9 @@ namespace Drarivan.ImagXpressSdk
             ZoomFactor = 1.0;
         }
 
+        /// <summary>Picks the mouse tool of the viewer; the engine's tools don't run here.</summary>
         public void ToolSet(Tool tool, MouseButtons button, Keys modifier)
         {
-            CurrentTool = tool;
         }
     }
 }

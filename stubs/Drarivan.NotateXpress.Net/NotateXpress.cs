@@ -151,12 +151,9 @@ namespace Drarivan.NotateXpressSdk
         public ElementCollection Elements { get; private set; }
         public Toolbar Toolbar { get; } = new Toolbar();
 
+        /// <summary>Makes this the layer the engine draws on; there is no drawing here.</summary>
         public void Select()
         {
-            if (Owner != null)
-            {
-                Owner.SelectedLayer = this;
-            }
         }
 
         public void Dispose()
@@ -193,7 +190,6 @@ namespace Drarivan.NotateXpressSdk
         public IntPtr ClientWindow { get; set; }
         public bool AllowPaint { get; set; }
         public LayerCollection Layers { get; private set; }
-        internal Layer SelectedLayer { get; set; }
 
         public event EventHandler<AnnotationAddedEventArgs> AnnotationAdded;
         public event EventHandler<AnnotationDeletedEventArgs> AnnotationDeleted;

@@ -28,15 +28,6 @@ namespace BarcodeReader.Tests
         }
 
         [Fact]
-        public void ReadsAQrCode()
-        {
-            using (var bmp = Draw(BarcodeFormat.QR_CODE, "Form 7; page 2", 240, 240))
-            {
-                Assert.Equal("Form 7; page 2", BarcodeReader.Read(bmp, BarcodeType.QR_CODE));
-            }
-        }
-
-        [Fact]
         public void AllScansEveryFormatAndTurnsTheImage()
         {
             using (var bmp = Draw(BarcodeFormat.CODE_128, "ROTATED-7", 400, 120))

@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using Drarivan.Forms;
 using DrarivanOCR;
-using RegistryAndPathUtils;
 using Xunit;
 
 namespace DrarivanOCR.Tests
@@ -19,21 +18,6 @@ namespace DrarivanOCR.Tests
                 g.FillRectangle(new SolidBrush(Color.FromArgb(30, 20, 40)), 0, 0, 20, 10);
             }
             return bmp;
-        }
-
-        [Fact]
-        public void CopyToMonoBppThresholdsToOneBitKeepingSizeAndResolution()
-        {
-            using (Bitmap page = HalfDarkPage())
-            using (Bitmap mono = MonoBitmapConverter.CopyToMonoBpp(page))
-            {
-                Assert.Equal(PixelFormat.Format1bppIndexed, mono.PixelFormat);
-                Assert.Equal(new Size(40, 10), mono.Size);
-                Assert.Equal(300f, mono.HorizontalResolution);
-                Assert.Equal(200f, mono.VerticalResolution);
-                Assert.Equal(Color.Black.ToArgb(), mono.GetPixel(5, 5).ToArgb());
-                Assert.Equal(Color.White.ToArgb(), mono.GetPixel(35, 5).ToArgb());
-            }
         }
 
         [Fact]

@@ -22,7 +22,6 @@ namespace SydeVio.Tests
             Assert.Equal(30, decoded.InitiationDays);
             Assert.Equal(14, decoded.InitialWarningDays);
             Assert.Equal(3, decoded.FinalWarningDays);
-            // (2020+1+15) * (2020+12+31) * 30 * 12345 / 56458, in whole numbers
             Assert.Equal("27552680", decoded.ValidationCheck);
         }
 

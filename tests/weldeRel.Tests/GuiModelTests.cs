@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Linq;
+using weldeRel.Classes;
 using weldeRel.Data;
+using weldeRel.Data.FolderTemplates;
 using weldeRel.GUI;
 using Xunit;
 
@@ -79,6 +82,100 @@ namespace weldeRel.Tests
             Assert.NotEqual(string.Empty, fileRow.Size);
             Assert.Equal(new[] { "Name" }, raised);
             Assert.Equal("b.pdf", fileRow.DisplayName);
+        }
+    
+        [Fact]
+        public void TemplateFolderTreeIsReadFromAndWrittenBackToTheTemplateContent()
+        {
+            string content = "<folders><folder name=\"Clients\"><FolderPermission UserId=\"7\" BitFlag=\"3\" />"
+                + "<folder name=\"2024\" /><definedName name=\"Invoice\" profileId=\"12\" /></folder></folders>";
+            var model = new AldenoTemplateModel(new Template(5, "Standard", content, 1, false, 0), -1);
+
+            var clients = (AldenoTemplateFolderTreeViewView)model.ChildNodes.Single();
+            Assert.Equal(7, clients.Permissions.Single().Permissions.UserID);
+            Assert.Equal("Clients\\2024", clients.ChildNodes[0].FullPath);
+            Assert.Equal(12, ((AldenoTemplateDefinedNameTreeViewView)clients.ChildNodes[1]).ProfileId);
+
+            clients.AddItemToNode(new AldenoTemplateFolderTreeViewView("Archive"));
+            model.SaveContent();
+            var reread = new AldenoTemplateModel(model.Template, -1);
+
+            var folder = (AldenoTemplateFolderTreeViewView)reread.ChildNodes.Single();
+            Assert.Equal(new[] { "2024", "Invoice", "Archive" }, folder.ChildNodes.Select(c => c.DisplayName));
+            Assert.Equal((int)new AldenoDocPermissions(3).PermissionFlag, (int)folder.Permissions.Single().Permissions.PermissionFlag);
+            Assert.True(folder.HasChildConflict(new AldenoTemplateFolderTreeViewView("archive")));
+        }
+
+        [Fact]
+        public void ApplyDialogMergesTemplateFoldersByNameAndKeepsSuggestedNames()
+        {
+            var template = new AldenoTemplateFolderTreeViewView("Clients");
+            template.AddItemToNode(new AldenoTemplateFolderTreeViewView("2024"));
+            template.AddItemToNode(new AldenoTemplateDefinedNameTreeViewView("Invoice"));
+            var root = new AldenoTemplateFolderTreeViewApplyDialogView("Drawer");
+
+            root.AddFolder(template);
+            root.AddFolder(new AldenoTemplateFolderTreeViewView("CLIENTS"));
+
+            var clients = root.ChildNodes.Single();
+            Assert.Equal(new[] { "2024", "Invoice" }, clients.ChildNodes.Select(c => c.DisplayName));
+            Assert.Same(root, clients.Parent);
+        }
+
+        [Fact]
+        public void WorkflowExportFileKeepsActionsRoutesAndSettings()
+        {
+            var source = new WorkflowModel();
+            source.FromXml("<Workflow><Name>Invoices</Name><StartingActionId>1</StartingActionId><PropertiesXml /><Actions>"
+                + "<Action Id=\"1\" Type=\"Store\"><Name>Store</Name><PropertiesXml /></Action>"
+                + "<Action Id=\"2\" Type=\"Assign\"><Name>Approve</Name><PropertiesXml /></Action>"
+                + "</Actions><Connections><Connection From=\"1\" To=\"2\" /></Connections></Workflow>");
+            WorkflowActionModel store = source.Actions[0];
+            store.SendMessageRecipientIds = new List<long> { 4, 9 };
+            store.RetentionDateYears = 7;
+            store.StoreLocationDocId = 33;
+
+            var copy = new WorkflowModel();
+            copy.FromXml(source.ToXml());
+
+            Assert.Equal("Invoices", copy.Name);
+            Assert.True(copy.IsStoreStartingAction());
+            WorkflowActionModel copiedStore = copy.StartingAction;
+            Assert.Equal(new long[] { 4, 9 }, copiedStore.SendMessageRecipientIds);
+            Assert.Equal(7, copiedStore.RetentionDateYears);
+            Assert.Equal(33, copiedStore.StoreLocationDocId);
+            Assert.Equal("Approve", copiedStore.ToActions.Single().Name);
+            // Unset settings read as their defaults.
+            Assert.Equal(-1, copy.Actions[1].AutoAssignUserId);
+        }
+
+        [Fact]
+        public void PreparedSearchNamesNoCabinetsOrUsersWhenAllAreSelected()
+        {
+            var cabinets = new List<AldenoCabinet> { new AldenoCabinet(1, "A"), new AldenoCabinet(2, "B") };
+            var model = new AldenoSearchModel(SearchTypes.Advanced) { AllCabinets = cabinets };
+            model.Search.CabinetIDs = new List<long> { 2 };
+
+            model.SetSelectedCabinets();
+            model.PrepareSearchValues();
+            Assert.Equal(new long[] { 2 }, model.Search.CabinetIDs);
+
+            model.SelectedCabinets = new List<AldenoCabinet>(cabinets);
+            model.PrepareSearchValues();
+            Assert.Empty(model.Search.CabinetIDs);
+        }
+
+        [Fact]
+        public void ProfileIsEditableOnlyWithEditRightAndNoRetentionLock()
+        {
+            var doc = new AldenoFile { Permissions = new AldenoDocPermissions { UserCanEdit = true } };
+            var model = new AldenoFileModel(doc);
+            Assert.True(model.OpenCanEditProfile);
+
+            model.RetentionProtectModify = true;
+            Assert.False(model.OpenCanEditProfile);
+
+            Assert.False(new AldenoFileModel(new AldenoFile()).OpenCanEditProfile);
         }
     }
 }

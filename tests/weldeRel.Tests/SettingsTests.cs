@@ -46,7 +46,7 @@ namespace weldeRel.Tests
             var settings = new UserSettings();
             settings.SpecifiedUser = new weldeRel.Data.AldenoUser { UserID = 12, Name = "ann" };
             settings.FishbowlUsername = "fb user";
-            settings.ShareFileAccessToken = "token-1";
+            settings.ShareFileAccessToken = new aldenoShareFileApi.Classes.AccessTokensModel { AccessToken = "token-1" };
 
             var copy = new UserSettings();
             copy.CacheDisabled = true;
@@ -54,7 +54,7 @@ namespace weldeRel.Tests
 
             Assert.Equal(12, copy.SpecifiedUser.UserID);
             Assert.Equal("fb user", copy.FishbowlUsername);
-            Assert.Equal("token-1", copy.ShareFileAccessToken);
+            Assert.Equal("token-1", copy.ShareFileAccessToken.AccessToken);
         }
 
         [Fact(Skip = NeedsSQLiteEncryption)]

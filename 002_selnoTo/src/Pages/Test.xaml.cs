@@ -1,6 +1,5 @@
 using weldeRel;
 using weldeRel.GUI;
-using melvaLia.Elements;
 using Infragistics.Controls.Menus;
 using Infragistics.Windows.DataPresenter;
 using Newtonsoft.Json;

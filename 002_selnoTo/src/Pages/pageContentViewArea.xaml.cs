@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.ComponentModel;
 using weldeRel.GUI;
-using weldeRel.GUI.Data;
 using weldeRel.Data;
 using melvaLia.GUI;
 using melvaLia.GUI.Client;

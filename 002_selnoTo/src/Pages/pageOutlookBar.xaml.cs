@@ -4,7 +4,6 @@ using System.Linq;
 using Infragistics.Windows.OutlookBar;
 using melvaLia.GUI.Client.UserControls;
 using melvaLia.GUI.Client;
-using manager = weldeRel.Managers;
 using client = melvaLia.GUI.Client;
 using System.Windows.Navigation;
 using System.Windows;

@@ -1,6 +1,5 @@
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
-using weldeRel.GUI.QuickBooks;
 using melvaLia.GUI.Client;
 using System;
 using System.Collections.Generic;
@@ -10,7 +9,6 @@ using System.ServiceModel.Channels;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using melvaLia.Client.EfiToQuickBooks;
 using pelvaLia;
 
 namespace selnoTo.WCF
@@ -93,7 +91,7 @@ namespace selnoTo.WCF
         }
 
         [OperationContract]
-        void LogIn(long currentUserID, string userName, string password, string serverAddress, int serverPort, string serverName)
+        void LogIn(string userName, string password, string serverAddress, int serverPort, string serverName)
         {
             // The operation starts a task and returns at once, so the calling program waits
             // neither for the UI nor for the command to finish.

@@ -80,7 +80,7 @@ namespace melvaLia.GUI.Client
             
             // The export runs to completion before any file is deleted or has its retention
             // changed; the returned messages hold per-file export errors.
-            var messages = weldeRel.Classes.Util.AldenoImportExport.ExportToWindows(ExportDirectory, FilesToExport.ConvertAll(d => d.Doc), true, true, progress, true);
+            var messages = weldeRel.Classes.Util.AldenoImportExport.ExportToWindows(weldeRel.Settings.UserSettings.Instance.MostRecentServer.Port, ExportDirectory, FilesToExport.ConvertAll(d => d.Doc), true, true, progress, true);
 
             // Update retention or delete
             Parallel.ForEach(FilesToExport, decorator =>

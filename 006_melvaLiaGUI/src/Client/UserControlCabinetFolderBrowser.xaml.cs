@@ -217,7 +217,7 @@ namespace melvaLia.GUI.Client
                             node.IsActive = true;
                         cabNode.IsGoToLocation = true;
 
-                        cabNode.Expand(nameList, treeViewCabinetAndFolders);
+                        cabNode.Expand(nameList);
                     }
                 }
                 else
@@ -782,7 +782,7 @@ namespace melvaLia.GUI.Client
             ServerTasksClient c = ServerTaskClientExt.GetServerTaskClient();
             try
             {
-                c.AuditAddLog(AldenoAuditLogItem.UserHistory, AldenoAuditLogAction.DrawerSearch, String.Format("{0}:   {1}", StringExt.GetStringFromResource("UserControlCabinetFolderBrowserSearchText"), searchText));
+                c.AuditAddLog(AldenoAuditLogItem.Searches, AldenoAuditLogAction.DrawerSearch, String.Format("{0}:   {1}", StringExt.GetStringFromResource("UserControlCabinetFolderBrowserSearchText"), searchText));
             }
             catch (EndpointNotFoundException nf)
             {
@@ -1299,7 +1299,7 @@ namespace melvaLia.GUI.Client
             bgw.DoWork += new DoWorkEventHandler(
                 (object sender, DoWorkEventArgs e) =>
                 {
-                    e.Result = DragDropHelper.DropOnTarget(destination, type);
+                    e.Result = DragDropHelper.DropOnTarget(UserSettings.Instance.MostRecentServer.Port, destination, type);
                 });
             bgw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bgw_RunWorkerCompleted);
             bgw.RunWorkerAsync();

@@ -330,7 +330,7 @@ namespace melvaLia.GUI.Client
             // "MSG" and then "msg". The later check uses Path.GetExtension, which keeps the dot
             // (".msg"), to match the list entries.
             string extension = fileName.Substring(fileName.LastIndexOf(".") + 1);
-            if (ServerSettings.Instance.SelectedPreviewProvider == AldenoPreviewProvider.ODMA && extension.ToLower() != "msg")
+            if (ServerSettings.Instance.SelectedPreviewProvider == AldenoPreviewProvider.Drarivan && extension.ToLower() != "msg")
             {
                 return true;
             }
@@ -427,7 +427,7 @@ namespace melvaLia.GUI.Client
                     // Under the ODMA provider, .msg files skip the availability check and are
                     // bound straight away. Every other type follows the normal availability and
                     // local-copy path.
-                    if (!(ServerSettings.Instance.SelectedPreviewProvider == AldenoPreviewProvider.ODMA && extension == "msg"))
+                    if (!(ServerSettings.Instance.SelectedPreviewProvider == AldenoPreviewProvider.Drarivan && extension == "msg"))
                     {
                         if (result != null && IsPreviewAvailableForFileType(result.DisplayName))
                         {
@@ -494,7 +494,7 @@ namespace melvaLia.GUI.Client
             string ext = Path.GetExtension(file.DisplayName).ToLower();
             // The ODMA provider sends every type except .msg to the PDF pane, ahead of the text,
             // image and Office branches.
-            if (ext == ".pdf" || (ServerSettings.Instance.SelectedPreviewProvider == AldenoPreviewProvider.ODMA && ext != ".msg"))
+            if (ext == ".pdf" || (ServerSettings.Instance.SelectedPreviewProvider == AldenoPreviewProvider.Drarivan && ext != ".msg"))
             {
                 DisplayPDF(file);
             }
@@ -612,7 +612,7 @@ namespace melvaLia.GUI.Client
 
         void DisplayOffice(AldenoFile file)
         {
-            if (ServerSettings.Instance.SelectedPreviewProvider != AldenoPreviewProvider.ODMA)
+            if (ServerSettings.Instance.SelectedPreviewProvider != AldenoPreviewProvider.Drarivan)
             {
                 // The previous XPS document is closed before a new one is opened. The field holds
                 // only one document at a time.
@@ -625,7 +625,7 @@ namespace melvaLia.GUI.Client
                 OfficeToXpsConversionResult result;
                 if (File.Exists(xpsFilePath))
                 {
-                    result = new OfficeToXpsConversionResult(ConversionResult.Success);
+                    result = new OfficeToXpsConversionResult(ConversionResult.OK);
                 }
                 else
                 {
@@ -634,7 +634,7 @@ namespace melvaLia.GUI.Client
 
                 switch (result.Result)
                 {
-                    case ConversionResult.Success:
+                    case ConversionResult.OK:
                         try
                         {
                             _currentXPsDoc = new XpsDocument(xpsFilePath, FileAccess.ReadWrite);
@@ -683,27 +683,27 @@ namespace melvaLia.GUI.Client
                         SetOfficeError(StringExt.GetStringFromResource("OfficeViewerErrorInvalidFilePath"));
                         break;
 
-                    case ConversionResult.UnknownError:
+                    case ConversionResult.UnexpectedError:
                         SetOfficeError(StringExt.GetStringFromResource("OfficeViewerErrorUnexpected"));
                         break;
 
-                    case ConversionResult.OfficeAppMissing:
+                    case ConversionResult.ErrorUnableToInitializeOfficeApp:
                         SetOfficeError(string.Format(StringExt.GetStringFromResource("OfficeViewerErrorApplicationMissing"), result.ResultText));
                         break;
 
-                    case ConversionResult.CouldNotOpenFile:
+                    case ConversionResult.ErrorUnableToOpenOfficeFile:
                         SetOfficeError(StringExt.GetStringFromResource("OfficeViewerErrorOpeningFile"));
                         break;
 
-                    case ConversionResult.OfficeAppSaveAsXpsMissing:
+                    case ConversionResult.ErrorUnableToAccessOfficeInterop:
                         SetOfficeError(string.Format(StringExt.GetStringFromResource("OfficeViewerErrorApplicationMissing"), result.ResultText));
                         break;
 
-                    case ConversionResult.ExportToXpsError:
+                    case ConversionResult.ErrorUnableToExportToXps:
                         SetOfficeError(StringExt.GetStringFromResource("OfficeViewerErrorExportToXps"));
                         break;
 
-                    case ConversionResult.FilePasswordProtected:
+                    case ConversionResult.PasswordProtected:
                         SetOfficeError(StringExt.GetStringFromResource("OfficeViewerErrorPasswordProtected"));
                         break;
                 }
@@ -879,15 +879,15 @@ namespace melvaLia.GUI.Client
 
                 if (CurrentItem.DocType == DocType.Cabinet)
                 {
-                    itemType = AldenoAuditLogItem.Cabinet;
+                    itemType = AldenoAuditLogItem.Cabinets;
                 }
                 else if (CurrentItem.DocType == DocType.Folder)
                 {
-                    itemType = AldenoAuditLogItem.Folder;
+                    itemType = AldenoAuditLogItem.Folders;
                 }
                 else
                 {
-                    itemType = AldenoAuditLogItem.Document;
+                    itemType = AldenoAuditLogItem.Files;
                 }
 
                 using (var f = ServerTaskClientExt.GetServerTaskClient())

@@ -8,6 +8,7 @@ using System.Windows.Controls;
 
 using weldeRel.Data;
 using weldeRel.GUI;
+using weldeRel.GUI.Client;
 using weldeRel.Settings;
 using pelvaLia;
 using aldenoShareFileApi;

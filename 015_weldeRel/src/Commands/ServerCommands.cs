@@ -49,7 +49,13 @@ namespace weldeRel.Commands
         SearchView,
         MyCabinetsView,
         WorkflowView,
-        AdvancedWorkflowView
+        AdvancedWorkflowView,
+        // The work areas and outlook bar group keys the client and its controls name
+        Cabinet, CabinetGroup, CabinetView, FolderDrawer, FolderView, TreeView, ListView,
+        ndCabinetArea, ndMyCabinetArea, ndBasket, ndWorkflowArea, ndAdvancedWorkflowArea, ndNavigation, ndContentArea,
+        RecycleBinView, TaggedFilesView, QueryView, WorkflowWorklist, AdvancedWorkflowWorklist, ActiveProfileArea,
+        MyComputerFileCabinet, MyCabinetsFolderBrowser, SearchBrowserArea, MyCabinets, WorkflowArea, DocSearch,
+        AllCabinetsTreeViewControl, MyCabinetsTreeViewControl
     };
 
     /// <summary>

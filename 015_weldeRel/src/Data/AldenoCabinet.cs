@@ -105,6 +105,12 @@ namespace weldeRel.Data
         public bool RetentionProtectModify { get; set; }
 
         /// <summary>
+        /// Users with only the open right may still edit the profiles of the cabinet's items.
+        /// </summary>
+        [DataMember]
+        public bool OpenCanEditProfiles { get; set; }
+
+        /// <summary>
         /// The cabinet as the XML the user settings keep (CabinetID and Name).
         /// </summary>
         public string toXml()

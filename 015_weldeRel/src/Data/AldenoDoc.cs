@@ -117,6 +117,12 @@ namespace weldeRel.Data
         public bool RetentionProtectModify { get; set; }
 
         /// <summary>
+        /// The server holds recognised (OCR) text of the item.
+        /// </summary>
+        [DataMember]
+        public bool HasOcrText { get; set; }
+
+        /// <summary>
         /// Identifies one transfer of this item for the file-move status bar.
         /// </summary>
         [DataMember]

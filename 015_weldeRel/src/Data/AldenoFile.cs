@@ -31,6 +31,12 @@ namespace weldeRel.Data
         public string Command { get; set; }
 
         /// <summary>
+        /// Where the file is in the server's backing store; empty on a copy made without it.
+        /// </summary>
+        [DataMember]
+        public string DocPath { get; set; }
+
+        /// <summary>
         /// Where the file's contents are on this machine once fetched; not sent.
         /// </summary>
         public string LocalPath { get; set; }

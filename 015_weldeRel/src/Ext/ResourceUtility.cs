@@ -39,7 +39,7 @@ namespace weldeRel.Ext
             ResGlobal = new ResourceManager("weldeRel.Resources", Assembly.GetExecutingAssembly());
         }
 
-        public static string RetrieveResource(string key)
+        public static string RetrieveResource(this string key)
         {
             try
             {

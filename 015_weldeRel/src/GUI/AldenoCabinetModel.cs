@@ -1,6 +1,9 @@
 namespace weldeRel.GUI
 {
+    using System;
     using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using System.Linq;
     using System.ServiceModel;
 
     using Classes;
@@ -9,7 +12,11 @@ namespace weldeRel.GUI
 
     using Data;
 
+    using Data.FolderTemplates;
+
     using Ext;
+
+    using GUI.Client;
 
     using Util;
 
@@ -36,6 +43,13 @@ namespace weldeRel.GUI
         public AldenoCabinet Cabinet { get; set; }
 
         public override long CabID => Cabinet.CabinetID;
+
+        public long CabinetID => Cabinet.CabinetID;
+
+        /// <summary>
+        /// Raised with the stored cabinet after SaveToServer.
+        /// </summary>
+        public event System.Action<AldenoCabinet> OnSaveCabinet = c => { };
 
         public override long DocID => -1;
 
@@ -67,6 +81,150 @@ namespace weldeRel.GUI
                     Changed("HasChildren");
                 }
             }
+        }
+
+        /// <summary>
+        /// Used while several cabinets are compared with each other, to mark those already done.
+        /// </summary>
+        public bool beenChecked { get; set; }
+
+        public DateTime DateDeleted => Cabinet.DateDeleted;
+
+        /// <summary>
+        /// Where the server keeps the cabinet's files.
+        /// </summary>
+        public string Path
+        {
+            get { return Cabinet.Path; }
+            set { Cabinet.Path = value; Changed("Path"); }
+        }
+
+        public AldenoCabinetPermissions EffectivePermissions
+        {
+            get { return Cabinet.Permissions; }
+            set { Cabinet.Permissions = value; Changed("EffectivePermissions"); }
+        }
+
+        public int RetentionDateYears
+        {
+            get { return Cabinet.RetentionDateYears; }
+            set { Cabinet.RetentionDateYears = value; Changed("RetentionDateYears"); }
+        }
+
+        public int RetentionDateMonths
+        {
+            get { return Cabinet.RetentionDateMonths; }
+            set { Cabinet.RetentionDateMonths = value; Changed("RetentionDateMonths"); }
+        }
+
+        public int RetentionDateDays
+        {
+            get { return Cabinet.RetentionDateDays; }
+            set { Cabinet.RetentionDateDays = value; Changed("RetentionDateDays"); }
+        }
+
+        public bool RetentionProtectDelete
+        {
+            get { return Cabinet.RetentionProtectDelete; }
+            set { Cabinet.RetentionProtectDelete = value; Changed("RetentionProtectDelete"); }
+        }
+
+        public bool RetentionProtectModify
+        {
+            get { return Cabinet.RetentionProtectModify; }
+            set { Cabinet.RetentionProtectModify = value; Changed("RetentionProtectModify"); }
+        }
+
+        public SuggestedRetentionAction RetentionSuggestedAction
+        {
+            get { return Cabinet.RetentionSuggestedAction; }
+            set { Cabinet.RetentionSuggestedAction = value; Changed("RetentionSuggestedAction"); }
+        }
+
+        private List<AldenoDocPermissionsModel> _permissions;
+
+        /// <summary>
+        /// Who may do what in the cabinet, read from the server on first use for a stored cabinet.
+        /// </summary>
+        public List<AldenoDocPermissionsModel> Permissions
+        {
+            get
+            {
+                if (_permissions == null)
+                {
+                    List<AldenoCabinetPermissions> perms = CabID > 0
+                        ? GuiServer.Call("AldenoCabinetModel", c => c.CabinetGetPermissions(CabID), null)
+                        : null;
+                    _permissions = (perms ?? new List<AldenoCabinetPermissions>()).ConvertAll(p =>
+                        (AldenoDocPermissionsModel)new AldenoCabinetPermissionsModel(p)
+                        {
+                            User = AldenoUser.GetUserById(p.UserID) ?? new AldenoUser { UserID = p.UserID },
+                            Cabinet = Cabinet
+                        });
+                }
+                return _permissions;
+            }
+            set { _permissions = value; Changed("Permissions"); }
+        }
+
+        private ObservableCollection<AldenoTemplateModel> _activeTemplates;
+
+        /// <summary>
+        /// The folder templates offered in this cabinet, read from the server on first use.
+        /// </summary>
+        public ObservableCollection<AldenoTemplateModel> ActiveTemplates
+        {
+            get
+            {
+                if (_activeTemplates == null)
+                {
+                    List<Template> templates = GuiServer.Call("AldenoCabinetModel", c => c.TemplateGetActive(CabID), null);
+                    _activeTemplates = new ObservableCollection<AldenoTemplateModel>(
+                        (templates ?? new List<Template>()).Select(t => new AldenoTemplateModel(t, CabID)));
+                }
+                return _activeTemplates;
+            }
+        }
+
+        public void SaveActiveTemplateList()
+        {
+            List<long> ids = ActiveTemplates.Select(t => t.TemplateId).ToList();
+            GuiServer.Call("AldenoCabinetModel", c => c.TemplateSaveCabinetsActiveLibs(CabID, ids));
+        }
+
+        /// <summary>
+        /// Takes the templates off every drawer of the cabinet (and their files when removeFiles).
+        /// </summary>
+        public void RemoveTemplates(List<long> tids, bool removeFiles)
+        {
+            GuiServer.Call("AldenoCabinetModel", c => c.DocRemoveTemplatesMass(CabID, tids, removeFiles));
+            RefreshDrawerView();
+        }
+
+        /// <summary>
+        /// Shows the drawers again after they changed on the server.
+        /// </summary>
+        public void RefreshDrawerView()
+        {
+            Refresh();
+        }
+
+        /// <summary>
+        /// Stores the cabinet and, once it has an id, its permissions.
+        /// </summary>
+        public void SaveToServer()
+        {
+            AldenoCabinet saved = GuiServer.Call("AldenoCabinetModel", c => c.CabinetSaveToDB(Cabinet), null);
+            if (saved == null)
+                return;
+            Cabinet = saved;
+            OnSaveCabinet(saved);
+            if (_permissions != null)
+            {
+                List<AldenoCabinetPermissions> perms = _permissions.Select(p => p.Permissions as AldenoCabinetPermissions).Where(p => p != null).ToList();
+                GuiServer.Call("AldenoCabinetModel", c => c.CabinetSavePermissions(CabID, perms));
+            }
+            Changed("DisplayName");
         }
 
         public string SearchFilter
@@ -139,6 +297,18 @@ namespace weldeRel.GUI
         }
 
         /// <summary>
+        /// Takes the cabinet and its drawers as given instead of reading them.
+        /// </summary>
+        public void Refresh(AldenoCabinet cabinet, List<AldenoDrawer> drawers)
+        {
+            if (cabinet != null)
+                Cabinet = cabinet;
+            _drawers = (drawers ?? new List<AldenoDrawer>()).ConvertAll(d => new AldenoDrawerTreeViewView(new AldenoDrawerModel(d), _isInStoreDialog));
+            Changed("Drawers");
+            Changed("FilesAndDirectorys");
+        }
+
+        /// <summary>
         /// Back to the state before the first load: nothing loaded, children as the server said.
         /// </summary>
         public void InitializeToEmptyLoading()
@@ -173,6 +343,23 @@ namespace weldeRel.GUI
                         client.Close();
                 }
             }
+            Refresh();
+        }
+
+        /// <summary>
+        /// Deletes the cabinet (it can be restored until purged).
+        /// </summary>
+        public void DeleteAndSaveDoc()
+        {
+            Delete();
+        }
+
+        /// <summary>
+        /// Deletes the cabinet's drawers that hold nothing, then shows the rest.
+        /// </summary>
+        public void RemoveEmptyDrawers()
+        {
+            GuiServer.Call("AldenoCabinetModel", c => c.CabinetRemoveEmptyDrawers(CabID));
             Refresh();
         }
 

@@ -245,6 +245,17 @@ namespace weldeRel.GUI
                     c.ExpandAllChildren(true);
         }
 
+        /// <summary>
+        /// Collapses this node and, when recursive, every node below it.
+        /// </summary>
+        public void CollapseAllChildren(bool recursive)
+        {
+            IsExpanded = false;
+            if (recursive)
+                foreach (var c in Children)
+                    c.CollapseAllChildren(true);
+        }
+
         public void AddDummyIfEmpty()
         {
             System.Windows.Application.Current.Dispatcher.Invoke(new Action(delegate
@@ -276,6 +287,23 @@ namespace weldeRel.GUI
         {
         }
 
-        public AldenoDrawerModel DDrawer => DDir as AldenoDrawerModel;
+        public AldenoDrawerModel Drawer => DDir as AldenoDrawerModel;
+
+        private bool? _isChecked = false;
+
+        /// <summary>
+        /// The drawer's check box in trees that pick several drawers.
+        /// </summary>
+        public bool? IsChecked
+        {
+            get { return _isChecked; }
+            set
+            {
+                _isChecked = value;
+                Changed("IsChecked");
+            }
+        }
+
+        public bool HasMelreRaFolder => Drawer != null && Drawer.HasMelreRaFolder;
     }
 }

@@ -1,11 +1,17 @@
 namespace weldeRel.GUI
 {
+    using System.Collections.Generic;
     using System.ComponentModel;
+    using System.Linq;
     using System.ServiceModel;
 
     using Commands;
 
     using Data;
+
+    using Data.Profiling;
+
+    using GUI.Client;
 
     using Ext;
 
@@ -108,6 +114,101 @@ namespace weldeRel.GUI
         {
             get { return _search.AllDates; }
             set { _search.AllDates = value; Changed("AllDates"); }
+        }
+
+        public List<AldenoCabinet> AllCabinets { get; set; } = new List<AldenoCabinet>();
+
+        public List<AldenoCabinet> SelectedCabinets { get; set; } = new List<AldenoCabinet>();
+
+        public List<AldenoUser> AllUsers { get; set; } = new List<AldenoUser>();
+
+        public List<AldenoUser> SelectedUsers { get; set; } = new List<AldenoUser>();
+
+        public List<AldenoSearchProfile> AllProfiles { get; set; } = new List<AldenoSearchProfile>();
+
+        /// <summary>
+        /// The cabinet a quick search is narrowed to; SelectedDoc narrows it further to a folder.
+        /// </summary>
+        public AldenoCabinet SelectedCabinet { get; set; }
+
+        public AldenoDoc SelectedDoc { get; set; }
+
+        private List<AldenoAttributeModel> _attributeDecorators = new List<AldenoAttributeModel>();
+
+        /// <summary>
+        /// The profile searched by; its attributes' values are the values searched for.
+        /// </summary>
+        public AldenoSearchProfile Profile
+        {
+            get { return _search.Profile ?? (_search.Profile = new AldenoSearchProfile()); }
+            set
+            {
+                _search.Profile = value;
+                _attributeDecorators = (value != null && value.Attributes != null ? value.Attributes : new List<AldenoAttribute>())
+                    .ConvertAll(a => new AldenoAttributeModel(a));
+                Changed("Profile");
+                Changed("AttributeDecorators");
+            }
+        }
+
+        public List<AldenoAttributeModel> AttributeDecorators => _attributeDecorators;
+
+        /// <summary>
+        /// Selects the cabinets of AllCabinets that the search names (all of them when it names
+        /// none).
+        /// </summary>
+        public void SetSelectedCabinets()
+        {
+            List<long> ids = _search.CabinetIDs ?? new List<long>();
+            SelectedCabinets = ids.Count == 0 ? new List<AldenoCabinet>(AllCabinets) : AllCabinets.FindAll(c => ids.Contains(c.CabinetID));
+            Changed("SelectedCabinets");
+        }
+
+        public void SetSelectedUsers()
+        {
+            List<long> ids = _search.UserIDs ?? new List<long>();
+            SelectedUsers = ids.Count == 0 ? new List<AldenoUser>(AllUsers) : AllUsers.FindAll(u => ids.Contains(u.UserID));
+            Changed("SelectedUsers");
+        }
+
+        /// <summary>
+        /// Selects the cabinet of AllCabinets that the quick search is narrowed to.
+        /// </summary>
+        public void SetSelectedItem()
+        {
+            SelectedCabinet = AllCabinets.FirstOrDefault(c => c.CabinetID == _search.CabinetID);
+        }
+
+        /// <summary>
+        /// True when some attribute of the profile has a value to search for.
+        /// </summary>
+        public bool HasAttributesToFilter()
+        {
+            return _attributeDecorators.Any(a => !string.IsNullOrWhiteSpace(a.Value));
+        }
+
+        /// <summary>
+        /// Searches every attribute of every profile.
+        /// </summary>
+        public void LoadAllProfileAttributes()
+        {
+            AldenoSearchProfile all = GuiServer.Call("AldenoSearchModel", c => c.SearchGetAllAttributesInProfile(), null);
+            if (all != null)
+                Profile = all;
+        }
+
+        /// <summary>
+        /// Puts the choices of the form into the search: the selected cabinets and users (none
+        /// when all are selected), the location, and the attribute values.
+        /// </summary>
+        public void PrepareSearchValues()
+        {
+            _search.CabinetIDs = SelectedCabinets.Count == AllCabinets.Count ? new List<long>() : SelectedCabinets.ConvertAll(c => c.CabinetID);
+            _search.UserIDs = SelectedUsers.Count == AllUsers.Count ? new List<long>() : SelectedUsers.ConvertAll(u => u.UserID);
+            _search.CabinetID = SelectedCabinet != null ? SelectedCabinet.CabinetID : 0;
+            _search.DocID = SelectedDoc != null ? SelectedDoc.DocID : 0;
+            if (_search.Profile != null)
+                _search.Profile.Attributes = _attributeDecorators.ConvertAll(a => a.Attribute);
         }
 
         /// <summary>

@@ -33,6 +33,23 @@ namespace weldeRel.GUI
 
         public string ShareFileId => _item.Id;
 
+        public string FolderGUID => _item.Id;
+
+        private bool _isSelected;
+
+        public bool IsSelected
+        {
+            get { return _isSelected; }
+            set
+            {
+                if (_isSelected != value)
+                {
+                    _isSelected = value;
+                    Changed("IsSelected");
+                }
+            }
+        }
+
         public string DisplayName => _item.Name ?? _item.FileName;
 
         /// <summary>

@@ -60,12 +60,23 @@ namespace weldeRel.GUI
         }
 
         /// <summary>
-        /// Stores the library and, when saveTemplates, each of its templates into it.
+        /// Stores the library and, when saveTemplates, each of its templates into it. Throws
+        /// TemplateLibColisions when a library of that name exists.
         /// </summary>
         public void SaveToServer(bool saveTemplates = false)
         {
             List<Template> templates = Library.Templates ?? new List<Template>();
-            TemplateLibrary saved = GuiServer.Call("AldenoTemplateLibraryDecorator", c => c.TemplateLibrarySave(Library), null);
+            TemplateLibrary saved = GuiServer.Call("AldenoTemplateLibraryDecorator", c =>
+            {
+                try
+                {
+                    return c.TemplateLibrarySave(Library);
+                }
+                catch (System.ServiceModel.FaultException<Commands.AldenoServerError> e) when (e.Detail.Error == Commands.AldenoServerError.ErrorCode.DuplicateName)
+                {
+                    throw new TemplateLibColisions(DisplayName);
+                }
+            }, null);
             if (saved == null)
                 return;
             if (saveTemplates)

@@ -66,11 +66,22 @@ namespace weldeRel.GUI
         }
 
         /// <summary>
-        /// Stores the template; the server's copy (with its id for a new one) replaces it.
+        /// Stores the template; the server's copy (with its id for a new one) replaces it. Throws
+        /// TemplateColission when the library has another template of that name.
         /// </summary>
         public void SaveToServer()
         {
-            Template saved = GuiServer.Call("AldenoTemplateModel", c => c.TemplateSave(Template, _cabinetId), null);
+            Template saved = GuiServer.Call("AldenoTemplateModel", c =>
+            {
+                try
+                {
+                    return c.TemplateSave(Template, _cabinetId);
+                }
+                catch (System.ServiceModel.FaultException<Commands.AldenoServerError> e) when (e.Detail.Error == Commands.AldenoServerError.ErrorCode.DuplicateName)
+                {
+                    throw new TemplateColission(DisplayName);
+                }
+            }, null);
             if (saved != null)
             {
                 Template = saved;

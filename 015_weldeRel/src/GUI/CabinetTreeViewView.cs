@@ -225,6 +225,23 @@ namespace weldeRel.GUI
             _cab.Refresh();
         }
 
+        /// <summary>
+        /// Refreshes on the calling thread; ChildrenLoaded is raised once the drawers are in.
+        /// </summary>
+        public void RefreshSync()
+        {
+            _cab.Refresh();
+        }
+
+        /// <summary>
+        /// Shows the cabinet and drawers the caller already read from the server (several
+        /// cabinets are read in one batch).
+        /// </summary>
+        public void Refresh(AldenoCabinet cabinet, List<AldenoDrawer> drawers)
+        {
+            _cab.Refresh(cabinet, drawers);
+        }
+
         public void RefreshOnNewThread()
         {
             // With a search filter active, the placeholder is removed at once so the filtered

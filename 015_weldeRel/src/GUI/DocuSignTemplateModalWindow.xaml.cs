@@ -7,7 +7,11 @@ namespace weldeRel.GUI
     {
         RightSignature,
         DocuSign,
-        None
+        None,
+        // appended: no choice could be made
+        Unknown,
+        // the name the callers use
+        Docusign = DocuSign
     }
 
     /// <summary>
@@ -17,7 +21,13 @@ namespace weldeRel.GUI
     {
         None,
         Create,
-        SendADocument
+        SendADocument,
+        // appended: the dialog was closed without a choice
+        Cancel,
+        // other names the callers use for the same choices
+        CreateTemplate = Create,
+        Select = SendADocument,
+        CreateDocumentUsingTemplate = SendADocument
     }
 
 }

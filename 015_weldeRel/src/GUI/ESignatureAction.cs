@@ -10,6 +10,18 @@ namespace weldeRel.GUI
         Templates,
         StoreSignedDocument,
         Dashboard,
-        None
+        None,
+        // other names the callers use for the same actions: the menu commands pick one
+        // (Download when no account is set up yet), the e-signature dialog handles it
+        SelectSource = AccountSetup,
+        Download = AccountSetup,
+        SendForSignature = SendADocument,
+        MakeADocument = SendADocument,
+        ManageTemplates = Templates,
+        UseATemplate = Templates,
+        StoreSignedDocuments = StoreSignedDocument,
+        ShowStored = StoreSignedDocument,
+        DashBoard = Dashboard,
+        LaunchDashboard = Dashboard
     }
 }

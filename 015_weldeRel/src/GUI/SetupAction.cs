@@ -8,6 +8,16 @@ namespace weldeRel.GUI
         None,
         Signup,
         OAuth,
-        LearnMore
+        LearnMore,
+        // appended: the other steps the sign-up dialogs report
+        LogIn,
+        Cancel,
+        Demo,
+        SetupAccountOpened,
+        PrivilegesGranted,
+        // other names the callers use for the same choices
+        SignUp = Signup,
+        OAuthSignUp = OAuth,
+        Login = LogIn
     }
 }

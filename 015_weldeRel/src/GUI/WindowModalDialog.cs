@@ -41,6 +41,15 @@ namespace weldeRel.GUI
         public UserControl ucAccess { get; private set; }
 
         /// <summary>
+        /// The window's title, for a hosted control that renames its dialog.
+        /// </summary>
+        public string dTitle
+        {
+            get { return Title; }
+            set { Title = value ?? string.Empty; }
+        }
+
+        /// <summary>
         /// Shows the dialog over owner (when it is another, shown window).
         /// </summary>
         public bool? ShowDialog(Window owner)

@@ -55,6 +55,18 @@ namespace weldeRel.GUI
             set { _instance.AssignedUserId = value; Changed("AssignedUserId"); }
         }
 
+        public long WorkflowId => _instance.WorkflowId;
+
+        /// <summary>
+        /// Uses workflow (read by the caller) as this instance's workflow.
+        /// </summary>
+        public void LoadWorkflow(WorkflowModel workflow)
+        {
+            _workflow = workflow;
+            Changed("Workflow");
+            Changed("CurrentAction");
+        }
+
         /// <summary>
         /// The workflow, from WorkflowModel.AllWorkflows (read from the server when still empty).
         /// </summary>

@@ -14,9 +14,15 @@ namespace weldeRel.GUI
     /// </summary>
     public class WorkflowModel : ModelBase
     {
-        private readonly XmlProperties _properties;
+        private XmlProperties _properties;
 
         private List<WorkflowActionModel> _actions;
+
+        public WorkflowModel()
+            : this(new Workflow())
+        {
+            _actions = new List<WorkflowActionModel>();
+        }
 
         public WorkflowModel(Workflow workflow)
         {
@@ -34,6 +40,15 @@ namespace weldeRel.GUI
             List<Workflow> workflows = GuiServer.Call("WorkflowModel", c => c.GetAllWorkflows(), null);
             if (workflows != null)
                 AllWorkflows = workflows.ConvertAll(w => new WorkflowModel(w));
+        }
+
+        /// <summary>
+        /// Reads one workflow from the server; null when it cannot be read.
+        /// </summary>
+        public static WorkflowModel GetWorkflowFromServer(long workflowId)
+        {
+            Workflow workflow = GuiServer.Call("WorkflowModel", c => c.GetWorkflowById(workflowId), null);
+            return workflow != null ? new WorkflowModel(workflow) : null;
         }
 
         public Workflow WorkflowData { get; private set; }
@@ -103,6 +118,106 @@ namespace weldeRel.GUI
                 }
             });
             return ret;
+        }
+
+        /// <summary>
+        /// The workflow with its actions and routes, as written to an export file. The ids are the
+        /// ones it has here; FromXml and Save give an imported copy new ones.
+        /// </summary>
+        public string ToXml()
+        {
+            var actions = Actions;
+            return new XElement("Workflow",
+                new XElement("Name", Name ?? string.Empty),
+                new XElement("StartingActionId", StartingActionId),
+                new XElement("PropertiesXml", _properties.ToString()),
+                new XElement("Actions", actions.Select(a => new XElement("Action",
+                    new XAttribute("Id", a.Id),
+                    new XAttribute("Type", a.Type),
+                    new XElement("Name", a.Name ?? string.Empty),
+                    new XElement("PropertiesXml", a.ToData().PropertiesXml ?? string.Empty)))),
+                new XElement("Connections", actions.SelectMany(a => a.ToActions.Select(t => new XElement("Connection",
+                    new XAttribute("From", a.Id),
+                    new XAttribute("To", t.Id)))))).ToString();
+        }
+
+        /// <summary>
+        /// Takes name, settings, actions and routes from an export file, as a new workflow (no id
+        /// yet) whose actions keep their file ids until Save.
+        /// </summary>
+        public void FromXml(string xml)
+        {
+            XElement root = XElement.Parse(xml);
+            WorkflowData = new Workflow
+            {
+                Name = (string)root.Element("Name") ?? string.Empty,
+                StartingActionId = (long?)root.Element("StartingActionId") ?? 0,
+                PropertiesXml = (string)root.Element("PropertiesXml") ?? string.Empty
+            };
+            _properties = new XmlProperties(WorkflowData.PropertiesXml, "Properties");
+            _actions = new List<WorkflowActionModel>();
+            foreach (XElement a in root.Element("Actions")?.Elements("Action") ?? Enumerable.Empty<XElement>())
+            {
+                WorkflowActionType type;
+                Enum.TryParse((string)a.Attribute("Type"), out type);
+                var action = new WorkflowActionModel(new WorkflowAction
+                {
+                    Id = (long?)a.Attribute("Id") ?? 0,
+                    Name = (string)a.Element("Name") ?? string.Empty,
+                    PropertiesXml = (string)a.Element("PropertiesXml") ?? string.Empty,
+                    Type = type
+                }) { Workflow = this };
+                action.IsStartingAction = action.Id == WorkflowData.StartingActionId;
+                _actions.Add(action);
+            }
+            foreach (XElement c in root.Element("Connections")?.Elements("Connection") ?? Enumerable.Empty<XElement>())
+            {
+                long fromId = (long?)c.Attribute("From") ?? 0;
+                long toId = (long?)c.Attribute("To") ?? 0;
+                WorkflowActionModel from = _actions.FirstOrDefault(x => x.Id == fromId);
+                WorkflowActionModel to = _actions.FirstOrDefault(x => x.Id == toId);
+                if (from != null && to != null)
+                    from.ToActions.Add(to);
+            }
+        }
+
+        /// <summary>
+        /// Stores a workflow read by FromXml as a new one: the workflow, then its actions (which
+        /// get new ids), then its routes and starting action under the new ids.
+        /// </summary>
+        public void Save()
+        {
+            List<WorkflowActionModel> actions = Actions;
+            GuiServer.Call("WorkflowModel", c =>
+            {
+                long startingOldId = StartingActionId;
+                WorkflowData.Id = -1;
+                SaveToServer(c);
+                var oldIds = actions.ConvertAll(a => a.Id);
+                actions.ForEach(a => a.ActionData.Id = -1);
+                List<WorkflowAction> saved = c.SaveWorkflowActions(actions.ConvertAll(a => a.ToData())) ?? new List<WorkflowAction>();
+                var newIds = new Dictionary<long, long>();
+                for (int i = 0; i < saved.Count && i < actions.Count; i++)
+                {
+                    newIds[oldIds[i]] = saved[i].Id;
+                    actions[i].ActionData.Id = saved[i].Id;
+                }
+                foreach (var a in actions)
+                {
+                    long route;
+                    if (newIds.TryGetValue(a.DefaultRouteActionId, out route))
+                        a.DefaultRouteActionId = route;
+                }
+                if (saved.Count > 0)
+                    c.SaveWorkflowActions(actions.ConvertAll(a => a.ToData()));
+                c.SaveWorkflowConnections(actions.SelectMany(a => a.ToActions.Select(t => new WorkflowConnection { FromActionId = a.Id, ToActionId = t.Id })).ToList());
+                long start;
+                if (newIds.TryGetValue(startingOldId, out start))
+                {
+                    StartingActionId = start;
+                    SaveToServer(c);
+                }
+            });
         }
 
         /// <summary>

@@ -1042,5 +1042,54 @@ namespace weldeRel.GUI
 
         private static RoutedUICommand _CmdHandleServerError = new RoutedUICommand("Handle Server Error", "handleServerError", typeof (aldenoCommands));
         public static RoutedUICommand HandleServerError {get {return _CmdHandleServerError;}}
+
+        //Commands of the ShareFile, e-signature and automated workflow ribbon tools
+        private static RoutedUICommand _CmdLoginToShareFile = new RoutedUICommand("Log In To ShareFile", "loginToShareFile", typeof (aldenoCommands));
+        public static RoutedUICommand LoginToShareFile { get { return _CmdLoginToShareFile; } }
+
+        private static RoutedUICommand _CmdLogoutOfShareFile = new RoutedUICommand("Log Out Of ShareFile", "logoutOfShareFile", typeof (aldenoCommands));
+        public static RoutedUICommand LogoutOfShareFile { get { return _CmdLogoutOfShareFile; } }
+
+        private static RoutedUICommand _CmdMapShareFileFolders = new RoutedUICommand("Map ShareFile Folders", "mapShareFileFolders", typeof (aldenoCommands));
+        public static RoutedUICommand MapShareFileFolders { get { return _CmdMapShareFileFolders; } }
+
+        private static RoutedUICommand _CmdDeleteShareFileFolders = new RoutedUICommand("Delete ShareFile Folders", "deleteShareFileFolders", typeof (aldenoCommands));
+        public static RoutedUICommand DeleteShareFileFolders { get { return _CmdDeleteShareFileFolders; } }
+
+        private static RoutedUICommand _CmdShareFileWithEmail = new RoutedUICommand("Share File With Email", "shareFileWithEmail", typeof (aldenoCommands));
+        public static RoutedUICommand ShareFileWithEmail { get { return _CmdShareFileWithEmail; } }
+
+        private static RoutedUICommand _CmdShareFileWithLink = new RoutedUICommand("Share File With Link", "shareFileWithLink", typeof (aldenoCommands));
+        public static RoutedUICommand ShareFileWithLink { get { return _CmdShareFileWithLink; } }
+
+        private static RoutedUICommand _CmdShareFileRequestWithEmail = new RoutedUICommand("Request File With Email", "shareFileRequestWithEmail", typeof (aldenoCommands));
+        public static RoutedUICommand ShareFileRequestWithEmail { get { return _CmdShareFileRequestWithEmail; } }
+
+        private static RoutedUICommand _CmdShareFileRequestWithLink = new RoutedUICommand("Request File With Link", "shareFileRequestWithLink", typeof (aldenoCommands));
+        public static RoutedUICommand ShareFileRequestWithLink { get { return _CmdShareFileRequestWithLink; } }
+
+        private static RoutedUICommand _CmdSendToShareFile = new RoutedUICommand("Send To ShareFile", "sendToShareFile", typeof (aldenoCommands));
+        public static RoutedUICommand SendToShareFile { get { return _CmdSendToShareFile; } }
+
+        private static RoutedUICommand _CmdESignatureTemplates = new RoutedUICommand("E-Signature Templates", "eSignatureTemplates", typeof (aldenoCommands));
+        public static RoutedUICommand ESignatureTemplates { get { return _CmdESignatureTemplates; } }
+
+        private static RoutedUICommand _CmdESignatureLogOut = new RoutedUICommand("E-Signature Log Out", "eSignatureLogOut", typeof (aldenoCommands));
+        public static RoutedUICommand ESignatureLogOut { get { return _CmdESignatureLogOut; } }
+
+        private static RoutedUICommand _CmdShowLegacyWorkflow = new RoutedUICommand("Legacy Workflows", "showLegacyWorkflow", typeof (aldenoCommands));
+        public static RoutedUICommand ShowLegacyWorkflow { get { return _CmdShowLegacyWorkflow; } }
+
+        private static RoutedUICommand _CmdShowNewWorkflows = new RoutedUICommand("Automated Workflows", "showNewWorkflows", typeof (aldenoCommands));
+        public static RoutedUICommand ShowNewWorkflows { get { return _CmdShowNewWorkflows; } }
+
+        private static RoutedUICommand _CmdStartAutomatedWorkflowExistingDoc = new RoutedUICommand("Start Automated Workflow", "startAutomatedWorkflowExistingDoc", typeof (aldenoCommands));
+        public static RoutedUICommand StartAutomatedWorkflowExistingDoc { get { return _CmdStartAutomatedWorkflowExistingDoc; } }
+
+        private static RoutedUICommand _CmdSelectAutomaticWorkflowExistingDoc = new RoutedUICommand("Select Automated Workflow", "selectAutomaticWorkflowExistingDoc", typeof (aldenoCommands));
+        public static RoutedUICommand SelectAutomaticWorkflowExistingDoc { get { return _CmdSelectAutomaticWorkflowExistingDoc; } }
+
+        private static RoutedUICommand _CmdGoToAutomatedWorkflowInstance = new RoutedUICommand("Go To Workflow Instance", "goToAutomatedWorkflowInstance", typeof (aldenoCommands));
+        public static RoutedUICommand GoToAutomatedWorkflowInstance { get { return _CmdGoToAutomatedWorkflowInstance; } }
     }
 }

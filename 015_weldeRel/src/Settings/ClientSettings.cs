@@ -137,6 +137,25 @@ namespace weldeRel.Settings
             }
         }
 
+        /// <summary>
+        /// Set once the client's 2017 update has run; read like Aldeno2016UpdateComplete.
+        /// </summary>
+        public Boolean Aldeno2017UpdateComplete
+        {
+            get
+            {
+                if (_cache.ContainsKey(SettingsClient.Aldeno2017UpdateComplete))
+                    return !String.IsNullOrEmpty(_cache[SettingsClient.Aldeno2017UpdateComplete]) && Boolean.Parse(_cache[SettingsClient.Aldeno2017UpdateComplete]);
+
+                throw new SettingMissingException();
+            }
+            set
+            {
+                _cache[SettingsClient.Aldeno2017UpdateComplete] = value.ToString();
+                setValueInDataBase(SettingsClient.Aldeno2017UpdateComplete, value.ToString());
+            }
+        }
+
         public Boolean DoPauseSmall
         {
             get

@@ -102,6 +102,8 @@ namespace weldeRel.Settings
         [EnumMember]
         DatabasePath = 10,
         [EnumMember]
-        Count = 11
+        Aldeno2017UpdateComplete = 11,
+        [EnumMember]
+        Count = 12
     };
 }

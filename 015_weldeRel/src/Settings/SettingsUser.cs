@@ -150,8 +150,14 @@ namespace weldeRel.Settings
 		[EnumMember] DatabasePath = 127,
 		[EnumMember] UserIdsWhoHaveAcceptedEULA = 128,
 		[EnumMember] ShareFileAccessToken = 129,
+		[EnumMember] DocusignUsername = 130,
+		[EnumMember] DocusignPassword = 131,
+		[EnumMember] RightSignatureLoggedIn = 132,
+		[EnumMember] SearchMetaDataDefault = 133,
+		[EnumMember] SearchPreference = 134,
+		[EnumMember] UtopiaMfaToken = 135,
 		/// <summary>
-		/// Count follows the last key (130 here) and is not itself a setting; append new keys above
+		/// Count follows the last key (136 here) and is not itself a setting; append new keys above
 		/// it so existing numbers stay put.
 		/// </summary>
 		[EnumMember] Count

@@ -1023,18 +1023,70 @@ namespace weldeRel.Settings
         }
 
         /// <summary>
-        /// The access token of the user's ShareFile sign-in.
+        /// The tokens of the user's ShareFile sign-in, kept as JSON; null before a sign-in.
         /// </summary>
-        public string ShareFileAccessToken
+        public aldenoShareFileApi.Classes.AccessTokensModel ShareFileAccessToken
         {
             get
             {
-                return UserSettingStringValueRetrieve(SettingsUser.ShareFileAccessToken);
+                string json = UserSettingStringValueRetrieve(SettingsUser.ShareFileAccessToken);
+                return string.IsNullOrEmpty(json) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<aldenoShareFileApi.Classes.AccessTokensModel>(json);
             }
             set
             {
-                UserSettingStringValueSet(SettingsUser.ShareFileAccessToken, value);
+                UserSettingStringValueSet(SettingsUser.ShareFileAccessToken, value == null ? string.Empty : Newtonsoft.Json.JsonConvert.SerializeObject(value));
             }
+        }
+
+        /// <summary>
+        /// Trades the kept refresh token for new tokens and keeps them.
+        /// </summary>
+        public void RefreshShareFileAccessToken()
+        {
+            ShareFileAccessToken = new aldenoShareFileApi.Api.ShareFileApi().RefreshAccessToken(ShareFileAccessToken);
+        }
+
+        public string DocusignUsername
+        {
+            get { return UserSettingStringValueRetrieve(SettingsUser.DocusignUsername); }
+            set { UserSettingStringValueSet(SettingsUser.DocusignUsername, value); }
+        }
+
+        public string DocusignPassword
+        {
+            get { return UserSettingStringValueRetrieve(SettingsUser.DocusignPassword); }
+            set { UserSettingStringValueSet(SettingsUser.DocusignPassword, value); }
+        }
+
+        public bool RightSignatureLoggedIn
+        {
+            get { return boolGet(SettingsUser.RightSignatureLoggedIn, false); }
+            set { boolSet(SettingsUser.RightSignatureLoggedIn, value); }
+        }
+
+        /// <summary>
+        /// Searches include the profile data (metadata) unless the user turned it off.
+        /// </summary>
+        public bool SearchMetaDataDefault
+        {
+            get { return boolGet(SettingsUser.SearchMetaDataDefault, true); }
+            set { boolSet(SettingsUser.SearchMetaDataDefault, value); }
+        }
+
+        public UserSearchPreference SearchPreference
+        {
+            get { return (UserSearchPreference)UserSettingsLongValueRetrieve(SettingsUser.SearchPreference, (long)UserSearchPreference.Default); }
+            set { UserSettingsLongValueSet(SettingsUser.SearchPreference, (long)value); }
+        }
+
+        /// <summary>
+        /// The multi-factor token the server gave for the MelreRa (Utopia) sign-in, reused on the
+        /// next sign-in.
+        /// </summary>
+        public string UtopiaMfaToken
+        {
+            get { return UserSettingStringValueRetrieve(SettingsUser.UtopiaMfaToken); }
+            set { UserSettingStringValueSet(SettingsUser.UtopiaMfaToken, value); }
         }
 
         public string FishbowlUsername

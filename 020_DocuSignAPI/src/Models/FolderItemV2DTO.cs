@@ -8,7 +8,6 @@ namespace DocuSignAPI.Models
         public string EnvelopeId { get; set; }
         public string EnvelopeUri { get; set; }
         public string Status { get; set; }
-        public string LastModifiedDateTime { get; set; }
         public string SenderUserId { get; set; }
         public string SenderName { get; set; }
         public string SenderEmail { get; set; }

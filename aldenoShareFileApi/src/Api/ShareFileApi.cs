@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using aldenoShareFileApi.Classes;
 using aldenoShareFileApi.Models.Items;
 using Newtonsoft.Json.Linq;
 
@@ -27,7 +28,7 @@ namespace aldenoShareFileApi.Api
         /// Lists the child folders and files of each folder id given; with no ids, the children of
         /// the user's top folder.
         /// </summary>
-        public List<ShareFileItemModel> GetFolders(string token, string[] folderIds)
+        public List<ShareFileItemModel> GetFolders(AccessTokensModel token, string[] folderIds)
         {
             var items = new List<ShareFileItemModel>();
             if (folderIds == null || folderIds.Length == 0)
@@ -36,7 +37,7 @@ namespace aldenoShareFileApi.Api
             }
             foreach (string folderId in folderIds)
             {
-                string json = Get(token, String.Format("Items({0})/Children", folderId));
+                string json = Get(token.AccessToken, String.Format("Items({0})/Children", folderId));
                 JToken values = JObject.Parse(json)["value"];
                 if (values != null)
                 {

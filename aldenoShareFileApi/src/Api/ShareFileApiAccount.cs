@@ -30,13 +30,23 @@ namespace aldenoShareFileApi.Api
                 HttpUtility.UrlEncode(login.Username ?? String.Empty),
                 HttpUtility.UrlEncode(login.Password ?? String.Empty));
 
+            AccessTokensModel tokens = PostToken(login.Subdomain, body);
+            if (String.IsNullOrEmpty(tokens.Subdomain))
+            {
+                tokens.Subdomain = login.Subdomain;
+            }
+            return tokens;
+        }
+
+        private AccessTokensModel PostToken(string subdomain, string body)
+        {
             string urlFormat = AppSetting("ShareFileOAuthUrl");
             if (String.IsNullOrEmpty(urlFormat))
             {
                 urlFormat = "https://{0}.sharefile.com/oauth/token";
             }
 
-            var request = (HttpWebRequest)WebRequest.Create(String.Format(urlFormat, login.Subdomain));
+            var request = (HttpWebRequest)WebRequest.Create(String.Format(urlFormat, subdomain));
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
             request.Accept = "application/json";
@@ -52,12 +62,26 @@ namespace aldenoShareFileApi.Api
             {
                 AccessTokensModel tokens = JsonConvert.DeserializeObject<AccessTokensModel>(reader.ReadToEnd());
                 tokens.TokenExpiration = DateTime.Now.AddSeconds(tokens.ExpiresIn);
-                if (String.IsNullOrEmpty(tokens.Subdomain))
-                {
-                    tokens.Subdomain = login.Subdomain;
-                }
                 return tokens;
             }
+        }
+
+        /// <summary>
+        /// Trades the refresh token for new tokens (OAuth refresh_token grant) at the same
+        /// endpoint as Authenticate. A refused refresh throws the WebException of the request.
+        /// </summary>
+        public AccessTokensModel RefreshAccessToken(AccessTokensModel token)
+        {
+            string body = String.Format("grant_type=refresh_token&refresh_token={0}&client_id={1}&client_secret={2}",
+                HttpUtility.UrlEncode(token.RefreshToken ?? String.Empty),
+                HttpUtility.UrlEncode(AppSetting("ShareFileClientId")),
+                HttpUtility.UrlEncode(AppSetting("ShareFileClientSecret")));
+            AccessTokensModel tokens = PostToken(token.Subdomain, body);
+            if (String.IsNullOrEmpty(tokens.Subdomain))
+            {
+                tokens.Subdomain = token.Subdomain;
+            }
+            return tokens;
         }
 
         /// <summary>

@@ -267,7 +267,7 @@ namespace melvaLia.GUI.Client.UserControls
             WorkflowInstances.Sort (this.SortByDateAssigned);
             break;
             
-          case AdvancedWorkflowSortMethod.DateCreated:   
+          case AdvancedWorkflowSortMethod.DateStarted:   
             WorkflowInstances.Sort (this.SortByDateCreated);
             break;
             
@@ -436,7 +436,7 @@ namespace melvaLia.GUI.Client.UserControls
           this.FieldDateAssigned.Visibility = System.Windows.Visibility.Visible;
           break;
           
-        case AdvancedWorkflowSortMethod.DateCreated:
+        case AdvancedWorkflowSortMethod.DateStarted:
           this.FieldDateCreated.Visibility = System.Windows.Visibility.Visible;
           break;
           

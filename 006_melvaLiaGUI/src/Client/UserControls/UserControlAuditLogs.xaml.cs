@@ -11,6 +11,8 @@ using System.Windows.Threading;
 using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Ext;
+using weldeRel.GUI;
+using weldeRel.GUI.Client.Views;
 using weldeRel.Util;
 using Infragistics.Windows.Controls;
 using Infragistics.Windows.DataPresenter;
@@ -442,21 +444,21 @@ namespace melvaLia.GUI.Client.UserControls
         {
             if (decorator == null)
             {
-                return AldenoAuditLogItem.AuditLogs;
+                return AldenoAuditLogItem.Auditing;
             }
             if (decorator.DocType == DocType.Drawer)
             {
-                return AldenoAuditLogItem.Drawer;
+                return AldenoAuditLogItem.Drawers;
             }
             if (decorator.DocType == DocType.Folder)
             {
-                return AldenoAuditLogItem.Folder;
+                return AldenoAuditLogItem.Folders;
             }
             if (decorator.DocType == DocType.File)
             {
-                return AldenoAuditLogItem.File;
+                return AldenoAuditLogItem.Files;
             }
-            return AldenoAuditLogItem.Cabinet;
+            return AldenoAuditLogItem.Cabinets;
         }
 
         /// <summary>
@@ -950,7 +952,7 @@ namespace melvaLia.GUI.Client.UserControls
             {
                 try
                 {
-                    client.AuditAddLog(AldenoAuditLogItem.AuditLogs, AldenoAuditLogAction.SaveToCSV, string.Empty);
+                    client.AuditAddLog(AldenoAuditLogItem.Auditing, AldenoAuditLogAction.SaveToCSV, string.Empty);
                 }
                 catch (EndpointNotFoundException ex)
                 {

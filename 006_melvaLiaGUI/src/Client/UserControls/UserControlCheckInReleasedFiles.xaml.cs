@@ -9,6 +9,7 @@ namespace melvaLia.GUI.Client.UserControls
     using weldeRel.Ext;
     using weldeRel.GUI;
     using weldeRel.GUI.Client;
+    using weldeRel.GUI.Client.Views;
     using weldeRel.Settings;
 
     /// <summary>

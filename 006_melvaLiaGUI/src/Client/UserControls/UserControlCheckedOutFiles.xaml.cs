@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Infragistics.Windows.DataPresenter;
+using weldeRel.GUI.Client.Views;
 using System.ServiceModel;
 using weldeRel.Data;
 using weldeRel.Util;

@@ -65,7 +65,7 @@ namespace melvaLia.GUI.Client.UserControls
             var melreRaLoginStyle = GetMelreRaRetainLoginStyle();
             // A stored style that is neither value leaves both radios unchecked. SaveToSettings
             // then keeps the stored style as it was.
-            if (melreRaLoginStyle == AldenoMelreRaRetainLoginStyle.Infinitely)
+            if (melreRaLoginStyle == AldenoMelreRaRetainLoginStyle.Indefinitely)
                 radMelreRaRetailLoginStyleIndefinitely.IsChecked = true;
             else if (melreRaLoginStyle == AldenoMelreRaRetainLoginStyle.Hours)
                 radMelreRaRetailLoginStyleHours.IsChecked = true;
@@ -83,7 +83,7 @@ namespace melvaLia.GUI.Client.UserControls
 
         private void SaveToSettings()
         {
-            Settings.LeftClickAction = rdbOpenActionCheckOut.IsChecked.GetValueOrDefault() ? UserFileLeftClickAction.CheckOut : UserFileLeftClickAction.ReadOnly;
+            Settings.LeftClickAction = rdbOpenActionCheckOut.IsChecked.GetValueOrDefault() ? UserFileLeftClickAction.CheckOut : UserFileLeftClickAction.OpenReadOnly;
             // ValueType is Int32 in the XAML, so Value is cast straight to int.
             Settings.MaxAutoCompleteEntries = (int)txtAutoCompleteSearchEntries.Value;
 
@@ -105,7 +105,7 @@ namespace melvaLia.GUI.Client.UserControls
             Settings.SearchPreference = (UserSearchPreference)cmbBoxSearchSelect.SelectedIndex;
 
             if (radMelreRaRetailLoginStyleIndefinitely.IsChecked.GetValueOrDefault())
-                Settings.MelreRaRetainLoginStyle = (long)AldenoMelreRaRetainLoginStyle.Infinitely;
+                Settings.MelreRaRetainLoginStyle = (long)AldenoMelreRaRetainLoginStyle.Indefinitely;
             else if (radMelreRaRetailLoginStyleHours.IsChecked.GetValueOrDefault())
                 Settings.MelreRaRetainLoginStyle = (long)AldenoMelreRaRetainLoginStyle.Hours;
 
@@ -147,7 +147,7 @@ namespace melvaLia.GUI.Client.UserControls
             }
             catch
             {
-                return AldenoMelreRaRetainLoginStyle.Infinitely;
+                return AldenoMelreRaRetainLoginStyle.Indefinitely;
             }
         }
 

@@ -158,11 +158,11 @@ namespace melvaLia.GUI.Client.UserControls
                     // insert, and any other Id is logged as a modify.
                     if (Workflow.Id != -1)
                     {
-                        serverClient.AuditAddLog(AldenoAuditLogItem.aldenoWorkflowEdit, AldenoAuditLogAction.aldenoModify, "");
+                        serverClient.AuditAddLog(AldenoAuditLogItem.Workflow, AldenoAuditLogAction.aldenoModify, "");
                     }
                     else
                     {
-                        serverClient.AuditAddLog(AldenoAuditLogItem.aldenoWorkflowEdit, AldenoAuditLogAction.aldenoInsert, "");
+                        serverClient.AuditAddLog(AldenoAuditLogItem.Workflow, AldenoAuditLogAction.aldenoInsert, "");
                     }
                     // Save model to server
                     Workflow.SaveToServer(serverClient);

@@ -426,7 +426,7 @@ namespace melvaLia.GUI.Client.UserControls
           // expand by name.
           iNode.SearchFilter = string.Empty;
           iNode.RefreshOnNewThread();
-          iNode.Expand(new List<string> { drawer.DisplayName }, null);
+          iNode.Expand(new List<string> { drawer.DisplayName });
 
           if (OnSaveNewItem != null)
             OnSaveNewItem(drawer.CabID);
@@ -559,7 +559,7 @@ namespace melvaLia.GUI.Client.UserControls
       {
         try
         {
-          List<AldenoDocPermissions> permissions = ClientPermissionsManager.GetPermissionsSetForNewItem(doc.ParentID, AldenoUser.Current.UserID);
+          List<AldenoDocPermissions> permissions = ClientPermissionsManager.GetInstance(UserSettings.Instance.MostRecentServer.Port).GetPermissionsSetForNewItem(doc.ParentID, AldenoUser.Current.UserID);
 
           client.DocSavePermissions(doc.DocID, permissions);
         }

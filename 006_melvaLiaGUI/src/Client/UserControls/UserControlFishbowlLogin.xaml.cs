@@ -100,16 +100,16 @@ namespace melvaLia.GUI.Client.UserControls
                 // the error code turns out to be.
                 this.Dispatcher.BeginInvoke(new Action(() => EnableControls()));
 
-                if (errorCode == FishbowlErrorCodes.SUCCESS) {
+                if (errorCode == FishbowlErrorCodes.Success) {
                     this.Dispatcher.BeginInvoke(new Action<FishbowlConnection>(LoginComplete), connection);
                 }
-                else if (errorCode == FishbowlErrorCodes.Invalid_CLIENT_USERNAME_OR_PASSWORD) {
+                else if (errorCode == FishbowlErrorCodes.InvalidLogin) {
                     this.Dispatcher.BeginInvoke(new Action(() => ShowErrorMessage("Invalid username or password")));
                 }
-                else if (errorCode == FishbowlErrorCodes.CLIENT_LOGIN_LIMIT_EXCEEDED) {
+                else if (errorCode == FishbowlErrorCodes.LoginLimitReached) {
                     this.Dispatcher.BeginInvoke(new Action(() => ShowErrorMessage("Fishbowl login limit reached")));
                 }
-                else if (errorCode == FishbowlErrorCodes.Client_Not_In_Online_List || errorCode == FishbowlErrorCodes.Remote_Access_Has_Been_Disabled) {
+                else if (errorCode == FishbowlErrorCodes.NewApplication || errorCode == FishbowlErrorCodes.ApplicationNotApproved) {
                     this.Dispatcher.BeginInvoke(new Action(() => ShowSetupInstructions()));
                 }
                 else {

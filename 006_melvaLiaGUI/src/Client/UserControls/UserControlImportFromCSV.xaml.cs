@@ -696,7 +696,7 @@ namespace melvaLia.GUI.Client.UserControls
             // The drawer-name list has only one entry before the columns, so the offset is 1, not
             // 2. For example, "<Column 3>" sits at index 3 and maps to field 2. The bracketed name
             // is passed as well, for header-based lookup.
-            importResults = AldenoImportExport.ImportDrawersFromCSV(windowsDirectoryPath, cabinet, (drawerNameMappings.IndexOf(selectedDrawerNameMapping) - 1), selectedDrawerNameMapping, skipDuplicateDrawers, useFirstLineAsHeader, mappingDecorators, Profile, AldenoUser.Current.UserID);
+            importResults = AldenoImportExport.ImportDrawersFromCSV(windowsDirectoryPath, weldeRel.Settings.UserSettings.Instance.MostRecentServer.Port, cabinet, (drawerNameMappings.IndexOf(selectedDrawerNameMapping) - 1), selectedDrawerNameMapping, skipDuplicateDrawers, useFirstLineAsHeader, mappingDecorators, Profile, AldenoUser.Current.UserID);
         }
 
         private void bgwImport_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)

@@ -572,7 +572,7 @@ namespace melvaLia.GUI.Client.UserControls
                 // Runs synchronously on the worker thread. Progress arrives through the static
                 // events subscribed in UserControl_Loaded, and the returned list replaces
                 // errorMessages.
-                errorMessages = AldenoImportExport.ImportFromWindows(WindowsDirectoryPath, cabinet.CabinetID, ApplyProfileToAll, Profile, SkipDuplicateNamedDrawers, AldenoUser.Current.UserID);
+                errorMessages = AldenoImportExport.ImportFromWindows(weldeRel.Settings.UserSettings.Instance.MostRecentServer.Port, WindowsDirectoryPath, cabinet.CabinetID, ApplyProfileToAll, Profile, SkipDuplicateNamedDrawers, AldenoUser.Current.UserID);
             }
         }
 

@@ -381,12 +381,12 @@ namespace melvaLia.GUI.Client.UserControls
             {
                 if (!guestUserView.IsSelected)
                 {
-                    guestUserView.AccountStatus = AccountStatusType.OK;
+                    guestUserView.AccountStatus = AccountStatusType.Ready;
                 }
                 else
                 {
-                    guestUserView.AccountStatus = !IsValidEmail(guestUserView.Email) ? AccountStatusType.Invalid : AccountStatusType.OK;
-                    if (guestUserView.AccountStatus == AccountStatusType.Invalid)
+                    guestUserView.AccountStatus = !IsValidEmail(guestUserView.Email) ? AccountStatusType.InvalidEmail : AccountStatusType.Ready;
+                    if (guestUserView.AccountStatus == AccountStatusType.InvalidEmail)
                     {
                         dpnlInvalidError.Visibility = System.Windows.Visibility.Visible;
                     }
@@ -395,7 +395,7 @@ namespace melvaLia.GUI.Client.UserControls
                         HashSet<long> items;
                         if (dEmails.TryGetValue(guestUserView.Email.ToLower(), out items) && items.Count > 1)
                         {
-                            guestUserView.AccountStatus = AccountStatusType.Duplicate;
+                            guestUserView.AccountStatus = AccountStatusType.DuplicateEmail;
                             dpnlDuplicateError.Visibility = System.Windows.Visibility.Visible;
                         }
                     }
@@ -742,7 +742,7 @@ namespace melvaLia.GUI.Client.UserControls
         {
             if (CheckForErrors())
             {
-                BringFirstErrorIntoView(AccountStatusType.OK);
+                BringFirstErrorIntoView(AccountStatusType.Ready);
                 return;
             }
 
@@ -1075,11 +1075,11 @@ namespace melvaLia.GUI.Client.UserControls
                 if (guestUserView.IsSelected)
                 {
                     selectedDetailsCount++;
-                    if (guestUserView.AccountStatus == AccountStatusType.Duplicate)
+                    if (guestUserView.AccountStatus == AccountStatusType.DuplicateEmail)
                     {
                         foundDuplicateEmail = true;
                     }
-                    else if (guestUserView.AccountStatus == AccountStatusType.Invalid)
+                    else if (guestUserView.AccountStatus == AccountStatusType.InvalidEmail)
                     {
                         foundInvalidEmail = true;
                     }
@@ -1107,9 +1107,9 @@ namespace melvaLia.GUI.Client.UserControls
             foreach (DataRecord guestUserRecord in this.xamDataGridUserAccounts.Records)
             {
                 var guestUser = guestUserRecord.DataItem as AldenoMelreRaGuestUserView;
-                if (accountStatusType == AccountStatusType.OK)
+                if (accountStatusType == AccountStatusType.Ready)
                 {
-                    if (guestUser.AccountStatus == AccountStatusType.OK)
+                    if (guestUser.AccountStatus == AccountStatusType.Ready)
                     {
                         continue;
                     }                    
@@ -1152,12 +1152,12 @@ namespace melvaLia.GUI.Client.UserControls
 
         private void dpnlDuplicateError_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            BringFirstErrorIntoView(AccountStatusType.Duplicate);
+            BringFirstErrorIntoView(AccountStatusType.DuplicateEmail);
         }
 
         private void dpnlInvalidError_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            BringFirstErrorIntoView(AccountStatusType.Invalid);
+            BringFirstErrorIntoView(AccountStatusType.InvalidEmail);
         }
 
         private void btnCreatingAccountsCancel_Click(object sender, RoutedEventArgs e)

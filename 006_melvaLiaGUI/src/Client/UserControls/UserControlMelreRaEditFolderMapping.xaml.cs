@@ -7,6 +7,7 @@ using weldeRel.Data;
 using weldeRel.Ext;
 using weldeRel.GUI;
 using weldeRel.GUI.Client;
+using weldeRel.GUI.Client.Views;
 using weldeRel.Settings;
 using weldeRel.Util;
 
@@ -59,8 +60,30 @@ namespace melvaLia.GUI.Client.UserControls
 
         private void ShowFolder()
         {
-            tbFolderName.Text = melreRaFolder != null ? melreRaFolder.DisplayName : string.Empty;
+            tbFolderName.Text = string.Empty;
             tbMappedFolderName.Text = melreRaFolder != null ? melreRaFolder.MappedFolderName : string.Empty;
+            if (melreRaFolder == null)
+                return;
+
+            // The link holds only the drawer's id; its name is read from the server.
+            long drawerId = melreRaFolder.Folder.ALDENODrawerID;
+            Task.Factory.StartNew(() =>
+            {
+                string name = null;
+                try
+                {
+                    using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
+                    {
+                        AldenoDoc drawer = client.DocGetAldenoDoc(drawerId);
+                        name = drawer != null ? drawer.DisplayName : null;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    DebugLogger.WriteException(ex);
+                }
+                Dispatcher.BeginInvoke(new Action(() => tbFolderName.Text = name ?? string.Empty));
+            });
         }
 
         private void btnSelect_Click(object sender, RoutedEventArgs e)

@@ -308,11 +308,11 @@ namespace melvaLia.GUI.Client.UserControls
                 // Canceling until sender_FileSendCanceled sets it to Stopped.
                 if (fileSender == null)
                 {
-                    selectedFileUploadView.Status = FileUploadStatus.Stopped;
+                    selectedFileUploadView.Status = FileUploadStatus.canceled;
                 }
                 else
                 {
-                    selectedFileUploadView.Status = FileUploadStatus.Canceling;
+                    selectedFileUploadView.Status = FileUploadStatus.canceling;
                     fileSender.CancelFileSend(selectedFileUploadView.GetFile().DocID);
                 }
             }
@@ -359,7 +359,7 @@ namespace melvaLia.GUI.Client.UserControls
             {
                 // Files already marked Stopped before sending, through a per-file cancel while no
                 // sender existed, are skipped and never queued.
-                if (fileUploadView.Status != FileUploadStatus.Stopped)
+                if (fileUploadView.Status != FileUploadStatus.canceled)
                 {
                     filesBeingSent.Add(fileUploadView.GetFile().DocID);
                     fileSender.AddFile(fileUploadView.GetFile(), fileUploadView.GetFile().DocID, fileUploadView.Note, fileUploadView.Password, fileUploadView.ExpirationDate);
@@ -520,7 +520,7 @@ namespace melvaLia.GUI.Client.UserControls
                         {
                             stc.AuditAddDocLog(file.Doc.DocID,
                                               file.Doc.CabinetID,
-                                              AldenoAuditLogItem.DOCUMENT,
+                                              AldenoAuditLogItem.Files,
                                               AldenoAuditLogAction.CHECK_IN_COMPLETE,
                                               string.Empty);
 
@@ -547,9 +547,9 @@ namespace melvaLia.GUI.Client.UserControls
             // error keep their state.
             foreach (var fileUploadView in fileUploadViews)
             {
-                if (fileUploadView.Status == FileUploadStatus.Waiting)
+                if (fileUploadView.Status == FileUploadStatus.queued)
                 {
-                    fileUploadView.Status = FileUploadStatus.Stopped;
+                    fileUploadView.Status = FileUploadStatus.canceled;
                 }
             }
         }
@@ -570,7 +570,7 @@ namespace melvaLia.GUI.Client.UserControls
                 if (fileUploadView.GetFile().DocID == docID)
                 {
                     fileUploadView.StatusToolTip = String.Format(StringExt.GetStringFromResource("UserControlMelreRaFileUploadStatusError"), error);
-                    fileUploadView.Status = FileUploadStatus.Error;
+                    fileUploadView.Status = FileUploadStatus.error;
 
                     fileUploadMessages.AppendLine(String.Format("{0}: {1}", fileUploadView.FileName, error));
 
@@ -601,7 +601,7 @@ namespace melvaLia.GUI.Client.UserControls
             {
                 if (fileUploadView.GetFile().DocID == docID)
                 {
-                    fileUploadView.Status = FileUploadStatus.Uploading;
+                    fileUploadView.Status = FileUploadStatus.uploading;
                     return;
                 }
             }
@@ -613,7 +613,7 @@ namespace melvaLia.GUI.Client.UserControls
             {
                 if (fileUploadView.GetFile().DocID == docID)
                 {
-                    fileUploadView.Status = FileUploadStatus.Initializing;
+                    fileUploadView.Status = FileUploadStatus.initializing;
                     return;
                 }
             }
@@ -625,7 +625,7 @@ namespace melvaLia.GUI.Client.UserControls
             {
                 if (fileUploadView.GetFile().DocID == docID)
                 {
-                    fileUploadView.Status = FileUploadStatus.Completed;
+                    fileUploadView.Status = FileUploadStatus.completed;
                     return;
                 }
             }
@@ -637,7 +637,7 @@ namespace melvaLia.GUI.Client.UserControls
             {
                 if (fileUploadView.GetFile().DocID == docID)
                 {
-                    fileUploadView.Status = FileUploadStatus.Stopped;
+                    fileUploadView.Status = FileUploadStatus.canceled;
                     return;
                 }
             }

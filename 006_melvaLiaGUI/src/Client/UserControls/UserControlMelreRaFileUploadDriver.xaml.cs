@@ -7,6 +7,7 @@ using System.Windows.Threading;
 using weldeRel.Classes;
 using weldeRel;
 using weldeRel.GUI;
+using weldeRel.GUI.Client.Views;
 using weldeRel.Data;
 using weldeRel.Ext;
 using System.ServiceModel;
@@ -147,7 +148,7 @@ namespace melvaLia.GUI.Client.UserControls
                 // judged from a stale value.
                 workingFolderForMapping.SetMappedState();
 
-                if (workingFolderForMapping.GetMappedState() == MappedState.correct)
+                if (workingFolderForMapping.GetMappedState() == MappedState.Valid)
                 {
                     // The casts assume the mapped ids hold values once the state is correct; a
                     // null id would throw InvalidOperationException.
@@ -181,7 +182,7 @@ namespace melvaLia.GUI.Client.UserControls
         private void ucMelreRaEditFolderMapping_Close(bool success)
         {
             ucMelreRaEditFolderMapping.Visibility = Visibility.Collapsed;
-            if (success && melreRaFolder.GetMappedState() == MappedState.correct)
+            if (success && melreRaFolder.GetMappedState() == MappedState.Valid)
             {
                 HandleFileUpload((int)melreRaFolder.MappedFolderId, (int)melreRaFolder.MappedFolderId, melreRaFolder.MappedFolderName);
             }

@@ -8,6 +8,7 @@ using System.Windows.Threading;
 using weldeRel.Classes;
 using weldeRel;
 using weldeRel.GUI;
+using weldeRel.GUI.Client.Views;
 using weldeRel.Data;
 using weldeRel.Ext;
 using System.Threading;

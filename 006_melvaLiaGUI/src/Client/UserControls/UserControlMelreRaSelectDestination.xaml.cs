@@ -1,6 +1,7 @@
 using weldeRel.Classes.Util.MelreRa;
 using weldeRel.Ext;
 using weldeRel.GUI;
+using weldeRel.GUI.Client.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -233,7 +233,7 @@ namespace melvaLia.GUI.Client.UserControls
                     // name when expanding.
                     cNode.SearchFilter = string.Empty;
                     cNode.RefreshOnNewThread();
-                    cNode.Expand(new List<string> { edcd.DisplayName }, null);
+                    cNode.Expand(new List<string> { edcd.DisplayName });
                     OnSaveNewItem(edcd.CabID);
                 };
                 DoEditProfile(edcd);
@@ -331,7 +331,7 @@ namespace melvaLia.GUI.Client.UserControls
             {
                 try
                 {
-                    List<AldenoDocPermissions> newPerms = ClientPermissionsManager.GetPermissionsSetForNewItem(doc.ParentID, AldenoUser.Current.UserID);
+                    List<AldenoDocPermissions> newPerms = ClientPermissionsManager.GetInstance(UserSettings.Instance.MostRecentServer.Port).GetPermissionsSetForNewItem(doc.ParentID, AldenoUser.Current.UserID);
                     client.DocSavePermissions(doc.DocID, newPerms);
                 }
                 catch (EndpointNotFoundException e)

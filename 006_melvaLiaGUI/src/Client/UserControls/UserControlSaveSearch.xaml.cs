@@ -109,7 +109,7 @@ namespace melvaLia.GUI.Client.UserControls
             {
                 try
                 {
-                    AldenoSearch[] searches = client.UserGetSearches();
+                    AldenoSearch[] searches = client.UserGetSearches().ToArray();
 
                     foreach (AldenoSearch search in searches)
                     {

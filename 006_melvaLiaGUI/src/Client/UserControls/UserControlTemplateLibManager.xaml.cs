@@ -736,7 +736,7 @@ namespace melvaLia.GUI.Client.UserControls
 				try
 				{
 					// The resource string is a format pattern that receives the library name.
-					tasks.AuditAddLog(AldenoAuditLogItem.TemplateLibrary, action, string.Format(StringExt.GetStringFromResource("TemplateLibraryName"), name));
+					tasks.AuditAddLog(AldenoAuditLogItem.TemplateLibraries, action, string.Format(StringExt.GetStringFromResource("TemplateLibraryName"), name));
 				}
 				catch( EndpointNotFoundException exFault)
 				{

@@ -10,6 +10,7 @@ using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Ext;
 using weldeRel.GUI;
+using weldeRel.GUI.Client.Views;
 using weldeRel.Util;
 
 namespace melvaLia.GUI.Client.UserControls

@@ -549,7 +549,7 @@ namespace melvaLia.GUI.Client.UserControls
                     {
                         // The moved or copied document gets the permissions worked out for a new
                         // item in the target for the current user.
-                        List<AldenoDocPermissions> permissions = ClientPermissionsManager.GetPermissionsSetForNewItem(destinationDocument.DocID, AldenoUser.Current.UserID);
+                        List<AldenoDocPermissions> permissions = ClientPermissionsManager.GetInstance(weldeRel.Settings.UserSettings.Instance.MostRecentServer.Port).GetPermissionsSetForNewItem(destinationDocument.DocID, AldenoUser.Current.UserID);
                         // MoveDoc returns null when the document could not be created in the
                         // target.
                         if (movingFile.MoveDoc(destinationDocument.DocID, false, permissions) == null)
@@ -907,7 +907,7 @@ namespace melvaLia.GUI.Client.UserControls
         /// <param name="client"></param>
         private void ApplyPermissionsForNewItem(AldenoFile @file, ServerTasksClient client)
         {
-            List<AldenoDocPermissions> permissions = ClientPermissionsManager.GetPermissionsSetForNewItem(@file.ParentID, AldenoUser.Current.UserID);
+            List<AldenoDocPermissions> permissions = ClientPermissionsManager.GetInstance(weldeRel.Settings.UserSettings.Instance.MostRecentServer.Port).GetPermissionsSetForNewItem(@file.ParentID, AldenoUser.Current.UserID);
             client.DocSavePermissions(@file.DocID, permissions);
         }
 

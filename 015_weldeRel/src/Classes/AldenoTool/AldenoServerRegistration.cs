@@ -17,5 +17,11 @@ namespace weldeRel.Classes.AldenoTool
 
         [DataMember]
         public int Port { get; set; }
+
+        [DataMember]
+        public string RegistrationKey { get; set; }
+
+        [DataMember]
+        public System.Collections.Generic.List<string> FeatureKeys { get; set; }
     }
 }

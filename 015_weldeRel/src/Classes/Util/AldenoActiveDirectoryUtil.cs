@@ -28,11 +28,13 @@ namespace weldeRel.Classes.Util
         /// <param name="userName"></param>
         /// <param name="password"></param>
         /// <returns></returns>
-        public static DirectoryEntry GetDomainEntry(string domain, string serverName = "", string userName = "", string password = "")
+        public static DirectoryEntry GetDomainEntry(string domain, string serverName = "", string userName = "", string password = "", string ldapArgs = "")
         {
             // A dotted domain name becomes the LDAP path parts. For example, "corp.local" gives
-            // "DC=corp,DC=local".
+            // "DC=corp,DC=local"; ldapArgs such as "OU=Sales" go in front of them.
             var parts = (new List<string>(domain.Split('.'))).ConvertAll(t => string.Format("DC={0}", t));
+            if (!string.IsNullOrEmpty(ldapArgs))
+                parts.Insert(0, ldapArgs.Trim(','));
             var domainName = string.Format("LDAP://{0}{1}", string.IsNullOrEmpty(serverName) ? string.Empty : serverName + "/", string.Join(",", parts));
 
             // Credentials are used only when both the user name and the password are given.

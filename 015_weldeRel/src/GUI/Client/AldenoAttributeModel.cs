@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
+using weldeRel.Data;
 using weldeRel.Data.Profiling;
 
 namespace weldeRel.GUI.Client
@@ -75,6 +78,49 @@ namespace weldeRel.GUI.Client
                     Changed("Required");
                 }
             }
+        }
+
+        public string Name => Attribute.DisplayName;
+
+        public string Language
+        {
+            get { return Attribute.Language; }
+            set { Attribute.Language = value; Changed("Language"); }
+        }
+
+        /// <summary>
+        /// The choices of a list attribute, one per line of its Data.
+        /// </summary>
+        public List<string> ListData
+        {
+            get { return (Attribute.Data ?? string.Empty).Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries).ToList(); }
+            set { Attribute.Data = string.Join("\r\n", value ?? new List<string>()); Changed("ListData"); Changed("ListDataLinesSource"); }
+        }
+
+        /// <summary>
+        /// ListData with an empty first choice, for a combo box that may be left blank.
+        /// </summary>
+        public List<string> ListDataLinesSource
+        {
+            get
+            {
+                var lines = new List<string> { string.Empty };
+                lines.AddRange(ListData);
+                return lines;
+            }
+        }
+
+        /// <summary>
+        /// The legacy drawer field an imported value maps onto.
+        /// </summary>
+        public DrawerField LegacyDrawerField { get; set; }
+
+        /// <summary>
+        /// Deletes the attribute on the server; false when it could not be deleted.
+        /// </summary>
+        public bool Delete()
+        {
+            return GuiServer.Call("AldenoAttributeModel", c => c.DocDeleteAttribute(AttributeID), false);
         }
 
         protected void Changed(string propertyName)

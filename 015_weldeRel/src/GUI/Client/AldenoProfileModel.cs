@@ -65,6 +65,14 @@ namespace weldeRel.GUI.Client
         }
 
         /// <summary>
+        /// How many stored items use the profile.
+        /// </summary>
+        public long GetItemsWithProfileCount()
+        {
+            return GuiServer.Call("AldenoProfileModel", c => c.DocGetItemsWithProfileCount(Profile.ProfileID), 0L);
+        }
+
+        /// <summary>
         /// Adds the attribute once (by AttributeID).
         /// </summary>
         public void AddAttribute(AldenoAttributeModel attribute)

@@ -44,6 +44,17 @@ namespace weldeRel.GUI.Client
         public bool IsGroup => User.IsGroup;
 
         /// <summary>
+        /// Records whether the user holds an automated-workflow licence seat; SaveToServer stores
+        /// it with the user.
+        /// </summary>
+        public void SaveAutomatedWorkflowLicense(bool hasLicense)
+        {
+            var properties = new XmlProperties(User.PropertiesXml, "Properties");
+            properties.Set("AutomatedWorkflowLicense", hasLicense);
+            User.PropertiesXml = properties.ToString();
+        }
+
+        /// <summary>
         /// Stores the user; the server's copy (with its UserID for a new one) replaces the one held.
         /// </summary>
         public void SaveToServer()

@@ -1,3 +1,4 @@
+using weldeRel.ComObject;
 using web = System.Windows.Controls;
 using weldeRel.Ext;
 using weldeRel.GUI;

@@ -344,7 +344,7 @@ namespace melvaLia.GUI.Client.UserControls.RightSignature
                             aldenoFile = tasksClient.StoreSignedDocument(aldenoFile, signedDocumentInfo.xmlData);
                             // New documents get the default permissions of the target parent for
                             // the current user, computed again for each document.
-                            List<AldenoDocPermissions> permissionsSetForNewItem = ClientPermissionsManager.GetPermissionsSetForNewItem(SelectedParentID, AldenoUser.Current.UserID);
+                            List<AldenoDocPermissions> permissionsSetForNewItem = ClientPermissionsManager.GetInstance(UserSettings.Instance.MostRecentServer.Port).GetPermissionsSetForNewItem(SelectedParentID, AldenoUser.Current.UserID);
                             tasksClient.DocSavePermissions(aldenoFile.DocID, permissionsSetForNewItem);
 
                         }

@@ -27,6 +27,7 @@ namespace weldeRel.Classes.Util.MelreRa
             // check.
             AccessableDrawers = new List<SdFolder>();
             FolderPermissions = new List<SdFolderPermission>();
+            AccountPermissions = new SdFolderPermission();
         }
 
         [DataMember]
@@ -41,5 +42,10 @@ namespace weldeRel.Classes.Util.MelreRa
         public List<SdFolder> AccessableDrawers { get; set; }
         [DataMember]
         public List<SdFolderPermission> FolderPermissions { get; set; }
+        /// <summary>
+        /// The rights (write, delete, notify) the account gives a new guest user by default.
+        /// </summary>
+        [DataMember]
+        public SdFolderPermission AccountPermissions { get; set; }
     }
 }

@@ -1,8 +1,10 @@
-// Stand-in for the public part of the SDK maker's SmartZone ICR wrapper (Drarivan.SmartZoneICRSdk): the classes
-// and exceptions that 028 and the wrapper fragment in 022_App use and the tree lacks. Written
-// from the callers. The recognition settings are kept and written as an instruction string in
-// managed code; the reading itself is handed to the native SmartZone ICR worker through the
-// fragment's WorkerInterop, which can't be had here.
+// Stand-in for the public part of the SDK maker's SmartZone ICR and SmartZone OCR wrappers
+// (Drarivan.SmartZoneICRSdk, Drarivan.SmartZoneOCRSdk): the classes and exceptions that 028 and the
+// wrapper fragments in 022_App (ICR) and 025_ErrorHandling (OCR) use and the tree lacks. The two
+// wrappers have the same public shape, so this one file is compiled into both: 022's project defines
+// SMARTZONE_ICR. Written from the callers. The recognition settings are kept and written as an
+// instruction string in managed code; the reading itself is handed to the native SmartZone worker
+// through the fragment's worker interop (WorkerInterop / WorkerNative), which can't be had here.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -11,9 +13,23 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Text;
-using App.Recognition;
+#if SMARTZONE_ICR
+using Worker = App.Recognition.WorkerInterop;
+using Errors = App.Recognition.ErrorCodeMapper;
+using Engine = Drarivan.SmartZoneICRSdk.SmartZoneICR;
+using EngineException = Drarivan.SmartZoneICRSdk.SmartZoneICRException;
+#else
+using Worker = ErrorHandling.WorkerNative;
+using Errors = ErrorHandling.ErrorMapper;
+using Engine = Drarivan.SmartZoneOCRSdk.SmartZoneOCR;
+using EngineException = Drarivan.SmartZoneOCRSdk.SmartZoneOCRException;
+#endif
 
+#if SMARTZONE_ICR
 namespace Drarivan.SmartZoneICRSdk
+#else
+namespace Drarivan.SmartZoneOCRSdk
+#endif
 {
     public enum EvaluationMode
     {
@@ -39,7 +55,11 @@ namespace Drarivan.SmartZoneICRSdk
 
     public enum FieldType
     {
+#if SMARTZONE_ICR
         UnknownFieldType = 0
+#else
+        Unknown = 0
+#endif
     }
 
     /// <summary>The characters a reader may return, with the language they are read in.</summary>
@@ -99,9 +119,9 @@ namespace Drarivan.SmartZoneICRSdk
 
     public class Reader
     {
-        private readonly SmartZoneICR owner;
+        private readonly Engine owner;
 
-        internal Reader(SmartZoneICR owner)
+        internal Reader(Engine owner)
         {
             this.owner = owner;
             Area = Rectangle.Empty;
@@ -141,10 +161,20 @@ namespace Drarivan.SmartZoneICRSdk
         public EvaluationMode EvaluationMode { get; set; }
     }
 
-    /// <summary>One SmartZone ICR reader: its settings and the instruction string they make.</summary>
+    /// <summary>One SmartZone reader: its settings and the instruction string they make.</summary>
+#if SMARTZONE_ICR
     public class SmartZoneICR : IDisposable
     {
+        private const string Product = "SmartZoneICR";
+
         public SmartZoneICR()
+#else
+    public class SmartZoneOCR : IDisposable
+    {
+        private const string Product = "SmartZoneOCR";
+
+        public SmartZoneOCR()
+#endif
         {
             Reader = new Reader(this);
             Licensing = new Licensing();
@@ -203,66 +233,74 @@ namespace Drarivan.SmartZoneICRSdk
             }
             catch (Exception e)
             {
-                throw new FormatException("The instruction string is not a SmartZone ICR instruction.", e);
+                throw new FormatException("The instruction string is not a " + Product + " instruction.", e);
             }
         }
 
         private static void Check(int error)
         {
             if (error != 0)
-                ErrorCodeMapper.HandleError(error);
+                Errors.HandleError(error);
         }
 
         internal TextResult Analyze(Bitmap image)
         {
-            WorkerInterop.EnsureLoaderInitialized();
+#if SMARTZONE_ICR
+            Worker.EnsureLoaderInitialized();
+#else
+            Worker.Initialize();
+#endif
             IntPtr workspace = IntPtr.Zero, smartZone = IntPtr.Zero, unused;
             BitmapData data = null;
             try
             {
-                Check(WorkerInterop.WorkerInitialize(out workspace, "SmartZoneICR", 0, null, IntPtr.Zero));
-                Check(WorkerInterop.WorkerInitialize2(workspace, out unused));
-                Check(WorkerInterop.WorkerInitializeSmartZone(workspace, out smartZone));
+                Check(Worker.WorkerInitialize(out workspace, Product, 0, null, IntPtr.Zero));
+                Check(Worker.WorkerInitialize2(workspace, out unused));
+                Check(Worker.WorkerInitializeSmartZone(workspace, out smartZone));
                 if (Licensing.SolutionName != null)
-                    Check(WorkerInterop.WorkerSetSolutionName(smartZone, Licensing.SolutionName));
+                    Check(Worker.WorkerSetSolutionName(smartZone, Licensing.SolutionName));
                 if (Licensing.SolutionKey != null)
-                    Check(WorkerInterop.WorkerSetSolutionKey(smartZone, Licensing.SolutionKey[0], Licensing.SolutionKey[1], Licensing.SolutionKey[2], Licensing.SolutionKey[3]));
+                    Check(Worker.WorkerSetSolutionKey(smartZone, Licensing.SolutionKey[0], Licensing.SolutionKey[1], Licensing.SolutionKey[2], Licensing.SolutionKey[3]));
                 if (Licensing.OEMLicenseKey != null)
-                    Check(WorkerInterop.WorkerSetOEMLicenseKey(smartZone, Licensing.OEMLicenseKey));
-                Check(WorkerInterop.WorkerSetEvalMode(smartZone, Licensing.EvaluationMode));
+                    Check(Worker.WorkerSetOEMLicenseKey(smartZone, Licensing.OEMLicenseKey));
+                Check(Worker.WorkerSetEvalMode(smartZone, Licensing.EvaluationMode));
 
                 Rectangle area = Reader.Area.IsEmpty ? new Rectangle(0, 0, image.Width, image.Height) : Reader.Area;
-                Check(WorkerInterop.WorkerSetArea(smartZone, area.X, area.Y, area.Width, area.Height));
-                Check(WorkerInterop.WorkerSetCharacterSetString(smartZone, Reader.CharacterSet.Contents));
-                Check(WorkerInterop.WorkerSetCharacterSetLanguage(smartZone, (int)Reader.CharacterSet.Language));
-                Check(WorkerInterop.WorkerSetFieldType(smartZone, (int)Reader.FieldType));
-                Check(WorkerInterop.WorkerSetMinimumCharacterConfidence(smartZone, Reader.MinimumCharacterConfidence));
-                Check(WorkerInterop.WorkerSetSegmentationMinimumTextLineHeight(smartZone, Reader.Segmentation.MinimumTextLineHeight));
-                Check(WorkerInterop.WorkerSetSegmentationMultipleTextLines(smartZone, Reader.Segmentation.MultipleTextLines));
-                Check(WorkerInterop.WorkerSetSegmentationSplitMergedChars(smartZone, Reader.Segmentation.SplitMergedChars));
-                Check(WorkerInterop.WorkerSetSegmentationSplitOverlappingChars(smartZone, Reader.Segmentation.SplitOverlappingChars));
-                Check(WorkerInterop.WorkerSetSegmentationDetectSpaces(smartZone, Reader.Segmentation.DetectSpaces));
+                Check(Worker.WorkerSetArea(smartZone, area.X, area.Y, area.Width, area.Height));
+                Check(Worker.WorkerSetCharacterSetString(smartZone, Reader.CharacterSet.Contents));
+                Check(Worker.WorkerSetCharacterSetLanguage(smartZone, (int)Reader.CharacterSet.Language));
+                Check(Worker.WorkerSetFieldType(smartZone, (int)Reader.FieldType));
+                Check(Worker.WorkerSetMinimumCharacterConfidence(smartZone, Reader.MinimumCharacterConfidence));
+                Check(Worker.WorkerSetSegmentationMinimumTextLineHeight(smartZone, Reader.Segmentation.MinimumTextLineHeight));
+                Check(Worker.WorkerSetSegmentationMultipleTextLines(smartZone, Reader.Segmentation.MultipleTextLines));
+                Check(Worker.WorkerSetSegmentationSplitMergedChars(smartZone, Reader.Segmentation.SplitMergedChars));
+                Check(Worker.WorkerSetSegmentationSplitOverlappingChars(smartZone, Reader.Segmentation.SplitOverlappingChars));
+                Check(Worker.WorkerSetSegmentationDetectSpaces(smartZone, Reader.Segmentation.DetectSpaces));
 
                 data = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadOnly, image.PixelFormat);
-                Check(WorkerInterop.WorkerAnalyzeFieldBitmap1bpp(smartZone, data.Stride, data.Width, data.Height, (int)image.HorizontalResolution, data.Scan0));
+#if SMARTZONE_ICR
+                Check(Worker.WorkerAnalyzeFieldBitmap1bpp(smartZone, data.Stride, data.Width, data.Height, (int)image.HorizontalResolution, data.Scan0));
+#else
+                Check(Worker.WorkerAnalyzeFieldBitmap1bpp(smartZone, data.Width, data.Height, data.Stride, (int)image.HorizontalResolution, data.Scan0));
+#endif
 
                 var text = new StringBuilder();
                 int confidence = 100, lines;
-                Check(WorkerInterop.WorkerGetTextBlockNumberTextLines(smartZone, out lines));
+                Check(Worker.WorkerGetTextBlockNumberTextLines(smartZone, out lines));
                 for (int line = 0; line < lines; line++)
                 {
                     int characters;
-                    Check(WorkerInterop.WorkerSelectTextLine(smartZone, line));
-                    Check(WorkerInterop.WorkerGetTextLineNumberCharacters(smartZone, out characters));
+                    Check(Worker.WorkerSelectTextLine(smartZone, line));
+                    Check(Worker.WorkerGetTextLineNumberCharacters(smartZone, out characters));
                     if (line > 0)
                         text.Append(Environment.NewLine);
                     for (int i = 0; i < characters; i++)
                     {
                         IntPtr character;
                         int characterConfidence;
-                        Check(WorkerInterop.WorkerSelectCharacter(smartZone, i));
-                        Check(WorkerInterop.WorkerGetCharacterText(smartZone, 0, out character));
-                        Check(WorkerInterop.WorkerGetCharacterConfidence(smartZone, 0, out characterConfidence));
+                        Check(Worker.WorkerSelectCharacter(smartZone, i));
+                        Check(Worker.WorkerGetCharacterText(smartZone, 0, out character));
+                        Check(Worker.WorkerGetCharacterConfidence(smartZone, 0, out characterConfidence));
                         text.Append(Marshal.PtrToStringUni(character));
                         confidence = Math.Min(confidence, characterConfidence);
                     }
@@ -274,10 +312,14 @@ namespace Drarivan.SmartZoneICRSdk
                 if (data != null)
                     image.UnlockBits(data);
                 if (smartZone != IntPtr.Zero)
-                    WorkerInterop.WorkerDestroySmartZone(smartZone);
+                    Worker.WorkerDestroySmartZone(smartZone);
                 if (workspace != IntPtr.Zero)
-                    WorkerInterop.WorkerDestroyWorkspace(workspace);
-                WorkerInterop.ReleaseLoader();
+                    Worker.WorkerDestroyWorkspace(workspace);
+#if SMARTZONE_ICR
+                Worker.ReleaseLoader();
+#else
+                Worker.Release();
+#endif
             }
         }
 
@@ -288,93 +330,95 @@ namespace Drarivan.SmartZoneICRSdk
 
     #region Exceptions
 
+#if SMARTZONE_ICR
     [Serializable]
     public class SmartZoneICRException : Exception
     {
         public SmartZoneICRException() { }
-        public SmartZoneICRException(int errorNumber) { ErrorNumber = errorNumber; }
+        public SmartZoneICRException(int errorNumber) { }
         public SmartZoneICRException(string message) : base(message) { }
-        public SmartZoneICRException(int errorNumber, string message) : base(message) { ErrorNumber = errorNumber; }
+        public SmartZoneICRException(int errorNumber, string message) : base(message) { }
         public SmartZoneICRException(string message, Exception innerException) : base(message, innerException) { }
         protected SmartZoneICRException(SerializationInfo info, StreamingContext context) : base(info, context) { }
-
-        public int ErrorNumber { get; private set; }
     }
+#else
+    [Serializable]
+    public class SmartZoneOCRException : Exception
+    {
+        public SmartZoneOCRException() { }
+        public SmartZoneOCRException(int errorNumber) { }
+        public SmartZoneOCRException(string message) : base(message) { }
+        public SmartZoneOCRException(int errorNumber, string message) : base(message) { }
+        public SmartZoneOCRException(string message, Exception innerException) : base(message, innerException) { }
+        protected SmartZoneOCRException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+    }
+#endif
 
     [Serializable]
-    public sealed class OutOfMemoryException : SmartZoneICRException
+    public sealed class OutOfMemoryException : EngineException
     {
-        public OutOfMemoryException(string message) : base(message) { }
         public OutOfMemoryException(int errorNumber, string message) : base(errorNumber, message) { }
         private OutOfMemoryException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
-    public sealed class BitDepthException : SmartZoneICRException
+    public sealed class BitDepthException : EngineException
     {
-        public BitDepthException(string message) : base(message) { }
         public BitDepthException(int errorNumber, string message) : base(errorNumber, message) { }
         private BitDepthException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
-    public sealed class InvalidStateException : SmartZoneICRException
+    public sealed class InvalidStateException : EngineException
     {
-        public InvalidStateException(string message) : base(message) { }
         public InvalidStateException(int errorNumber, string message) : base(errorNumber, message) { }
         private InvalidStateException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
-    public sealed class InvalidFieldTypeException : SmartZoneICRException
+    public sealed class InvalidFieldTypeException : EngineException
     {
-        public InvalidFieldTypeException(string message) : base(message) { }
         public InvalidFieldTypeException(int errorNumber, string message) : base(errorNumber, message) { }
         private InvalidFieldTypeException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
-    public sealed class InvalidRegularExpressionException : SmartZoneICRException
+    public sealed class InvalidRegularExpressionException : EngineException
     {
-        public InvalidRegularExpressionException(string message) : base(message) { }
         public InvalidRegularExpressionException(int errorNumber, string message) : base(errorNumber, message) { }
         private InvalidRegularExpressionException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
-    public sealed class EmptyDataValidationListException : SmartZoneICRException
+    public sealed class EmptyDataValidationListException : EngineException
     {
-        public EmptyDataValidationListException(string message) : base(message) { }
         public EmptyDataValidationListException(int errorNumber, string message) : base(errorNumber, message) { }
         private EmptyDataValidationListException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
-    public sealed class InvalidLicenseException : SmartZoneICRException
+    public sealed class InvalidLicenseException : EngineException
     {
-        public InvalidLicenseException(string message) : base(message) { }
         public InvalidLicenseException(int errorNumber, string message) : base(errorNumber, message) { }
         private InvalidLicenseException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
-    public sealed class TimeoutErrorException : SmartZoneICRException
+    public sealed class TimeoutErrorException : EngineException
     {
-        public TimeoutErrorException(string message) : base(message) { }
         public TimeoutErrorException(int errorNumber, string message) : base(errorNumber, message) { }
         private TimeoutErrorException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
-    public sealed class ImageNotAvailableException : SmartZoneICRException
+    public sealed class ImageNotAvailableException : EngineException
     {
-        public ImageNotAvailableException(string message) : base(message) { }
         public ImageNotAvailableException(int errorNumber, string message) : base(errorNumber, message) { }
         private ImageNotAvailableException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
-    public sealed class InternalException : SmartZoneICRException
+    public sealed class InternalException : EngineException
     {
         public InternalException(string message) : base(message) { }
         public InternalException(int errorNumber, string message) : base(errorNumber, message) { }
@@ -382,9 +426,8 @@ namespace Drarivan.SmartZoneICRSdk
     }
 
     [Serializable]
-    public sealed class InvalidAreaException : SmartZoneICRException
+    public sealed class InvalidAreaException : EngineException
     {
-        public InvalidAreaException(string message) : base(message) { }
         public InvalidAreaException(int errorNumber, string message) : base(errorNumber, message) { }
         private InvalidAreaException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
