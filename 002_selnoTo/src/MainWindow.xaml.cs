@@ -202,7 +202,7 @@ namespace selnoTo
                 // The stored file is wrapped as a one-item list so the existing-document workflow
                 // path is reused, and it starts from that file instead of the current selection.
                 PromptToSelectAndStartWorkflow(w => { StartNewWorkflowWithExistingDoc(w, new List<AldenoFileModel>() { new AldenoFileModel(file) }); },
-                    SelectWorkflowOptions.None);
+                    SelectWorkflowOptions.ShowAll);
             }
         }
 

@@ -181,7 +181,7 @@ namespace selnoTo
 		{
             AppUsageTracker.Report("checkedOutFiles");
 
-            UserControlCheckedOutFiles ucCheckedOutFiles = new UserControlCheckedOutFiles(CheckedOutFilesType.MyFilesOnly);
+            UserControlCheckedOutFiles ucCheckedOutFiles = new UserControlCheckedOutFiles(CheckedOutFilesType.NoWarning);
 
             // When the dialog closes, the files the user checked in there are passed back so the
             // main window's checked-out status is updated.

@@ -93,7 +93,7 @@ namespace selnoTo
                             {
                                 switch ((ucESignatureDialog as RightSignatureSendADocument).SendDocumentAction)
                                 {
-                                    case SendDocumentAction.Upgrade:
+                                    case SendDocumentAction.UpgradeAccount:
                                         InitiateInPageDialog(new RightSignatureUpgradeAccount());
                                         break;
                                     case SendDocumentAction.Cancel:
@@ -126,7 +126,7 @@ namespace selnoTo
                                         {
                                             switch (rightSignatureBuildNewDocumentFromTemplate.SendDocumentFromTemplateAction)
                                             {
-                                                case SendDocumentFromTemplateAction.Upgrade:
+                                                case SendDocumentFromTemplateAction.UpgradeAccount:
                                                     InitiateInPageDialog(new RightSignatureUpgradeAccount());
                                                     break;
                                                 case SendDocumentFromTemplateAction.Cancel:

@@ -104,7 +104,7 @@ namespace selnoTo
                                             // are applied, so attributes absent from the export
                                             // keep what the user entered.
                                             if (curFile.ProfileID == apProfileId)
-                                                profile = client.DocGetProfileData(curFile.DocID);
+                                                profile = client.DocGetProfileData(curFile.DocID, apProfileId);
 
                                             // Only the first new file is read into the profile.
                                             // Every new file, including any others from the same
@@ -279,7 +279,7 @@ namespace selnoTo
                     {
                         if(ClientFileManager.Instance.CurrentlyCheckedOut.Count > 0)
                         {
-                            UserControlCheckedOutFiles ucCheckedOutFiles = new UserControlCheckedOutFiles(CheckedOutFilesType.LOGOUT);
+                            UserControlCheckedOutFiles ucCheckedOutFiles = new UserControlCheckedOutFiles(CheckedOutFilesType.LogOutWarning);
                             // CheckedInFiles is read when the dialog closes, so the status
                             // reflects what the user actually checked in.
                             ucCheckedOutFiles.CloseOutAction += (c) => UpdateCheckedOutFilesStatus(ucCheckedOutFiles.CheckedInFiles);

@@ -681,7 +681,7 @@ namespace selnoTo
             {
                 // The new item's permission set is built from its parent folder's permissions for
                 // the current user.
-                List<AldenoDocPermissions> newPermissions = ClientPermissionsManager.GetPermissionsSetForNewItem(doc.ParentID, AldenoUser.Current.UserID);
+                List<AldenoDocPermissions> newPermissions = ClientPermissionsManager.GetInstance(UserSettings.Instance.MostRecentServer.Port).GetPermissionsSetForNewItem(doc.ParentID, AldenoUser.Current.UserID);
                 // The refreshed doc is assigned only to the local parameter, so the caller's
                 // reference is unchanged.
                 doc = ApplyPermissionsNewItem(doc, newPermissions);

@@ -153,7 +153,7 @@ namespace selnoTo
                     // checkout records are cleared, whatever the user chose in the dialog.
                     if (ClientFileManager.Instance.CurrentlyCheckedOut.Count > 0)
                     {
-                        var checkedOutFilesControl = new melvaLia.GUI.Client.UserControls.UserControlCheckedOutFiles(melvaLia.GUI.Client.UserControls.CheckedOutFilesType.OnLogout);
+                        var checkedOutFilesControl = new melvaLia.GUI.Client.UserControls.UserControlCheckedOutFiles(melvaLia.GUI.Client.UserControls.CheckedOutFilesType.UnexpectedCloseWarning);
                         // The handler updates the status of any open file models the user checked
                         // in from the dialog, before the checkout lists are cleared.
                         checkedOutFilesControl.CloseOutAction += (c) =>
@@ -240,7 +240,7 @@ namespace selnoTo
                     // 2. If user does not have an ALDENO EULA, must gather information and then initiate download EULA dialogue window displayed 
                     if (!eulaDialog.HasAgreedToCurrentEula(Convert.ToInt32(AldenoUser.Current.UserID), licKey))
                     {
-                        var getAppId = eulaDialog.GetApplicationID();
+                        eulaDialog.GetApplicationID();
 
                         var eulaRequest = new CreateEulaRequest
                         {

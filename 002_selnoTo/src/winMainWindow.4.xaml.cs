@@ -585,7 +585,7 @@ namespace selnoTo
 				return;
 			}
 			// The permission set is computed once and reused for every item in the drop.
-			List<AldenoDocPermissions> newPermissions = ClientPermissionsManager.GetPermissionsSetForNewItem(parent.DocID, AldenoUser.Current.UserID);
+			List<AldenoDocPermissions> newPermissions = ClientPermissionsManager.GetInstance(weldeRel.Settings.UserSettings.Instance.MostRecentServer.Port).GetPermissionsSetForNewItem(parent.DocID, AldenoUser.Current.UserID);
 
 			try
 			{

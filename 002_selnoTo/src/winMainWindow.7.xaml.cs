@@ -730,7 +730,7 @@ namespace selnoTo
             // The search filter is cleared before expanding, so the new drawer is not hidden by an
             // active filter.
             cabinetView.SearchFilter = String.Empty;
-			cabinetView.Expand(new List<string>{drawer.DisplayName}, null);
+			cabinetView.Expand(new List<string>{drawer.DisplayName});
 
             // The refresh and the template prompt are deferred on the Dispatcher so they run after
             // the tree updates above. The ask setting is checked first and overrides automatic

@@ -593,7 +593,7 @@ namespace selnoTo
 
             PromptToSelectAndStartWorkflow(
                 (w) => StartNewWorkflow(w),
-                    melvaLia.GUI.Client.UserControls.SelectWorkflowOptions.SelectFolder);
+                    melvaLia.GUI.Client.UserControls.SelectWorkflowOptions.ShowOnlyWhenStartingActionIsStore);
 
             e.Handled = true;
         }
@@ -621,7 +621,7 @@ namespace selnoTo
 
             PromptToSelectAndStartWorkflow(
                 (w) => StartNewWorkflowWithExistingDoc(w, null),
-                    melvaLia.GUI.Client.UserControls.SelectWorkflowOptions.SelectDocument);
+                    melvaLia.GUI.Client.UserControls.SelectWorkflowOptions.ShowOnlyWhenStartingActionIsNotStore);
 
             e.Handled = true;
         }

@@ -707,7 +707,7 @@ namespace selnoTo
             {
                 // Only saved searches have a backup to restore; a new search has nothing to roll
                 // back.
-                if (!currentSearch.IsNewSearch())
+                if (!currentSearch.IsNewSearch)
                 {
                     this.currentSearch.CancelSearchChanges();
                 }
@@ -758,7 +758,7 @@ namespace selnoTo
             // The completed criteria become the new backup, so a later cancel restores to this
             // search rather than to the one before it.
             decorator.SetBackupSearchToCurrentSearch();
-            if (decorator.IsNewSearch())
+            if (decorator.IsNewSearch)
             {
                 if (searchHasBeenPerformed)
                 {
@@ -796,7 +796,7 @@ namespace selnoTo
                 // thread.
                 Dispatcher.BeginInvoke((Action)(() =>
                 {
-                    if (decorator.IsNewSearch())
+                    if (decorator.IsNewSearch)
                     {
 
                         this.SetAndDisplayNewSearchResults(docs);

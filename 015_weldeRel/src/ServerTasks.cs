@@ -149,6 +149,14 @@ public interface ServerTasks {
     [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
     string GetDocusignTemplateUrl(long currentUserID, string templateID);
     
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/DocusignGetEnvelopes", ReplyAction="http://tempuri.org/ServerTasks/DocusignGetEnvelopesResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    System.Collections.Generic.List<weldeRel.Data.AldenoDocusignEnvelope> DocusignGetEnvelopes(long currentUserID);
+    
+    [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/DownloadEnvelopeDocs", ReplyAction="http://tempuri.org/ServerTasks/DownloadEnvelopeDocsResponse")]
+    [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
+    void DownloadEnvelopeDocs(long currentUserID, weldeRel.Data.AldenoDocusignEnvelope envelope, long docID);
+    
     [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ServerTasks/DocSendToShareFile", ReplyAction="http://tempuri.org/ServerTasks/DocSendToShareFileResponse")]
     [System.ServiceModel.FaultContractAttribute(typeof(weldeRel.Commands.AldenoServerError))]
     void DocSendToShareFile(long currentUserID, long[] docIDs, string folderGuid);

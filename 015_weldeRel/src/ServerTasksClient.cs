@@ -308,6 +308,19 @@ public partial class ServerTasksClient : ClientBase<ServerTasks>
             return Channel.DocusignSendDocument(AldenoUser.Current.UserID, docID);
         }
 
+        public System.Collections.Generic.List<weldeRel.Data.AldenoDocusignEnvelope> DocusignGetEnvelopes()
+        {
+            return Channel.DocusignGetEnvelopes(AldenoUser.Current.UserID);
+        }
+
+        /// <summary>
+        /// The server stores the envelope's signed documents under the folder docID.
+        /// </summary>
+        public void DownloadEnvelopeDocs(weldeRel.Data.AldenoDocusignEnvelope envelope, long docID)
+        {
+            Channel.DownloadEnvelopeDocs(AldenoUser.Current.UserID, envelope, docID);
+        }
+
         public string GetDocusignTemplateUrl(string templateID)
         {
             return Channel.GetDocusignTemplateUrl(AldenoUser.Current.UserID, templateID);

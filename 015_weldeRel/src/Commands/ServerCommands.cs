@@ -160,6 +160,7 @@ namespace weldeRel.Commands
         Main = NonDeleted,
         List = NonDeleted,
         USER = NonDeleted,
+        USER_LOCATION_ONLY = NonDeleted,
         NoAutoIndex = NonDeleted
     }
 

@@ -59,5 +59,6 @@ namespace weldeRel.GUI
     /// </summary>
     public class AldenoDocusignTemplateModel
     {
+        public string TemplateId { get; set; }
     }
 }

@@ -65,10 +65,14 @@ namespace weldeRel.GUI
             set { _properties.Set("DateDifferenceTicks", value); }
         }
 
-        public string MessageAndRecipientsXml
+        /// <summary>
+        /// The message and its recipients (Message and Recipients elements) the alert sends; null
+        /// when none was set.
+        /// </summary>
+        public XElement MessageAndRecipientsXml
         {
-            get { return _properties.Get("MessageAndRecipientsXml", string.Empty); }
-            set { _properties.Set("MessageAndRecipientsXml", value); }
+            get { return _properties.Get("MessageAndRecipientsXml", null) == null ? null : _properties.GetElement("MessageAndRecipientsXml"); }
+            set { _properties.SetElement("MessageAndRecipientsXml", value); }
         }
 
         public long WorkflowId

@@ -25,7 +25,7 @@ namespace weldeRel.GUI
     /// SearchFilter) and again after Refresh; "Drawers" and "FilesAndDirectorys" are raised when
     /// they change.
     /// </summary>
-    public class AldenoCabinetModel : DocModelBase
+    public class AldenoCabinetModel : DocModelBase, IDocumentRetention, Classes.Data.IDocPermissionsEditable
     {
         private readonly bool _isInStoreDialog;
 
@@ -139,6 +139,52 @@ namespace weldeRel.GUI
         {
             get { return Cabinet.RetentionSuggestedAction; }
             set { Cabinet.RetentionSuggestedAction = value; Changed("RetentionSuggestedAction"); }
+        }
+
+        /// <summary>
+        /// A cabinet keeps a retention period for what is stored in it, not a date; this one is
+        /// not stored.
+        /// </summary>
+        public DateTime RetentionDate { get; set; }
+
+        public string RetentionDateString
+        {
+            get { return RetentionText.Date(RetentionDate); }
+        }
+
+        public string SuggestedActionString
+        {
+            get { return RetentionText.Action(RetentionSuggestedAction); }
+        }
+
+        public string ProtectDeleteString
+        {
+            get { return RetentionText.Flag(RetentionProtectDelete); }
+        }
+
+        public string ProtectModifyString
+        {
+            get { return RetentionText.Flag(RetentionProtectModify); }
+        }
+
+        public event Action PermissionsChanged = () => { };
+
+        /// <summary>
+        /// Reads the permissions from the server again.
+        /// </summary>
+        public void LoadPermissions()
+        {
+            _permissions = null;
+            Changed("Permissions");
+        }
+
+        public void SavePermissions()
+        {
+            if (_permissions == null || CabID <= 0)
+                return;
+            List<AldenoCabinetPermissions> perms = _permissions.Select(p => p.Permissions as AldenoCabinetPermissions).Where(p => p != null).ToList();
+            if (GuiServer.Call("AldenoCabinetModel", c => c.CabinetSavePermissions(CabID, perms), false))
+                PermissionsChanged();
         }
 
         private List<AldenoDocPermissionsModel> _permissions;

@@ -18,7 +18,7 @@ namespace weldeRel.GUI
     /// its permission list, retention and moves, each read from or written to the server when
     /// asked for.
     /// </summary>
-    public class AldenoDocModel : DocModelBase, IProfileEditable, IDocPermissionsEditable
+    public class AldenoDocModel : DocModelBase, IProfileEditable, IDocPermissionsEditable, IDocumentRetention
     {
         private List<AldenoDocPermissionsModel> _permissions;
 
@@ -136,6 +136,26 @@ namespace weldeRel.GUI
         {
             get { return Doc.RetentionSuggestedAction; }
             set { Doc.RetentionSuggestedAction = value; Changed("RetentionSuggestedAction"); }
+        }
+
+        public string RetentionDateString
+        {
+            get { return RetentionText.Date(RetentionDate); }
+        }
+
+        public string SuggestedActionString
+        {
+            get { return RetentionText.Action(RetentionSuggestedAction); }
+        }
+
+        public string ProtectDeleteString
+        {
+            get { return RetentionText.Flag(RetentionProtectDelete); }
+        }
+
+        public string ProtectModifyString
+        {
+            get { return RetentionText.Flag(RetentionProtectModify); }
         }
 
         #endregion

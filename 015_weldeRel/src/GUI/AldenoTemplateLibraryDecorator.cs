@@ -214,6 +214,14 @@ namespace weldeRel.GUI
         public bool IsActive { get; set; }
 
         /// <summary>
+        /// Stores the template (see AldenoTemplateModel.SaveToServer).
+        /// </summary>
+        public void SaveToServer()
+        {
+            Decorator.SaveToServer();
+        }
+
+        /// <summary>
         /// Deletes the template on the server.
         /// </summary>
         public void Shred()

@@ -391,10 +391,13 @@ namespace weldeRel.GUI
             set { _properties.Set("StoreProfileId", value); }
         }
 
-        public string AlertsXml
+        /// <summary>
+        /// The alerts the action sets, as the alert list writes them (one Alert element each).
+        /// </summary>
+        public XElement AlertsXml
         {
-            get { return _properties.Get("AlertsXml", string.Empty); }
-            set { _properties.Set("AlertsXml", value); }
+            get { return _properties.GetElement("AlertsXml"); }
+            set { _properties.SetElement("AlertsXml", value); }
         }
 
         public string PermissionsXml

@@ -156,8 +156,9 @@ namespace weldeRel.Settings
 		[EnumMember] SearchMetaDataDefault = 133,
 		[EnumMember] SearchPreference = 134,
 		[EnumMember] UtopiaMfaToken = 135,
+		[EnumMember] UtopiaAccessToken = 136,
 		/// <summary>
-		/// Count follows the last key (136 here) and is not itself a setting; append new keys above
+		/// Count follows the last key (137 here) and is not itself a setting; append new keys above
 		/// it so existing numbers stay put.
 		/// </summary>
 		[EnumMember] Count

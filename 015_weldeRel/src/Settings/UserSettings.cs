@@ -1046,6 +1046,31 @@ namespace weldeRel.Settings
             ShareFileAccessToken = new aldenoShareFileApi.Api.ShareFileApi().RefreshAccessToken(ShareFileAccessToken);
         }
 
+        /// <summary>
+        /// True while a ShareFile sign-in is kept.
+        /// </summary>
+        public bool ShareFileLoggedIn()
+        {
+            return ShareFileAccessToken != null;
+        }
+
+        /// <summary>
+        /// Forgets the ShareFile sign-in.
+        /// </summary>
+        public void ClearShareFileToken()
+        {
+            ShareFileAccessToken = null;
+        }
+
+        /// <summary>
+        /// The access token of the user's MelreRa (Utopia) web sign-in; empty when signed out.
+        /// </summary>
+        public string UtopiaAccessToken
+        {
+            get { return UserSettingStringValueRetrieve(SettingsUser.UtopiaAccessToken); }
+            set { UserSettingStringValueSet(SettingsUser.UtopiaAccessToken, value); }
+        }
+
         public string DocusignUsername
         {
             get { return UserSettingStringValueRetrieve(SettingsUser.DocusignUsername); }

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using weldeRel.Classes;
 using weldeRel.Commands;
 using weldeRel.Data.Profiling;
 
@@ -8,7 +10,7 @@ namespace weldeRel.GUI.Client
     /// A profile (a named set of index attributes with default retention) as a list row or an
     /// editor's subject. Attributes mirror the profile's attribute list.
     /// </summary>
-    public class AldenoProfileModel : ModelBase
+    public class AldenoProfileModel : ModelBase, IDocumentRetention
     {
         public AldenoProfileModel(AldenoProfile profile)
         {
@@ -62,6 +64,50 @@ namespace weldeRel.GUI.Client
         {
             get { return Profile.RetentionDateDays; }
             set { Profile.RetentionDateDays = value; Changed("RetentionDateDays"); }
+        }
+
+        public SuggestedRetentionAction RetentionSuggestedAction
+        {
+            get { return Profile.RetentionSuggestedAction; }
+            set { Profile.RetentionSuggestedAction = value; Changed("RetentionSuggestedAction"); }
+        }
+
+        public bool RetentionProtectDelete
+        {
+            get { return Profile.RetentionProtectDelete; }
+            set { Profile.RetentionProtectDelete = value; Changed("RetentionProtectDelete"); }
+        }
+
+        public bool RetentionProtectModify
+        {
+            get { return Profile.RetentionProtectModify; }
+            set { Profile.RetentionProtectModify = value; Changed("RetentionProtectModify"); }
+        }
+
+        /// <summary>
+        /// A profile keeps a retention period for the items given it, not a date; this one is not
+        /// stored.
+        /// </summary>
+        public DateTime RetentionDate { get; set; }
+
+        public string RetentionDateString
+        {
+            get { return RetentionText.Date(RetentionDate); }
+        }
+
+        public string SuggestedActionString
+        {
+            get { return RetentionText.Action(RetentionSuggestedAction); }
+        }
+
+        public string ProtectDeleteString
+        {
+            get { return RetentionText.Flag(RetentionProtectDelete); }
+        }
+
+        public string ProtectModifyString
+        {
+            get { return RetentionText.Flag(RetentionProtectModify); }
         }
 
         /// <summary>

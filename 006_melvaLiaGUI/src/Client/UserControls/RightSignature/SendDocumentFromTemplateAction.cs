@@ -7,6 +7,8 @@ namespace melvaLia.GUI.Client.UserControls.RightSignature
     {
         None,
         UpgradeAccount,
-        Error
+        Error,
+        Cancel,
+        Sent
     }
 }

@@ -65,6 +65,11 @@ namespace weldeRel.GUI.Client.Views
             : base(file)
         {
         }
+
+        public new AldenoFileModel GetDoc()
+        {
+            return (AldenoFileModel)base.GetDoc();
+        }
     }
 
     /// <summary>

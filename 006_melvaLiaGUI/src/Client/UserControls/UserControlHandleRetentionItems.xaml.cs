@@ -51,10 +51,11 @@ namespace melvaLia.GUI.Client.UserControls
             }
         }
 
-        private Page CurrentPage
-        {
-            get { return frmWizard.Content as Page; }
-        }
+        /// <summary>
+        /// The page last navigated to (the frame's Content changes only once the navigation has
+        /// run).
+        /// </summary>
+        private Page CurrentPage { get; set; }
 
         private void ShowPage(Page page, bool remember)
         {
@@ -68,6 +69,7 @@ namespace melvaLia.GUI.Client.UserControls
                 wizardPage.WorkEnded += WizardPage_WorkEnded;
             }
 
+            CurrentPage = page;
             frmWizard.Navigate(page);
             UpdateButtons();
         }
@@ -87,9 +89,10 @@ namespace melvaLia.GUI.Client.UserControls
             bool isWorkPage = page != null && IsWorkPage(page);
 
             btnBack.IsEnabled = !working && !isWorkPage && _history.Count > 0;
-            btnNext.IsEnabled = !working;
+            // A work page starts on its own; it can be closed once its work has ended.
+            btnNext.IsEnabled = !working && (!isWorkPage || _workDone);
             btnNext.Content = isWorkPage || (page == _action && _action.Action == SuggestedRetentionAction.None) ? "Close" : "Next >";
-            btnCancel.IsEnabled = !working && !_workDone;
+            btnCancel.IsEnabled = !working && !_workDone && !isWorkPage;
             txtStep.Text = working ? "Working..." : string.Empty;
         }
 
@@ -112,6 +115,7 @@ namespace melvaLia.GUI.Client.UserControls
             var previous = _history.Pop();
             if (previous is IWizardPage && !((IWizardPage)previous).CanRevisit())
                 return;
+            CurrentPage = previous;
             frmWizard.Navigate(previous);
             UpdateButtons();
         }
