@@ -270,7 +270,7 @@ namespace selnoTo
                         // this save handler has finished updating the local tree.
                         Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            _mainOutLookPage.RefreshOtherCabinetTreeView(edcd.CabinetID);
+                            _mainOutLookPage.RefreshOtherCabinetTreeView(edcd.CabID);
                         }));
 
                     };
@@ -321,7 +321,7 @@ namespace selnoTo
             {
                 // Needs edit rights on the active directory. A null Permissions object disables
                 // the command.
-                e.CanExecute = irTreeViewView != null && irTreeViewView.Permissions != null && irTreeViewView.Permissions.UserCanEdit;
+                e.CanExecute = irTreeViewView != null && irTreeViewView.Doc.Permissions != null && irTreeViewView.Doc.Permissions.UserCanEdit;
             }
             else
             {
@@ -488,7 +488,7 @@ namespace selnoTo
             // apart by DocType, so each is enabled only for its own type.
             if (dirNode!= null && dirNode.Doc.DocType == DocType.Drawer)
             {
-                e.CanExecute = dirNode != null && dirNode.Permissions != null && dirNode.Permissions.UserCanAdmin;
+                e.CanExecute = dirNode != null && dirNode.Doc.Permissions != null && dirNode.Doc.Permissions.UserCanAdmin;
             }
 
             e.CanExecute = CanExecuteCommand() && e.CanExecute;
@@ -522,7 +522,7 @@ namespace selnoTo
 
             if (dirNode != null && dirNode.Doc.DocType == DocType.Folder)
             {
-                e.CanExecute = dirNode != null && dirNode.Permissions != null && dirNode.Permissions.UserCanAdmin;
+                e.CanExecute = dirNode != null && dirNode.Doc.Permissions != null && dirNode.Doc.Permissions.UserCanAdmin;
             }
 
             e.CanExecute = CanExecuteCommand() && e.CanExecute;

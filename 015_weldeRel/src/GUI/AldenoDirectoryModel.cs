@@ -3,6 +3,7 @@ namespace weldeRel.GUI
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
+    using System.Diagnostics;
     using System.IO;
     using System.Linq;
     using System.ServiceModel;
@@ -26,7 +27,7 @@ namespace weldeRel.GUI
     /// <summary>
     /// View model of a file.
     /// </summary>
-    public class AldenoFileModel : AldenoDocModel
+    public class AldenoFileModel : AldenoDocModel, IDocPermissions
     {
         public AldenoFileModel(AldenoFile file)
             : base(file)
@@ -49,6 +50,89 @@ namespace weldeRel.GUI
         public bool IsCheckedOut
         {
             get { return ClientFileManager.Instance.CurrentlyCheckedOut.Exists(i => i.DocID == DocID); }
+            set
+            {
+                // Only a checked-out copy can be forgotten; checking out goes through CheckOutFile.
+                if (!value)
+                    ClientFileManager.Instance.RemoveCheckedOutFile(DocID);
+                Changed("IsCheckedOut");
+            }
+        }
+
+        /// <summary>
+        /// Tagged by this client.
+        /// </summary>
+        public bool IsTagged
+        {
+            get { return ClientFileManager.Instance.IsTagged(DocID); }
+        }
+
+        AldenoDocPermissions IDocPermissions.Permissions
+        {
+            get { return Doc.Permissions; }
+            set { Doc.Permissions = value; }
+        }
+
+        /// <summary>
+        /// The file as the server holds it (the version shown).
+        /// </summary>
+        public AldenoFile GetActiveDoc()
+        {
+            return File;
+        }
+
+        /// <summary>
+        /// Takes the server's newer copy of the file's data.
+        /// </summary>
+        public void UpdateDoc(AldenoDoc doc)
+        {
+            Doc = doc;
+            Changed("IsCheckedOut");
+            Changed("DisplayName");
+        }
+
+        /// <summary>
+        /// Downloads a copy into the working folder and opens it with the program Windows opens
+        /// it with.
+        /// </summary>
+        public void OpenFile()
+        {
+            string path = Download(Path.Combine(DirectoryExt.GetWorkingTempLocation(), "Open", DocID.ToString()));
+            if (path != null)
+                Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
+        }
+
+        /// <summary>
+        /// Prints a copy on the default printer.
+        /// </summary>
+        public void PrintFile()
+        {
+            string path = Download(Path.Combine(DirectoryExt.GetWorkingTempLocation(), "Print", DocID.ToString()));
+            if (path != null)
+                Process.Start(new ProcessStartInfo(path) { Verb = "print", UseShellExecute = true, CreateNoWindow = true, WindowStyle = ProcessWindowStyle.Hidden });
+        }
+
+        /// <summary>
+        /// Opens a new message of the user's mail program with the file attached.
+        /// </summary>
+        public void EmailFile()
+        {
+            ClientFileManager.Instance.BatchEmail(new List<AldenoFileModel> { this });
+        }
+
+        /// <summary>
+        /// Asks where to save a copy and writes it there; the path, or null when cancelled or failed.
+        /// </summary>
+        public string SaveAsFile()
+        {
+            var dialog = new Microsoft.Win32.SaveFileDialog { FileName = DisplayName, OverwritePrompt = true };
+            if (dialog.ShowDialog() != true)
+                return null;
+            string path = Download(Path.Combine(DirectoryExt.GetWorkingTempLocation(), "SaveAs", DocID.ToString()));
+            if (path == null)
+                return null;
+            System.IO.File.Copy(path, dialog.FileName, true);
+            return dialog.FileName;
         }
 
         /// <summary>
@@ -445,6 +529,11 @@ namespace weldeRel.GUI
         public bool CreateMelreRaFolder()
         {
             return MelreRaClientInterface.CreateMelreRaFolder(CabID, DocID);
+        }
+
+        public bool DeleteMelreRaFolder()
+        {
+            return MelreRaClientInterface.DeleteMelreRaFolder(CabID, DocID);
         }
 
         public AldenoDrawer Drawer

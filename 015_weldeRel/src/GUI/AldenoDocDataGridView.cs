@@ -47,6 +47,11 @@ namespace weldeRel.GUI
 
         public string DisplayName => _doc.DisplayName;
 
+        /// <summary>
+        /// The kind of item the row shows.
+        /// </summary>
+        public DocType Type => _doc.DocType;
+
         public virtual ImageName Name => new ImageNameDoc(_doc.Doc);
 
         /// <summary>

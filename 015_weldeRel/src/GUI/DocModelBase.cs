@@ -48,6 +48,15 @@ namespace weldeRel.GUI
         public IRefreshable ParentFolder { get; set; }
 
         /// <summary>
+        /// The profile the item's data follows.
+        /// </summary>
+        public virtual long ProfileID
+        {
+            get { return Doc.ProfileID; }
+            set { Doc.ProfileID = value; }
+        }
+
+        /// <summary>
         /// Whether a paste of the item from the clipboard moves it (cut) or copies it.
         /// </summary>
         public Commands.MoveType MoveAction { get; set; }

@@ -92,6 +92,18 @@ namespace weldeRel.GUI
         }
 
         /// <summary>
+        /// Re-reads the drawer's link from the server and works out its state again.
+        /// </summary>
+        public void Refresh()
+        {
+            AldenoMelreRaFolder folder = MelreRaClientInterface.GetMelreRaFolder(Folder.ALDENODrawerID);
+            if (folder != null)
+                Folder = folder;
+            Changed("MappedFolderName");
+            SetMappedState();
+        }
+
+        /// <summary>
         /// Takes the folder off the link and stores that.
         /// </summary>
         public void ClearMapping()

@@ -26,6 +26,29 @@ namespace weldeRel.GUI
         private readonly WorkflowInstance _instance;
 
         /// <summary>
+        /// A new instance of workflow, started by the current user with the file at newFilePath
+        /// (which the workflow's store action stores).
+        /// </summary>
+        public WorkflowInstanceModel(string newFilePath, WorkflowModel workflow)
+            : this(new WorkflowInstance { WorkflowId = workflow.Id, Name = workflow.Name })
+        {
+            NewFilePath = newFilePath;
+            UserIdThatStartedWorkflow = AldenoUser.Current.UserID;
+            LoadWorkflow(workflow);
+        }
+
+        /// <summary>
+        /// A new instance of workflow, started by the current user with a stored file.
+        /// </summary>
+        public WorkflowInstanceModel(AldenoFileModel file, WorkflowModel workflow)
+            : this(new WorkflowInstance { WorkflowId = workflow.Id, Name = workflow.Name })
+        {
+            WorkflowDocs.Add(file.File);
+            UserIdThatStartedWorkflow = AldenoUser.Current.UserID;
+            LoadWorkflow(workflow);
+        }
+
+        /// <summary>
         /// The data to store, with the settings written back into PropertiesXml.
         /// </summary>
         public WorkflowInstance WorkflowInstanceData

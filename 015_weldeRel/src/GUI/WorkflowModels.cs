@@ -185,6 +185,14 @@ namespace weldeRel.GUI
         /// Stores a workflow read by FromXml as a new one: the workflow, then its actions (which
         /// get new ids), then its routes and starting action under the new ids.
         /// </summary>
+        /// <summary>
+        /// Deletes the workflow on the server.
+        /// </summary>
+        public void Delete()
+        {
+            GuiServer.Call("WorkflowModel", c => c.DeleteWorkflow(Id));
+        }
+
         public void Save()
         {
             List<WorkflowActionModel> actions = Actions;

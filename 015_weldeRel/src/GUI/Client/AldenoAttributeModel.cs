@@ -28,6 +28,15 @@ namespace weldeRel.GUI.Client
 
         public long AttributeID => Attribute.AttributeID;
 
+        /// <summary>
+        /// Shows a masked value (such as a currency) as it is, while it is edited.
+        /// </summary>
+        public bool ShowHiddenText
+        {
+            get { return Attribute.ShowHiddenText; }
+            set { Attribute.ShowHiddenText = value; }
+        }
+
         public string DisplayName
         {
             get { return Attribute.DisplayName; }

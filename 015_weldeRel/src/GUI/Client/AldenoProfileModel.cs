@@ -111,6 +111,61 @@ namespace weldeRel.GUI.Client
         }
 
         /// <summary>
+        /// The profile as export XML (its data contract); null when it cannot be written.
+        /// </summary>
+        public string ToXML()
+        {
+            try
+            {
+                var serializer = new System.Runtime.Serialization.DataContractSerializer(typeof(AldenoProfile));
+                using (var writer = new System.IO.StringWriter())
+                {
+                    using (var xml = System.Xml.XmlWriter.Create(writer, new System.Xml.XmlWriterSettings { Indent = true }))
+                    {
+                        serializer.WriteObject(xml, Profile);
+                    }
+                    return writer.ToString();
+                }
+            }
+            catch (Exception ex)
+            {
+                weldeRel.Util.DebugLogger.WriteExceptionWithComments(ex, "Exporting a profile");
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Reads a profile exported by ToXML as a new profile (not yet stored); returns
+        /// string.Empty, or the reason the XML could not be read.
+        /// </summary>
+        public string ImportFromXML(string xml)
+        {
+            try
+            {
+                var serializer = new System.Runtime.Serialization.DataContractSerializer(typeof(AldenoProfile));
+                using (var reader = System.Xml.XmlReader.Create(new System.IO.StringReader(xml)))
+                {
+                    var imported = (AldenoProfile)serializer.ReadObject(reader);
+                    imported.ProfileID = -1;
+                    Profile = imported;
+                }
+                return string.Empty;
+            }
+            catch (Exception ex)
+            {
+                return ex.Message;
+            }
+        }
+
+        /// <summary>
+        /// Deletes the profile on the server.
+        /// </summary>
+        public bool DeleteProfile()
+        {
+            return GuiServer.Call("AldenoProfileModel", c => c.DocDeleteProfile(Profile.ProfileID), false);
+        }
+
+        /// <summary>
         /// How many stored items use the profile.
         /// </summary>
         public long GetItemsWithProfileCount()

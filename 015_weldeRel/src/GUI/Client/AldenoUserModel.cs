@@ -88,6 +88,15 @@ namespace weldeRel.GUI.Client
         }
 
         /// <summary>
+        /// Deletes the user or group on the server; false when the server refused or could not be
+        /// reached.
+        /// </summary>
+        public bool DeleteUser()
+        {
+            return GuiServer.Call("AldenoUserModel", c => c.UserDelete(User), false);
+        }
+
+        /// <summary>
         /// Users sort by name, ignoring case.
         /// </summary>
         public int CompareTo(object obj)
