@@ -1,0 +1,1249 @@
+// Stand-in for the product's own server (not in the tree, can't be had): the operations of the
+// ServerTasks contract that no job here calls. Each throws NotImplementedException.
+using System;
+
+namespace ProductServer
+{
+    public partial class ServerTasksService
+    {
+        public void SendEmailMessage(long currentUserID, string subject, weldeRel.Classes.AldenoSystemMessage message)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string SendDocumentToRightSignature(long currentUserID, long docId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string AccountStatus(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool SetupAccount(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string Templates(long currentUserID, int page)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string BuildNewDocumentFromTemplate(long currentUserID, string templateGuid)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string BuildNewTemplate(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string SignedDocumentList(long currentUserID, int page)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void AutoStoreSignedDocuments(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoFile StoreSignedDocument(long currentUserID, weldeRel.Data.AldenoFile file, string xmlData)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void CancelMelreRaFileExport(long currentUserID, string fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetFileExportToMelreRaStatus(long currentUserID, string fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetMelreRaFileImportStatus(long currentUserID, string fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void ExportFileToMelreRa(long currentUserID, string authToken, weldeRel.Data.AldenoFile file, int sdFileId, string password, string fileUniqueId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void ImportMelreRaFile( long currentUserID, string fileUniqueId, string authToken, weldeRel.Data.AldenoMelreRaFile file, long destinationParentID, System.Collections.Generic.List<weldeRel.Classes.AldenoDocPermissions> permissions, string sdAdminName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoMelreRaFolder DocGetMelreRaFolder(long currentUserID, long drawerID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoMelreRaFolder DocSaveMelreRaFolder(long currentUserID, weldeRel.Data.AldenoMelreRaFolder folder)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocDeleteMelreRaFolder(long currentUserID, long drawerID, long cabinetID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.GUI.Client.AldenoShareFileFolder DocGetShareFileFolder(long currentUserID, long drawerID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.GUI.Client.AldenoShareFileFolder DocCreateShareFileFolder(long currentUserID, weldeRel.GUI.Client.AldenoShareFileFolder folder)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DocImportShareFile(long currentUserID, string fileGuid, long destinationID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DocImportShareFolder(long currentUserID, string folderGuid, long destinationID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DocGetShareFileImportStatus(long currentUserID, string fileID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoCabinet> CabinetsRetrieve(long currentUserID, System.Collections.Generic.List<long> cabinetIDs)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDirectoriesAndFiles DocGetChildrenByParentBatch(long currentUserID, System.Collections.Generic.List<long> parentDocIDs, bool applyPermissions)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocSavePermissionsBatch(long currentUserID, System.Collections.Generic.List<long> docIDs, System.Collections.Generic.List<weldeRel.Classes.AldenoDocPermissions> permissions)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<string> PushDownPermissions(long currentUserID, System.Collections.Generic.List<weldeRel.Data.AldenoDoc> docs, System.Collections.Generic.List<weldeRel.Classes.AldenoDocPermissions> permissions)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void UserSaveProperties(long currentUserID, long userID, string propertiesXml)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool ServerLegacyViewerValid(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void UpdateRetentionItems(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string SDGetUtopiaMfaToken(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDocusignUser DocusignLogIn(long currentUserID, string userName, string password)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocusignLogOut(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string DocusignSendDocument(long currentUserID, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetDocusignTemplateUrl(long currentUserID, string templateID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoDocusignEnvelope> DocusignGetEnvelopes(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DownloadEnvelopeDocs(long currentUserID, weldeRel.Data.AldenoDocusignEnvelope envelope, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DocSendToShareFile(long currentUserID, long[] docIDs, string folderGuid)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string ShareFileSendFileWithLink(long currentUserID, int maxDownloads, bool requireSecurity, bool notify, int expirationMinutes, long[] docIDs, string folderGuid)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool ShareFileSendFileWithEmail(long currentUserID, string subject, string message, System.Collections.Generic.List<string> recipients, int maxDownloads, bool requireSecurity, bool notify, int expirationMinutes, long[] docIDs, string folderGuid)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string ShareFileRequestWithLink(long currentUserID, int maxDownloads, bool requireSecurity, bool notify, int expirationMinutes, string folderGuid)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool ShareFileRequestWithEmail(long currentUserID, string subject, string body, System.Collections.Generic.List<string> recipients, int maxDownloads, bool requireSecurity, bool notify, int expirationMinutes, string folderGuid)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Classes.Util.MelreRa.SdFolder> GetMelreRaDrawersByAccount(long currentUserID, string authToken)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Classes.Util.MelreRa.SdAccountLogin> GetMelreRaAccountsByCredentials(long currentUserID, string username, string password)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.Util.MelreRa.AldenoMelreRaAccountData GetAldenoMelreRaAccountData(long currentUserID, weldeRel.Classes.Util.MelreRa.SdAccountLogin login)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Classes.Util.MelreRa.SdUserGroupInfo> GetMelreRaAccountAdminGroups(long currentUserID, string authToken)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.Util.MelreRa.SdGuestUser CreateMelreRaGuestUser(long currentUserID, string authToken, weldeRel.Classes.Util.MelreRa.SdNewGuestUser newGuestUser)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetMelreRaFolderMappingIdentifier(long currentUserID, string authToken, int folderId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.Util.MelreRa.SdFile MelreRaCreateFile(long currentUserID, string authToken, weldeRel.Classes.Util.MelreRa.SdFileUpload fileUpload)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.Util.MelreRa.SdFolder GetMelreRaFolderByMappingIdentifier(long currentUserID, string authToken, string mappingUid)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.Util.MelreRa.SdFolder GetMelreRaFolderById(long currentUserID, string authToken, int folderId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Classes.Util.MelreRa.SdFolder> GetMelreRaFoldersByParentId(long currentUserID, string authToken, int folderId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Classes.Util.MelreRa.SdGuestUser> GetMelreRaGuestUsersByAccount(long currentUserID, string authToken)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.Util.MelreRa.SdGuestUser GetMelreRaGuestUserByLoginId(long currentUserID, string authToken, int loginId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetMelreRaFileExportError(long currentUserID, string fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.Util.MelreRa.SdAdminUser GetMelreRaAccountPermissions(long currentUserID, string authToken, int loginId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetImportFromMelreRaError(long currentUserID, string fileId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool RemapMelreRaMappingsByLogin(long currentUserID, string authToken, string accountUid)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.Evrinix.EvrinixPackage> EvrinixSearchForPackages(long currentUserID, string searchText)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.Evrinix.EvrinixPackage EvrinixAddFilesToExsistingPackage(long currentUserID, weldeRel.Data.Evrinix.EvrinixPackage sfp)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.Evrinix.EvrinixPackage> EvrinixGetAllPackagesForDisplay(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string EvrinixGetUpdateOnSimpleFilePackages(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string EvrinixGetUpdateOnEvriNixPackage(long currentUserID, long packageId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string EvrinixRemoveFromEvriNix(long currentUserID, weldeRel.Data.Evrinix.EvrinixPackage sfp)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool EvrinixSendToSimpilfile(long currentUserID, weldeRel.Data.Evrinix.EvrinixPackage sfp)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool AuditAddLog(long currentUserID, weldeRel.Data.AldenoAuditLogItem item, weldeRel.Data.AldenoAuditLogAction action, string detail)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool AuditAddDocLog(long currentUserID, long docID, long cabinetID, weldeRel.Data.AldenoAuditLogItem item, weldeRel.Data.AldenoAuditLogAction action, string detail)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool AuditAddCabinetLog(long currentUserID, long cabinetID, weldeRel.Data.AldenoAuditLogItem item, weldeRel.Data.AldenoAuditLogAction action, string detail)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetBackUpAuditLogCount(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoAuditLog> AuditGetLogs( long currentUserID, System.DateTime startLogDate, System.DateTime endLogDate, weldeRel.Data.AldenoAuditLogItem item, long docID, long cabinetID, System.Collections.Generic.List<long> userIDs, System.Collections.Generic.List<long> itemActionValues)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoAuditLog> AuditGetPagedLogs( long currentUserID, System.DateTime startLogDate, System.DateTime endLogDate, weldeRel.Data.AldenoAuditLogItem item, long docID, long cabinetID, System.Collections.Generic.List<long> userIDs, System.Collections.Generic.List<long> itemActionValues, int page, int amountToShow)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoActionReason> AuditGetReasons(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public long AuditAddReason(long currentUserID, string reason)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool AuditDeleteReason(long currentUserID, long reasonID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Classes.Data.BackupQueueItem> GetCurrentBackupQueue(long currentUserID, int page, int limit)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetBackupQueueCount(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.BackupSettings BackupGetSettings(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool BackupSaveSettings(long currentUserID, weldeRel.Classes.BackupSettings settings)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void InitializeCloudViewBackup(long currentUserID, bool cleanPreviousBackup)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool IsInitialBackupRunning(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.Data.Backup.InitBackupResult GetInitialBackupResult(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool RemoveBackupQueuedItem(long currentUserID, long itemId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool RetryBackupQueuedItem(long currentUserID, long itemId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool RetryAllBackupQueuedItems(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DeleteBackupActions(long currentUserID, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool RemoveDocumentFromQueue(long currentUserID, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool ClearBackupQueue(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool PurgeCloudViewAccount(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoSearchProfile[] SearchGetAllProfiles(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoSearchProfile SearchGetAllAttributesInProfile(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDirectoriesAndFiles Search(long currentUserID, weldeRel.Data.AldenoSearch search, weldeRel.Data.SearchTypes searchType, bool ignoreAttributes)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.FolderTemplates.Template TemplateGetByID(long currentUserID, long Tid)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.FolderTemplates.TemplateLibrary TemplateLibraryGetByID(long currentUserID, long Tid)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.FolderTemplates.Template TemplateSave(long currentUserID, weldeRel.Data.FolderTemplates.Template nTemp, long CabID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.FolderTemplates.TemplateLibrary TemplateLibrarySave(long currentUserID, weldeRel.Data.FolderTemplates.TemplateLibrary nLib)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.FolderTemplates.Template> TemplateGetActive(long currentUserID, long CabID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.Dictionary<long, System.Collections.Generic.List<weldeRel.Data.FolderTemplates.Template>> TemplateGetActiveTemplates(long currentUserID, System.Collections.Generic.List<long> cabinetIds)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.FolderTemplates.TemplateLibrary> TemplateLibraryGetLibraryList(long currentUserID, bool IncludeInactive)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void TemplateSaveCabinetsActiveLibs(long currentUserID, long cabID, System.Collections.Generic.List<long> tids)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void TemplateLibraryShred(long currentUserID, long LID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void TemplateShred(long currentUserID, long Tid)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Classes.Data.AldenoPredefinedName> TemplateGetDefinedWords(long currentUserID, string nodes)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoCabinet CabinetSaveToDB(long currentUserID, weldeRel.Data.AldenoCabinet cabinet)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool CabinetDelete(long currentUserID, weldeRel.Data.AldenoCabinet cabinet)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoCabinet CabinetRetrieve(long cabinetID, long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool CabinetSavePermissions(long currentUserID, long cabinetID, System.Collections.Generic.List<weldeRel.Classes.AldenoCabinetPermissions> permissions)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool CabinetAddAllFilesToOcrQueue(long currentUserID, long cabId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool CabinetAddAllFilesToFtsQueue(long currentUserID, long cabId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoCabinet> CabinetGetDeleted(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool CabinetBatchRestore(long currentUserID, System.Collections.Generic.List<long> cabIDs)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool CabinetBatchPurge(long currentUserID, System.Collections.Generic.List<long> cabIDs)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string CabinetGetPathWhenEmpty(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Classes.AldenoCabinetStatistics> CabinetGetAllStatistics(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoFile DocSaveFileToDB(weldeRel.Data.AldenoFile file, long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocDeleteDirectory(weldeRel.Data.AldenoDirectory directory, long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocDeleteDrawer(weldeRel.Data.AldenoDrawer drawer, long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocDeleteFile(weldeRel.Data.AldenoFile file, long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDoc DocMoveItem(long currentUserID, weldeRel.Data.AldenoDoc doc, long destinationParentID, weldeRel.Commands.MoveType moveType, bool copyChildren, System.Collections.Generic.List<weldeRel.Classes.AldenoDocPermissions> permissions)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.Profiling.AldenoProfile> DocGetProfileDataList(long currentUserID, System.Collections.Generic.List<long> docIDs)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoFile DocGetAldenoFile(long docID, long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string DocGetLogicalPath(long currentUserID, long docID, bool includeDocName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDrawer DocGetDocParentDrawer(long currentUserID, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocSaveProfileData(weldeRel.Data.Profiling.AldenoProfile docProfile, long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.Profiling.AldenoAttribute DocSaveAttribute(long currentUserID, weldeRel.Data.Profiling.AldenoAttribute attribute)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.Profiling.AldenoAttribute[] DocGetAllAttributes(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocDeleteProfile(long currentUserID, long profileID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocDeleteAttribute(long currentUserID, long attributeID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDrawer DocMoveDrawer(long currentUserID, weldeRel.Data.AldenoDrawer drawer, long destinationCabinetID, weldeRel.Commands.MoveType moveType, bool copyChildren, System.Collections.Generic.List<weldeRel.Classes.AldenoDocPermissions> permissions)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDoc[] DocGetPermissionsByUserID(long currentUserID, long userID, System.Collections.Generic.List<weldeRel.Data.AldenoDoc> docs)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDirectory DocGetAldenoDirectory(long docID, long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDrawer DocGetAldenoDrawer(long docID, long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DocApplyTemplatesDirectory(weldeRel.Data.AldenoDirectory directory, System.Collections.Generic.List<long> tids, bool overwritePermissions, long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DocApplyTemplatesDrawer(weldeRel.Data.AldenoDrawer drawer, System.Collections.Generic.List<long> tids, bool overwritePermissions, long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DocRemoveTemplatesDrawer(weldeRel.Data.AldenoDirectory drawer, System.Collections.Generic.List<long> tids, long currentUserID, bool removeFiles)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void CabinetRemoveEmptyDrawers(long cabinetId, long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DocRemoveTemplatesMass(long cabinetId, System.Collections.Generic.List<long> tids, long currentUserID, bool removeFiles)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string DocMassApplyTemplates(long currentUserId, System.Collections.Generic.List<long> templateIds, long cabinetId, bool overwritePermissions, bool checkForExistingFolders)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string DocMassApplyTemplatesByDrawerID(long currentUserId, System.Collections.Generic.List<long> templateIds, System.Collections.Generic.List<long> drawerIDs, bool overwritePermissions, bool checkForExistingFolders)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DocGetMassApplyTemplatesProgress(long currentUserID, string jobCode)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DocGetMassApplyTemplateByDrawerIDsProgress(long currentUserID, string jobCode)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDirectoriesAndFiles DocSearchQuick(string searchText, long cabinetID, long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDirectoriesAndFiles DocGetDeletedDirectoryChildren(long currentUserID, long directoryID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDirectoriesAndFiles DocGetDeletedCabinetChildren(long currentUserID, long cabinetID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocBatchRestoreDeletedItems(long currentUserID, System.Collections.Generic.List<long> docIDs)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocBatchPurgeDeletedItems(long currentUserID, System.Collections.Generic.List<long> docIDs)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDirectoriesAndFiles DocGetAllNonPurgedDrawersByCabinet(long currentUserID, long cabinetID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDirectoriesAndFiles DocGetAllNonPurgedChildrenByParent(long currentUserID, long parentID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocDeleteDocAndChildren(long currentUserID, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.FileSession> DocGetFileSessions(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocReleaseFileByDocID(long currentUserID, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocReleaseFilesByUserSession(long currentUserID, string userName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoFile> DocGetFilesWithRetentionMet(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocPurgeDoc(long currentUserID, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoComment DocSaveComment(long currentUserID, weldeRel.Data.AldenoComment comment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocDeleteComment(long currentUserID, weldeRel.Data.AldenoComment comment)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoComment> DocGetAllCommentsByDoc(long currentUserID, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDoc DocGetDocByNameAndParentId(long currentUserID, string docName, long parentID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoDirectory DocGetParentByChildId(long currentUserID, long childID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoDoc> DocGetUserAssignedWorkflowItems(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoDoc> DocGetUserTrackedWorkflowItems(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoDoc> DocGetUserFinishedWorkflowItems(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocAssignWorkflowItem(long currentUserID, long userOwnerID, weldeRel.Data.AldenoUser userAssigned, weldeRel.Data.AldenoDoc doc, bool track)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocFinishWorkflowItem(long currentUserID, weldeRel.Data.AldenoDoc doc)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocUntrackWorkflowItem(long currentUserID, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string DocGetOcrText(long currentUserId, long docId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool DocRemoveFinishedWorkflowItem(long currentUserID, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Classes.AldenoOcrQueueItem> DocGetOcrQueueItems(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DocRemoveOcrQueueItem(long currentUserID, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Classes.AldenoFtsQueueItem> DocGetFtsQueueItems(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DocRemoveFtsQueueItem(long currentUserID, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public long DocGetFtsQueueCount(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void ImportFromWindowsOnServer( long currentUserID, string path, long cabinetID, bool applyProfileToAll, weldeRel.Data.Profiling.AldenoProfile profile, bool skipDuplicateNamesDrawers)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.Util.ServerImportStatus GetServerImportStatus(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public long DocGetItemsWithProfileCount(long currentUserID, long profileID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Classes.Data.AldenoRecognition> DocGetAllRecognitions(long currentUserID, bool getFields)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.Data.AldenoRecognition DocGetRecognitionById(long currentUserID, long recognitionId, bool getFields)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.Data.AldenoRecognition DocSaveRecognition(long currentUserID, weldeRel.Classes.Data.AldenoRecognition recognition)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DocDeleteRecognition(long currentUserID, long recognitionId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Classes.AldenoWatchedImport> DocGetWatchedImports(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.AldenoWatchedImport DocSaveWatchedImport(long currentUserID, weldeRel.Classes.AldenoWatchedImport import)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DocDeleteWatchedImport(long currentUserID, long importId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.AldenoRecognitionResponse DocPerformRecognition(weldeRel.Classes.AldenoRecognitionRequest request)
+        {
+            throw new NotImplementedException();
+        }
+
+        public long DocGetOcrQueueCount(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoDoc> DocGetDeletedDocsByCabinet(long currentUserID, long cabinetId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoDoc> DocGetDeletedDocsUnderParent(long currentUserID, long parentId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.ServerTask.LegacyApiResponse DocGetDrawerFromLegacyApiCommand(weldeRel.Classes.ServerTask.LegacyApiRequest request)
+        {
+            throw new NotImplementedException();
+        }
+
+        public long DocGetQuickBooksLink(long currentUserID, string quickBooksDocId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DocSaveQuickBooksLink(long currentUserId, System.Collections.Generic.List<string> quickBooksDocIds, long docId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.Profiling.AldenoProfile> DocGetQuickBooksProfiles(long currentUserId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.Profiling.AldenoProfile DocGetFishbowlProfile(long currentUserId, string profileName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.Workflow> GetAllWorkflows(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.WorkflowAction> GetActionsForWorkflow(long currentUserID, long workflowId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.WorkflowConnection> GetConnectionsForWorkflow(long currentUserID, long workflowId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.Workflow SaveWorkflow(long currentUserID, weldeRel.Data.Workflow workflow)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.WorkflowAction> SaveWorkflowActions(long currentUserID, System.Collections.Generic.List<weldeRel.Data.WorkflowAction> actions)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.WorkflowConnection> SaveWorkflowConnections(long currentUserID, System.Collections.Generic.List<weldeRel.Data.WorkflowConnection> connections)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DeleteWorkflow(long currentUserID, long workflowId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DeleteWorkflowActions(long currentUserID, System.Collections.Generic.List<long> actionIds)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.WorkflowInstance SaveWorkflowInstance(long currentUserID, weldeRel.Data.WorkflowInstance instance)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SaveWorkflowDoc(long currentUserID, weldeRel.Data.WorkflowDoc workflowDoc)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.WorkflowInstance> GetWorkflowInstancesAssignedToUser(long currentUserID, long userId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.Workflow GetWorkflowById(long currentUserID, long workflowId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.WorkflowDoc> GetWorkflowDocsForInstance(long currentUserID, long workflowInstanceId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Classes.AldenoAlert SaveAlert(long currentUserID, weldeRel.Classes.AldenoAlert alert)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Classes.AldenoAlert> GetAlertsForDoc(long currentUserID, long docId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void DeleteAlert(long currentUserID, long alertId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.Profiling.AldenoAttribute DocGetAttributeByDocID(long currentUserID, long attributeID, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.Profiling.AldenoAttribute GetAttributeByID(long currentUserID, int attributeId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.Profiling.AldenoAttribute> GetProfileAttributesForDoc(long p, long docID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.Profiling.AldenoAttribute> GetProfileAttributesByID(long currentUserID, long profileID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string ServerStartInstance(int instancePort)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool ServerStopInstance(int instancePort)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string ServerSaveInstanceSettings(int serverPort, string settings)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<int> ServerGetAllPossibleInstanceNumbers()
+        {
+            throw new NotImplementedException();
+        }
+
+        public string ServerGetInstanceByNumber(int instanceNumber)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string ServerCreateInstance()
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool ServerRemoveInstance(int instancePort)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool ServerSaveSettings(long currentUserID, string settings, weldeRel.Settings.AldenoServerSettingsType type, bool untrackedAuditLogs)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool ServerIsClientUpdate(string clientVersion, int instancePort)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.ServerTask.SelnoToUpdateResponse ServerGetClientUpdate(weldeRel.ServerTask.SelnoToUpdateRequest request)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Commands.OcrStatus OcrGetStatus(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void OcrPause(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void OcrRun(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public long OcrGetRemainingCount(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void ServerSetUserSuppliedDataPath(string dataPath)
+        {
+            throw new NotImplementedException();
+        }
+
+        public string TestMsSqlConnection(long currentUserID, string serverAddress, string databaseName, bool useIntegratedAuthentication, string userName, string userPassword, string customConnectionString)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Settings.AldenoDatabaseProviderSelection GetCurrentDatabaseProvider(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void ServerImportDatabase(long currentUserID, weldeRel.Settings.AldenoDatabaseProviderSelection sourceDb, string dbSettingsXml)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.LogInResult UserLogInWindows(string userGuid, string applicationName)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool UserHasFeature(long userId, int featureId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.Dictionary<weldeRel.Settings.SettingsUser, string> UserGetSettings(long currentUserID, long userID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool UserSaveSettings(long currentUserID, System.Collections.Generic.Dictionary<weldeRel.Settings.SettingsUser, string> settings)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoUser[] UserGetList(long currentUserID, weldeRel.Commands.GetUserOptions getOptions, bool includeDeleted)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoUser[] UserGetUsersGroups(long currentUserID, long userID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoUser UserSaveToDB(long currentUserID, weldeRel.Data.AldenoUser user)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoUser[] UserGetGroupsUsers(long currentUserID, long groupID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool UserDelete(long currentUserID, weldeRel.Data.AldenoUser user)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoUser[] UserGetListForCabinet(long currentUserID, long cabinetID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool UserChangePassword(long currentUserID, string oldPasswordHash, string newPasswordHash)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.UserSession> UserGetUserSessions(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void UserTerminateSessions(long currentUserID, System.Collections.Generic.List<weldeRel.Data.UserSession> sessionList)
+        {
+            throw new NotImplementedException();
+        }
+
+        public weldeRel.Data.AldenoSearch UserSaveSearch(long currentUserID, weldeRel.Data.AldenoSearch search)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void UserDeleteSearch(long currentUserID, long searchID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Data.AldenoSearch> UserGetSearches(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public System.Collections.Generic.List<weldeRel.Classes.AldenoSystemMessage> UserGetSystemMessages(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void UserSaveSystemMessage(long currentUserID, weldeRel.Classes.AldenoSystemMessage message)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void UserDeleteSystemMessage(long currentUserID, long messageId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void MoveAdminToNewDB(long currentUserID)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
