@@ -95,14 +95,20 @@ namespace weldeRel.GUI
         InvalidUnavailable,
         InvalidLoggedOut,
         Valid,
-        NeedToRemap
+        NeedToRemap,
+        // the name the callers use
+        correct = Valid
     }
 
     public enum AccountStatusType
     {
         Ready,
         InvalidEmail,
-        DuplicateEmail
+        DuplicateEmail,
+        // other names the callers use
+        OK = Ready,
+        Invalid = InvalidEmail,
+        Duplicate = DuplicateEmail
     }
 }
 
@@ -120,6 +126,14 @@ namespace weldeRel.GUI
         completed,
         canceling,
         canceled,
-        error
+        error,
+        // other names the callers use (ToString() still gives the lowercase words above)
+        Waiting = queued,
+        Initializing = initializing,
+        Uploading = uploading,
+        Completed = completed,
+        Canceling = canceling,
+        Stopped = canceled,
+        Error = error
     }
 }

@@ -424,67 +424,6 @@ namespace weldeRel.Data
     }
 
     /// <summary>
-    /// Nothing = 0 is the default, so an unset action field means no action.
-    /// </summary>
-    [DataContract(Name = "WorkflowActionType", Namespace = "ServerTasks")]
-    public enum WorkflowActionType
-    {
-        [EnumMember]
-        Nothing = 0,
-        [EnumMember]
-        Store = 1,
-        [EnumMember]
-        Assign = 2,
-        [EnumMember]
-        CopyFiles = 3,
-        [EnumMember]
-        MoveFiles = 4,
-        [EnumMember]
-        DeleteFiles = 5,
-        [EnumMember]
-        SendMessage = 6,
-        [EnumMember]
-        ProfileRouting = 7,
-        [EnumMember]
-        SetRetention = 8,
-        [EnumMember]
-        SetPermissions = 9,
-        [EnumMember]
-        SetProfile = 10,
-        [EnumMember]
-        Comment = 11,
-        [EnumMember]
-        SetAlerts = 12,
-        // appended from the second WorkflowActionType (Data/WorkflowActionType.cs) and the names 006 reads
-        [EnumMember]
-        Process = 13,
-        [EnumMember]
-        If = 14,
-        [EnumMember]
-        Finish = 15,
-        [EnumMember]
-        Wait = 16,
-        [EnumMember]
-        UpdateIndex = 17,
-        [EnumMember]
-        Unknown = 18,
-        // other names the readers use for the same actions (not separate wire values)
-        NA = Nothing,
-        STORE = Store,
-        AssignUser = Assign,
-        Copy = CopyFiles,
-        Move = MoveFiles,
-        Delete = DeleteFiles,
-        SendMessages = SendMessage,
-        RouteOnProfile = ProfileRouting,
-        StartProfile = SetProfile,
-        AddComment = Comment,
-        SetAlert = SetAlerts,
-        ConditionalRoute = If,
-        Finished = Finish
-    }
-
-    /// <summary>
     /// Not a data contract, so it is not part of the service messages.
     /// </summary>
     public enum WorkflowAttributeCompareMethod

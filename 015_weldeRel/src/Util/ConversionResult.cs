@@ -15,5 +15,13 @@ namespace weldeRel.Util
 		ErrorUnableToAccessOfficeInterop,
 		ErrorUnableToExportToXps,
 		PasswordProtected,
+		// other names the callers use for the same outcomes
+		Success = OK,
+		UnknownError = UnexpectedError,
+		OfficeAppMissing = ErrorUnableToInitializeOfficeApp,
+		CouldNotOpenFile = ErrorUnableToOpenOfficeFile,
+		OfficeAppSaveAsXpsMissing = ErrorUnableToAccessOfficeInterop,
+		ExportToXpsError = ErrorUnableToExportToXps,
+		FilePasswordProtected = PasswordProtected,
 	}
 }

@@ -1,6 +1,10 @@
+using System;
+using System.ServiceModel;
 using System.Windows.Controls;
 
+using weldeRel.Commands;
 using weldeRel.Ext;
+using weldeRel.Util;
 
 namespace melvaLia.GUI.Client.UserControls
 {
@@ -13,6 +17,32 @@ namespace melvaLia.GUI.Client.UserControls
         public static ServerTasksClient GetServerTaskClient(this UserControl control)
         {
             return ServerTaskClientExt.GetServerTaskClient();
+        }
+
+        /// <summary>
+        /// Runs one call on a fresh server client (nothing when none can be created): a lost
+        /// connection is logged under the control's name, a server fault goes to the shared handler.
+        /// </summary>
+        public static void CallServer(this UserControl control, string caller, Action<ServerTasksClient> call)
+        {
+            using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
+            {
+                if (client == null)
+                    return;
+                try
+                {
+                    call(client);
+                }
+                catch (EndpointNotFoundException ex)
+                {
+                    DebugLogger.WriteLine(control.GetType().Name, "Failed to talk to server in " + caller);
+                    DebugLogger.WriteException(ex);
+                }
+                catch (FaultException<AldenoServerError> ex)
+                {
+                    AldenoUtil.RunServerErrorHandler(ex.Detail);
+                }
+            }
         }
     }
 }

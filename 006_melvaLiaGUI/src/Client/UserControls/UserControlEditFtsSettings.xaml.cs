@@ -47,7 +47,7 @@ namespace melvaLia.GUI.Client.UserControls
             Task.Factory.StartNew(() =>
             {
                 long count = -1;
-                CallServer("UserControl_Loaded", client => { count = client.DocGetFtsQueueCount(); });
+                this.CallServer("UserControl_Loaded", client => { count = client.DocGetFtsQueueCount(); });
                 Dispatcher.BeginInvoke((Action)(() =>
                 {
                     txtQueueCount.Text = count >= 0 ? string.Format("{0} file(s) wait to be indexed.", count) : string.Empty;
@@ -88,7 +88,7 @@ namespace melvaLia.GUI.Client.UserControls
             _settings.Set(SettingsServer.FtsCompressionInterval, compression);
 
             bool saved = false;
-            CallServer("btnOk_Click", client => { saved = _settings.Save(client, AldenoServerSettingsType.FullTextIndexingSettings); });
+            this.CallServer("btnOk_Click", client => { saved = _settings.Save(client, AldenoServerSettingsType.FullTextIndexingSettings); });
             if (!saved)
             {
                 ShowError("The settings could not be saved on the server.");
@@ -107,28 +107,6 @@ namespace melvaLia.GUI.Client.UserControls
         {
             txtError.Text = message;
             txtError.Visibility = Visibility.Visible;
-        }
-
-        private void CallServer(string caller, Action<ServerTasksClient> call)
-        {
-            using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
-            {
-                if (client == null)
-                    return;
-                try
-                {
-                    call(client);
-                }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("UserControlEditFtsSettings", "Failed to talk to server in " + caller);
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-            }
         }
 
         #region IClosableInPageControl Members

@@ -89,7 +89,7 @@ namespace melvaLia.GUI.Client.UserControls
             {
                 string text = "The OCR status could not be read.";
                 OcrStatus status = OcrStatus.NoService;
-                CallServer("RefreshStatus", client =>
+                this.CallServer("RefreshStatus", client =>
                 {
                     status = client.OcrGetStatus();
                     long remaining = client.OcrGetRemainingCount();
@@ -117,13 +117,13 @@ namespace melvaLia.GUI.Client.UserControls
 
         private void btnRun_Click(object sender, RoutedEventArgs e)
         {
-            CallServer("btnRun_Click", client => client.OcrRun());
+            this.CallServer("btnRun_Click", client => client.OcrRun());
             RefreshStatus();
         }
 
         private void btnPause_Click(object sender, RoutedEventArgs e)
         {
-            CallServer("btnPause_Click", client => client.OcrPause());
+            this.CallServer("btnPause_Click", client => client.OcrPause());
             RefreshStatus();
         }
 
@@ -136,7 +136,7 @@ namespace melvaLia.GUI.Client.UserControls
                 return;
 
             bool queued = false;
-            CallServer("btnQueueCabinet_Click", client => { queued = client.CabinetAddAllFilesToOcrQueue(cabinet.CabinetID); });
+            this.CallServer("btnQueueCabinet_Click", client => { queued = client.CabinetAddAllFilesToOcrQueue(cabinet.CabinetID); });
             MessageBox.Show(Window.GetWindow(this),
                 queued ? string.Format("The files of {0} were added to the OCR queue.", cabinet.DisplayName)
                        : string.Format("The files of {0} could not be added to the OCR queue.", cabinet.DisplayName));
@@ -161,7 +161,7 @@ namespace melvaLia.GUI.Client.UserControls
             _settings.Set(SettingsServer.OcrOutputEngineLog, chkEngineLog.IsChecked.GetValueOrDefault());
 
             bool saved = false;
-            CallServer("btnOk_Click", client => { saved = _settings.Save(client, AldenoServerSettingsType.OcrSettings); });
+            this.CallServer("btnOk_Click", client => { saved = _settings.Save(client, AldenoServerSettingsType.OcrSettings); });
             if (!saved)
             {
                 ShowError("The settings could not be saved on the server.");
@@ -180,28 +180,6 @@ namespace melvaLia.GUI.Client.UserControls
         {
             txtError.Text = message;
             txtError.Visibility = Visibility.Visible;
-        }
-
-        private void CallServer(string caller, Action<ServerTasksClient> call)
-        {
-            using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
-            {
-                if (client == null)
-                    return;
-                try
-                {
-                    call(client);
-                }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("UserControlEditOcrSettings", "Failed to talk to server in " + caller);
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-            }
         }
 
         #region IClosableInPageControl Members

@@ -98,7 +98,7 @@ namespace melvaLia.GUI.Client.UserControls
             {
                 List<AldenoUser> all = new List<AldenoUser>();
                 List<AldenoUser> members = new List<AldenoUser>();
-                CallServer("UserControl_Loaded", client =>
+                this.CallServer("UserControl_Loaded", client =>
                 {
                     all = (client.UserGetList(GetUserOptions.Both, false) ?? new AldenoUser[0]).ToList();
                     if (!_isNew)
@@ -201,7 +201,7 @@ namespace melvaLia.GUI.Client.UserControls
             if (changed.Count == 0)
                 return;
 
-            CallServer("SaveGroupMembers", client =>
+            this.CallServer("SaveGroupMembers", client =>
             {
                 foreach (MembershipItem item in changed)
                 {
@@ -227,28 +227,6 @@ namespace melvaLia.GUI.Client.UserControls
         {
             txtError.Text = message;
             txtError.Visibility = Visibility.Visible;
-        }
-
-        private void CallServer(string caller, Action<ServerTasksClient> call)
-        {
-            using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
-            {
-                if (client == null)
-                    return;
-                try
-                {
-                    call(client);
-                }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("UserControlEditUser", "Failed to talk to server in " + caller);
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-            }
         }
 
         #region IClosableInPageControl Members

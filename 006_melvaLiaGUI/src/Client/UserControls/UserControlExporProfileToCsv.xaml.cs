@@ -23,29 +23,7 @@ namespace melvaLia.GUI.Client.UserControls
     /// </summary>
     public partial class UserControlExporProfileToCsv : UserControl, IClosableInPageControl
     {
-        /// <summary>
-        /// One line of the cabinet list.
-        /// </summary>
-        public class CabinetItem : INotifyPropertyChanged
-        {
-            private bool _isChecked;
-
-            public event PropertyChangedEventHandler PropertyChanged;
-
-            public AldenoCabinet Cabinet { get; set; }
-
-            public bool IsChecked
-            {
-                get { return _isChecked; }
-                set
-                {
-                    _isChecked = value;
-                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsChecked"));
-                }
-            }
-        }
-
-        private List<CabinetItem> _cabinets = new List<CabinetItem>();
+        private List<CheckItem<AldenoCabinet>> _cabinets = new List<CheckItem<AldenoCabinet>>();
         private bool _exporting;
 
         public event Action<bool> CloseOutAction = (b) => { };
@@ -61,29 +39,14 @@ namespace melvaLia.GUI.Client.UserControls
             Task.Factory.StartNew(() =>
             {
                 List<AldenoCabinet> cabinets = new List<AldenoCabinet>();
-                using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
+                this.CallServer("UserControl_Loaded", client =>
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            cabinets = (client.CabinetGetList(true, GetCabinetsOption.ExsitingCabinets) ?? new AldenoCabinet[0])
-                                .OrderBy(c => c.Name, StringComparer.OrdinalIgnoreCase).ToList();
-                        }
-                        catch (EndpointNotFoundException ex)
-                        {
-                            DebugLogger.WriteLine("UserControlExporProfileToCsv", "Failed to talk to server in UserControl_Loaded");
-                            DebugLogger.WriteException(ex);
-                        }
-                        catch (FaultException<AldenoServerError> ex)
-                        {
-                            AldenoUtil.RunServerErrorHandler(ex.Detail);
-                        }
-                    }
-                }
+                    cabinets = (client.CabinetGetList(true, GetCabinetsOption.ExsitingCabinets) ?? new AldenoCabinet[0])
+                        .OrderBy(c => c.Name, StringComparer.OrdinalIgnoreCase).ToList();
+                });
                 Dispatcher.BeginInvoke((Action)(() =>
                 {
-                    _cabinets = cabinets.Select(c => new CabinetItem { Cabinet = c }).ToList();
+                    _cabinets = cabinets.Select(c => new CheckItem<AldenoCabinet> { Item = c }).ToList();
                     lstCabinets.ItemsSource = _cabinets;
                     txtStatus.Text = string.Empty;
                 }));
@@ -117,7 +80,7 @@ namespace melvaLia.GUI.Client.UserControls
                 ShowError("Please choose an existing Windows folder.");
                 return;
             }
-            List<AldenoCabinet> cabinets = _cabinets.Where(c => c.IsChecked).Select(c => c.Cabinet).ToList();
+            List<AldenoCabinet> cabinets = _cabinets.Where(c => c.IsChecked).Select(c => c.Item).ToList();
             if (cabinets.Count == 0)
             {
                 ShowError("Please choose at least one cabinet.");

@@ -24,29 +24,7 @@ namespace melvaLia.GUI.Client.UserControls
     /// </summary>
     public partial class UserControlExportToWindows : UserControl, IClosableInPageControl
     {
-        /// <summary>
-        /// One line of the drawer list.
-        /// </summary>
-        public class DrawerItem : INotifyPropertyChanged
-        {
-            private bool _isChecked = true;
-
-            public event PropertyChangedEventHandler PropertyChanged;
-
-            public AldenoDrawer Drawer { get; set; }
-
-            public bool IsChecked
-            {
-                get { return _isChecked; }
-                set
-                {
-                    _isChecked = value;
-                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsChecked"));
-                }
-            }
-        }
-
-        private List<DrawerItem> _drawers = new List<DrawerItem>();
+        private List<CheckItem<AldenoDrawer>> _drawers = new List<CheckItem<AldenoDrawer>>();
         private bool _exporting;
 
         public event Action<bool> CloseOutAction = (b) => { };
@@ -61,7 +39,7 @@ namespace melvaLia.GUI.Client.UserControls
             Task.Factory.StartNew(() =>
             {
                 List<AldenoCabinet> cabinets = new List<AldenoCabinet>();
-                CallServer("UserControl_Loaded", client =>
+                this.CallServer("UserControl_Loaded", client =>
                 {
                     cabinets = (client.CabinetGetList(true, GetCabinetsOption.ExsitingCabinets) ?? new AldenoCabinet[0])
                         .OrderBy(c => c.Name, StringComparer.OrdinalIgnoreCase).ToList();
@@ -86,7 +64,7 @@ namespace melvaLia.GUI.Client.UserControls
             Task.Factory.StartNew(() =>
             {
                 List<AldenoDrawer> drawers = new List<AldenoDrawer>();
-                CallServer("cmbCabinets_SelectionChanged", client =>
+                this.CallServer("cmbCabinets_SelectionChanged", client =>
                 {
                     AldenoDirectoriesAndFiles content = client.DocGetAllNonPurgedDrawersByCabinet(cabinet.CabinetID);
                     if (content != null && content.Drawers != null)
@@ -94,7 +72,7 @@ namespace melvaLia.GUI.Client.UserControls
                 });
                 Dispatcher.BeginInvoke((Action)(() =>
                 {
-                    _drawers = drawers.Select(d => new DrawerItem { Drawer = d }).ToList();
+                    _drawers = drawers.Select(d => new CheckItem<AldenoDrawer> { Item = d, IsChecked = true }).ToList();
                     lstDrawers.ItemsSource = _drawers;
                     txtStatus.Text = string.Format("{0} drawer(s)", _drawers.Count);
                 }));
@@ -128,7 +106,7 @@ namespace melvaLia.GUI.Client.UserControls
                 ShowError("Please choose an existing Windows folder.");
                 return;
             }
-            List<AldenoDoc> docs = _drawers.Where(d => d.IsChecked).Select(d => (AldenoDoc)d.Drawer).ToList();
+            List<AldenoDoc> docs = _drawers.Where(d => d.IsChecked).Select(d => (AldenoDoc)d.Item).ToList();
             if (docs.Count == 0)
             {
                 ShowError("Please choose at least one drawer.");
@@ -196,28 +174,6 @@ namespace melvaLia.GUI.Client.UserControls
         {
             txtError.Text = message;
             txtError.Visibility = Visibility.Visible;
-        }
-
-        private void CallServer(string caller, Action<ServerTasksClient> call)
-        {
-            using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
-            {
-                if (client == null)
-                    return;
-                try
-                {
-                    call(client);
-                }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("UserControlExportToWindows", "Failed to talk to server in " + caller);
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-            }
         }
 
         #region IClosableInPageControl Members

@@ -60,7 +60,7 @@ namespace melvaLia.GUI.Client.UserControls.Administration
                 int count = 0;
                 int auditCount = 0;
                 List<BackupQueueItem> items = null;
-                CallServer("RefreshAll", client =>
+                this.CallServer("RefreshAll", client =>
                 {
                     initialRunning = client.IsInitialBackupRunning();
                     initialResult = initialRunning ? null : client.GetInitialBackupResult();
@@ -114,7 +114,7 @@ namespace melvaLia.GUI.Client.UserControls.Administration
             List<BackupQueueItem> selected = SelectedItems();
             if (selected.Count == 0)
                 return;
-            CallServer("btnRetry_Click", client => selected.ForEach(i => client.RetryBackupQueuedItem(i.ID)));
+            this.CallServer("btnRetry_Click", client => selected.ForEach(i => client.RetryBackupQueuedItem(i.ID)));
             RefreshAll();
         }
 
@@ -123,13 +123,13 @@ namespace melvaLia.GUI.Client.UserControls.Administration
             List<BackupQueueItem> selected = SelectedItems();
             if (selected.Count == 0)
                 return;
-            CallServer("btnRemove_Click", client => selected.ForEach(i => client.RemoveQueuedItem(i.ID)));
+            this.CallServer("btnRemove_Click", client => selected.ForEach(i => client.RemoveQueuedItem(i.ID)));
             RefreshAll();
         }
 
         private void btnRetryAll_Click(object sender, RoutedEventArgs e)
         {
-            CallServer("btnRetryAll_Click", client => client.RetryAllBackupQueuedItems());
+            this.CallServer("btnRetryAll_Click", client => client.RetryAllBackupQueuedItems());
             RefreshAll();
         }
 
@@ -138,7 +138,7 @@ namespace melvaLia.GUI.Client.UserControls.Administration
             if (MessageBox.Show(Window.GetWindow(this), "Remove every file from the backup queue? They will not be backed up until they change again.",
                     "Clear queue", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
                 return;
-            CallServer("btnClearQueue_Click", client => client.ClearBackupQueue());
+            this.CallServer("btnClearQueue_Click", client => client.ClearBackupQueue());
             _page = 0;
             RefreshAll();
         }
@@ -149,7 +149,7 @@ namespace melvaLia.GUI.Client.UserControls.Administration
             if (clean && MessageBox.Show(Window.GetWindow(this), "The files already backed up online are removed before everything is backed up again. Continue?",
                     "Back up everything", MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
                 return;
-            CallServer("btnStartFullBackup_Click", client => client.InitializeCloudViewBackup(clean));
+            this.CallServer("btnStartFullBackup_Click", client => client.InitializeCloudViewBackup(clean));
             RefreshAll();
         }
 
@@ -202,28 +202,6 @@ namespace melvaLia.GUI.Client.UserControls.Administration
         }
 
         #endregion
-
-        private void CallServer(string caller, Action<ServerTasksClient> call)
-        {
-            using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
-            {
-                if (client == null)
-                    return;
-                try
-                {
-                    call(client);
-                }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("UserControlOnlineBackUpDetails", "Failed to talk to server in " + caller);
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-            }
-        }
 
         #region IClosableInPageControl Members
 
