@@ -16,9 +16,9 @@ namespace weldeRel.Tests
             Assert.True(manager.IsSubscriptionActivationExpired());
             Assert.False(manager.ShowInitialSubscriptionExpirationWarning());
 
-            // A server without a subscription key has nothing to expire.
+            // Without a subscription key the client is read-only too.
             manager.Load(null, "4123456789012345");
-            Assert.False(manager.IsSubscriptionExpired());
+            Assert.True(manager.IsSubscriptionExpired());
         }
     }
 }

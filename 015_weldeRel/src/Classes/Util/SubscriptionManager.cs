@@ -96,15 +96,11 @@ namespace weldeRel.Classes.Util
         }
 
         /// <summary>
-        /// True when the subscription has run out, or a subscription key is set that does not
-        /// pass its checks. A server without a subscription key has no subscription to expire.
+        /// True when the subscription has run out, or no subscription key passes its checks (the
+        /// server settings require one).
         /// </summary>
         public bool IsSubscriptionExpired()
         {
-            if (String.IsNullOrWhiteSpace(encodedKey))
-            {
-                return false;
-            }
             return key == null || DateTime.UtcNow >= key.ExpirationDate;
         }
 
@@ -114,10 +110,6 @@ namespace weldeRel.Classes.Util
         /// </summary>
         public bool IsSubscriptionActivationExpired()
         {
-            if (String.IsNullOrWhiteSpace(encodedKey))
-            {
-                return false;
-            }
             return key == null || DateTime.UtcNow < key.InitiationDate || DateTime.UtcNow >= key.ExpirationDate;
         }
 
