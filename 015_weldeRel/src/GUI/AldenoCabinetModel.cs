@@ -303,32 +303,15 @@ namespace weldeRel.GUI
         private List<AldenoDrawerTreeViewView> LoadDrawers()
         {
             var ret = new List<AldenoDrawerTreeViewView>();
-            using (var client = ServerTaskClientExt.GetServerTaskClient())
+            GuiServer.CallIn("AldenoCabinetModel", "LoadDrawers", client =>
             {
-                try
-                {
-                    List<AldenoDrawer> drawers = client.DocGetAllDrawersByCabinet(CabID, SearchFilter, true, true);
-                    if (drawers != null)
-                        drawers.ForEach(d => ret.Add(new AldenoDrawerTreeViewView(new AldenoDrawerModel(d), _isInStoreDialog)));
-                    // A filter may hide every drawer, which does not mean the cabinet is empty.
-                    if (string.IsNullOrWhiteSpace(SearchFilter))
-                        HasChildren = ret.Count > 0;
-                }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("AldenoCabinetModel", "Failed to talk to server in LoadDrawers");
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-                finally
-                {
-                    if (client != null)
-                        client.Close();
-                }
-            }
+                List<AldenoDrawer> drawers = client.DocGetAllDrawersByCabinet(CabID, SearchFilter, true, true);
+                if (drawers != null)
+                    drawers.ForEach(d => ret.Add(new AldenoDrawerTreeViewView(new AldenoDrawerModel(d), _isInStoreDialog)));
+                // A filter may hide every drawer, which does not mean the cabinet is empty.
+                if (string.IsNullOrWhiteSpace(SearchFilter))
+                    HasChildren = ret.Count > 0;
+            });
             return ret;
         }
 
@@ -366,29 +349,12 @@ namespace weldeRel.GUI
 
         public void AldenoDrawerCreate(AldenoDrawer theDrawer)
         {
-            using (var client = ServerTaskClientExt.GetServerTaskClient())
+            GuiServer.CallIn("AldenoCabinetModel", "AldenoDrawerCreate", client =>
             {
-                try
-                {
-                    theDrawer.CabinetID = CabID;
-                    client.DocSaveDrawerToDB(theDrawer);
-                    HasChildren = true;
-                }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("AldenoCabinetModel", "Failed to talk to server in AldenoDrawerCreate");
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-                finally
-                {
-                    if (client != null)
-                        client.Close();
-                }
-            }
+                theDrawer.CabinetID = CabID;
+                client.DocSaveDrawerToDB(theDrawer);
+                HasChildren = true;
+            });
             Refresh();
         }
 
@@ -411,27 +377,10 @@ namespace weldeRel.GUI
 
         public void Delete()
         {
-            using (var client = ServerTaskClientExt.GetServerTaskClient())
+            GuiServer.CallIn("AldenoCabinetModel", "Delete", client =>
             {
-                try
-                {
-                    client.CabinetDelete(Cabinet);
-                }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("AldenoCabinetModel", "Failed to talk to server in Delete");
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-                finally
-                {
-                    if (client != null)
-                        client.Close();
-                }
-            }
+                client.CabinetDelete(Cabinet);
+            });
         }
 
         /// <summary>
@@ -439,29 +388,12 @@ namespace weldeRel.GUI
         /// </summary>
         public void RefreshEffectivePermissions()
         {
-            using (var client = ServerTaskClientExt.GetServerTaskClient())
+            GuiServer.CallIn("AldenoCabinetModel", "RefreshEffectivePermissions", client =>
             {
-                try
-                {
-                    AldenoCabinet cab = client.CabinetRetrieve(CabID);
-                    if (cab != null)
-                        Cabinet.Permissions = cab.Permissions;
-                }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("AldenoCabinetModel", "Failed to talk to server in RefreshEffectivePermissions");
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-                finally
-                {
-                    if (client != null)
-                        client.Close();
-                }
-            }
+                AldenoCabinet cab = client.CabinetRetrieve(CabID);
+                if (cab != null)
+                    Cabinet.Permissions = cab.Permissions;
+            });
         }
 
         public override string ToString()

@@ -268,30 +268,13 @@ namespace weldeRel.GUI
         /// </summary>
         public static AldenoFileModel GetDocByDocID(long docID)
         {
-            using (var client = ServerTaskClientExt.GetServerTaskClient())
+            return GuiServer.CallIn<AldenoFileModel>("AldenoFileModel", "GetDocByDocID", client =>
             {
-                try
-                {
-                    AldenoFile file = client.DocGetAldenoFile(docID);
-                    if (file != null)
-                        return new AldenoFileModel(file);
-                }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("AldenoFileModel", "Failed to talk to server in GetDocByDocID");
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-                finally
-                {
-                    if (client != null)
-                        client.Close();
-                }
-            }
-            return null;
+                AldenoFile file = client.DocGetAldenoFile(docID);
+                if (file != null)
+                    return new AldenoFileModel(file);
+                return null;
+            }, null);
         }
     }
 
@@ -429,35 +412,18 @@ namespace weldeRel.GUI
         private List<AldenoDocModel> LoadChildren()
         {
             var ret = new List<AldenoDocModel>();
-            using (var client = ServerTaskClientExt.GetServerTaskClient())
+            GuiServer.CallIn("AldenoDirectoryModel", "LoadChildren", client =>
             {
-                try
+                AldenoDirectoriesAndFiles children = client.DocGetChildrenByParent(DocID, true);
+                if (children != null)
                 {
-                    AldenoDirectoriesAndFiles children = client.DocGetChildrenByParent(DocID, true);
-                    if (children != null)
-                    {
-                        if (children.Directories != null)
-                            children.Directories.ForEach(d => ret.Add(new AldenoDirectoryModel(d)));
-                        if (children.Files != null)
-                            children.Files.ForEach(f => ret.Add(new AldenoFileModel(f)));
-                    }
-                    HasChildren = ret.Exists(d => d is AldenoDirectoryModel);
+                    if (children.Directories != null)
+                        children.Directories.ForEach(d => ret.Add(new AldenoDirectoryModel(d)));
+                    if (children.Files != null)
+                        children.Files.ForEach(f => ret.Add(new AldenoFileModel(f)));
                 }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("AldenoDirectoryModel", "Failed to talk to server in LoadChildren");
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-                finally
-                {
-                    if (client != null)
-                        client.Close();
-                }
-            }
+                HasChildren = ret.Exists(d => d is AldenoDirectoryModel);
+            });
             return ret;
         }
 
@@ -466,30 +432,13 @@ namespace weldeRel.GUI
         /// </summary>
         public void AldenoDirectoryCreate(AldenoDirectory theDir)
         {
-            using (var client = ServerTaskClientExt.GetServerTaskClient())
+            GuiServer.CallIn("AldenoDirectoryModel", "AldenoDirectoryCreate", client =>
             {
-                try
-                {
-                    theDir.ParentID = DocID;
-                    theDir.CabinetID = CabID;
-                    client.DocSaveDirectoryToDB(theDir);
-                    HasChildren = true;
-                }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("AldenoDirectoryModel", "Failed to talk to server in AldenoDirectoryCreate");
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-                finally
-                {
-                    if (client != null)
-                        client.Close();
-                }
-            }
+                theDir.ParentID = DocID;
+                theDir.CabinetID = CabID;
+                client.DocSaveDirectoryToDB(theDir);
+                HasChildren = true;
+            });
             Refresh();
         }
     }

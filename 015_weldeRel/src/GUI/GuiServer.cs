@@ -14,6 +14,29 @@ namespace weldeRel.GUI
     {
         public static T Call<T>(string caller, Func<ServerTasksClient, T> call, T fallback)
         {
+            return Run(caller, "Failed to talk to server", call, fallback);
+        }
+
+        public static bool Call(string caller, Action<ServerTasksClient> call)
+        {
+            return Call(caller, c => { call(c); return true; }, false);
+        }
+
+        /// <summary>
+        /// As Call, but a lost connection is logged with the name of the calling method.
+        /// </summary>
+        public static T CallIn<T>(string caller, string method, Func<ServerTasksClient, T> call, T fallback)
+        {
+            return Run(caller, "Failed to talk to server in " + method, call, fallback);
+        }
+
+        public static bool CallIn(string caller, string method, Action<ServerTasksClient> call)
+        {
+            return CallIn(caller, method, c => { call(c); return true; }, false);
+        }
+
+        private static T Run<T>(string caller, string lostMessage, Func<ServerTasksClient, T> call, T fallback)
+        {
             using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
             {
                 try
@@ -22,7 +45,7 @@ namespace weldeRel.GUI
                 }
                 catch (EndpointNotFoundException ex)
                 {
-                    DebugLogger.WriteLine(caller, "Failed to talk to server");
+                    DebugLogger.WriteLine(caller, lostMessage);
                     DebugLogger.WriteException(ex);
                 }
                 catch (FaultException<AldenoServerError> ex)
@@ -36,11 +59,6 @@ namespace weldeRel.GUI
                 }
             }
             return fallback;
-        }
-
-        public static bool Call(string caller, Action<ServerTasksClient> call)
-        {
-            return Call(caller, c => { call(c); return true; }, false);
         }
     }
 }
