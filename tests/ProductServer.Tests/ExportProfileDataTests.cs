@@ -40,7 +40,7 @@ namespace ProductServer.Tests
             return profile;
         }
 
-        [Fact(Skip = TestServer.NeedsUserSettings)]
+        [Fact]
         public void TheProfileValuesOfDrawersFoldersAndFilesGoToOneCsvFile()
         {
             _server.MakeMostRecentServer();

@@ -82,7 +82,7 @@ namespace ProductServer.Tests
             }
         }
 
-        [Fact(Skip = TestServer.NeedsWpfAndUserSettings)]
+        [Fact]
         public void ADrawerIsExportedWithItsMetadataAndAnExistingFileIsKept()
         {
             var drawer = SaveDrawer("Acme", Invoice("Acme Ltd", "Paris"));
@@ -113,9 +113,7 @@ namespace ProductServer.Tests
             Assert.Equal(new[] { "Beta" }, fileMeta.Element("Attributes").Elements("Attribute").Select(a => a.Element("Value").Value));
         }
 
-        // Also, under Mono the stored file's FileMoveHash header (a password hash of its path, with
-        // control characters) keeps the DocStoreFile message from reaching the server.
-        [Fact(Skip = TestServer.NeedsWpfAndUserSettings)]
+        [Fact(Skip = TestServer.NeedsWindowsWcf)]
         public void AFolderTreeIsImportedAsDrawersFoldersAndFilesWithTheirMetadata()
         {
             SaveDrawer("Receipts", Invoice("", ""));
@@ -152,7 +150,7 @@ namespace ProductServer.Tests
             Assert.Empty(Children(drawers[1].DocID).Files);
         }
 
-        [Fact(Skip = TestServer.NeedsUserSettings)]
+        [Fact]
         public void DrawersAreImportedFromCsvNewOnesCreatedAndExistingOnesUpdated()
         {
             SaveDrawer("Acme", Invoice("Old", "Paris"));

@@ -18,8 +18,7 @@ namespace ProductServer.Tests
     /// </summary>
     internal sealed class TestServer : IDisposable
     {
-        public const string NeedsWpfAndUserSettings = "The job shows its progress through AldenoUtil, which needs WPF (PresentationFramework, not under Mono), and reaches the server through UserSettings (see NeedsUserSettings).";
-        public const string NeedsUserSettings = "The job reaches the server through UserSettings.MostRecentServer, and UserSettings keeps its file in a password-protected SQLite database, which needs a System.Data.SQLite build with database passwords (not here).";
+        public const string NeedsWindowsWcf = "Under Mono the stored file's FileMoveHash (a hash of its path, with control characters) keeps the DocStoreFile message from reaching the server; the call waits until it times out.";
 
         public const string RootPassword = "s3cret!";
         public const string ApplicationName = "sybeLix";
@@ -43,8 +42,7 @@ namespace ProductServer.Tests
 
         /// <summary>
         /// Makes this server the client's most recent server, the one the product's own calls go
-        /// to. UserSettings keeps its settings in a password-protected SQLite file, so this needs a
-        /// System.Data.SQLite build with database passwords.
+        /// to; UserSettings keeps it in its password-protected SQLite file.
         /// </summary>
         public void MakeMostRecentServer()
         {

@@ -11,19 +11,12 @@ namespace weldeRel.Tests
     /// </summary>
     public class SettingsTests
     {
-        /// <summary>
-        /// Both settings databases are opened with the product's password. The one SQLite set the
-        /// product uses (System.Data.SQLite 1.0.115.5) opens password-protected files only with the
-        /// SQLite Encryption Extension licence, which is not here.
-        /// </summary>
-        private const string NeedsSQLiteEncryption = "Needs a System.Data.SQLite build with database passwords (the settings files are password protected).";
-
         public SettingsTests()
         {
             TestEnvironment.Init();
         }
 
-        [Fact(Skip = NeedsSQLiteEncryption)]
+        [Fact]
         public void UserSettingsKeepTheLocalSettingsOnDisk()
         {
             string name = "user" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -40,7 +33,7 @@ namespace weldeRel.Tests
             Assert.Equal(string.Empty, loaded.FishbowlUsername);
         }
 
-        [Fact(Skip = NeedsSQLiteEncryption)]
+        [Fact]
         public void UserSettingsTravelToTheServerAsXml()
         {
             var settings = new UserSettings();
@@ -57,7 +50,7 @@ namespace weldeRel.Tests
             Assert.Equal("token-1", copy.ShareFileAccessToken.AccessToken);
         }
 
-        [Fact(Skip = NeedsSQLiteEncryption)]
+        [Fact]
         public void ClientSettingsAreSavedAndLoadedAgain()
         {
             int pause = new Random().Next(100, 10000);

@@ -1,5 +1,7 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Threading;
@@ -29,7 +31,7 @@ namespace weldeRel.Util
                 return;
             }
             DebugLogger.WriteLine("AldenoUtil", "Server error: " + error.Error);
-            RunOnMainWindow(window => aldenoCommands.HandleServerError.Execute(error, window));
+            RunOnMainWindow(window => aldenoCommands.HandleServerError.Execute(error, (IInputElement)window));
         }
 
         /// <summary>
@@ -37,7 +39,7 @@ namespace weldeRel.Util
         /// </summary>
         public static void RunFileMoveStatusUpdateHandler(UpdateFileStatusArgs args)
         {
-            RunOnMainWindow(window => aldenoCommands.UpdateFileMoveStatus.Execute(args, window));
+            RunOnMainWindow(window => aldenoCommands.UpdateFileMoveStatus.Execute(args, (IInputElement)window));
         }
 
         /// <summary>
@@ -90,7 +92,20 @@ namespace weldeRel.Util
             }
         }
 
-        private static void RunOnMainWindow(Action<Window> action)
+        /// <summary>
+        /// Only a WPF program has a main window; where PresentationFramework is not loaded (a service,
+        /// a test, a runtime without WPF) there is nothing to run the action on.
+        /// </summary>
+        private static void RunOnMainWindow(Action<object> action)
+        {
+            if (AppDomain.CurrentDomain.GetAssemblies().Any(assembly => assembly.GetName().Name == "PresentationFramework"))
+            {
+                RunOnWpfMainWindow(action);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void RunOnWpfMainWindow(Action<object> action)
         {
             Application app = Application.Current;
             if (app == null)
