@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 using weldeRel.Classes.Util;
+using weldeRel.Cryptography;
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
 using weldeRel.Ext;
@@ -113,11 +115,23 @@ namespace ProductServer.Tests
             Assert.Equal(new[] { "Beta" }, fileMeta.Element("Attributes").Elements("Attribute").Select(a => a.Element("Value").Value));
         }
 
-        [Fact(Skip = TestServer.NeedsWindowsWcf)]
+        [Fact]
         public void AFolderTreeIsImportedAsDrawersFoldersAndFilesWithTheirMetadata()
         {
             SaveDrawer("Receipts", Invoice("", ""));
-            var tree = Path.Combine(_directory, "tree");
+            // Each stored file carries a FileMoveHash, a hash of its path that may hold characters XML
+            // forbids; Mono's net.tcp never delivers such a message, so the tree goes under a folder
+            // name for which no file's hash holds one.
+            string tree;
+            for (int i = 0; ; i++)
+            {
+                tree = Path.Combine(_directory, "tree" + i);
+                if (new[] { Path.Combine(tree, "Invoices", "a.txt"), Path.Combine(tree, "Invoices", "2024", "b.txt"), Path.Combine(tree, "Receipts", "c.txt") }
+                    .All(file => PasswordHasher.ComputePasswordHash(file).All(XmlConvert.IsXmlChar)))
+                {
+                    break;
+                }
+            }
             Directory.CreateDirectory(Path.Combine(tree, "Invoices", "2024"));
             Directory.CreateDirectory(Path.Combine(tree, "Receipts"));
             File.WriteAllText(Path.Combine(tree, "loose.txt"), "not imported");

@@ -18,8 +18,6 @@ namespace ProductServer.Tests
     /// </summary>
     internal sealed class TestServer : IDisposable
     {
-        public const string NeedsWindowsWcf = "Under Mono the stored file's FileMoveHash (a hash of its path, with control characters) keeps the DocStoreFile message from reaching the server; the call waits until it times out.";
-
         public const string RootPassword = "s3cret!";
         public const string ApplicationName = "sybeLix";
 
