@@ -10,7 +10,7 @@ namespace welnevio.Tests
     // The printer or Send To starts welnevio with the printed file's path, split at its spaces and
     // mixed with the printer's switches. The job then goes to the QuickBooks record that the add-in
     // left in quickBooksData.txt. (A PDF job first waits for more jobs with the client settings'
-    // times; those settings are a password-protected database that the SQLite here cannot open.)
+    // times; the document here is not a PDF, so the job goes on at once.)
     public class PrintJobArgumentsTests : IDisposable
     {
         private readonly string jobDir = Path.Combine(Path.GetTempPath(), "print job " + Guid.NewGuid().ToString("N"));
