@@ -52,6 +52,15 @@ namespace selnoTo
             return checkBox.IsChecked.GetValueOrDefault();
         }
 
+        /// <summary>
+        /// The view commands that change the main page can run once the page is shown.
+        /// </summary>
+        private void CanExecuteWhenPageShown(CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = _mainOutLookPage != null;
+            e.Handled = true;
+        }
+
         private void ExecuteShowHideOutlookPane(object sender, ExecutedRoutedEventArgs e)
         {
             ToggleShowHideOutlookPane(GetToggleState(chkCabinetBrowser, e));
@@ -60,8 +69,7 @@ namespace selnoTo
 
         private void CanExecuteShowHideOutlookPaneCommand(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = _mainOutLookPage != null;
-            e.Handled = true;
+            CanExecuteWhenPageShown(e);
         }
 
         private void ExecuteShowHideFileList(object sender, ExecutedRoutedEventArgs e)
@@ -72,8 +80,7 @@ namespace selnoTo
 
         private void CanExecuteShowHideFileListCommand(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = _mainOutLookPage != null;
-            e.Handled = true;
+            CanExecuteWhenPageShown(e);
         }
 
         private void ExecuteShowHideDetailsView(object sender, ExecutedRoutedEventArgs e)
@@ -84,8 +91,7 @@ namespace selnoTo
 
         private void CanExecuteShowHideDetailsViewCommand(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = _mainOutLookPage != null;
-            e.Handled = true;
+            CanExecuteWhenPageShown(e);
         }
 
         private void ExecuteShowHideDownloadStatus(object sender, ExecutedRoutedEventArgs e)
@@ -108,8 +114,7 @@ namespace selnoTo
 
         private void CanExecuteShowHideProfileViewCommand(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = _mainOutLookPage != null;
-            e.Handled = true;
+            CanExecuteWhenPageShown(e);
         }
 
         private void ExecuteShowHideStatusBar(object sender, ExecutedRoutedEventArgs e)
@@ -137,8 +142,7 @@ namespace selnoTo
 
         private void CanExecuteShowSearchBarCommand(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = _mainOutLookPage != null;
-            e.Handled = true;
+            CanExecuteWhenPageShown(e);
         }
 
         private void ExecuteShowHideSystemMessages(object sender, ExecutedRoutedEventArgs e)
@@ -165,8 +169,7 @@ namespace selnoTo
 
         private void CanExecuteShowHideColumnCheckOutStatusCommand(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = _mainOutLookPage != null;
-            e.Handled = true;
+            CanExecuteWhenPageShown(e);
         }
 
         private void ExecuteShowHideColumnTagStatus(object sender, ExecutedRoutedEventArgs e)
@@ -177,8 +180,7 @@ namespace selnoTo
 
         private void CanExecuteShowHideColumnTagStatusCommand(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = _mainOutLookPage != null;
-            e.Handled = true;
+            CanExecuteWhenPageShown(e);
         }
 
         private void ExecuteShowHideColumnCommentStatus(object sender, ExecutedRoutedEventArgs e)
@@ -189,8 +191,7 @@ namespace selnoTo
 
         private void CanExecuteShowHideColumnCommentStatusCommand(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = _mainOutLookPage != null;
-            e.Handled = true;
+            CanExecuteWhenPageShown(e);
         }
 
         private void ExecuteShowHideColumnWorkflowStatus(object sender, ExecutedRoutedEventArgs e)
@@ -201,8 +202,7 @@ namespace selnoTo
 
         private void CanExecuteShowHideColumnWorkflowStatusCommand(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = _mainOutLookPage != null;
-            e.Handled = true;
+            CanExecuteWhenPageShown(e);
         }
 
         private void ExecuteShowHideColumnDateCreated(object sender, ExecutedRoutedEventArgs e)
@@ -213,8 +213,7 @@ namespace selnoTo
 
         private void CanExecuteShowHideColumnDateCreatedCommand(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = _mainOutLookPage != null;
-            e.Handled = true;
+            CanExecuteWhenPageShown(e);
         }
 
         private void ExecuteShowHideColumnDateModified(object sender, ExecutedRoutedEventArgs e)
@@ -225,8 +224,7 @@ namespace selnoTo
 
         private void CanExecuteShowHideColumnDateModifiedCommand(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = _mainOutLookPage != null;
-            e.Handled = true;
+            CanExecuteWhenPageShown(e);
         }
 
         private void ExecuteShowHideColumnSize(object sender, ExecutedRoutedEventArgs e)
@@ -237,8 +235,7 @@ namespace selnoTo
 
         private void CanExecuteShowHideColumnSizeCommand(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = _mainOutLookPage != null;
-            e.Handled = true;
+            CanExecuteWhenPageShown(e);
         }
 
         private void ExecuteShowHideColumnRetentionDate(object sender, ExecutedRoutedEventArgs e)
@@ -249,8 +246,7 @@ namespace selnoTo
 
         private void CanExecuteShowHideColumnRetentionDateCommand(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = _mainOutLookPage != null;
-            e.Handled = true;
+            CanExecuteWhenPageShown(e);
         }
 
         /// <summary>

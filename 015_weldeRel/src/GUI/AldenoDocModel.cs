@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.ServiceModel;
 using weldeRel.Classes;
 using weldeRel.Classes.Data;
 using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
-using weldeRel.Ext;
 using weldeRel.GUI.Client;
 using weldeRel.Settings;
 using weldeRel.Util;
@@ -352,23 +350,7 @@ namespace weldeRel.GUI
         /// </summary>
         public string GetLogicalPath()
         {
-            using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
-            {
-                try
-                {
-                    return client.DocGetLogicalPath(DocID);
-                }
-                catch (EndpointNotFoundException exception)
-                {
-                    DebugLogger.WriteLine("AldenoDocModel", "Failed to talk to server in GetLogicalPath()");
-                    DebugLogger.WriteException(exception);
-                }
-                catch (FaultException<AldenoServerError> exception)
-                {
-                    AldenoUtil.RunServerErrorHandler(exception.Detail);
-                }
-            }
-            return String.Empty;
+            return GuiServer.CallIn("AldenoDocModel", "GetLogicalPath()", c => c.DocGetLogicalPath(DocID), String.Empty);
         }
 
         public override string ToString()

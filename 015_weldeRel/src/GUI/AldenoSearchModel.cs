@@ -3,19 +3,12 @@ namespace weldeRel.GUI
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
-    using System.ServiceModel;
-
-    using Commands;
 
     using Data;
 
     using Data.Profiling;
 
     using GUI.Client;
-
-    using Ext;
-
-    using Util;
 
     /// <summary>
     /// View model of a search (advanced, quick or profile). It edits a working copy; a backup of
@@ -231,57 +224,20 @@ namespace weldeRel.GUI
         /// </summary>
         public void SaveSearch()
         {
-            using (var client = ServerTaskClientExt.GetServerTaskClient())
+            GuiServer.CallIn("AldenoSearchModel", "SaveSearch", client =>
             {
-                try
-                {
-                    AldenoSearch saved = client.UserSaveSearch(_search);
-                    if (saved != null)
-                        Search = saved;
-                    SetBackupSearchToCurrentSearch();
-                }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("AldenoSearchModel", "Failed to talk to server in SaveSearch");
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-                finally
-                {
-                    if (client != null)
-                        client.Close();
-                }
-            }
+                AldenoSearch saved = client.UserSaveSearch(_search);
+                if (saved != null)
+                    Search = saved;
+                SetBackupSearchToCurrentSearch();
+            });
         }
 
         public void DeleteSearch()
         {
             if (IsNewSearch)
                 return;
-            using (var client = ServerTaskClientExt.GetServerTaskClient())
-            {
-                try
-                {
-                    client.UserDeleteSearch(_search.SearchID);
-                }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("AldenoSearchModel", "Failed to talk to server in DeleteSearch");
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-                finally
-                {
-                    if (client != null)
-                        client.Close();
-                }
-            }
+            GuiServer.CallIn("AldenoSearchModel", "DeleteSearch", client => client.UserDeleteSearch(_search.SearchID));
         }
 
         protected void Changed(string propertyName)

@@ -13,6 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Markup;
 using System.Windows.Media;
+using Infragistics.Windows.Controls;
 using Infragistics.Windows.DataPresenter.Events;
 using Infragistics.Windows.Selection;
 
@@ -164,7 +165,7 @@ namespace Infragistics.Windows.DataPresenter
         }
     }
 
-    public abstract class DataPresenterBase : Control
+    public abstract class DataPresenterBase : SingleChildControl
     {
         /// <summary>The selected records (and, through enumeration, the selected items).</summary>
         public class SelectedItemHolder : IEnumerable<ISelectableItem>
@@ -234,8 +235,7 @@ namespace Infragistics.Windows.DataPresenter
             _grid.SelectionChanged += (s, e) => OnGridSelectionChanged();
             _grid.CurrentCellChanged += (s, e) => OnGridCurrentChanged();
             _fieldLayouts.CollectionChanged += (s, e) => RebuildColumns();
-            AddVisualChild(_grid);
-            AddLogicalChild(_grid);
+            SetChild(_grid);
         }
 
         public IEnumerable DataSource
@@ -484,22 +484,6 @@ namespace Infragistics.Windows.DataPresenter
         {
             base.OnInitialized(e);
             RebuildColumns();
-        }
-
-        protected override int VisualChildrenCount { get { return 1; } }
-        protected override Visual GetVisualChild(int index) { return _grid; }
-        protected override IEnumerator LogicalChildren { get { return new object[] { _grid }.GetEnumerator(); } }
-
-        protected override Size MeasureOverride(Size constraint)
-        {
-            _grid.Measure(constraint);
-            return _grid.DesiredSize;
-        }
-
-        protected override Size ArrangeOverride(Size arrangeBounds)
-        {
-            _grid.Arrange(new Rect(arrangeBounds));
-            return arrangeBounds;
         }
     }
 

@@ -33,7 +33,7 @@ namespace Infragistics.Windows.Ribbon
     }
 
     [ContentProperty("Tabs")]
-    public class XamRibbon : Control
+    public class XamRibbon : SingleChildControl
     {
         public static readonly DependencyProperty IsMinimizedProperty = DependencyProperty.Register(
             "IsMinimized", typeof(bool), typeof(XamRibbon), new PropertyMetadata(false, (d, e) => ((XamRibbon)d).UpdateMinimized()));
@@ -69,8 +69,7 @@ namespace Infragistics.Windows.Ribbon
             };
             _tabs.CollectionChanged += (s, e) => RebuildTabs();
             _groups.CollectionChanged += OnGroupsChanged;
-            AddVisualChild(_root);
-            AddLogicalChild(_root);
+            SetChild(_root);
         }
 
         public ObservableCollection<RibbonTabItem> Tabs { get { return _tabs; } }
@@ -165,22 +164,6 @@ namespace Infragistics.Windows.Ribbon
         void UpdateToolbarLocation()
         {
             DockPanel.SetDock(_toolbar, QuickAccessToolbarLocation == QuickAccessToolbarLocation.Below ? Dock.Bottom : Dock.Top);
-        }
-
-        protected override int VisualChildrenCount { get { return 1; } }
-        protected override Visual GetVisualChild(int index) { return _root; }
-        protected override System.Collections.IEnumerator LogicalChildren { get { return new object[] { _root }.GetEnumerator(); } }
-
-        protected override Size MeasureOverride(Size constraint)
-        {
-            _root.Measure(constraint);
-            return _root.DesiredSize;
-        }
-
-        protected override Size ArrangeOverride(Size arrangeBounds)
-        {
-            _root.Arrange(new Rect(arrangeBounds));
-            return arrangeBounds;
         }
     }
 

@@ -18,6 +18,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Infragistics.Controls.Menus.Primitives;
 using Infragistics.DragDrop;
+using Infragistics.Windows.Controls;
 
 namespace Infragistics.DragDrop
 {
@@ -283,7 +284,7 @@ namespace Infragistics.Controls.Menus
         public ReadOnlyCollection<XamDataTreeNode> CurrentSelectedNodes { get; private set; }
     }
 
-    public class XamDataTree : Control
+    public class XamDataTree : SingleChildControl
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             "ItemsSource", typeof(IEnumerable), typeof(XamDataTree), new PropertyMetadata(null, (d, e) => ((XamDataTree)d).OnItemsSourceChanged(e.OldValue, e.NewValue)));
@@ -326,8 +327,7 @@ namespace Infragistics.Controls.Menus
             };
             SelectionSettings = new TreeSelectionSettings();
             DragAndDropSettings = new TreeDragAndDropSettings();
-            AddVisualChild(_root);
-            AddLogicalChild(_root);
+            SetChild(_root);
         }
 
         public IEnumerable ItemsSource
@@ -586,22 +586,6 @@ namespace Infragistics.Controls.Menus
         {
             base.OnMouseWheel(e);
             _panel.VerticalOffset -= e.Delta / 3.0;
-        }
-
-        protected override int VisualChildrenCount { get { return 1; } }
-        protected override Visual GetVisualChild(int index) { return _root; }
-        protected override IEnumerator LogicalChildren { get { return new object[] { _root }.GetEnumerator(); } }
-
-        protected override Size MeasureOverride(Size constraint)
-        {
-            _root.Measure(constraint);
-            return _root.DesiredSize;
-        }
-
-        protected override Size ArrangeOverride(Size arrangeBounds)
-        {
-            _root.Arrange(new Rect(arrangeBounds));
-            return arrangeBounds;
         }
     }
 }

@@ -65,17 +65,17 @@ namespace melvaLia.GUI.Client.UserControls
             int age, jobSize, compression;
             if (!int.TryParse(txtDocumentAge.Text, out age) || age < 0)
             {
-                ShowError("The file age must be a whole number of minutes, 0 or more.");
+                txtError.ShowText("The file age must be a whole number of minutes, 0 or more.");
                 return;
             }
             if (!int.TryParse(txtJobSize.Text, out jobSize) || jobSize < 1)
             {
-                ShowError("The files per job must be a whole number, 1 or more.");
+                txtError.ShowText("The files per job must be a whole number, 1 or more.");
                 return;
             }
             if (!int.TryParse(txtCompressionInterval.Text, out compression) || compression < 0)
             {
-                ShowError("The compaction interval must be a whole number of hours, 0 or more.");
+                txtError.ShowText("The compaction interval must be a whole number of hours, 0 or more.");
                 return;
             }
 
@@ -91,7 +91,7 @@ namespace melvaLia.GUI.Client.UserControls
             this.CallServer("btnOk_Click", client => { saved = _settings.Save(client, AldenoServerSettingsType.FullTextIndexingSettings); });
             if (!saved)
             {
-                ShowError("The settings could not be saved on the server.");
+                txtError.ShowText("The settings could not be saved on the server.");
                 return;
             }
 
@@ -101,12 +101,6 @@ namespace melvaLia.GUI.Client.UserControls
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             CloseOutAction(false);
-        }
-
-        private void ShowError(string message)
-        {
-            txtError.Text = message;
-            txtError.Visibility = Visibility.Visible;
         }
 
         #region IClosableInPageControl Members

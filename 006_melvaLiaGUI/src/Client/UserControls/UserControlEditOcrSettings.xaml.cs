@@ -148,7 +148,7 @@ namespace melvaLia.GUI.Client.UserControls
             int age;
             if (!int.TryParse(txtDocumentAge.Text, out age) || age < 0)
             {
-                ShowError("The file age must be a whole number of minutes, 0 or more.");
+                txtError.ShowText("The file age must be a whole number of minutes, 0 or more.");
                 return;
             }
 
@@ -164,7 +164,7 @@ namespace melvaLia.GUI.Client.UserControls
             this.CallServer("btnOk_Click", client => { saved = _settings.Save(client, AldenoServerSettingsType.OcrSettings); });
             if (!saved)
             {
-                ShowError("The settings could not be saved on the server.");
+                txtError.ShowText("The settings could not be saved on the server.");
                 return;
             }
 
@@ -174,12 +174,6 @@ namespace melvaLia.GUI.Client.UserControls
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             CloseOutAction(false);
-        }
-
-        private void ShowError(string message)
-        {
-            txtError.Text = message;
-            txtError.Visibility = Visibility.Visible;
         }
 
         #region IClosableInPageControl Members

@@ -253,7 +253,7 @@ namespace melvaLia.GUI.Client.UserControls
             }
             catch (ArgumentException ex)
             {
-                ShowError("The regular expression is not valid: " + ex.Message);
+                txtError.ShowText("The regular expression is not valid: " + ex.Message);
                 return;
             }
 
@@ -281,7 +281,7 @@ namespace melvaLia.GUI.Client.UserControls
             int count;
             if (!int.TryParse(txtDeleteCount.Text, out count) || count < 0)
             {
-                ShowError("The count must be a whole number, 0 or more.");
+                txtError.ShowText("The count must be a whole number, 0 or more.");
                 return;
             }
 
@@ -313,24 +313,24 @@ namespace melvaLia.GUI.Client.UserControls
             string name = (txtName.Text ?? string.Empty).Trim();
             if (name.Length == 0)
             {
-                ShowError("Please enter a name for the recognition.");
+                txtError.ShowText("Please enter a name for the recognition.");
                 return;
             }
             // Another recognition (not this one) may not have the same name.
             if (_existing.Any(r => r != _model && r.Recognition.Id != _model.Recognition.Id
                 && string.Equals(r.Recognition.DisplayName, name, StringComparison.OrdinalIgnoreCase)))
             {
-                ShowError("A recognition with this name already exists.");
+                txtError.ShowText("A recognition with this name already exists.");
                 return;
             }
             if (_fields.Any(f => string.IsNullOrWhiteSpace(f.DisplayName)))
             {
-                ShowError("Every field needs a name.");
+                txtError.ShowText("Every field needs a name.");
                 return;
             }
             if (_fields.Any(f => f.RegularExpressions.Count == 0))
             {
-                ShowError("Every field needs at least one regular expression.");
+                txtError.ShowText("Every field needs at least one regular expression.");
                 return;
             }
 
@@ -349,12 +349,6 @@ namespace melvaLia.GUI.Client.UserControls
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             CloseOutAction(false);
-        }
-
-        private void ShowError(string message)
-        {
-            txtError.Text = message;
-            txtError.Visibility = Visibility.Visible;
         }
 
         private void HideError()

@@ -136,24 +136,24 @@ namespace melvaLia.GUI.Client.UserControls
             string name = (txtName.Text ?? string.Empty).Trim();
             if (name.Length == 0)
             {
-                ShowError(u.IsGroup ? "Please enter a group name." : "Please enter a user name.");
+                txtError.ShowText(u.IsGroup ? "Please enter a group name." : "Please enter a user name.");
                 return;
             }
             if (_allUsers.Any(x => x.UserID != u.UserID && string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase)))
             {
-                ShowError("A user or group with this name already exists.");
+                txtError.ShowText("A user or group with this name already exists.");
                 return;
             }
             if (!u.IsGroup)
             {
                 if (pwdPassword.Password != pwdConfirm.Password)
                 {
-                    ShowError("The passwords do not match.");
+                    txtError.ShowText("The passwords do not match.");
                     return;
                 }
                 if (_isNew && pwdPassword.Password.Length == 0)
                 {
-                    ShowError("Please enter a password for the new user.");
+                    txtError.ShowText("Please enter a password for the new user.");
                     return;
                 }
                 if (pwdPassword.Password.Length > 0)
@@ -184,7 +184,7 @@ namespace melvaLia.GUI.Client.UserControls
             _model.SaveToServer();
             if (_model.UserID <= 0)
             {
-                ShowError("The server did not store the " + (u.IsGroup ? "group." : "user."));
+                txtError.ShowText("The server did not store the " + (u.IsGroup ? "group." : "user."));
                 return;
             }
 
@@ -221,12 +221,6 @@ namespace melvaLia.GUI.Client.UserControls
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             CloseOutAction(false);
-        }
-
-        private void ShowError(string message)
-        {
-            txtError.Text = message;
-            txtError.Visibility = Visibility.Visible;
         }
 
         #region IClosableInPageControl Members

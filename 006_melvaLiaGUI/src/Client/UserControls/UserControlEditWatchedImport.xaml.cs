@@ -67,12 +67,12 @@ namespace melvaLia.GUI.Client.UserControls
             string path = (txtWindowsDirPath.Text ?? string.Empty).Trim();
             if (path.Length == 0 || !Directory.Exists(path))
             {
-                ShowError("Please choose an existing Windows folder.");
+                txtError.ShowText("Please choose an existing Windows folder.");
                 return;
             }
             if (_destinationDocId <= 0)
             {
-                ShowError("Please choose where the files are stored.");
+                txtError.ShowText("Please choose where the files are stored.");
                 return;
             }
 
@@ -88,12 +88,6 @@ namespace melvaLia.GUI.Client.UserControls
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             CloseOutAction(false);
-        }
-
-        private void ShowError(string message)
-        {
-            txtError.Text = message;
-            txtError.Visibility = Visibility.Visible;
         }
 
         #region IClosableInPageControl Members

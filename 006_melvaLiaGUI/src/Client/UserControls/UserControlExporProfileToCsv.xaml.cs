@@ -77,13 +77,13 @@ namespace melvaLia.GUI.Client.UserControls
             string directory = (txtExportDirectory.Text ?? string.Empty).Trim();
             if (directory.Length == 0 || !Directory.Exists(directory))
             {
-                ShowError("Please choose an existing Windows folder.");
+                txtError.ShowText("Please choose an existing Windows folder.");
                 return;
             }
             List<AldenoCabinet> cabinets = _cabinets.Where(c => c.IsChecked).Select(c => c.Item).ToList();
             if (cabinets.Count == 0)
             {
-                ShowError("Please choose at least one cabinet.");
+                txtError.ShowText("Please choose at least one cabinet.");
                 return;
             }
 
@@ -101,7 +101,7 @@ namespace melvaLia.GUI.Client.UserControls
                     if (errors != null && errors.Count > 0)
                     {
                         txtStatus.Text = string.Empty;
-                        ShowError(string.Join(Environment.NewLine, errors));
+                        txtError.ShowText(string.Join(Environment.NewLine, errors));
                     }
                     else
                     {
@@ -125,12 +125,6 @@ namespace melvaLia.GUI.Client.UserControls
         {
             if (!_exporting)
                 CloseOutAction(true);
-        }
-
-        private void ShowError(string message)
-        {
-            txtError.Text = message;
-            txtError.Visibility = Visibility.Visible;
         }
 
         #region IClosableInPageControl Members

@@ -103,13 +103,13 @@ namespace melvaLia.GUI.Client.UserControls
             string directory = (txtExportDirectory.Text ?? string.Empty).Trim();
             if (directory.Length == 0 || !Directory.Exists(directory))
             {
-                ShowError("Please choose an existing Windows folder.");
+                txtError.ShowText("Please choose an existing Windows folder.");
                 return;
             }
             List<AldenoDoc> docs = _drawers.Where(d => d.IsChecked).Select(d => (AldenoDoc)d.Item).ToList();
             if (docs.Count == 0)
             {
-                ShowError("Please choose at least one drawer.");
+                txtError.ShowText("Please choose at least one drawer.");
                 return;
             }
 
@@ -168,12 +168,6 @@ namespace melvaLia.GUI.Client.UserControls
         {
             if (!_exporting)
                 CloseOutAction(true);
-        }
-
-        private void ShowError(string message)
-        {
-            txtError.Text = message;
-            txtError.Visibility = Visibility.Visible;
         }
 
         #region IClosableInPageControl Members

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.ServiceModel;
 using System.Windows;
 using System.Windows.Controls;
 using Infragistics.Windows.DataPresenter;
@@ -10,7 +9,6 @@ using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Ext;
 using weldeRel.GUI;
-using weldeRel.Util;
 
 namespace melvaLia.GUI.Client.UserControls
 {
@@ -71,27 +69,13 @@ namespace melvaLia.GUI.Client.UserControls
         private List<FileSessionRow> GetSessionsFromServer()
         {
             var rows = new List<FileSessionRow>();
-            using (ServerTasksClient client = this.GetServerTaskClient())
+            this.CallServer("GetSessionsFromServer", client =>
             {
-                if (client == null)
-                    return rows;
-                try
+                foreach (FileSession session in client.DocGetFileSessions() ?? new List<FileSession>())
                 {
-                    foreach (FileSession session in client.DocGetFileSessions() ?? new List<FileSession>())
-                    {
-                        rows.Add(new FileSessionRow(session, client.DocGetLogicalPath(session.DocID, true)));
-                    }
+                    rows.Add(new FileSessionRow(session, client.DocGetLogicalPath(session.DocID, true)));
                 }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("UserControlFileSessions", "Failed to talk to server in GetSessionsFromServer");
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-            }
+            });
             return rows;
         }
 
@@ -122,28 +106,14 @@ namespace melvaLia.GUI.Client.UserControls
         private List<FileSessionRow> ReleaseOnServer(List<FileSessionRow> rows)
         {
             var released = new List<FileSessionRow>();
-            using (ServerTasksClient client = this.GetServerTaskClient())
+            this.CallServer("ReleaseOnServer", client =>
             {
-                if (client == null)
-                    return released;
-                try
+                foreach (FileSessionRow row in rows)
                 {
-                    foreach (FileSessionRow row in rows)
-                    {
-                        if (client.DocReleaseFileByDocID(row.DocID))
-                            released.Add(row);
-                    }
+                    if (client.DocReleaseFileByDocID(row.DocID))
+                        released.Add(row);
                 }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("UserControlFileSessions", "Failed to talk to server in ReleaseOnServer");
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-            }
+            });
             return released;
         }
 

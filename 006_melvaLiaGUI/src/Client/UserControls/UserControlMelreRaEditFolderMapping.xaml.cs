@@ -103,7 +103,7 @@ namespace melvaLia.GUI.Client.UserControls
         {
             if (melreRaFolder == null || string.IsNullOrEmpty(melreRaFolder.MappedFolderName))
             {
-                ShowError(StringExt.GetStringFromResource("PleaseSelectDrawerOrFolder"));
+                txtMessage.ShowText(StringExt.GetStringFromResource("PleaseSelectDrawerOrFolder"));
                 return;
             }
 
@@ -127,15 +127,9 @@ namespace melvaLia.GUI.Client.UserControls
                     if (saved)
                         Close(true);
                     else
-                        ShowError(string.Format(StringExt.GetStringFromResource("MelreRaFolderUnableToMap"), folder.MappedFolderName));
+                        txtMessage.ShowText(string.Format(StringExt.GetStringFromResource("MelreRaFolderUnableToMap"), folder.MappedFolderName));
                 }));
             });
-        }
-
-        private void ShowError(string message)
-        {
-            txtMessage.Text = message;
-            txtMessage.Visibility = Visibility.Visible;
         }
     }
 }

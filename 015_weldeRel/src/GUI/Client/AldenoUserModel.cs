@@ -1,9 +1,5 @@
 using System.ComponentModel;
-using System.ServiceModel;
-using weldeRel.Commands;
 using weldeRel.Data;
-using weldeRel.Ext;
-using weldeRel.Util;
 
 namespace weldeRel.GUI.Client
 {
@@ -59,32 +55,15 @@ namespace weldeRel.GUI.Client
         /// </summary>
         public void SaveToServer()
         {
-            using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
+            GuiServer.CallIn("AldenoUserModel", "SaveToServer", client =>
             {
-                try
+                AldenoUser saved = client.UserSaveToDB(User);
+                if (saved != null)
                 {
-                    AldenoUser saved = client.UserSaveToDB(User);
-                    if (saved != null)
-                    {
-                        User = saved;
-                        Changed("User");
-                    }
+                    User = saved;
+                    Changed("User");
                 }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("AldenoUserModel", "Failed to talk to server in SaveToServer");
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-                finally
-                {
-                    if (client != null)
-                        client.Close();
-                }
-            }
+            });
         }
 
         /// <summary>

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.ServiceModel;
 using System.Threading;
-using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Ext;
 using weldeRel.GUI;
@@ -178,22 +176,7 @@ namespace weldeRel.Classes.Util.MelreRa
 
         private static void CancelExport(string fileUniqueId)
         {
-            using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
-            {
-                try
-                {
-                    client.CancelMelreRaFileExport(fileUniqueId);
-                }
-                catch (EndpointNotFoundException ex)
-                {
-                    DebugLogger.WriteLine("MelreRaFileSender", "Failed to talk to server in CancelExport()");
-                    DebugLogger.WriteException(ex);
-                }
-                catch (FaultException<AldenoServerError> ex)
-                {
-                    AldenoUtil.RunServerErrorHandler(ex.Detail);
-                }
-            }
+            GuiServer.CallIn("MelreRaFileSender", "CancelExport()", client => client.CancelMelreRaFileExport(fileUniqueId));
         }
 
         private static void Raise(Action handler)
