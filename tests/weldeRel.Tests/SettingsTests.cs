@@ -1,6 +1,9 @@
 using System;
+using System.Data.SQLite;
+using System.IO;
 using System.Reflection;
 using weldeRel.Settings;
+using weldeRel.Util;
 using Xunit;
 
 namespace weldeRel.Tests
@@ -63,6 +66,29 @@ namespace weldeRel.Tests
             Assert.Equal(pause, loaded.PauseSmallTime);
             Assert.True(loaded.DoPauseSmall);
             Assert.Equal("16.3.215", loaded.ClientVersion);
+        }
+    
+        [Fact]
+        public void AFileWithoutAPasswordGetsOneOnFirstUse()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "settings" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            using (var plain = new SQLiteConnection("Data Source=" + Path.Combine(dir, "Old.edb")))
+            {
+                plain.Open();
+                new SQLiteCommand("CREATE TABLE Kept (Value TEXT); INSERT INTO Kept VALUES ('old value')", plain).ExecuteNonQuery();
+            }
+
+            using (var protectedFile = new SQLiteConnection(SQLiteSharedDAO.CreateSQLiteConnectionString(dir, "Old")))
+            {
+                protectedFile.Open();
+                Assert.Equal("old value", new SQLiteCommand("SELECT Value FROM Kept", protectedFile).ExecuteScalar());
+            }
+            using (var plain = new SQLiteConnection("Data Source=" + Path.Combine(dir, "Old.edb")))
+            {
+                plain.Open();
+                Assert.Throws<SQLiteException>(() => new SQLiteCommand("SELECT Value FROM Kept", plain).ExecuteScalar());
+            }
         }
     }
 }

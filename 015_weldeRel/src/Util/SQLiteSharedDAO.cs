@@ -870,6 +870,11 @@ namespace weldeRel.Util
                 using (var dbCon = new SQLiteConnection(CreateSQLiteConnectionString(dbPath, dbName, IsServer, true)))
                 {
                     dbCon.Open();
+                    // The engine finds a missing password at the first read of the file, not at the open.
+                    using (var dbCmd = new SQLiteCommand("SELECT COUNT(*) FROM sqlite_master", dbCon))
+                    {
+                        dbCmd.ExecuteScalar();
+                    }
                 }
             }
             catch (Exception)
