@@ -94,11 +94,15 @@ namespace weldeRel.Util
 
         /// <summary>
         /// Only a WPF program has a main window; where PresentationFramework is not loaded (a service,
-        /// a test, a runtime without WPF) there is nothing to run the action on.
+        /// a test, a runtime without WPF) there is nothing to run an action on. A WPF program has it
+        /// loaded from its start, before this class is first used.
         /// </summary>
+        private static readonly bool IsWpfProgram =
+            AppDomain.CurrentDomain.GetAssemblies().Any(assembly => assembly.GetName().Name == "PresentationFramework");
+
         private static void RunOnMainWindow(Action<object> action)
         {
-            if (AppDomain.CurrentDomain.GetAssemblies().Any(assembly => assembly.GetName().Name == "PresentationFramework"))
+            if (IsWpfProgram)
             {
                 RunOnWpfMainWindow(action);
             }
