@@ -1,7 +1,7 @@
 // Stands in for the Windows Script Host COM interop (IWshRuntimeLibrary, wshom.ocx), which is a
 // Windows COM library and not served here. Plain stand-in: it keeps the members the product calls
 // (CreateShortcut, TargetPath, Arguments, WorkingDirectory, Description, Hotkey, IconLocation, Save).
-// Save hands the shortcut to the Windows Script Host (WScript.Shell, late bound) where there is one;
+// Save hands the shortcut to the Windows Script Host (WScript.Shell, late bound) on Windows;
 // elsewhere it writes the shortcut's fields as a small text file, since a .lnk needs the Windows shell.
 using System;
 using System.IO;
@@ -52,7 +52,7 @@ namespace IWshRuntimeLibrary
 
         public void Save()
         {
-            Type shellType = Type.GetTypeFromProgID("WScript.Shell");
+            Type shellType = Environment.OSVersion.Platform == PlatformID.Win32NT ? Type.GetTypeFromProgID("WScript.Shell") : null;
             if (shellType != null)
             {
                 object shell = Activator.CreateInstance(shellType);

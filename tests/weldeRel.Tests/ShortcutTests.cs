@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+using weldeRel.Install;
+using Xunit;
+
+namespace weldeRel.Tests
+{
+    public class ShortcutTests
+    {
+        [Fact]
+        public void DesktopShortcutIsSaved()
+        {
+            // Away from Windows the shortcut stand-in writes the shortcut's fields as text.
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory), "weldeRel test.lnk");
+            InstallHelper.CreateDesktopShortcut("weldeRel test", "/opt/sybeLix/selnoTo.exe");
+            try
+            {
+                Assert.Contains("Target=/opt/sybeLix/selnoTo.exe", File.ReadAllText(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
