@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using Microsoft.Win32;
+using weldeRel;
 
 namespace brisaRex
 {
@@ -12,6 +13,9 @@ namespace brisaRex
         public MainWindow()
         {
             InitializeComponent();
+            // The branded strings are loaded here, before any GetStringFromResource call made by
+            // the setup.
+            BrandingUtil.LoadBrandedStringDictionary("brisaRex");
 
             // Each child reports completion through a delegate; every handler here simply closes
             // the window, whatever the outcome.

@@ -3,6 +3,7 @@ using System.Configuration;
 using System.Windows;
 using System.Threading;
 using System.Runtime.InteropServices;
+using weldeRel;
 using weldeRel.Util;
 using System.Globalization;
 
@@ -36,6 +37,7 @@ namespace miveRo {
         /// is needed to revoke the registration on exit.
         /// </summary>
         private void Application_Startup(object sender, StartupEventArgs e) {
+            BrandingUtil.LoadBrandedStringDictionary("miveRo");
             try {
                 var regSvcs = new RegistrationServices();
                 this.COMObjectHandle =
