@@ -1,8 +1,11 @@
 using System;
+using System.CodeDom.Compiler;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using log4net.Appender;
 using log4net.Config;
+using Microsoft.CSharp;
 using Pdf2ZonalOcr;
 using Xunit;
 
@@ -20,11 +23,22 @@ namespace Pdf2ZonalOcr.Tests
         [Fact]
         public void PdfPathSplitOverArgumentsIsHandedToZonalOcr()
         {
-            // No ZonalOCR.exe lies beside the tests, so the launch is attempted and its failure logged.
-            var memory = Capture();
+            // Beside the launcher goes a ZonalOCR.exe that writes down the arguments it is given.
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            string recorded = Path.Combine(dir, "ZonalOCR.args");
+            File.Delete(recorded);
+            var compiled = new CSharpCodeProvider().CompileAssemblyFromSource(
+                new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(dir, "ZonalOCR.exe") },
+                "class P { static void Main(string[] a) { string f = System.AppDomain.CurrentDomain.BaseDirectory + \"ZonalOCR.\";"
+                + " System.IO.File.WriteAllLines(f + \"tmp\", a); System.IO.File.Move(f + \"tmp\", f + \"args\"); } }");
+            Assert.Empty(compiled.Errors);
+
             new PrintManagerCode().ProcessPrintJob(new[] { "/NODEL", "C:\\Scans\\My", "Invoice.pdf", "/ORIGINAL" });
 
-            Assert.Contains(memory.GetEvents(), e => e.RenderedMessage.Contains("failed to connect to client"));
+            // The launcher does not wait for ZonalOCR.
+            for (int i = 0; i < 300 && !File.Exists(recorded); i++)
+                Thread.Sleep(100);
+            Assert.Equal(new[] { "C:\\Scans\\My Invoice.pdf" }, File.ReadAllLines(recorded));
         }
 
         [Fact]
