@@ -1237,7 +1237,7 @@ namespace ZonalOCR.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Logging in to server {0}.
+        ///   Looks up a localized string similar to 215.
         /// </summary>
         public static string LogIn_StartServerVersion {
             get {
