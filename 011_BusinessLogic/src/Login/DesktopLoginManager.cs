@@ -103,24 +103,28 @@ namespace BusinessLogic.Login
         /// </summary>
         public static string GetServerVersion(string serverAddress, int port)
         {
-            using (var client = ServerTasksClient.CreateClient(serverAddress, port))
+            var client = ServerTasksClient.CreateClient(serverAddress, port);
+            try
             {
-                try
+                var info = client.ServerGetAdminInfo();
+                return info.version;
+            }
+            catch (Exception ex)
+            {
+                ZonalOcrLogger.Logger.Error(ex);
+                return null;
+            }
+            finally
+            {
+                // Closing a faulted client throws, so it is aborted; one that never opened has
+                // nothing to close.
+                if (client.State == CommunicationState.Faulted)
                 {
-                    var info = client.ServerGetAdminInfo();
-                    return info.version;
+                    client.Abort();
                 }
-                catch (Exception ex)
+                else if (client.State == CommunicationState.Opened)
                 {
-                    ZonalOcrLogger.Logger.Error(ex);
-                    return null;
-                }
-                finally
-                {
-                    if (client != null)
-                    {
-                        client.Close();
-                    }
+                    client.Close();
                 }
             }
         }
