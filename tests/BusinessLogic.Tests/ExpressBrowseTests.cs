@@ -115,5 +115,16 @@ namespace BusinessLogic.Tests
             Assert.Equal(new object[] { "Northwind", ExpressNodeType.Folder, "31" }, new object[] { Api.Nodes[created.DocID].name, Api.Nodes[created.DocID].systemType, Api.Nodes[created.DocID].parentID });
             Assert.Equal(created.DocID, folders.GetByPath(30, "2024" + System.IO.Path.DirectorySeparatorChar + "Northwind").DocID);
         }
+
+        [Fact]
+        public void FolderByPath_WithoutCreate_CreatesNothing()
+        {
+            var sep = System.IO.Path.DirectorySeparatorChar;
+            int nodes = Api.Nodes.Count;
+
+            Assert.Null(new FolderAccessorManager(LoginMode.Utopia).GetByPath("Acme" + sep + "Legal" + sep + "Unidentified" + sep + "Scans", false));
+
+            Assert.Equal(nodes, Api.Nodes.Count);
+        }
     }
 }

@@ -180,9 +180,7 @@ namespace BusinessLogic.Folder
                 return null;
             }
             var drawerPath = System.IO.Path.Combine(parts[0], parts[1], parts[2]);
-            // The drawer lookup is asked to create the drawer when missing, even if create is
-            // false for folders.
-            var drawer = drawerAccessor.GetByPath(drawerPath, true);
+            var drawer = drawerAccessor.GetByPath(drawerPath, create);
 
             if (drawer == null)
             {
