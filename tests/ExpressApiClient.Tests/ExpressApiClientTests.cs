@@ -165,6 +165,31 @@ namespace ExpressApiClient.Tests
             Assert.Equal(data, Assemble(puts));
         }
 
+        [Fact]
+        public void UploadFile_ChunkRefusedOnceForAnExpiredToken_ArrivesWholeAfterTheRefresh()
+        {
+            var data = Enumerable.Range(0, 4 * 1024 * 1024 + 10).Select(i => (byte)(i * 11)).ToArray();
+            var puts = ServeUpload();
+            var serve = server.Handler;
+            bool refused = false;
+            server.Handler = q =>
+            {
+                // The refresh token stays R1, which ExpiredToken_IsRefreshedAndTheRequestRetried expects.
+                if (q.Path == "/Token")
+                    return Reply.Json("{\"access_token\":\"T3\",\"refresh_token\":\"R1\"}");
+                if (q.Method == "PUT" && q.Query["index"] == "4194304" && !refused)
+                {
+                    refused = true;
+                    return Reply.Json("{\"message\":\"expired\"}", 401);
+                }
+                return serve(q);
+            };
+
+            client.StoreFile(77, new MemoryStream(data));
+
+            Assert.Equal(data, Assemble(puts));
+        }
+
         private List<RecordedRequest> ServeUpload()
         {
             var puts = new List<RecordedRequest>();

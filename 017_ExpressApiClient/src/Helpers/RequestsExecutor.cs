@@ -187,6 +187,7 @@ namespace ExpressApiClient.Helpers
         public HttpResponseMessage ExecutePostRequest(string requestUrl, Dictionary<string, string> headers = null, System.IO.Stream content = null, string authToken = null)
         {
             HttpResponseMessage response = null;
+            var bytes = new System.IO.MemoryStream();
             try
             {
                 // Set headers
@@ -204,9 +205,8 @@ namespace ExpressApiClient.Helpers
 
                 using (var formData = new MultipartFormDataContent())
                 {
-                    // Disposing the StreamContent also disposes the caller's stream, so a retry
-                    // after refresh reads an already disposed stream.
-                    using (var stream = new StreamContent(content))
+                    content.CopyTo(bytes);
+                    using (var stream = new ByteArrayContent(bytes.ToArray()))
                     {
                         formData.Add(stream);
                         response = httpClient.PostAsync(requestUrl, formData).Result;
@@ -225,7 +225,7 @@ namespace ExpressApiClient.Helpers
                 string newToken = null;
                 if (this.HandleUnauthorizedException(uex, out newToken))
                 {
-                    return this.ExecutePostRequest(requestUrl, headers, content, newToken);
+                    return this.ExecutePostRequest(requestUrl, headers, new System.IO.MemoryStream(bytes.ToArray()), newToken);
                 }
             }
             catch (Exception e)
@@ -359,14 +359,14 @@ namespace ExpressApiClient.Helpers
         public HttpResponseMessage ExecutePutRequest(string requestUrl, Dictionary<string, string> headers = null, System.IO.Stream content = null, string authToken = null)
         {
             HttpResponseMessage response = null;
+            var bytes = new System.IO.MemoryStream();
             try
             {
                 SetRequestHeaders(headers, authToken);
                 httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/octet-stream"));
 
-                // Disposing this content disposes the caller's stream, which the retry below
-                // reuses.
-                using (var stream = new StreamContent(content))
+                content.CopyTo(bytes);
+                using (var stream = new ByteArrayContent(bytes.ToArray()))
                 {
                     response = httpClient.PutAsync(requestUrl, stream).Result;
                     if (response.IsSuccessStatusCode)
@@ -383,7 +383,7 @@ namespace ExpressApiClient.Helpers
                 string newToken = null;
                 if (this.HandleUnauthorizedException(uex, out newToken))
                 {
-                    return this.ExecutePutRequest(requestUrl, headers, content, newToken);
+                    return this.ExecutePutRequest(requestUrl, headers, new System.IO.MemoryStream(bytes.ToArray()), newToken);
                 }
             }
             catch (Exception e)
