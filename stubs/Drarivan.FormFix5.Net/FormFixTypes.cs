@@ -2,7 +2,7 @@
 // numbers, enums, FormImage, FormModel, their collections, event args). Compiled into
 // Drarivan.FormFix5.Net itself, since the wrapper reaches their internal handles. Written from the
 // callers and from the native entry points declared in 008's WorkerImports; the engine behind
-// them (the native worker) can't be had here.
+// them (the native worker) is, off Windows, the stand-in of stubs/DrarivanWorkers.
 using System;
 using System.Collections;
 using System.ComponentModel;

@@ -3,7 +3,7 @@
 // calls it: a four-argument Processor.ProcessImage. Written from the callers. It runs its steps
 // through the maker's wrappers: FormFix identifies the page against the form set and registers it,
 // drops out each field, SmartZone OCR/ICR reads text zones and BarcodeReader (024) reads barcode
-// zones. The wrappers' native workers can't be had here.
+// zones. Off Windows the wrappers' native workers are the stand-ins of stubs/DrarivanWorkers.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -4,7 +4,8 @@
 // wrappers have the same public shape, so this one file is compiled into both: 022's project defines
 // SMARTZONE_ICR. Written from the callers. The recognition settings are kept and written as an
 // instruction string in managed code; the reading itself is handed to the native SmartZone worker
-// through the fragment's worker interop (WorkerInterop / WorkerNative), which can't be had here.
+// through the fragment's worker interop (WorkerInterop / WorkerNative); off Windows that is the
+// stand-in worker of stubs/DrarivanWorkers.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
