@@ -456,11 +456,14 @@ EXPORT int WorkerIdentificationProcessor_ClearFormModels(Satellite *s, ErrorInfo
 EXPORT int WorkerIdentificationProcessor_SetFormModels(Satellite *s, Satellite **models, int count, ErrorInfo *error)
 {
     CHECK(s);
+    if (count < 0)
+        return Fail(error, ParmRange, "The model count is negative.");
     if (count > 0)
         CHECK(models);
     free(s->models);
-    s->models = malloc(sizeof(Satellite *) * (count > 0 ? count : 1));
-    memcpy(s->models, models, sizeof(Satellite *) * (count > 0 ? count : 0));
+    s->models = malloc(sizeof(Satellite *) * (count + 1));
+    if (count > 0)
+        memcpy(s->models, models, sizeof(Satellite *) * count);
     s->modelCount = count;
     return 0;
 }
