@@ -305,6 +305,10 @@ namespace selnoTo
             {
                 NavigateToMainPage();
             }
+            else
+            {
+                ribbonMenuBarContentArea.Navigate(new pageLogin());
+            }
 
             // Adding the help button runs on a worker task so the load handler returns without
             // waiting for it.

@@ -343,6 +343,7 @@ namespace selnoTo
             }
             else
             {
+                _loginPage = ribbonMenuBarContentArea.Content as pageLogin;
                 if (_loginPage == null)
                 {
                     return;
