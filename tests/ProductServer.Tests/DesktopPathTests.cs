@@ -10,6 +10,9 @@ using BusinessLogic.File;
 using BusinessLogic.Folder;
 using BusinessLogic.Login;
 using BusinessLogic.Profile;
+using DataAccess.EntityModel;
+using DataTransmission;
+using Newtonsoft.Json.Linq;
 using weldeRel.Classes;
 using weldeRel.Commands;
 using weldeRel.Data;
@@ -21,7 +24,7 @@ namespace ProductServer.Tests
 {
     /// <summary>
     /// The desktop path of BusinessLogic against the server: sign in, browse and create drawers
-    /// and folders, profiles, and storing a file.
+    /// and folders, profiles, storing a file, and exporting and importing a template.
     /// </summary>
     public class DesktopPathTests : IDisposable
     {
@@ -156,6 +159,38 @@ namespace ProductServer.Tests
                 Assert.Equal("third", new StreamReader(contents.Stream).ReadToEnd());
             }
             Assert.Equal(2, _server.Store.FileVersions[stored.Single(f => f.DisplayName == "scan.pdf").DocID].Count);
+        }
+
+        [Fact]
+        public void ATemplateRoutedToADrawerIsExportedWithItsNameAndImportedBackToItsDrawer()
+        {
+            var cabinet = _server.Store.AddCabinet("Legal");
+            var receipt = _server.Store.SaveProfile(new AldenoProfile { DisplayName = "Receipt", Attributes = new List<AldenoAttribute> { new AldenoAttribute { DisplayName = "Total" } } });
+            var invoice = _server.Store.SaveProfile(new AldenoProfile { DisplayName = "Invoice", Attributes = new List<AldenoAttribute> { new AldenoAttribute { DisplayName = "Customer" } } });
+            SignIn();
+            CabinetAccessorManager.GetInstance(LoginMode.Desktop);
+            ProfileAccessorManager.GetInstance(LoginMode.Desktop);
+            var drawer = DrawerAccessorManager.GetInstance(LoginMode.Desktop).CreateByName(cabinet.CabinetID, "Invoices 2024", false, null, null);
+            var form = new Form(true) { Name = "Invoice", ProfileId = (int)invoice.ProfileID, CheckedAutomatedRouting = true };
+            form.Fields.Add(new Field { Name = "Customer" });
+            form.Fields.Add(new Field { Name = "Total" });
+            form.Routes.Add(new Route { RouteTypeId = (int)RouteType.Cabinet, ActionTypeId = (int)ActionType.ExactLocation, AldenoRouteId = cabinet.CabinetID });
+            form.Routes.Add(new Route { RouteTypeId = (int)RouteType.Drawer, ActionTypeId = (int)ActionType.ExactLocation, AldenoRouteId = drawer.DocID });
+            var path = Path.Combine(_directory, "templates.json");
+
+            ExportManager.Export(new[] { form }, path);
+            var exported = JArray.Parse(File.ReadAllText(path));
+            var drawerRoute = exported.Single()["Routes"].Single(r => (int)r["RouteTypeId"] == (int)RouteType.Drawer);
+            Assert.Equal("Invoices 2024", (string)drawerRoute["Name"]);
+            // An id another server would not share: the import finds the drawer again by name.
+            drawerRoute["AldenoRouteId"] = 0;
+            File.WriteAllText(path, exported.ToString());
+            var imported = ImportManager.Import(path).Single();
+
+            Assert.Empty(imported.Exceptions);
+            Assert.Equal(drawer.DocID, imported.Form.Routes.Single(r => r.RouteTypeId == (int)RouteType.Drawer).AldenoRouteId);
+            // The field the profile lacks is given the server's attribute of that name.
+            Assert.Equal(new[] { invoice.Attributes[0].AttributeID, receipt.Attributes[0].AttributeID }, _server.Store.Profiles[invoice.ProfileID].Attributes.Select(a => a.AttributeID));
         }
     }
 }

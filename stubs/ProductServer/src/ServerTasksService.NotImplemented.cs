@@ -626,11 +626,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public weldeRel.Data.Profiling.AldenoAttribute[] DocGetAllAttributes(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
         public bool DocDeleteProfile(long currentUserID, long profileID)
         {
             throw new NotImplementedException();
@@ -652,11 +647,6 @@ namespace ProductServer
         }
 
         public weldeRel.Data.AldenoDirectory DocGetAldenoDirectory(long docID, long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoDrawer DocGetAldenoDrawer(long docID, long currentUserID)
         {
             throw new NotImplementedException();
         }

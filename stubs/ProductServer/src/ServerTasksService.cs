@@ -283,6 +283,21 @@ namespace ProductServer
         }
 
         /// <summary>
+        /// The drawer of that ID, or null when there is none.
+        /// </summary>
+        public AldenoDrawer DocGetAldenoDrawer(long docID, long currentUserID)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                AldenoDoc doc;
+                _store.Docs.TryGetValue(docID, out doc);
+                var drawer = doc as AldenoDrawer;
+                return drawer == null || drawer.DateDeleted != default(DateTime) ? null : Output(drawer);
+            }
+        }
+
+        /// <summary>
         /// Saves a drawer or folder: a new one (DocID of 0 or less) gets an ID; names are unique
         /// among the drawers of a cabinet, or the children of a parent (case ignored).
         /// </summary>
@@ -610,6 +625,19 @@ namespace ProductServer
             lock (_store.Lock)
             {
                 return ProductServerStore.Copy(_store.Profiles.Values.FirstOrDefault(p => SameName(p.DisplayName, displayName)));
+            }
+        }
+
+        /// <summary>
+        /// Every attribute of the profile definitions once (profiles may share one), by name.
+        /// </summary>
+        public AldenoAttribute[] DocGetAllAttributes(long currentUserID)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                return _store.Profiles.Values.SelectMany(p => p.Attributes).GroupBy(a => a.AttributeID).Select(g => g.First())
+                    .OrderBy(a => a.DisplayName, StringComparer.OrdinalIgnoreCase).Select(ProductServerStore.Copy).ToArray();
             }
         }
 
