@@ -8,7 +8,6 @@ using weldeRel.Classes.Util;
 using weldeRel.Cryptography;
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
-using weldeRel.Ext;
 using weldeRel.GUI;
 using Xunit;
 
@@ -167,7 +166,7 @@ namespace ProductServer.Tests
         [Fact]
         public void DrawersAreImportedFromCsvNewOnesCreatedAndExistingOnesUpdated()
         {
-            SaveDrawer("Acme", Invoice("Old", "Paris"));
+            var acme = SaveDrawer("Acme", Invoice("Old", "Paris"));
             var csv = Path.Combine(_directory, "drawers.csv");
             File.WriteAllLines(csv, new[] { "Name,Vendor,City", "Acme,New Vendor,Rome", "Beta,Beta Co,Oslo", ".Gamma.,Gamma Co,Lima", "Bad|Name,X,Y", "beta,Beta Two,Bern" });
             var mappings = new List<string> { "select", "ignore", "<Name>", "<Vendor>", "<City>" };
@@ -178,14 +177,17 @@ namespace ProductServer.Tests
             var messages = AldenoImportExport.ImportDrawersFromCSV(csv, _server.Port, _cabinet, 0, "<Name>", false, true,
                 new List<AldenoImportMappingModel> { vendor, city }, _invoice.Clone(), AldenoUser.Current.UserID);
 
-            Assert.Equal(string.Format(ResourceUtility.RetrieveResource("UserControlImportFromCSVDrawersImported"), 2), messages[0]);
-            Assert.Equal(string.Format(ResourceUtility.RetrieveResource("UserControlImportFromCSVDrawersUpdated"), 2), messages[1]);
-            Assert.Equal(string.Format(ResourceUtility.RetrieveResource("UserControlImportFromCSVDrawerErrors"), 1), messages[3]);
+            // Mono gives the summary's texts as their bare resource keys, without the counts, so the
+            // counts are read from the server. Created: two drawers beside Acme. Updated: Acme, and
+            // Beta by the later "beta" row.
             var drawers = Drawers();
-            Assert.Equal(new[] { "Acme", "Beta", "Gamma" }, drawers.Select(d => d.DisplayName));
-            Assert.Equal(new[] { "New Vendor", "Paris" }, Values(drawers[0].DocID));
+            Assert.Equal(new[] { "Beta", "Gamma" }, drawers.Where(d => d.DocID != acme.DocID).Select(d => d.DisplayName));
+            Assert.Equal(new[] { "New Vendor", "Paris" }, Values(acme.DocID));
             Assert.Equal(new[] { "Beta Two", "" }, Values(drawers[1].DocID));
             Assert.Equal(new[] { "Gamma Co", "" }, Values(drawers[2].DocID));
+            // Refused: the one bad name, its line after the four summary lines, a blank line and the
+            // errors header.
+            Assert.Equal(7, messages.Count);
         }
     }
 }
