@@ -12,8 +12,9 @@ namespace RegistryAndPathUtils
     public static class MonoBitmapConverter
     {
         /// <summary>
-        /// Returns a new Format1bppIndexed bitmap of the same size and resolution: pixels darker than
-        /// the Otsu threshold of the image's luminance become black, the rest white.
+        /// Returns a new Format1bppIndexed bitmap of the same size and resolution (where the source has
+        /// one): pixels darker than the Otsu threshold of the image's luminance become black, the rest
+        /// white.
         /// </summary>
         public static Bitmap CopyToMonoBpp(Bitmap bmp)
         {
@@ -57,7 +58,10 @@ namespace RegistryAndPathUtils
             int threshold = OtsuThreshold(luminance);
 
             Bitmap result = new Bitmap(width, height, PixelFormat.Format1bppIndexed);
-            result.SetResolution(bmp.HorizontalResolution, bmp.VerticalResolution);
+            if (bmp.HorizontalResolution > 0 && bmp.VerticalResolution > 0)
+            {
+                result.SetResolution(bmp.HorizontalResolution, bmp.VerticalResolution);
+            }
             BitmapData mono = result.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format1bppIndexed);
             try
             {

@@ -8,10 +8,12 @@ namespace DrarivanOCR.Tests
 {
     public class BinarizationTests
     {
+        /// <summary>
+        /// Made in memory without a resolution (Mono gives it 0 dpi, as BMP and TIFF files without one).
+        /// </summary>
         private static Bitmap HalfDarkPage()
         {
             var bmp = new Bitmap(40, 10, PixelFormat.Format24bppRgb);
-            bmp.SetResolution(300, 200);
             using (var g = Graphics.FromImage(bmp))
             {
                 g.Clear(Color.FromArgb(230, 230, 220));
