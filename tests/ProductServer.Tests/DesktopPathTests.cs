@@ -134,6 +134,14 @@ namespace ProductServer.Tests
         }
 
         [Fact]
+        public void TheNoProfileProfileIsTheServersDefault()
+        {
+            SignIn();
+
+            Assert.Equal(2, ProfileAccessorManager.GetInstance(LoginMode.Desktop).GetNoProfile().ProfileID);
+        }
+
+        [Fact]
         public void AFileIsStoredBesideOneOfTheSameNameOrAsItsNewVersion()
         {
             var cabinet = _server.Store.AddCabinet("Invoices");

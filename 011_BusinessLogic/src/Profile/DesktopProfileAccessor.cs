@@ -171,10 +171,10 @@ namespace BusinessLogic.Profile
             if (profile == null)
             {
                 var profileId = 2;
-                GetProfileById(profileId);
+                profile = GetProfileById(profileId);
             }
 
-            return null;
+            return profile;
         }
     }
 }
