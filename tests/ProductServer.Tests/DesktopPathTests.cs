@@ -142,6 +142,16 @@ namespace ProductServer.Tests
         }
 
         [Fact]
+        public void AMissingPathForUnidentifiedFilesIsNotCreated()
+        {
+            var cabinet = _server.Store.AddCabinet("Legal");
+            SignIn();
+
+            Assert.Null(new RoutingManager(LoginMode.Desktop).DefineNotIndetifiedFilesRoute(Path.Combine("Legal", "Scans")));
+            Assert.Empty(DrawerAccessorManager.GetInstance(LoginMode.Desktop).GetDrawersByCabinetId(cabinet.CabinetID));
+        }
+
+        [Fact]
         public void AFileIsStoredBesideOneOfTheSameNameOrAsItsNewVersion()
         {
             var cabinet = _server.Store.AddCabinet("Invoices");

@@ -221,7 +221,7 @@ namespace BusinessLogic.Folder
                 return null;
             }
             var drawerPath = System.IO.Path.Combine(parts[0], parts[1]);
-            var drawer = drawerAccessor.GetByPath(drawerPath, true);
+            var drawer = drawerAccessor.GetByPath(drawerPath, create);
 
             if (drawer == null)
             {
