@@ -22,5 +22,23 @@ namespace weldeRel.Tests
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void ClientUninstallRemovesTheDesktopShortcutOf2016()
+        {
+            // The 2016 conversion leaves "sybeLix 2016.lnk" on the desktop; the client uninstaller removes it.
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory), "sybeLix 2016.lnk");
+            InstallHelper.CreateDesktopShortcut("sybeLix 2016", "/opt/sybeLix/selnoTo.exe");
+            try
+            {
+                InstallHelper2016.Uninstall2016ClientShortcuts();
+
+                Assert.False(File.Exists(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }

@@ -64,9 +64,8 @@ namespace weldeRel.Install
         /// </summary>
         public static void UninstallClientShortcuts(string version)
         {
-            DeleteDesktopShortcut(String.Format("sybeLix {0}", version));
-            DeleteDesktopShortcut(String.Format("eFileScanner {0}", version));
-            // Start-menu names include ".lnk" here, unlike the desktop names above.
+            DeleteDesktopShortcut(String.Format("sybeLix {0}.lnk", version));
+            DeleteDesktopShortcut(String.Format("eFileScanner {0}.lnk", version));
             DeleteStartMenuShortcut(String.Format("sybeLix {0} Client.lnk", version), String.Format("sybeLix {0}", version));
             DeleteStartMenuShortcut(String.Format("sybeLix {0} Client Uninstall.lnk", version), String.Format("sybeLix {0}", version));
             DeleteStartMenuDirectory(String.Format("sybeLix {0}", version));
