@@ -476,7 +476,7 @@ namespace melvaLia.GUI.Client
                 cabinetIDsFromServer.Clear();
                 myCabinetIDs = UserSettings.Instance.MyCabinetIDs == null ? new List<string>() : UserSettings.Instance.MyCabinetIDs.Split(',').ToList();
 
-                if (SenderID == ClientLastActiveWorkArea.MyCabinets)
+                if (SenderID == ClientLastActiveWorkArea.ndMyCabinetArea)
                 {
                     // In the My Cabinets view, only cabinets whose ID appears in the
                     // comma-separated MyCabinetIDs setting are kept. IDs are compared as strings.
@@ -538,11 +538,11 @@ namespace melvaLia.GUI.Client
 
             if (_selectedNode != null && _selectedNode is CabinetTreeViewView && menuItemMyCabinets != null)
             {
-                if (SenderID == ClientLastActiveWorkArea.DocSearch)
+                if (SenderID == ClientLastActiveWorkArea.ndCabinetArea)
                 {
                     menuItemMyCabinets.IsChecked = myCabinetIDs.Contains(_selectedNode.Doc.CabID.ToString());
                 }
-                else if (SenderID == ClientLastActiveWorkArea.MyCabinets)
+                else if (SenderID == ClientLastActiveWorkArea.ndMyCabinetArea)
                 {
                     menuItemMyCabinets.IsChecked = true;
                 }
@@ -1009,7 +1009,7 @@ namespace melvaLia.GUI.Client
 
                 UserSettings.Instance.MyCabinetIDs = myCabinetIDs.Count == 0 ? null : string.Join(",", myCabinetIDs.ToArray());
                 // Reloaded so the removed cabinet disappears from the My Cabinets view.
-                if (SenderID == ClientLastActiveWorkArea.MyCabinets)
+                if (SenderID == ClientLastActiveWorkArea.ndMyCabinetArea)
                 {
                     LoadCabinetsFromServer();
                 }
