@@ -61,10 +61,10 @@ namespace selnoTo
             var activeTreeView = _mainOutLookPage.CurrentlyActiveTreeView();
             switch (activeTreeView)
             {
-                case ClientLastActiveWorkArea.MyComputerFileCabinet:
+                case ClientLastActiveWorkArea.ndCabinetArea:
                     _mainOutLookPage.ucCabinetFolderBrowser.ReselectNode();
                     break;
-                case ClientLastActiveWorkArea.MyCabinetsFolderBrowser:
+                case ClientLastActiveWorkArea.ndMyCabinetArea:
                     _mainOutLookPage.ucMyCabinetsFolderBrowser.ReselectNode();
                     break;
             }
