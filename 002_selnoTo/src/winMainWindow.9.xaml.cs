@@ -484,9 +484,9 @@ namespace selnoTo
             string lp = this.LogicalPath(docId, false);
             if (lp != null)
             {
-                // Paths from the server are relative to the cabinet, so the cabinet of the last
-                // active work area is prepended.
-                lp = Path.Combine(ClientLastActiveWorkArea.Cabinet.ToString(), lp);
+                // Paths from the server start at the cabinet, so the key of the Cabinets group is
+                // prepended.
+                lp = Path.Combine(ClientLastActiveWorkArea.ndCabinetArea.ToString(), lp);
 
                 // Deferred to the dispatcher so the outlook bar is updated after the current
                 // command routing finishes.
@@ -502,7 +502,7 @@ namespace selnoTo
             string lp = this.LogicalPath(docId, true);
             if (lp != null)
             {
-                lp = Path.Combine(ClientLastActiveWorkArea.Cabinet.ToString(), lp);
+                lp = Path.Combine(ClientLastActiveWorkArea.ndCabinetArea.ToString(), lp);
                 // Unlike GoToLocation and GoToDoc this selects the node synchronously and must be
                 // called on the UI thread.
                 _mainOutLookPage.SetOutlookBarSelectedNode(lp);
@@ -541,7 +541,7 @@ namespace selnoTo
             string lp = this.LogicalPath(docId, true);
             if (lp != null)
             {
-                lp = Path.Combine(ClientLastActiveWorkArea.Cabinet.ToString(), lp);
+                lp = Path.Combine(ClientLastActiveWorkArea.ndCabinetArea.ToString(), lp);
 
                 Dispatcher.BeginInvoke((Action)(() =>
                 {
@@ -569,7 +569,7 @@ namespace selnoTo
                 string lp = this.LogicalPath(target.Doc.DocID, true);    // Get full path
                 if (lp != null)
                 {
-                    lp = Path.Combine(ClientLastActiveWorkArea.Cabinet.ToString(), lp);
+                    lp = Path.Combine(ClientLastActiveWorkArea.ndCabinetArea.ToString(), lp);
 
                     Dispatcher.BeginInvoke((Action)(() =>
                     {
