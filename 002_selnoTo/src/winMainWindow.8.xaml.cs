@@ -863,13 +863,13 @@ namespace selnoTo
 
         public void ExecuteHandleWorkflowItems(object sender, ExecutedRoutedEventArgs e)
         {
-            _mainOutLookPage.SetOutlookBarSelectedNode(ClientLastActiveWorkArea.WorkflowWorklist.ToString());
+            _mainOutLookPage.SetOutlookBarSelectedNode(ClientLastActiveWorkArea.ndWorkflowArea.ToString());
             e.Handled = true;
         }
 
         public void ExecuteHandleAdvancedWorkflowItems(object sender, ExecutedRoutedEventArgs e)
         {
-            _mainOutLookPage.SetOutlookBarSelectedNode(ClientLastActiveWorkArea.AdvancedWorkflowWorklist.ToString());
+            _mainOutLookPage.SetOutlookBarSelectedNode(ClientLastActiveWorkArea.ndAdvancedWorkflowArea.ToString());
             e.Handled = true;
         }
 
