@@ -123,9 +123,9 @@ namespace melvaLia.GUI.Client
                     newSearchOption.IsSelected = true;
 
                 if (SelectedItemChanged != null)
-                    SelectedItemChanged(ClientLastActiveWorkArea.SearchBrowserArea);
+                    SelectedItemChanged(ClientLastActiveWorkArea.ndBasket);
                 if (ActiveItemChanged != null)
-                    ActiveItemChanged(ClientLastActiveWorkArea.SearchBrowserArea);
+                    ActiveItemChanged(ClientLastActiveWorkArea.ndBasket);
             }
         }
 
@@ -140,9 +140,9 @@ namespace melvaLia.GUI.Client
                     searchNode.IsSelected = true;
 
                 if (SelectedItemChanged != null)
-                    SelectedItemChanged(ClientLastActiveWorkArea.SearchBrowserArea);
+                    SelectedItemChanged(ClientLastActiveWorkArea.ndBasket);
                 if (ActiveItemChanged != null)
-                    ActiveItemChanged(ClientLastActiveWorkArea.SearchBrowserArea);
+                    ActiveItemChanged(ClientLastActiveWorkArea.ndBasket);
             }
         }
 
@@ -150,7 +150,7 @@ namespace melvaLia.GUI.Client
         private void UserControl_GotFocus(object sender, RoutedEventArgs e)
         {
             if (GotFocusNotify != null)
-                GotFocusNotify(ClientLastActiveWorkArea.SearchBrowserArea);
+                GotFocusNotify(ClientLastActiveWorkArea.ndBasket);
         }
 
         private void treeViewSearch_MouseDoubleClick(object sender, MouseButtonEventArgs e)
