@@ -229,7 +229,7 @@ namespace selnoTo
         /// </summary>
         public void ExecuteNewFolderCommand(object sender, ExecutedRoutedEventArgs e)
         {
-            if (ActiveWorkArea == ClientLastActiveWorkArea.CabinetView || ActiveWorkArea == ClientLastActiveWorkArea.FolderView)
+            if (ActiveWorkArea == ClientLastActiveWorkArea.ndCabinetArea || ActiveWorkArea == ClientLastActiveWorkArea.ndMyCabinetArea)
             {
                 AldenoDirectoryTreeViewView irTreeViewView = GetActiveTreeNode() as AldenoDirectoryTreeViewView;
 

@@ -665,7 +665,7 @@ namespace selnoTo
 
         private BasicTreeViewBase GetActiveSearchItem()
         {
-            if (ActiveWorkArea == ClientLastActiveWorkArea.TaggedFilesView && ActiveTreeNode != null)
+            if (ActiveWorkArea == ClientLastActiveWorkArea.ndBasket && ActiveTreeNode != null)
             {
                 return ActiveTreeNode as BasicTreeViewBase;
             }
@@ -700,7 +700,7 @@ namespace selnoTo
 
             switch (ActiveWorkArea)
             {
-                case ClientLastActiveWorkArea.TaggedFilesView:
+                case ClientLastActiveWorkArea.ndBasket:
                     if (_mainOutLookPage != null && _mainOutLookPage.ucCabinetFolderBrowser != null && _mainOutLookPage.ucCabinetFolderBrowser.SelectedNode != null)
                     {
                         return _mainOutLookPage.ucCabinetFolderBrowser.SelectedNode.Doc;
@@ -710,12 +710,12 @@ namespace selnoTo
                         return null;
                     }                    
 
-                case ClientLastActiveWorkArea.FolderDrawer:
-                case ClientLastActiveWorkArea.RecycleBinView:
+                case ClientLastActiveWorkArea.ndCabinetArea:
+                case ClientLastActiveWorkArea.ndMyCabinetArea:
                     return ActiveTreeNode == null ? null : ActiveTreeNode.Doc;
 
-                case ClientLastActiveWorkArea.SearchView:
-                case ClientLastActiveWorkArea.QueryView:
+                case ClientLastActiveWorkArea.ndContentArea:
+                case ClientLastActiveWorkArea.ndNavigation:
                     if (ActiveViewItem != null)
                     {
                         return ActiveViewItem.GetDoc();
@@ -736,10 +736,10 @@ namespace selnoTo
         {
             switch (ActiveWorkArea)
             {
-                case ClientLastActiveWorkArea.FolderDrawer:
+                case ClientLastActiveWorkArea.ndCabinetArea:
                     return ActiveTreeNode == null ? null : ActiveTreeNode as AldenoMelreRaFolderTreeViewView;
 
-                case ClientLastActiveWorkArea.RecycleBinView:
+                case ClientLastActiveWorkArea.ndMyCabinetArea:
                     return ActiveTreeNode == null ? null : ActiveTreeNode as AldenoMelreRaFolderTreeViewView;
 
                 default:
@@ -753,22 +753,22 @@ namespace selnoTo
 
             switch (ActiveWorkArea)
             {
-                case ClientLastActiveWorkArea.FolderDrawer:
+                case ClientLastActiveWorkArea.ndCabinetArea:
                     if (ActiveTreeNode != null && ActiveTreeNode.Doc != null)
                     {
                         ret.Add(ActiveTreeNode.Doc);
                     }
                     break;
 
-                case ClientLastActiveWorkArea.RecycleBinView:
+                case ClientLastActiveWorkArea.ndMyCabinetArea:
                     if (ActiveTreeNode != null && ActiveTreeNode.Doc != null)
                     {
                         ret.Add(ActiveTreeNode.Doc);
                     }
                     break;
 
-                case ClientLastActiveWorkArea.SearchView:
-                case ClientLastActiveWorkArea.QueryView:
+                case ClientLastActiveWorkArea.ndContentArea:
+                case ClientLastActiveWorkArea.ndNavigation:
                     if (ActiveViewItem != null)
                     {
                         SelectedItems.ForEach(c =>
@@ -819,7 +819,7 @@ namespace selnoTo
         {
             List<AldenoMelreRaFileModel> ret = new List<AldenoMelreRaFileModel>();
 
-            if (ActiveWorkArea == ClientLastActiveWorkArea.SearchView && ActiveViewItem != null)
+            if (ActiveWorkArea == ClientLastActiveWorkArea.ndContentArea && ActiveViewItem != null)
             {
                 foreach (AldenoDocDataGridView item in SelectedItems)
                 {
@@ -837,7 +837,7 @@ namespace selnoTo
         {
             List<AldenoShareFileDocModel> ret = new List<AldenoShareFileDocModel>();
 
-            if (ActiveWorkArea == ClientLastActiveWorkArea.SearchView && ActiveViewItem != null)
+            if (ActiveWorkArea == ClientLastActiveWorkArea.ndContentArea && ActiveViewItem != null)
             {
                 foreach (AldenoDocDataGridView item in SelectedItems)
                 {

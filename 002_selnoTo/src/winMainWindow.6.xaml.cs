@@ -30,7 +30,7 @@ namespace selnoTo
             // CallOnFinishAddItems runs.
             System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
-                if (ActiveWorkArea == ClientLastActiveWorkArea.Cabinet || ActiveWorkArea == ClientLastActiveWorkArea.CabinetGroup)
+                if (ActiveWorkArea == ClientLastActiveWorkArea.ndCabinetArea || ActiveWorkArea == ClientLastActiveWorkArea.ndMyCabinetArea)
                 {
                     weldeRel.GUI.CabinetTreeViewView cNode = GetActiveTreeNode() as weldeRel.GUI.CabinetTreeViewView;
 
@@ -161,7 +161,7 @@ namespace selnoTo
 
         public void CanExecuteNewMelreRaFoldersCommand(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)
         {
-            if (ActiveWorkArea == ClientLastActiveWorkArea.Cabinet || ActiveWorkArea == ClientLastActiveWorkArea.CabinetGroup)
+            if (ActiveWorkArea == ClientLastActiveWorkArea.ndCabinetArea || ActiveWorkArea == ClientLastActiveWorkArea.ndMyCabinetArea)
             {
                 if(GetActiveTreeNode() is weldeRel.GUI.CabinetTreeViewView)
                 {
@@ -256,7 +256,7 @@ namespace selnoTo
 
                     System.Threading.Tasks.Task.Factory.StartNew(() =>
                     {
-                        if (ActiveWorkArea == ClientLastActiveWorkArea.Cabinet || ActiveWorkArea == ClientLastActiveWorkArea.CabinetGroup)
+                        if (ActiveWorkArea == ClientLastActiveWorkArea.ndCabinetArea || ActiveWorkArea == ClientLastActiveWorkArea.ndMyCabinetArea)
                         {
                             weldeRel.GUI.CabinetTreeViewView cNode = GetActiveTreeNode() as weldeRel.GUI.CabinetTreeViewView;
 
@@ -371,7 +371,7 @@ namespace selnoTo
         
         public void CanExecuteDeleteMelreRaFoldersCommand(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)
         {
-            if (ActiveWorkArea == ClientLastActiveWorkArea.Cabinet || ActiveWorkArea == ClientLastActiveWorkArea.CabinetGroup)
+            if (ActiveWorkArea == ClientLastActiveWorkArea.ndCabinetArea || ActiveWorkArea == ClientLastActiveWorkArea.ndMyCabinetArea)
             {
                 if (GetActiveTreeNode() is weldeRel.GUI.CabinetTreeViewView)
                 {
@@ -472,7 +472,7 @@ namespace selnoTo
         
         public void CanExecuteEditMelreRaFolderMappingCommand(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)
         {
-            if (ActiveWorkArea == ClientLastActiveWorkArea.Cabinet || ActiveWorkArea == ClientLastActiveWorkArea.CabinetGroup)
+            if (ActiveWorkArea == ClientLastActiveWorkArea.ndCabinetArea || ActiveWorkArea == ClientLastActiveWorkArea.ndMyCabinetArea)
             {
                 weldeRel.GUI.AldenoMelreRaFolderTreeViewView melreRaFolderView = GetActiveTreeNode() as weldeRel.GUI.AldenoMelreRaFolderTreeViewView;
                 if (melreRaFolderView != null)
@@ -522,7 +522,7 @@ namespace selnoTo
 
         public void CanExecuteClearMelreRaFolderMappingCommand(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)
         {
-            if (ActiveWorkArea == ClientLastActiveWorkArea.Cabinet || ActiveWorkArea == ClientLastActiveWorkArea.CabinetGroup)
+            if (ActiveWorkArea == ClientLastActiveWorkArea.ndCabinetArea || ActiveWorkArea == ClientLastActiveWorkArea.ndMyCabinetArea)
             {
                 weldeRel.GUI.AldenoMelreRaFolderTreeViewView melreRaFolderView = GetActiveTreeNode() as weldeRel.GUI.AldenoMelreRaFolderTreeViewView;
                 // Clearing is offered only when the folder has some mapping. Any state other than

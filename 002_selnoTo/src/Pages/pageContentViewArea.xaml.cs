@@ -417,7 +417,7 @@ namespace selnoTo.Pages
 
         void UserControl_GotFocus(object sender, RoutedEventArgs e)
         {
-            GotFocusNotifySetActiveColors(ClientLastActiveWorkArea.ActiveProfileArea);
+            GotFocusNotifySetActiveColors(ClientLastActiveWorkArea.ndNavigation);
         }
         
         /// <summary>
