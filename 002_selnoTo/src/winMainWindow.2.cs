@@ -819,7 +819,7 @@ namespace selnoTo
         {
             List<AldenoMelreRaFileModel> ret = new List<AldenoMelreRaFileModel>();
 
-            if (ActiveWorkArea == ClientLastActiveWorkArea.ndContentArea && ActiveViewItem != null)
+            if (ActiveWorkArea == ClientLastActiveWorkArea.ndNavigation && ActiveViewItem != null)
             {
                 foreach (AldenoDocDataGridView item in SelectedItems)
                 {
@@ -837,7 +837,7 @@ namespace selnoTo
         {
             List<AldenoShareFileDocModel> ret = new List<AldenoShareFileDocModel>();
 
-            if (ActiveWorkArea == ClientLastActiveWorkArea.ndContentArea && ActiveViewItem != null)
+            if (ActiveWorkArea == ClientLastActiveWorkArea.ndNavigation && ActiveViewItem != null)
             {
                 foreach (AldenoDocDataGridView item in SelectedItems)
                 {

@@ -280,7 +280,7 @@ namespace melvaLia.GUI.Client
         {
             Changed("ActiveViewItem");
             if (SelectedItemChange != null)
-                SelectedItemChange(ClientLastActiveWorkArea.ndContentArea);
+                SelectedItemChange(ClientLastActiveWorkArea.ndNavigation);
         }
 
         private void xamDataGridContents_RecordActivated(object sender, RecordActivatedEventArgs e)
