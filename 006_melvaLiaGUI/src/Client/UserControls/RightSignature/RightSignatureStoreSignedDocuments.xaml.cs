@@ -82,15 +82,15 @@ namespace melvaLia.GUI.Client.UserControls.RightSignature
         {
             this.ucCabinetFolderBrowser.RefreshCabinetList(false);
             // expand tree to last node
-            if (UserSettings.Instance.LastDisplayedTreeViewNodePath.StartsWith(ClientLastActiveWorkArea.AllCabinetsTreeViewControl.ToString()))
+            if (UserSettings.Instance.LastDisplayedTreeViewNodePath.StartsWith(ClientLastActiveWorkArea.ndCabinetArea.ToString()))
             {
               // The C# string gives the regex one literal backslash, so only a leading
-              // "AllCabinetsView\" segment is removed before expanding.
-              ucCabinetFolderBrowser.ExpandToNode(System.Text.RegularExpressions.Regex.Replace(UserSettings.Instance.LastDisplayedTreeViewNodePath, "^AllCabinetsView\\\\", string.Empty));
+              // "ndCabinetArea\" segment is removed before expanding.
+              ucCabinetFolderBrowser.ExpandToNode(System.Text.RegularExpressions.Regex.Replace(UserSettings.Instance.LastDisplayedTreeViewNodePath, "^ndCabinetArea\\\\", string.Empty));
             }
-            else if (UserSettings.Instance.LastDisplayedTreeViewNodePath.StartsWith(ClientLastActiveWorkArea.MyCabinetsTreeViewControl.ToString()))
+            else if (UserSettings.Instance.LastDisplayedTreeViewNodePath.StartsWith(ClientLastActiveWorkArea.ndMyCabinetArea.ToString()))
             {
-              ucCabinetFolderBrowser.ExpandToNode(System.Text.RegularExpressions.Regex.Replace(UserSettings.Instance.LastDisplayedTreeViewNodePath, "^MyCabinetsView\\\\", string.Empty));
+              ucCabinetFolderBrowser.ExpandToNode(System.Text.RegularExpressions.Regex.Replace(UserSettings.Instance.LastDisplayedTreeViewNodePath, "^ndMyCabinetArea\\\\", string.Empty));
             }
 
             // These two fields stay in the data but are hidden from the grid.
