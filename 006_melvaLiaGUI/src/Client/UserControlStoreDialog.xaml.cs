@@ -122,7 +122,8 @@ namespace melvaLia.GUI.Client
         public string StartUpPath { get; set; }
 
         /// <summary>
-        /// The repository path of the last file stored.
+        /// The outlook bar path (Cabinets group key\cabinet\drawer\folder\file) of the last file
+        /// stored.
         /// </summary>
         public string LastFileStoredPath { get; private set; }
 
@@ -248,7 +249,7 @@ namespace melvaLia.GUI.Client
                     {
                         lock (_storedFiles)
                             _storedFiles.Add(new AldenoFileModel(stored));
-                        LastFileStoredPath = Path.Combine(parentPath ?? string.Empty, stored.DisplayName);
+                        LastFileStoredPath = Path.Combine(ClientLastActiveWorkArea.ndCabinetArea.ToString(), parentPath ?? string.Empty, stored.DisplayName);
                         if (startWorkflow)
                             StartNewWorkflowWithThisFile = stored;
                         Dispatcher.BeginInvoke((Action)(() => OnSaveNewItem(cabinetID)));
