@@ -161,12 +161,12 @@ namespace melvaLia.GUI.Client.UserControls
 
                             if (this.SelectedItemChanged != null)
                             {
-                                this.SelectedItemChanged(ClientLastActiveWorkArea.WorkflowArea);
+                                this.SelectedItemChanged(ClientLastActiveWorkArea.ndWorkflowArea);
                             }
 
                             if (this.ActiveItemChanged != null)
                             {
-                                this.ActiveItemChanged(ClientLastActiveWorkArea.WorkflowArea);
+                                this.ActiveItemChanged(ClientLastActiveWorkArea.ndWorkflowArea);
                             }
                         }
                     }
@@ -228,7 +228,7 @@ namespace melvaLia.GUI.Client.UserControls
             {
                 // GotFocusNotify fires at once, unlike SelectedItemChanged, which waits for the
                 // delay.
-                GotFocusNotify(ClientLastActiveWorkArea.WorkflowArea);
+                GotFocusNotify(ClientLastActiveWorkArea.ndWorkflowArea);
             }
         }
 
