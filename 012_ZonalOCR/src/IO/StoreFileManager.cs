@@ -294,11 +294,15 @@ namespace ZonalOCR.IO
             try
             {
                 filePath = SaveTempFile(file, form, out outputPath);
-                // Rewrites the saved file without its first page, reading from the loaded source;
-                // a one-page source yields FileHasNoPagesException.
+                // Rewrites the saved file without its first page, reading from the loaded source
+                // (for a part, its own pages of the parent); a one-page document yields
+                // FileHasNoPagesException.
                 if (form != null && form.ExcludeFirstPage)
                 {
-                    breakingFileManager.SaveFilePart(filePath, 1);
+                    if (file.IsPartFile)
+                        breakingFileManager.SaveFilePart(filePath, file.IdentificationResult.BeginFormPage + 1, file.IdentificationResult.EndFormPage);
+                    else
+                        breakingFileManager.SaveFilePart(filePath, 1);
                 }
             }
             catch (FileHasNoPagesException)
