@@ -63,6 +63,14 @@ namespace ProductServer
         public List<long> BackupQueue { get; private set; }
 
         /// <summary>
+        /// Search group: the users' saved searches and the audit log, in the order they were added.
+        /// </summary>
+        public List<SavedSearch> SavedSearches { get; } = new List<SavedSearch>();
+        public List<AldenoAuditLog> AuditLogs { get; } = new List<AldenoAuditLog>();
+        public const string SearchKind = "Search";
+        public const string AuditLogKind = "AuditLog";
+
+        /// <summary>
         /// The next free ID of each kind of record (users, cabinets, docs, profiles, attributes),
         /// as each has its own table on the real server.
         /// </summary>

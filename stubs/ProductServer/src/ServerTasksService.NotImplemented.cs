@@ -331,16 +331,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public bool AuditAddLog(long currentUserID, weldeRel.Data.AldenoAuditLogItem item, weldeRel.Data.AldenoAuditLogAction action, string detail)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool AuditAddDocLog(long currentUserID, long docID, long cabinetID, weldeRel.Data.AldenoAuditLogItem item, weldeRel.Data.AldenoAuditLogAction action, string detail)
-        {
-            throw new NotImplementedException();
-        }
-
         public bool AuditAddCabinetLog(long currentUserID, long cabinetID, weldeRel.Data.AldenoAuditLogItem item, weldeRel.Data.AldenoAuditLogAction action, string detail)
         {
             throw new NotImplementedException();
@@ -442,21 +432,6 @@ namespace ProductServer
         }
 
         public bool PurgeCloudViewAccount(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoSearchProfile[] SearchGetAllProfiles(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoSearchProfile SearchGetAllAttributesInProfile(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoDirectoriesAndFiles Search(long currentUserID, weldeRel.Data.AldenoSearch search, weldeRel.Data.SearchTypes searchType, bool ignoreAttributes)
         {
             throw new NotImplementedException();
         }
@@ -1197,21 +1172,6 @@ namespace ProductServer
         }
 
         public void UserTerminateSessions(long currentUserID, System.Collections.Generic.List<weldeRel.Data.UserSession> sessionList)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoSearch UserSaveSearch(long currentUserID, weldeRel.Data.AldenoSearch search)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void UserDeleteSearch(long currentUserID, long searchID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Data.AldenoSearch> UserGetSearches(long currentUserID)
         {
             throw new NotImplementedException();
         }
