@@ -63,6 +63,11 @@ namespace ProductServer
         public List<long> BackupQueue { get; private set; }
 
         /// <summary>
+        /// Each user's own settings, by UserID.
+        /// </summary>
+        public Dictionary<long, Dictionary<weldeRel.Settings.SettingsUser, string>> UserSettings { get; } = new Dictionary<long, Dictionary<weldeRel.Settings.SettingsUser, string>>();
+
+        /// <summary>
         /// The next free ID of each kind of record (users, cabinets, docs, profiles, attributes),
         /// as each has its own table on the real server.
         /// </summary>

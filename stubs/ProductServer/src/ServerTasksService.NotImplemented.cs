@@ -141,11 +141,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public void UserSaveProperties(long currentUserID, long userID, string propertiesXml)
-        {
-            throw new NotImplementedException();
-        }
-
         public bool ServerLegacyViewerValid(long currentUserID)
         {
             throw new NotImplementedException();
@@ -516,47 +511,12 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public weldeRel.Data.AldenoCabinet CabinetSaveToDB(long currentUserID, weldeRel.Data.AldenoCabinet cabinet)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool CabinetDelete(long currentUserID, weldeRel.Data.AldenoCabinet cabinet)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoCabinet CabinetRetrieve(long cabinetID, long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool CabinetSavePermissions(long currentUserID, long cabinetID, System.Collections.Generic.List<weldeRel.Classes.AldenoCabinetPermissions> permissions)
-        {
-            throw new NotImplementedException();
-        }
-
         public bool CabinetAddAllFilesToOcrQueue(long currentUserID, long cabId)
         {
             throw new NotImplementedException();
         }
 
         public bool CabinetAddAllFilesToFtsQueue(long currentUserID, long cabId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Data.AldenoCabinet> CabinetGetDeleted(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool CabinetBatchRestore(long currentUserID, System.Collections.Generic.List<long> cabIDs)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool CabinetBatchPurge(long currentUserID, System.Collections.Generic.List<long> cabIDs)
         {
             throw new NotImplementedException();
         }
@@ -1142,61 +1102,6 @@ namespace ProductServer
         }
 
         public bool UserHasFeature(long userId, int featureId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.Dictionary<weldeRel.Settings.SettingsUser, string> UserGetSettings(long currentUserID, long userID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool UserSaveSettings(long currentUserID, System.Collections.Generic.Dictionary<weldeRel.Settings.SettingsUser, string> settings)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoUser[] UserGetList(long currentUserID, weldeRel.Commands.GetUserOptions getOptions, bool includeDeleted)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoUser[] UserGetUsersGroups(long currentUserID, long userID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoUser UserSaveToDB(long currentUserID, weldeRel.Data.AldenoUser user)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoUser[] UserGetGroupsUsers(long currentUserID, long groupID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool UserDelete(long currentUserID, weldeRel.Data.AldenoUser user)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoUser[] UserGetListForCabinet(long currentUserID, long cabinetID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool UserChangePassword(long currentUserID, string oldPasswordHash, string newPasswordHash)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Data.UserSession> UserGetUserSessions(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void UserTerminateSessions(long currentUserID, System.Collections.Generic.List<weldeRel.Data.UserSession> sessionList)
         {
             throw new NotImplementedException();
         }
