@@ -35,6 +35,11 @@ namespace ProductServer.Tests
         [Fact]
         public void ACabinetIsCreatedWithItsRightsAsTheCabinetEditorDoes()
         {
+            using (var client = _server.Client())
+            {
+                // The editor shows where a cabinet without a path goes; here nowhere on disk.
+                Assert.Empty(client.CabinetGetPathWhenEmpty());
+            }
             var model = new AldenoCabinetModel(new AldenoCabinet { Name = "Legal" });
             model.Permissions = new List<AldenoDocPermissionsModel>
             {

@@ -51,6 +51,16 @@ namespace ProductServer
         }
 
         /// <summary>
+        /// The folder a cabinet saved without a path is kept in: none, as the stand-in keeps its
+        /// files in memory.
+        /// </summary>
+        public string CabinetGetPathWhenEmpty(long currentUserID)
+        {
+            RequireSession(currentUserID);
+            return string.Empty;
+        }
+
+        /// <summary>
         /// A cabinet as its user sees it: with the user's own rights on it.
         /// </summary>
         private AldenoCabinet CabinetFor(AldenoCabinet stored, long currentUserID)

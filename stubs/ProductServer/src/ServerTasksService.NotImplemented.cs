@@ -521,11 +521,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public string CabinetGetPathWhenEmpty(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
         public System.Collections.Generic.List<weldeRel.Classes.AldenoCabinetStatistics> CabinetGetAllStatistics(long currentUserID)
         {
             throw new NotImplementedException();
