@@ -61,6 +61,10 @@ namespace ProductServer
         /// DocIDs waiting for the backup, in the order they were queued.
         /// </summary>
         public List<long> BackupQueue { get; private set; }
+        /// <summary>
+        /// Comments on drawers, folders and files, by CommentID.
+        /// </summary>
+        public Dictionary<long, AldenoComment> Comments { get; private set; }
 
         /// <summary>
         /// The next free ID of each kind of record (users, cabinets, docs, profiles, attributes),
@@ -78,6 +82,7 @@ namespace ProductServer
             CabinetPermissions = new Dictionary<long, List<AldenoCabinetPermissions>>();
             Sessions = new List<UserSession>();
             BackupQueue = new List<long>();
+            Comments = new Dictionary<long, AldenoComment>();
         }
 
         /// <summary>
@@ -104,6 +109,7 @@ namespace ProductServer
         public const string DocKind = "Doc";
         public const string ProfileKind = "Profile";
         public const string AttributeKind = "Attribute";
+        public const string CommentKind = "Comment";
 
         public long NextID(string kind)
         {

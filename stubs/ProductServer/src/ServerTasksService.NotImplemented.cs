@@ -571,42 +571,7 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public weldeRel.Data.AldenoFile DocSaveFileToDB(weldeRel.Data.AldenoFile file, long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool DocDeleteDirectory(weldeRel.Data.AldenoDirectory directory, long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool DocDeleteDrawer(weldeRel.Data.AldenoDrawer drawer, long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool DocDeleteFile(weldeRel.Data.AldenoFile file, long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoDoc DocMoveItem(long currentUserID, weldeRel.Data.AldenoDoc doc, long destinationParentID, weldeRel.Commands.MoveType moveType, bool copyChildren, System.Collections.Generic.List<weldeRel.Classes.AldenoDocPermissions> permissions)
-        {
-            throw new NotImplementedException();
-        }
-
         public System.Collections.Generic.List<weldeRel.Data.Profiling.AldenoProfile> DocGetProfileDataList(long currentUserID, System.Collections.Generic.List<long> docIDs)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoFile DocGetAldenoFile(long docID, long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public string DocGetLogicalPath(long currentUserID, long docID, bool includeDocName)
         {
             throw new NotImplementedException();
         }
@@ -632,11 +597,6 @@ namespace ProductServer
         }
 
         public bool DocDeleteAttribute(long currentUserID, long attributeID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoDrawer DocMoveDrawer(long currentUserID, weldeRel.Data.AldenoDrawer drawer, long destinationCabinetID, weldeRel.Commands.MoveType moveType, bool copyChildren, System.Collections.Generic.List<weldeRel.Classes.AldenoDocPermissions> permissions)
         {
             throw new NotImplementedException();
         }
@@ -711,16 +671,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public bool DocBatchRestoreDeletedItems(long currentUserID, System.Collections.Generic.List<long> docIDs)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool DocBatchPurgeDeletedItems(long currentUserID, System.Collections.Generic.List<long> docIDs)
-        {
-            throw new NotImplementedException();
-        }
-
         public weldeRel.Data.AldenoDirectoriesAndFiles DocGetAllNonPurgedDrawersByCabinet(long currentUserID, long cabinetID)
         {
             throw new NotImplementedException();
@@ -757,26 +707,6 @@ namespace ProductServer
         }
 
         public bool DocPurgeDoc(long currentUserID, long docID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoComment DocSaveComment(long currentUserID, weldeRel.Data.AldenoComment comment)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool DocDeleteComment(long currentUserID, weldeRel.Data.AldenoComment comment)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Data.AldenoComment> DocGetAllCommentsByDoc(long currentUserID, long docID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoDoc DocGetDocByNameAndParentId(long currentUserID, string docName, long parentID)
         {
             throw new NotImplementedException();
         }
@@ -907,16 +837,6 @@ namespace ProductServer
         }
 
         public long DocGetOcrQueueCount(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Data.AldenoDoc> DocGetDeletedDocsByCabinet(long currentUserID, long cabinetId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Data.AldenoDoc> DocGetDeletedDocsUnderParent(long currentUserID, long parentId)
         {
             throw new NotImplementedException();
         }
