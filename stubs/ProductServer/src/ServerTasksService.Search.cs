@@ -128,19 +128,6 @@ namespace ProductServer
                 ? Encoding.UTF8.GetString(versions[versions.Count - 1].Contents) : null;
         }
 
-        private bool IsUnder(AldenoDoc doc, long parentID)
-        {
-            var parent = doc;
-            while (parent.ParentID != parent.DocID && _store.Docs.TryGetValue(parent.ParentID, out parent))
-            {
-                if (parent.DocID == parentID)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         #endregion
 
         #region Saved searches
