@@ -80,6 +80,11 @@ namespace ProductServer
         public Dictionary<long, Dictionary<weldeRel.Settings.SettingsUser, string>> UserSettings { get; } = new Dictionary<long, Dictionary<weldeRel.Settings.SettingsUser, string>>();
 
         /// <summary>
+        /// Sessions group: the files users hold (got through DocGetFile), in the order they were got.
+        /// </summary>
+        public List<FileSession> FileSessions { get; } = new List<FileSession>();
+
+        /// <summary>
         /// The next free ID of each kind of record (users, cabinets, docs, profiles, attributes),
         /// as each has its own table on the real server.
         /// </summary>

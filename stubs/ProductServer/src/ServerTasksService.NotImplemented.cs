@@ -616,21 +616,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public System.Collections.Generic.List<weldeRel.Data.FileSession> DocGetFileSessions(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool DocReleaseFileByDocID(long currentUserID, long docID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool DocReleaseFilesByUserSession(long currentUserID, string userName)
-        {
-            throw new NotImplementedException();
-        }
-
         public System.Collections.Generic.List<weldeRel.Data.AldenoFile> DocGetFilesWithRetentionMet(long currentUserID)
         {
             throw new NotImplementedException();

@@ -498,6 +498,7 @@ namespace ProductServer
                             throw Fault(AldenoServerError.ErrorCode.FileAlreadyExists);
                     }
                     saved = (AldenoFile)existing;
+                    CheckedIn(data.Action, saved.DocID, data.UserID);
                     if (file.Profile != null)
                     {
                         saved.Profile = ProductServerStore.Copy(file.Profile);
@@ -563,6 +564,7 @@ namespace ProductServer
                 {
                     throw Fault(AldenoServerError.ErrorCode.FileDoesNotExist);
                 }
+                HoldFile(doc.DocID, message.UserID);
                 var versions = _store.FileVersions[doc.DocID];
                 return new AldenoFileStream
                 {
