@@ -85,6 +85,12 @@ namespace ProductServer
         public List<FileSession> FileSessions { get; } = new List<FileSession>();
 
         /// <summary>
+        /// Profiles group: the attributes saved on their own (DocSaveAttribute), by AttributeID,
+        /// without values; the profile definitions keep copies of those they use.
+        /// </summary>
+        public Dictionary<long, AldenoAttribute> Attributes { get; } = new Dictionary<long, AldenoAttribute>();
+
+        /// <summary>
         /// The next free ID of each kind of record (users, cabinets, docs, profiles, attributes),
         /// as each has its own table on the real server.
         /// </summary>

@@ -501,32 +501,7 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public System.Collections.Generic.List<weldeRel.Data.Profiling.AldenoProfile> DocGetProfileDataList(long currentUserID, System.Collections.Generic.List<long> docIDs)
-        {
-            throw new NotImplementedException();
-        }
-
         public weldeRel.Data.AldenoDrawer DocGetDocParentDrawer(long currentUserID, long docID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool DocSaveProfileData(weldeRel.Data.Profiling.AldenoProfile docProfile, long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.Profiling.AldenoAttribute DocSaveAttribute(long currentUserID, weldeRel.Data.Profiling.AldenoAttribute attribute)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool DocDeleteProfile(long currentUserID, long profileID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool DocDeleteAttribute(long currentUserID, long attributeID)
         {
             throw new NotImplementedException();
         }
@@ -706,11 +681,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public long DocGetItemsWithProfileCount(long currentUserID, long profileID)
-        {
-            throw new NotImplementedException();
-        }
-
         public System.Collections.Generic.List<weldeRel.Classes.Data.AldenoRecognition> DocGetAllRecognitions(long currentUserID, bool getFields)
         {
             throw new NotImplementedException();
@@ -861,22 +831,12 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public weldeRel.Data.Profiling.AldenoAttribute DocGetAttributeByDocID(long currentUserID, long attributeID, long docID)
-        {
-            throw new NotImplementedException();
-        }
-
         public weldeRel.Data.Profiling.AldenoAttribute GetAttributeByID(long currentUserID, int attributeId)
         {
             throw new NotImplementedException();
         }
 
         public System.Collections.Generic.List<weldeRel.Data.Profiling.AldenoAttribute> GetProfileAttributesForDoc(long p, long docID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Data.Profiling.AldenoAttribute> GetProfileAttributesByID(long currentUserID, long profileID)
         {
             throw new NotImplementedException();
         }

@@ -631,14 +631,15 @@ namespace ProductServer
         }
 
         /// <summary>
-        /// Every attribute of the profile definitions once (profiles may share one), by name.
+        /// Every attribute saved on its own or in a profile definition once (profiles may share
+        /// one), by name.
         /// </summary>
         public AldenoAttribute[] DocGetAllAttributes(long currentUserID)
         {
             RequireSession(currentUserID);
             lock (_store.Lock)
             {
-                return _store.Profiles.Values.SelectMany(p => p.Attributes).GroupBy(a => a.AttributeID).Select(g => g.First())
+                return _store.Attributes.Values.Concat(_store.Profiles.Values.SelectMany(p => p.Attributes)).GroupBy(a => a.AttributeID).Select(g => g.First())
                     .OrderBy(a => a.DisplayName, StringComparer.OrdinalIgnoreCase).Select(ProductServerStore.Copy).ToArray();
             }
         }
