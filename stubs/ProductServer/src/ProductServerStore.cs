@@ -85,6 +85,18 @@ namespace ProductServer
         public List<FileSession> FileSessions { get; } = new List<FileSession>();
 
         /// <summary>
+        /// Settings group: the server settings as the administrator saved them (no licence-derived
+        /// value), the backup settings, the users' system messages by MessageID, and the files
+        /// waiting for OCR and for the full-text index, in the order they were queued.
+        /// </summary>
+        public Dictionary<weldeRel.Settings.SettingsServer, string> ServerSettingValues { get; } = new Dictionary<weldeRel.Settings.SettingsServer, string>();
+        public BackupSettings BackupSettings { get; set; } = new BackupSettings();
+        public Dictionary<long, AldenoSystemMessage> SystemMessages { get; } = new Dictionary<long, AldenoSystemMessage>();
+        public List<AldenoOcrQueueItem> OcrQueue { get; } = new List<AldenoOcrQueueItem>();
+        public List<AldenoFtsQueueItem> FtsQueue { get; } = new List<AldenoFtsQueueItem>();
+        public const string SystemMessageKind = "SystemMessage";
+
+        /// <summary>
         /// The next free ID of each kind of record (users, cabinets, docs, profiles, attributes),
         /// as each has its own table on the real server.
         /// </summary>

@@ -141,11 +141,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public bool ServerLegacyViewerValid(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
         public void UpdateRetentionItems(long currentUserID)
         {
             throw new NotImplementedException();
@@ -371,16 +366,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public weldeRel.Classes.BackupSettings BackupGetSettings(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool BackupSaveSettings(long currentUserID, weldeRel.Classes.BackupSettings settings)
-        {
-            throw new NotImplementedException();
-        }
-
         public void InitializeCloudViewBackup(long currentUserID, bool cleanPreviousBackup)
         {
             throw new NotImplementedException();
@@ -482,16 +467,6 @@ namespace ProductServer
         }
 
         public System.Collections.Generic.List<weldeRel.Classes.Data.AldenoPredefinedName> TemplateGetDefinedWords(long currentUserID, string nodes)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool CabinetAddAllFilesToOcrQueue(long currentUserID, long cabId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool CabinetAddAllFilesToFtsQueue(long currentUserID, long cabId)
         {
             throw new NotImplementedException();
         }
@@ -671,31 +646,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public System.Collections.Generic.List<weldeRel.Classes.AldenoOcrQueueItem> DocGetOcrQueueItems(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void DocRemoveOcrQueueItem(long currentUserID, long docID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Classes.AldenoFtsQueueItem> DocGetFtsQueueItems(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void DocRemoveFtsQueueItem(long currentUserID, long docID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public long DocGetFtsQueueCount(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
         public void ImportFromWindowsOnServer( long currentUserID, string path, long cabinetID, bool applyProfileToAll, weldeRel.Data.Profiling.AldenoProfile profile, bool skipDuplicateNamesDrawers)
         {
             throw new NotImplementedException();
@@ -747,11 +697,6 @@ namespace ProductServer
         }
 
         public weldeRel.Classes.AldenoRecognitionResponse DocPerformRecognition(weldeRel.Classes.AldenoRecognitionRequest request)
-        {
-            throw new NotImplementedException();
-        }
-
-        public long DocGetOcrQueueCount(long currentUserID)
         {
             throw new NotImplementedException();
         }
@@ -916,22 +861,12 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public bool ServerSaveSettings(long currentUserID, string settings, weldeRel.Settings.AldenoServerSettingsType type, bool untrackedAuditLogs)
-        {
-            throw new NotImplementedException();
-        }
-
         public bool ServerIsClientUpdate(string clientVersion, int instancePort)
         {
             throw new NotImplementedException();
         }
 
         public weldeRel.ServerTask.SelnoToUpdateResponse ServerGetClientUpdate(weldeRel.ServerTask.SelnoToUpdateRequest request)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Commands.OcrStatus OcrGetStatus(long currentUserID)
         {
             throw new NotImplementedException();
         }
@@ -946,22 +881,12 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public long OcrGetRemainingCount(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
         public void ServerSetUserSuppliedDataPath(string dataPath)
         {
             throw new NotImplementedException();
         }
 
         public string TestMsSqlConnection(long currentUserID, string serverAddress, string databaseName, bool useIntegratedAuthentication, string userName, string userPassword, string customConnectionString)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Settings.AldenoDatabaseProviderSelection GetCurrentDatabaseProvider(long currentUserID)
         {
             throw new NotImplementedException();
         }
@@ -977,21 +902,6 @@ namespace ProductServer
         }
 
         public bool UserHasFeature(long userId, int featureId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Classes.AldenoSystemMessage> UserGetSystemMessages(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void UserSaveSystemMessage(long currentUserID, weldeRel.Classes.AldenoSystemMessage message)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void UserDeleteSystemMessage(long currentUserID, long messageId)
         {
             throw new NotImplementedException();
         }

@@ -77,7 +77,8 @@ namespace ProductServer
 
         /// <summary>
         /// The server settings as ServerSettings reads them: each value base64 encoded under its
-        /// key number. No licence or feature key is held, so no licensed feature is on.
+        /// key number, the saved ones over the name and port. Licence keys are kept as saved,
+        /// never made valid, so no licensed feature is on.
         /// </summary>
         public string ServerGetSettings(long currentUserID, int instancePort)
         {
@@ -86,6 +87,13 @@ namespace ProductServer
                 { SettingsServer.ServerName, _serverName },
                 { SettingsServer.TCPListeningPort, instancePort.ToString() },
             };
+            lock (_store.Lock)
+            {
+                foreach (var saved in _store.ServerSettingValues)
+                {
+                    values[saved.Key] = saved.Value;
+                }
+            }
             var settings = new XElement("Settings");
             foreach (var value in values)
             {
