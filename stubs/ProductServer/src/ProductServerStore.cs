@@ -85,6 +85,11 @@ namespace ProductServer
         public List<FileSession> FileSessions { get; } = new List<FileSession>();
 
         /// <summary>
+        /// Workflow group: the alerts on docs (AldenoAlert.DocID), in the order they were set.
+        /// </summary>
+        public List<AldenoAlert> Alerts { get; } = new List<AldenoAlert>();
+
+        /// <summary>
         /// The next free ID of each kind of record (users, cabinets, docs, profiles, attributes),
         /// as each has its own table on the real server.
         /// </summary>

@@ -631,21 +631,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public System.Collections.Generic.List<weldeRel.Data.AldenoDoc> DocGetUserAssignedWorkflowItems(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Data.AldenoDoc> DocGetUserTrackedWorkflowItems(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Data.AldenoDoc> DocGetUserFinishedWorkflowItems(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
         public bool DocAssignWorkflowItem(long currentUserID, long userOwnerID, weldeRel.Data.AldenoUser userAssigned, weldeRel.Data.AldenoDoc doc, bool track)
         {
             throw new NotImplementedException();
@@ -847,11 +832,6 @@ namespace ProductServer
         }
 
         public weldeRel.Classes.AldenoAlert SaveAlert(long currentUserID, weldeRel.Classes.AldenoAlert alert)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Classes.AldenoAlert> GetAlertsForDoc(long currentUserID, long docId)
         {
             throw new NotImplementedException();
         }
