@@ -103,6 +103,11 @@ namespace ProductServer
         public const string SystemMessageKind = "SystemMessage";
 
         /// <summary>
+        /// Workflow group: the alerts on docs (AldenoAlert.DocID), in the order they were set.
+        /// </summary>
+        public List<AldenoAlert> Alerts { get; } = new List<AldenoAlert>();
+
+        /// <summary>
         /// The next free ID of each kind of record (users, cabinets, docs, profiles, attributes),
         /// as each has its own table on the real server.
         /// </summary>
