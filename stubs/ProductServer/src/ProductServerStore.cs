@@ -85,6 +85,13 @@ namespace ProductServer
         public List<FileSession> FileSessions { get; } = new List<FileSession>();
 
         /// <summary>
+        /// Startup group: the system messages kept for each user (by UserId) and the libraries of
+        /// folder templates, in the order they were added.
+        /// </summary>
+        public List<AldenoSystemMessage> SystemMessages { get; } = new List<AldenoSystemMessage>();
+        public List<weldeRel.Data.FolderTemplates.TemplateLibrary> TemplateLibraries { get; } = new List<weldeRel.Data.FolderTemplates.TemplateLibrary>();
+
+        /// <summary>
         /// The next free ID of each kind of record (users, cabinets, docs, profiles, attributes),
         /// as each has its own table on the real server.
         /// </summary>

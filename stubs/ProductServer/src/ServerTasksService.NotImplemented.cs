@@ -121,11 +121,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public System.Collections.Generic.List<weldeRel.Data.AldenoCabinet> CabinetsRetrieve(long currentUserID, System.Collections.Generic.List<long> cabinetIDs)
-        {
-            throw new NotImplementedException();
-        }
-
         public weldeRel.Data.AldenoDirectoriesAndFiles DocGetChildrenByParentBatch(long currentUserID, System.Collections.Generic.List<long> parentDocIDs, bool applyPermissions)
         {
             throw new NotImplementedException();
@@ -457,11 +452,6 @@ namespace ProductServer
         }
 
         public System.Collections.Generic.Dictionary<long, System.Collections.Generic.List<weldeRel.Data.FolderTemplates.Template>> TemplateGetActiveTemplates(long currentUserID, System.Collections.Generic.List<long> cabinetIds)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Data.FolderTemplates.TemplateLibrary> TemplateLibraryGetLibraryList(long currentUserID, bool IncludeInactive)
         {
             throw new NotImplementedException();
         }
@@ -971,17 +961,7 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public weldeRel.Data.LogInResult UserLogInWindows(string userGuid, string applicationName)
-        {
-            throw new NotImplementedException();
-        }
-
         public bool UserHasFeature(long userId, int featureId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Classes.AldenoSystemMessage> UserGetSystemMessages(long currentUserID)
         {
             throw new NotImplementedException();
         }
