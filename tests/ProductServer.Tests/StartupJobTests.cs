@@ -8,6 +8,7 @@ using weldeRel.Data;
 using weldeRel.Data.FolderTemplates;
 using weldeRel.Ext;
 using weldeRel.GUI;
+using weldeRel.GUI.Client;
 using Xunit;
 
 namespace ProductServer.Tests
@@ -71,10 +72,10 @@ namespace ProductServer.Tests
         }
 
         [Fact]
-        public void TheClientTaskLoopGetsTheUsersSystemMessages()
+        public void TheClientTaskLoopGetsTheUsersSystemMessagesUntilOneIsDismissed()
         {
-            _server.Store.SystemMessages.Add(new AldenoSystemMessage { MessageID = 7, MessageType = SystemMessageType.WorkflowPending, Value = "2", UserId = 1 });
-            _server.Store.SystemMessages.Add(new AldenoSystemMessage { MessageID = 8, MessageType = SystemMessageType.WorkflowPending, Value = "5", UserId = 9 });
+            _server.Store.SystemMessages.Add(new AldenoSystemMessage { MessageID = 7, MessageType = SystemMessageType.NewWorkflowNotification, Value = "2", UserId = 1 });
+            _server.Store.SystemMessages.Add(new AldenoSystemMessage { MessageID = 8, MessageType = SystemMessageType.NewWorkflowNotification, Value = "5", UserId = 9 });
             _server.SignInAsRoot();
 
             using (var client = ServerTaskClientExt.GetServerTaskClient())
@@ -82,6 +83,11 @@ namespace ProductServer.Tests
                 var message = Assert.Single(client.UserGetSystemMessages());
                 Assert.Equal(7, message.MessageID);
                 Assert.Equal("2", message.Value);
+
+                // As the messages viewer does when the user closes the message.
+                new AldenoSystemMessageModel(message).DeleteOnServer();
+
+                Assert.Empty(client.UserGetSystemMessages());
             }
         }
     }

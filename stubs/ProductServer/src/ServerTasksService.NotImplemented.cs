@@ -971,11 +971,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public void UserDeleteSystemMessage(long currentUserID, long messageId)
-        {
-            throw new NotImplementedException();
-        }
-
         public void MoveAdminToNewDB(long currentUserID)
         {
             throw new NotImplementedException();

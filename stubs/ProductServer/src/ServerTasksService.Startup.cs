@@ -1,7 +1,7 @@
 // Stand-in for the product's own server (not in the tree, can't be had): the operations the main
 // client calls between sign-in and its main window with the cabinets (the Windows sign-in, the
 // cabinets' refresh, the template libraries its start looks at) and in its client task loop (the
-// system messages), on the in-memory store.
+// system messages, and their deletion when dismissed), on the in-memory store.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -63,6 +63,18 @@ namespace ProductServer
             lock (_store.Lock)
             {
                 return _store.SystemMessages.Where(m => m.UserId == currentUserID).Select(ProductServerStore.Copy).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Deletes the user's message of that ID (the client does when the user dismisses it).
+        /// </summary>
+        public void UserDeleteSystemMessage(long currentUserID, long messageId)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                _store.SystemMessages.RemoveAll(m => m.UserId == currentUserID && m.MessageID == messageId);
             }
         }
 
