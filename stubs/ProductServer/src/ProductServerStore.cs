@@ -108,6 +108,11 @@ namespace ProductServer
         public List<AldenoAlert> Alerts { get; } = new List<AldenoAlert>();
 
         /// <summary>
+        /// Startup group: the libraries of folder templates, in the order they were added.
+        /// </summary>
+        public List<weldeRel.Data.FolderTemplates.TemplateLibrary> TemplateLibraries { get; } = new List<weldeRel.Data.FolderTemplates.TemplateLibrary>();
+
+        /// <summary>
         /// The next free ID of each kind of record (users, cabinets, docs, profiles, attributes),
         /// as each has its own table on the real server.
         /// </summary>

@@ -121,11 +121,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public System.Collections.Generic.List<weldeRel.Data.AldenoCabinet> CabinetsRetrieve(long currentUserID, System.Collections.Generic.List<long> cabinetIDs)
-        {
-            throw new NotImplementedException();
-        }
-
         public weldeRel.Data.AldenoDirectoriesAndFiles DocGetChildrenByParentBatch(long currentUserID, System.Collections.Generic.List<long> parentDocIDs, bool applyPermissions)
         {
             throw new NotImplementedException();
@@ -442,11 +437,6 @@ namespace ProductServer
         }
 
         public System.Collections.Generic.Dictionary<long, System.Collections.Generic.List<weldeRel.Data.FolderTemplates.Template>> TemplateGetActiveTemplates(long currentUserID, System.Collections.Generic.List<long> cabinetIds)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Data.FolderTemplates.TemplateLibrary> TemplateLibraryGetLibraryList(long currentUserID, bool IncludeInactive)
         {
             throw new NotImplementedException();
         }
@@ -832,11 +822,6 @@ namespace ProductServer
         }
 
         public void ServerImportDatabase(long currentUserID, weldeRel.Settings.AldenoDatabaseProviderSelection sourceDb, string dbSettingsXml)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.LogInResult UserLogInWindows(string userGuid, string applicationName)
         {
             throw new NotImplementedException();
         }
