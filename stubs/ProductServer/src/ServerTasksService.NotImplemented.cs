@@ -646,11 +646,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public weldeRel.Classes.ServerTask.LegacyApiResponse DocGetDrawerFromLegacyApiCommand(weldeRel.Classes.ServerTask.LegacyApiRequest request)
-        {
-            throw new NotImplementedException();
-        }
-
         public long DocGetQuickBooksLink(long currentUserID, string quickBooksDocId)
         {
             throw new NotImplementedException();
@@ -662,11 +657,6 @@ namespace ProductServer
         }
 
         public System.Collections.Generic.List<weldeRel.Data.Profiling.AldenoProfile> DocGetQuickBooksProfiles(long currentUserId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.Profiling.AldenoProfile DocGetFishbowlProfile(long currentUserId, string profileName)
         {
             throw new NotImplementedException();
         }
