@@ -113,6 +113,14 @@ namespace ProductServer
         public List<weldeRel.Data.FolderTemplates.TemplateLibrary> TemplateLibraries { get; } = new List<weldeRel.Data.FolderTemplates.TemplateLibrary>();
 
         /// <summary>
+        /// Recognition group: the watched imports by Id, and the status of the last import from a
+        /// Windows folder run on the server.
+        /// </summary>
+        public Dictionary<long, AldenoWatchedImport> WatchedImports { get; } = new Dictionary<long, AldenoWatchedImport>();
+        public weldeRel.Classes.Util.ServerImportStatus ImportStatus { get; set; } = new weldeRel.Classes.Util.ServerImportStatus();
+        public const string WatchedImportKind = "WatchedImport";
+
+        /// <summary>
         /// The next free ID of each kind of record (users, cabinets, docs, profiles, attributes),
         /// as each has its own table on the real server.
         /// </summary>

@@ -596,16 +596,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public void ImportFromWindowsOnServer( long currentUserID, string path, long cabinetID, bool applyProfileToAll, weldeRel.Data.Profiling.AldenoProfile profile, bool skipDuplicateNamesDrawers)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Classes.Util.ServerImportStatus GetServerImportStatus(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
         public System.Collections.Generic.List<weldeRel.Classes.Data.AldenoRecognition> DocGetAllRecognitions(long currentUserID, bool getFields)
         {
             throw new NotImplementedException();
@@ -622,21 +612,6 @@ namespace ProductServer
         }
 
         public void DocDeleteRecognition(long currentUserID, long recognitionId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Classes.AldenoWatchedImport> DocGetWatchedImports(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Classes.AldenoWatchedImport DocSaveWatchedImport(long currentUserID, weldeRel.Classes.AldenoWatchedImport import)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void DocDeleteWatchedImport(long currentUserID, long importId)
         {
             throw new NotImplementedException();
         }
