@@ -136,11 +136,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public void UpdateRetentionItems(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
         public string SDGetUtopiaMfaToken(long currentUserID)
         {
             throw new NotImplementedException();
@@ -461,21 +456,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public System.Collections.Generic.List<weldeRel.Classes.AldenoCabinetStatistics> CabinetGetAllStatistics(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoDrawer DocGetDocParentDrawer(long currentUserID, long docID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoDoc[] DocGetPermissionsByUserID(long currentUserID, long userID, System.Collections.Generic.List<weldeRel.Data.AldenoDoc> docs)
-        {
-            throw new NotImplementedException();
-        }
-
         public weldeRel.Data.AldenoDirectory DocGetAldenoDirectory(long docID, long currentUserID)
         {
             throw new NotImplementedException();
@@ -562,11 +542,6 @@ namespace ProductServer
         }
 
         public bool DocPurgeDoc(long currentUserID, long docID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoDirectory DocGetParentByChildId(long currentUserID, long childID)
         {
             throw new NotImplementedException();
         }
