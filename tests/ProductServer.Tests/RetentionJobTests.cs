@@ -99,5 +99,28 @@ namespace ProductServer.Tests
                 Assert.Equal(new long[] { 1, 0, 1, 0, 0, 1, 3 }, new[] { statistics.Drawers, statistics.DrawersDeleted, statistics.Folders, statistics.FoldersDeleted, statistics.Files, statistics.FilesDeleted, statistics.FilesDiskSpaceBytes });
             }
         }
+
+        [Fact]
+        public void ExportToWindowsListsTheCabinetsDrawers()
+        {
+            // As UserControlExportToWindows lists the drawers of the cabinet chosen.
+            using (var client = ServerTaskClientExt.GetServerTaskClient())
+            {
+                Assert.Equal(new[] { "Acme" }, client.DocGetAllNonPurgedDrawersByCabinet(_cabinet.CabinetID).Drawers.Select(d => d.DisplayName));
+            }
+        }
+
+        [Fact]
+        public void TheRightsEditorPushesPermissionsDown()
+        {
+            // As UserControlEditDocPermissions saves a folder's rights, then pushes them down.
+            using (var client = ServerTaskClientExt.GetServerTaskClient())
+            {
+                var permissions = new List<AldenoDocPermissions> { new AldenoDocPermissions { UserID = 7, UserCanView = true } };
+                client.DocSavePermissions(_folder.DocID, permissions);
+                Assert.Empty(client.PushDownPermissions(new List<AldenoDoc> { _folder }, permissions));
+                Assert.Equal(new long[] { 7 }, client.DocGetPermissions(_file.DocID).Select(p => p.UserID));
+            }
+        }
     }
 }

@@ -131,11 +131,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public System.Collections.Generic.List<string> PushDownPermissions(long currentUserID, System.Collections.Generic.List<weldeRel.Data.AldenoDoc> docs, System.Collections.Generic.List<weldeRel.Classes.AldenoDocPermissions> permissions)
-        {
-            throw new NotImplementedException();
-        }
-
         public string SDGetUtopiaMfaToken(long currentUserID)
         {
             throw new NotImplementedException();
@@ -517,11 +512,6 @@ namespace ProductServer
         }
 
         public weldeRel.Data.AldenoDirectoriesAndFiles DocGetDeletedCabinetChildren(long currentUserID, long cabinetID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoDirectoriesAndFiles DocGetAllNonPurgedDrawersByCabinet(long currentUserID, long cabinetID)
         {
             throw new NotImplementedException();
         }

@@ -1,8 +1,9 @@
 // Stand-in for the product's own server (not in the tree, can't be had): the retention update the
-// client asks for after each delete, and the lookups its jobs make without a licence (a new
-// item's rights, a doc's parent and drawer, the cabinets' statistics), each on the in-memory
-// store. It holds no retention licence (KeyEnabledRetention is never set), so the retention
-// handling the client offers only under that key stays unimplemented.
+// client asks for after each delete, and what other jobs of its ask without a licence (a new
+// item's rights, a doc's parent and drawer, the cabinets' statistics and drawers, the rights
+// editor's push-down), each on the in-memory store. It holds no retention licence
+// (KeyEnabledRetention is never set), so the retention handling the client offers only under
+// that key stays unimplemented.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,6 +109,43 @@ namespace ProductServer
                     statistics.FilesDiskSpaceBytes = files.Sum(f => _store.FileVersions.ContainsKey(f.DocID) ? _store.FileVersions[f.DocID].Sum(v => (long)v.Contents.Length) : 0);
                     return statistics;
                 }).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Every drawer of a cabinet still stored, deleted ones too (a purged one is gone).
+        /// </summary>
+        public AldenoDirectoriesAndFiles DocGetAllNonPurgedDrawersByCabinet(long currentUserID, long cabinetID)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                GetCabinet(cabinetID);
+                var result = new AldenoDirectoriesAndFiles();
+                result.Drawers.AddRange(_store.Docs.Values.OfType<AldenoDrawer>().Where(d => d.CabinetID == cabinetID)
+                    .OrderBy(d => d.DisplayName, StringComparer.OrdinalIgnoreCase).Select(Output));
+                return result;
+            }
+        }
+
+        #endregion
+
+        #region Batch permissions
+
+        /// <summary>
+        /// The rights editor's "push down": each doc and everything under it get the permissions.
+        /// Nothing goes wrong here, so no messages are returned.
+        /// </summary>
+        public List<string> PushDownPermissions(long currentUserID, List<AldenoDoc> docs, List<AldenoDocPermissions> permissions)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                foreach (var doc in _store.Docs.Values.Where(d => docs.Any(doc => doc.DocID == d.DocID || IsUnder(d, doc.DocID))))
+                {
+                    doc.AllUserPermissions = ProductServerStore.Copy(permissions) ?? new List<AldenoDocPermissions>();
+                }
+                return new List<string>();
             }
         }
 
