@@ -131,16 +131,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public System.Collections.Generic.List<string> PushDownPermissions(long currentUserID, System.Collections.Generic.List<weldeRel.Data.AldenoDoc> docs, System.Collections.Generic.List<weldeRel.Classes.AldenoDocPermissions> permissions)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void UpdateRetentionItems(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
         public string SDGetUtopiaMfaToken(long currentUserID)
         {
             throw new NotImplementedException();
@@ -461,21 +451,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public System.Collections.Generic.List<weldeRel.Classes.AldenoCabinetStatistics> CabinetGetAllStatistics(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoDrawer DocGetDocParentDrawer(long currentUserID, long docID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoDoc[] DocGetPermissionsByUserID(long currentUserID, long userID, System.Collections.Generic.List<weldeRel.Data.AldenoDoc> docs)
-        {
-            throw new NotImplementedException();
-        }
-
         public weldeRel.Data.AldenoDirectory DocGetAldenoDirectory(long docID, long currentUserID)
         {
             throw new NotImplementedException();
@@ -541,11 +516,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public weldeRel.Data.AldenoDirectoriesAndFiles DocGetAllNonPurgedDrawersByCabinet(long currentUserID, long cabinetID)
-        {
-            throw new NotImplementedException();
-        }
-
         public weldeRel.Data.AldenoDirectoriesAndFiles DocGetAllNonPurgedChildrenByParent(long currentUserID, long parentID)
         {
             throw new NotImplementedException();
@@ -562,11 +532,6 @@ namespace ProductServer
         }
 
         public bool DocPurgeDoc(long currentUserID, long docID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.AldenoDirectory DocGetParentByChildId(long currentUserID, long childID)
         {
             throw new NotImplementedException();
         }
