@@ -113,6 +113,14 @@ namespace ProductServer
         public List<weldeRel.Data.FolderTemplates.TemplateLibrary> TemplateLibraries { get; } = new List<weldeRel.Data.FolderTemplates.TemplateLibrary>();
 
         /// <summary>
+        /// Templates group: the templates each cabinet offers (TIDs by CabinetID), and the ID
+        /// kinds of libraries and templates.
+        /// </summary>
+        public Dictionary<long, List<long>> CabinetTemplates { get; } = new Dictionary<long, List<long>>();
+        public const string TemplateLibraryKind = "TemplateLibrary";
+        public const string TemplateKind = "Template";
+
+        /// <summary>
         /// The next free ID of each kind of record (users, cabinets, docs, profiles, attributes),
         /// as each has its own table on the real server.
         /// </summary>

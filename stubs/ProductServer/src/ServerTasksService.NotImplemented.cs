@@ -416,42 +416,7 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public weldeRel.Data.FolderTemplates.TemplateLibrary TemplateLibraryGetByID(long currentUserID, long Tid)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.FolderTemplates.Template TemplateSave(long currentUserID, weldeRel.Data.FolderTemplates.Template nTemp, long CabID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Data.FolderTemplates.TemplateLibrary TemplateLibrarySave(long currentUserID, weldeRel.Data.FolderTemplates.TemplateLibrary nLib)
-        {
-            throw new NotImplementedException();
-        }
-
-        public System.Collections.Generic.List<weldeRel.Data.FolderTemplates.Template> TemplateGetActive(long currentUserID, long CabID)
-        {
-            throw new NotImplementedException();
-        }
-
         public System.Collections.Generic.Dictionary<long, System.Collections.Generic.List<weldeRel.Data.FolderTemplates.Template>> TemplateGetActiveTemplates(long currentUserID, System.Collections.Generic.List<long> cabinetIds)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void TemplateSaveCabinetsActiveLibs(long currentUserID, long cabID, System.Collections.Generic.List<long> tids)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void TemplateLibraryShred(long currentUserID, long LID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void TemplateShred(long currentUserID, long Tid)
         {
             throw new NotImplementedException();
         }
@@ -477,31 +442,6 @@ namespace ProductServer
         }
 
         public weldeRel.Data.AldenoDirectory DocGetAldenoDirectory(long docID, long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void DocApplyTemplatesDirectory(weldeRel.Data.AldenoDirectory directory, System.Collections.Generic.List<long> tids, bool overwritePermissions, long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void DocApplyTemplatesDrawer(weldeRel.Data.AldenoDrawer drawer, System.Collections.Generic.List<long> tids, bool overwritePermissions, long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void DocRemoveTemplatesDrawer(weldeRel.Data.AldenoDirectory drawer, System.Collections.Generic.List<long> tids, long currentUserID, bool removeFiles)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void CabinetRemoveEmptyDrawers(long cabinetId, long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void DocRemoveTemplatesMass(long cabinetId, System.Collections.Generic.List<long> tids, long currentUserID, bool removeFiles)
         {
             throw new NotImplementedException();
         }
