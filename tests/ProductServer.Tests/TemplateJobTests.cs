@@ -122,6 +122,42 @@ namespace ProductServer.Tests
         }
 
         [Fact]
+        public void AMassApplyMakesTheFoldersInEachDrawerOfTheCabinet()
+        {
+            var acme = SaveFolder(new AldenoDrawer { DisplayName = "Acme" });
+            var bolt = SaveFolder(new AldenoDrawer { DisplayName = "Bolt" });
+            _server.Store.CabinetTemplates[_cabinet.CabinetID] = new List<long> { _tid };
+
+            // As the mass apply dialog loads the cabinets' templates, applies them and polls.
+            using (var client = _server.Client())
+            {
+                var tids = client.TemplateGetActiveTemplates(new List<long> { _cabinet.CabinetID })[_cabinet.CabinetID].Select(t => t.TID).ToList();
+                var jobCode = client.DocMassApplyTemplates(tids, _cabinet.CabinetID, false, true);
+                Assert.Equal(100, client.DocGetMassApplyTemplatesProgress(jobCode));
+            }
+
+            Assert.Equal(new[] { "Invoices" }, Names(acme.DocID));
+            Assert.Equal(new[] { "Invoices" }, Names(bolt.DocID));
+        }
+
+        [Fact]
+        public void AMassApplyByDrawerMakesTheFoldersInTheChosenDrawers()
+        {
+            var acme = SaveFolder(new AldenoDrawer { DisplayName = "Acme" });
+            var bolt = SaveFolder(new AldenoDrawer { DisplayName = "Bolt" });
+
+            // As the template wizard applies its templates to the chosen drawers and polls.
+            using (var client = _server.Client())
+            {
+                var jobCode = client.DocMassApplyTemplatesByDrawerID(new List<long> { _tid }, new List<long> { bolt.DocID }, true, true);
+                Assert.Equal(100, client.DocGetMassApplyTemplateByDrawerIDsProgress(jobCode));
+            }
+
+            Assert.Empty(Names(acme.DocID));
+            Assert.Equal(new[] { "Invoices" }, Names(bolt.DocID));
+        }
+
+        [Fact]
         public void RemovingATemplateFromADrawerKeepsFoldersThatHoldOthers()
         {
             var drawer = SaveFolder(new AldenoDrawer { DisplayName = "Acme" });

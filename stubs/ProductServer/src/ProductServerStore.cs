@@ -113,10 +113,11 @@ namespace ProductServer
         public List<weldeRel.Data.FolderTemplates.TemplateLibrary> TemplateLibraries { get; } = new List<weldeRel.Data.FolderTemplates.TemplateLibrary>();
 
         /// <summary>
-        /// Templates group: the templates each cabinet offers (TIDs by CabinetID), and the ID
-        /// kinds of libraries and templates.
+        /// Templates group: the templates each cabinet offers (TIDs by CabinetID), the codes of
+        /// the mass apply jobs given, and the ID kinds of libraries and templates.
         /// </summary>
         public Dictionary<long, List<long>> CabinetTemplates { get; } = new Dictionary<long, List<long>>();
+        public HashSet<string> MassApplyJobs { get; } = new HashSet<string>();
         public const string TemplateLibraryKind = "TemplateLibrary";
         public const string TemplateKind = "Template";
 

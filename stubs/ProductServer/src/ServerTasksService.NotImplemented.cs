@@ -416,11 +416,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public System.Collections.Generic.Dictionary<long, System.Collections.Generic.List<weldeRel.Data.FolderTemplates.Template>> TemplateGetActiveTemplates(long currentUserID, System.Collections.Generic.List<long> cabinetIds)
-        {
-            throw new NotImplementedException();
-        }
-
         public System.Collections.Generic.List<weldeRel.Classes.Data.AldenoPredefinedName> TemplateGetDefinedWords(long currentUserID, string nodes)
         {
             throw new NotImplementedException();
@@ -442,26 +437,6 @@ namespace ProductServer
         }
 
         public weldeRel.Data.AldenoDirectory DocGetAldenoDirectory(long docID, long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public string DocMassApplyTemplates(long currentUserId, System.Collections.Generic.List<long> templateIds, long cabinetId, bool overwritePermissions, bool checkForExistingFolders)
-        {
-            throw new NotImplementedException();
-        }
-
-        public string DocMassApplyTemplatesByDrawerID(long currentUserId, System.Collections.Generic.List<long> templateIds, System.Collections.Generic.List<long> drawerIDs, bool overwritePermissions, bool checkForExistingFolders)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int DocGetMassApplyTemplatesProgress(long currentUserID, string jobCode)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int DocGetMassApplyTemplateByDrawerIDsProgress(long currentUserID, string jobCode)
         {
             throw new NotImplementedException();
         }

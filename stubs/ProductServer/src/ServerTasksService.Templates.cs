@@ -128,6 +128,14 @@ namespace ProductServer
             }
         }
 
+        /// <summary>
+        /// The templates each of those cabinets offers, by CabinetID.
+        /// </summary>
+        public Dictionary<long, List<Template>> TemplateGetActiveTemplates(long currentUserID, List<long> cabinetIds)
+        {
+            return cabinetIds.Distinct().ToDictionary(id => id, id => TemplateGetActive(currentUserID, id));
+        }
+
         public void TemplateSaveCabinetsActiveLibs(long currentUserID, long cabID, List<long> tids)
         {
             RequireSession(currentUserID);
@@ -195,6 +203,61 @@ namespace ProductServer
         public void DocApplyTemplatesDrawer(AldenoDrawer drawer, List<long> tids, bool overwritePermissions, long currentUserID)
         {
             TemplatesApply(currentUserID, drawer, tids);
+        }
+
+        /// <summary>
+        /// Applies the templates to each drawer (as DocApplyTemplatesDrawer) before answering, so
+        /// the job's code it gives is of a finished job.
+        /// </summary>
+        private string TemplatesMassApply(long currentUserID, List<long> templateIds, IEnumerable<long> drawerIDs)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                foreach (var drawerID in drawerIDs.ToList())
+                {
+                    TemplatesApply(currentUserID, new AldenoDrawer { DocID = drawerID }, templateIds);
+                }
+                var jobCode = Guid.NewGuid().ToString();
+                _store.MassApplyJobs.Add(jobCode);
+                return jobCode;
+            }
+        }
+
+        public string DocMassApplyTemplates(long currentUserId, List<long> templateIds, long cabinetId, bool overwritePermissions, bool checkForExistingFolders)
+        {
+            RequireSession(currentUserId);
+            lock (_store.Lock)
+            {
+                return TemplatesMassApply(currentUserId, templateIds, DrawersOf(cabinetId, null).Select(d => d.DocID));
+            }
+        }
+
+        public string DocMassApplyTemplatesByDrawerID(long currentUserId, List<long> templateIds, List<long> drawerIDs, bool overwritePermissions, bool checkForExistingFolders)
+        {
+            return TemplatesMassApply(currentUserId, templateIds, drawerIDs);
+        }
+
+        /// <summary>
+        /// The percentage done of a mass apply job: 100 for every job given, as each is done when
+        /// given.
+        /// </summary>
+        public int DocGetMassApplyTemplatesProgress(long currentUserID, string jobCode)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                if (!_store.MassApplyJobs.Contains(jobCode))
+                {
+                    throw Fault(AldenoServerError.ErrorCode.GenericError);
+                }
+                return 100;
+            }
+        }
+
+        public int DocGetMassApplyTemplateByDrawerIDsProgress(long currentUserID, string jobCode)
+        {
+            return DocGetMassApplyTemplatesProgress(currentUserID, jobCode);
         }
 
         /// <summary>
