@@ -121,6 +121,15 @@ namespace ProductServer
         public const string WatchedImportKind = "WatchedImport";
 
         /// <summary>
+        /// Templates group: the templates each cabinet offers (TIDs by CabinetID), the codes of
+        /// the mass apply jobs given, and the ID kinds of libraries and templates.
+        /// </summary>
+        public Dictionary<long, List<long>> CabinetTemplates { get; } = new Dictionary<long, List<long>>();
+        public HashSet<string> MassApplyJobs { get; } = new HashSet<string>();
+        public const string TemplateLibraryKind = "TemplateLibrary";
+        public const string TemplateKind = "Template";
+
+        /// <summary>
         /// The next free ID of each kind of record (users, cabinets, docs, profiles, attributes),
         /// as each has its own table on the real server.
         /// </summary>
