@@ -106,15 +106,7 @@ namespace ProductServer
                 saved.SizeInBytes = existing.SizeInBytes;
                 saved.DateCreated = existing.DateCreated;
                 saved.CreatedByUserID = existing.CreatedByUserID;
-                saved.DateModified = DateTime.Now;
-                saved.ModifiedByUserID = currentUserID;
-                if (saved.Profile != null)
-                {
-                    saved.Profile.DocID = saved.DocID;
-                    saved.ProfileID = saved.Profile.ProfileID;
-                }
-                _store.Docs[saved.DocID] = saved;
-                return Output(saved);
+                return Keep(saved, currentUserID);
             }
         }
 

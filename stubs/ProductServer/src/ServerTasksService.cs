@@ -357,16 +357,25 @@ namespace ProductServer
                     saved.DateCreated = existing.DateCreated;
                     saved.CreatedByUserID = existing.CreatedByUserID;
                 }
-                saved.DateModified = DateTime.Now;
-                saved.ModifiedByUserID = currentUserID;
-                if (saved.Profile != null)
-                {
-                    saved.Profile.DocID = saved.DocID;
-                    saved.ProfileID = saved.Profile.ProfileID;
-                }
-                _store.Docs[saved.DocID] = saved;
-                return Output(saved);
+                return Keep(saved, currentUserID);
             }
+        }
+
+        /// <summary>
+        /// Keeps a saved drawer, folder or file record: it is marked modified by the user, its
+        /// profile data is tied to it, and the copy handed back is the client's.
+        /// </summary>
+        private T Keep<T>(T saved, long currentUserID) where T : AldenoDoc
+        {
+            saved.DateModified = DateTime.Now;
+            saved.ModifiedByUserID = currentUserID;
+            if (saved.Profile != null)
+            {
+                saved.Profile.DocID = saved.DocID;
+                saved.ProfileID = saved.Profile.ProfileID;
+            }
+            _store.Docs[saved.DocID] = saved;
+            return Output(saved);
         }
 
         public AldenoDrawer DocSaveDrawerToDB(AldenoDrawer drawer, long currentUserID)
