@@ -152,12 +152,7 @@ namespace ProductServer
             {
                 foreach (var cabinet in cabIDs.Select(GetDeletedCabinet).ToList())
                 {
-                    foreach (var doc in _store.Docs.Values.Where(d => d.CabinetID == cabinet.CabinetID).ToList())
-                    {
-                        _store.Docs.Remove(doc.DocID);
-                        _store.FileVersions.Remove(doc.DocID);
-                        _store.BackupQueue.Remove(doc.DocID);
-                    }
+                    Purge(_store.Docs.Values.Where(d => d.CabinetID == cabinet.CabinetID).Select(d => d.DocID).ToList());
                     _store.CabinetPermissions.Remove(cabinet.CabinetID);
                     _store.Cabinets.Remove(cabinet.CabinetID);
                 }

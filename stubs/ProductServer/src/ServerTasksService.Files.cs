@@ -227,18 +227,25 @@ namespace ProductServer
                 {
                     return false;
                 }
-                var purged = _store.Docs.Values.Where(d => docs.Any(doc => doc.DocID == d.DocID || IsUnder(d, doc.DocID))).Select(d => d.DocID).ToList();
-                foreach (var docID in purged)
-                {
-                    _store.Docs.Remove(docID);
-                    _store.FileVersions.Remove(docID);
-                    _store.BackupQueue.Remove(docID);
-                }
-                foreach (var comment in _store.Comments.Values.Where(c => purged.Contains(c.DocID)).ToList())
-                {
-                    _store.Comments.Remove(comment.CommentID);
-                }
+                Purge(_store.Docs.Values.Where(d => docs.Any(doc => doc.DocID == d.DocID || IsUnder(d, doc.DocID))).Select(d => d.DocID).ToList());
                 return true;
+            }
+        }
+
+        /// <summary>
+        /// Removes docs for good, with their versions, backup entries and comments.
+        /// </summary>
+        private void Purge(List<long> purged)
+        {
+            foreach (var docID in purged)
+            {
+                _store.Docs.Remove(docID);
+                _store.FileVersions.Remove(docID);
+                _store.BackupQueue.Remove(docID);
+            }
+            foreach (var comment in _store.Comments.Values.Where(c => purged.Contains(c.DocID)).ToList())
+            {
+                _store.Comments.Remove(comment.CommentID);
             }
         }
 
