@@ -15,7 +15,8 @@ namespace ProductServer.Tests
 {
     /// <summary>
     /// What an administrator does in the client against the server: cabinets with their rights,
-    /// deleted cabinets, users and groups, sessions; and the user's own password and settings.
+    /// deleted cabinets, users and groups, sessions; the rights a user then has; and the user's
+    /// own password and settings.
     /// </summary>
     public class AdminJobTests : IDisposable
     {
@@ -57,6 +58,56 @@ namespace ProductServer.Tests
                 Assert.Equal(new[] { "Legal" }, client.CabinetGetList(true, GetCabinetsOption.NonDeleted).Select(c => c.Name));
                 // A folder's rights editor offers the users with rights on its cabinet.
                 Assert.Equal(new[] { "root" }, client.UserGetListForCabinet(model.CabID).Select(u => u.Name));
+            }
+        }
+
+        [Fact]
+        public void RootMayDoEverythingWithoutRightsOfHisOwn()
+        {
+            // The client saves no rights for root on his new cabinet (ApplyPermissionsNewCabinet).
+            Assert.True(AldenoUser.Current.EffectivePermissions.CanAdminServer);
+            Assert.True(AldenoUser.Current.EffectivePermissions.CanAdminCabinets);
+            var cabinet = new AldenoCabinetModel(new AldenoCabinet { Name = "Legal" });
+            cabinet.SaveToServer();
+            cabinet.AldenoDrawerCreate(new AldenoDrawer { DisplayName = "Acme" });
+
+            cabinet.RefreshEffectivePermissions();
+            Assert.True(cabinet.EffectivePermissions.UserCanEditCabinet);
+            Assert.True(cabinet.Drawers.Single().Permissions.UserCanAdmin);
+        }
+
+        [Fact]
+        public void AClerkHasTheRightsGivenHimAndHisGroupOnOneDrawerAndNoneElsewhere()
+        {
+            var clerks = new AldenoUserModel(new AldenoUser { Name = "Clerks", IsGroup = true });
+            clerks.SaveToServer();
+            var bob = new AldenoUserModel(new AldenoUser { Name = "bob", PasswordHash = PasswordHasher.ComputePasswordHash("pw"), Groups = new List<AldenoUser> { clerks.User } });
+            bob.SaveToServer();
+            var cabinet = new AldenoCabinetModel(new AldenoCabinet { Name = "Legal" });
+            cabinet.Permissions = new List<AldenoDocPermissionsModel> { new AldenoCabinetPermissionsModel(new AldenoCabinetPermissions { UserID = bob.UserID, UserCanViewCabinet = true }) };
+            cabinet.SaveToServer();
+            cabinet.AldenoDrawerCreate(new AldenoDrawer { DisplayName = "Acme" });
+            cabinet.AldenoDrawerCreate(new AldenoDrawer { DisplayName = "Zenith" });
+            // As the drawer's rights editor saves: bob may open it, his group may edit it.
+            var acme = cabinet.Drawers.First().Drawer;
+            acme.Permissions = new List<AldenoDocPermissionsModel>
+            {
+                new AldenoDocPermissionsModel(new AldenoDocPermissions { UserID = bob.UserID, UserCanView = true, UserCanOpen = true }),
+                new AldenoDocPermissionsModel(new AldenoDocPermissions { UserID = clerks.UserID, UserCanEdit = true })
+            };
+            acme.SavePermissions();
+
+            _server.SignIn("bob", "pw");
+            Assert.False(AldenoUser.Current.EffectivePermissions.CanAdminServer);
+            Assert.False(AldenoUser.Current.EffectivePermissions.CanAdminCabinets);
+            using (var client = _server.Client())
+            {
+                var seen = new AldenoCabinetModel(client.CabinetGetList(true, GetCabinetsOption.AccessibleOnly).Single());
+                Assert.True(seen.EffectivePermissions.UserCanViewCabinet);
+                Assert.False(seen.EffectivePermissions.UserCanEditCabinet);
+                Assert.Equal(new[] { true, false }, seen.Drawers.Select(d => d.Permissions.UserCanOpen));
+                Assert.Equal(new[] { true, false }, seen.Drawers.Select(d => d.Permissions.UserCanEdit));
+                Assert.False(seen.Drawers.First().Permissions.UserCanAdmin);
             }
         }
 

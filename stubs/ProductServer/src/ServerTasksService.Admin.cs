@@ -61,16 +61,16 @@ namespace ProductServer
         }
 
         /// <summary>
-        /// A cabinet as its user sees it: with the user's own rights on it.
+        /// A cabinet as its user sees it: with the user's rights on it.
         /// </summary>
         private AldenoCabinet CabinetFor(AldenoCabinet stored, long currentUserID)
         {
             var cabinet = ProductServerStore.Copy(stored);
             List<AldenoCabinetPermissions> permissions;
-            if (_store.CabinetPermissions.TryGetValue(stored.CabinetID, out permissions))
-            {
-                cabinet.Permissions = ProductServerStore.Copy(permissions.Find(p => p.UserID == currentUserID));
-            }
+            _store.CabinetPermissions.TryGetValue(stored.CabinetID, out permissions);
+            cabinet.Permissions = new AldenoCabinetPermissions(
+                RightsOf(currentUserID, permissions, p => p.UserID, p => (int)p.PermissionFlag, (int)AldenoDocPermission.Restricted),
+                RightsOf(currentUserID, permissions, p => p.UserID, p => (int)p.CabinetPermissionFlag, (int)AldenoCabinetPermission.Restricted)) { UserID = currentUserID };
             cabinet.HasChildren = _store.Docs.Values.Any(d => d is AldenoDrawer && d.CabinetID == stored.CabinetID && d.DateDeleted == default(DateTime));
             return cabinet;
         }
@@ -165,12 +165,15 @@ namespace ProductServer
         #region Users and groups
 
         /// <summary>
-        /// A user or group as the client receives it: without the password hash.
+        /// A user or group as the client receives it: without the password hash, with the
+        /// effective rights given it and its groups.
         /// </summary>
-        private static AldenoUser UserOutput(AldenoUser user)
+        private AldenoUser UserOutput(AldenoUser user)
         {
             var copy = ProductServerStore.Copy(user);
             copy.PasswordHash = null;
+            copy.EffectivePermissions = new AldenoSystemPermissions(RightsOf(user.UserID, _store.Users.Values, u => u.UserID,
+                u => (int)(u.Permissions?.PermissionFlag ?? AldenoSystemPermission.None), (int)AldenoSystemPermission.Restricted)) { UserID = user.UserID };
             return copy;
         }
 
@@ -234,7 +237,6 @@ namespace ProductServer
         /// <summary>
         /// Adds (UserID of 0 or less) or replaces a user or group; names are unique among the users
         /// and groups not deleted (case ignored). Without a password hash the stored one is kept.
-        /// The user's own rights are its effective ones.
         /// </summary>
         public AldenoUser UserSaveToDB(long currentUserID, AldenoUser user)
         {
@@ -265,7 +267,6 @@ namespace ProductServer
                 if (saved.Permissions != null)
                 {
                     saved.Permissions.UserID = saved.UserID;
-                    saved.EffectivePermissions = ProductServerStore.Copy(saved.Permissions);
                 }
                 _store.Users[saved.UserID] = saved;
                 return UserOutput(saved);

@@ -25,7 +25,7 @@ namespace ProductServer
                 AldenoDoc doc;
                 _store.Docs.TryGetValue(docID, out doc);
                 var file = doc as AldenoFile;
-                return file == null || file.DateDeleted != default(DateTime) ? null : Output(file);
+                return file == null || file.DateDeleted != default(DateTime) ? null : Output(file, currentUserID);
             }
         }
 
@@ -68,7 +68,7 @@ namespace ProductServer
             lock (_store.Lock)
             {
                 var doc = _store.Docs.Values.FirstOrDefault(d => d.ParentID == parentID && d.DateDeleted == default(DateTime) && SameName(d.DisplayName, docName));
-                return doc == null ? null : Output(doc);
+                return doc == null ? null : Output(doc, currentUserID);
             }
         }
 
@@ -149,10 +149,10 @@ namespace ProductServer
 
         #region Recycle bin
 
-        private List<AldenoDoc> Deleted(Func<AldenoDoc, bool> where)
+        private List<AldenoDoc> Deleted(long currentUserID, Func<AldenoDoc, bool> where)
         {
             return _store.Docs.Values.Where(d => d.DateDeleted != default(DateTime) && where(d))
-                .OrderBy(d => d.DisplayName, StringComparer.OrdinalIgnoreCase).Select(Output).ToList();
+                .OrderBy(d => d.DisplayName, StringComparer.OrdinalIgnoreCase).Select(d => Output(d, currentUserID)).ToList();
         }
 
         private bool IsUnder(AldenoDoc doc, long ancestorID)
@@ -175,7 +175,7 @@ namespace ProductServer
             RequireSession(currentUserID);
             lock (_store.Lock)
             {
-                return Deleted(d => d.CabinetID == cabinetId);
+                return Deleted(currentUserID, d => d.CabinetID == cabinetId);
             }
         }
 
@@ -187,7 +187,7 @@ namespace ProductServer
             RequireSession(currentUserID);
             lock (_store.Lock)
             {
-                return Deleted(d => IsUnder(d, parentId));
+                return Deleted(currentUserID, d => IsUnder(d, parentId));
             }
         }
 
@@ -292,7 +292,7 @@ namespace ProductServer
                 {
                     throw Fault(AldenoServerError.ErrorCode.MoveToDescendant);
                 }
-                return Output(Place(currentUserID, item, parent.CabinetID, parent.DocID, moveType, copyChildren, permissions));
+                return Output(Place(currentUserID, item, parent.CabinetID, parent.DocID, moveType, copyChildren, permissions), currentUserID);
             }
         }
 
@@ -311,7 +311,7 @@ namespace ProductServer
                     throw Fault(AldenoServerError.ErrorCode.DrawerNoLongerExists);
                 }
                 GetCabinet(destinationCabinetID);
-                return (AldenoDrawer)Output(Place(currentUserID, item, destinationCabinetID, -1, moveType, copyChildren, permissions));
+                return (AldenoDrawer)Output(Place(currentUserID, item, destinationCabinetID, -1, moveType, copyChildren, permissions), currentUserID);
             }
         }
 

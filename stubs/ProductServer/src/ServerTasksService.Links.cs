@@ -29,7 +29,7 @@ namespace ProductServer
                 {
                     drawer = DrawersOf(command.CUID, null).FirstOrDefault(d => SameName(d.DisplayName, command.Fields.DrawerName));
                 }
-                return new LegacyApiResponse { OpenDrawer = command, Drawer = drawer == null ? null : Output(drawer), ErrorMessage = error };
+                return new LegacyApiResponse { OpenDrawer = command, Drawer = drawer == null ? null : Output(drawer, request.CurrentUserId), ErrorMessage = error };
             }
         }
 

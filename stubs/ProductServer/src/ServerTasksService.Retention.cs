@@ -45,9 +45,7 @@ namespace ProductServer
                     {
                         throw Fault(AldenoServerError.ErrorCode.FileDoesNotExist);
                     }
-                    var doc = Output(stored);
-                    doc.Permissions = doc.AllUserPermissions?.Find(p => p.UserID == userID) ?? doc.Permissions ?? new AldenoDocPermissions();
-                    return doc;
+                    return Output(stored, userID);
                 }).ToArray();
             }
         }
@@ -66,7 +64,7 @@ namespace ProductServer
                 {
                     doc = Parent(doc);
                 }
-                return doc == null ? null : Output((AldenoDrawer)doc);
+                return doc == null ? null : Output((AldenoDrawer)doc, currentUserID);
             }
         }
 
@@ -80,7 +78,7 @@ namespace ProductServer
             {
                 AldenoDoc child;
                 var parent = _store.Docs.TryGetValue(childID, out child) ? Parent(child) as AldenoDirectory : null;
-                return parent == null ? null : Output(parent);
+                return parent == null ? null : Output(parent, currentUserID);
             }
         }
 
@@ -123,7 +121,7 @@ namespace ProductServer
                 GetCabinet(cabinetID);
                 var result = new AldenoDirectoriesAndFiles();
                 result.Drawers.AddRange(_store.Docs.Values.OfType<AldenoDrawer>().Where(d => d.CabinetID == cabinetID)
-                    .OrderBy(d => d.DisplayName, StringComparer.OrdinalIgnoreCase).Select(Output));
+                    .OrderBy(d => d.DisplayName, StringComparer.OrdinalIgnoreCase).Select(d => Output(d, currentUserID)));
                 return result;
             }
         }

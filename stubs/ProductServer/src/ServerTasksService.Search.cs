@@ -58,15 +58,15 @@ namespace ProductServer
                 {
                     if (doc is AldenoDrawer)
                     {
-                        result.Drawers.Add(Output((AldenoDrawer)doc));
+                        result.Drawers.Add(Output((AldenoDrawer)doc, currentUserID));
                     }
                     else if (doc is AldenoDirectory)
                     {
-                        result.Directories.Add(Output((AldenoDirectory)doc));
+                        result.Directories.Add(Output((AldenoDirectory)doc, currentUserID));
                     }
                     else if (doc is AldenoFile)
                     {
-                        result.Files.Add(Output((AldenoFile)doc));
+                        result.Files.Add(Output((AldenoFile)doc, currentUserID));
                     }
                 }
                 return result;

@@ -183,7 +183,7 @@ namespace ProductServer
                 return _store.OcrQueue.Where(i => SettingsQueuedFileExists(i.DocID)).Select(i =>
                 {
                     var item = ProductServerStore.Copy(i);
-                    item.Doc = Output(_store.Docs[i.DocID]);
+                    item.Doc = Output(_store.Docs[i.DocID], currentUserID);
                     return item;
                 }).ToList();
             }
@@ -215,7 +215,7 @@ namespace ProductServer
                 return _store.FtsQueue.Where(i => SettingsQueuedFileExists(i.DocID)).Select(i =>
                 {
                     var item = ProductServerStore.Copy(i);
-                    item.Doc = Output(_store.Docs[i.DocID]);
+                    item.Doc = Output(_store.Docs[i.DocID], currentUserID);
                     return item;
                 }).ToList();
             }

@@ -14,9 +14,8 @@ namespace ProductServer
         #region Workflow items
 
         /// <summary>
-        /// The docs that meet the condition, deleted ones too, by name; each with the user's own
-        /// rights on it (none when it has no entry for the user) and, as the client reads it,
-        /// DeletedByUserID -1 while it is not deleted.
+        /// The docs that meet the condition, deleted ones too, by name; each with the user's rights
+        /// on it and, as the client reads it, DeletedByUserID -1 while it is not deleted.
         /// </summary>
         private List<AldenoDoc> WorkflowItems(long currentUserID, Func<AldenoDoc, bool> condition)
         {
@@ -25,8 +24,7 @@ namespace ProductServer
             {
                 return _store.Docs.Values.Where(condition).OrderBy(d => d.DisplayName, StringComparer.OrdinalIgnoreCase).Select(d =>
                 {
-                    var item = Output(d);
-                    item.Permissions = item.AllUserPermissions?.Find(p => p.UserID == currentUserID) ?? item.Permissions ?? new AldenoDocPermissions();
+                    var item = Output(d, currentUserID);
                     if (item.DateDeleted == default(DateTime))
                     {
                         item.DeletedByUserID = -1;

@@ -71,6 +71,24 @@ namespace ProductServer
             return string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>
+        /// A user's rights as the contract's flags, from the rights entries stored for him and for
+        /// his groups (not deleted) together: any right one of them gives is his, and so is a
+        /// restriction one sets (the contract's doc and system flags then read no other right).
+        /// Root and the members of the Administrators group have every flag but the restriction.
+        /// </summary>
+        private int RightsOf<T>(long userID, IEnumerable<T> entries, Func<T, long> holder, Func<T, int> flags, int restricted)
+        {
+            var user = _store.Users.ContainsKey(userID) ? _store.Users[userID] : new AldenoUser();
+            var holders = user.Groups.Where(g => _store.Users.ContainsKey(g.UserID)).Select(g => _store.Users[g.UserID])
+                .Where(g => g.IsGroup && g.DateDeleted == default(DateTime)).Concat(new[] { user }).ToList();
+            if (holders.Exists(h => h.UserID == AldenoUser.UserID_Admin || (h.IsGroup && h.Name == "Administrators")))
+            {
+                return ~restricted;
+            }
+            return (entries ?? new T[0]).Where(e => holders.Exists(h => h.UserID == holder(e))).Aggregate(0, (all, e) => all | flags(e));
+        }
+
         #endregion
 
         #region Server and users
@@ -146,7 +164,7 @@ namespace ProductServer
         }
 
         /// <summary>
-        /// A user without the password hash.
+        /// A user without the password hash, with his effective rights.
         /// </summary>
         public AldenoUser UserGet(long currentUserID, long userID)
         {
@@ -158,9 +176,7 @@ namespace ProductServer
                 {
                     throw Fault(AldenoServerError.ErrorCode.GenericError);
                 }
-                var copy = ProductServerStore.Copy(user);
-                copy.PasswordHash = null;
-                return copy;
+                return UserOutput(user);
             }
         }
 
@@ -192,7 +208,7 @@ namespace ProductServer
         #region Cabinets
 
         /// <summary>
-        /// The cabinets in the state asked for, by name, each with the user's own rights on it.
+        /// The cabinets in the state asked for, by name, each with the user's rights on it.
         /// Rights are kept, not enforced.
         /// </summary>
         public AldenoCabinet[] CabinetGetList(long currentUserID, bool applyPermissions, GetCabinetsOption getOption)
@@ -203,17 +219,7 @@ namespace ProductServer
                 return _store.Cabinets.Values
                     .Where(c => getOption == GetCabinetsOption.All || (getOption == GetCabinetsOption.Deleted) == (c.DateDeleted != default(DateTime)))
                     .OrderBy(c => c.Name, StringComparer.OrdinalIgnoreCase)
-                    .Select(c =>
-                    {
-                        var cabinet = ProductServerStore.Copy(c);
-                        List<AldenoCabinetPermissions> permissions;
-                        if (_store.CabinetPermissions.TryGetValue(c.CabinetID, out permissions))
-                        {
-                            cabinet.Permissions = ProductServerStore.Copy(permissions.Find(p => p.UserID == currentUserID));
-                        }
-                        cabinet.HasChildren = _store.Docs.Values.Any(d => d is AldenoDrawer && d.CabinetID == c.CabinetID && d.DateDeleted == default(DateTime));
-                        return cabinet;
-                    })
+                    .Select(c => CabinetFor(c, currentUserID))
                     .ToArray();
             }
         }
@@ -244,9 +250,13 @@ namespace ProductServer
                 .ToList();
         }
 
-        private T Output<T>(T doc) where T : AldenoDoc
+        /// <summary>
+        /// A drawer, folder or file as the user sees it: with his rights on it.
+        /// </summary>
+        private T Output<T>(T doc, long userID) where T : AldenoDoc
         {
             var copy = ProductServerStore.Copy(doc);
+            copy.Permissions = new AldenoDocPermissions(RightsOf(userID, doc.AllUserPermissions, p => p.UserID, p => (int)p.PermissionFlag, (int)AldenoDocPermission.Restricted)) { UserID = userID };
             var directory = copy as AldenoDirectory;
             if (directory != null)
             {
@@ -261,7 +271,7 @@ namespace ProductServer
             RequireSession(currentUserID);
             lock (_store.Lock)
             {
-                return DrawersOf(cabinetID, filterText).ConvertAll(Output);
+                return DrawersOf(cabinetID, filterText).ConvertAll(d => Output(d, currentUserID));
             }
         }
 
@@ -273,7 +283,7 @@ namespace ProductServer
             RequireSession(currentUserID);
             lock (_store.Lock)
             {
-                return DrawersOf(cabinetID, filterText).Skip(setOfDrawers).Take(limit).ToList().ConvertAll(Output);
+                return DrawersOf(cabinetID, filterText).Skip(setOfDrawers).Take(limit).ToList().ConvertAll(d => Output(d, currentUserID));
             }
         }
 
@@ -286,7 +296,7 @@ namespace ProductServer
             lock (_store.Lock)
             {
                 var drawer = DrawersOf(cabID, null).FirstOrDefault(d => SameName(d.DisplayName, drawerName));
-                return drawer == null ? null : Output(drawer);
+                return drawer == null ? null : Output(drawer, currentUserID);
             }
         }
 
@@ -301,7 +311,7 @@ namespace ProductServer
                 AldenoDoc doc;
                 _store.Docs.TryGetValue(docID, out doc);
                 var drawer = doc as AldenoDrawer;
-                return drawer == null || drawer.DateDeleted != default(DateTime) ? null : Output(drawer);
+                return drawer == null || drawer.DateDeleted != default(DateTime) ? null : Output(drawer, currentUserID);
             }
         }
 
@@ -375,7 +385,7 @@ namespace ProductServer
                 saved.ProfileID = saved.Profile.ProfileID;
             }
             _store.Docs[saved.DocID] = saved;
-            return Output(saved);
+            return Output(saved, currentUserID);
         }
 
         public AldenoDrawer DocSaveDrawerToDB(AldenoDrawer drawer, long currentUserID)
@@ -399,8 +409,8 @@ namespace ProductServer
                 var children = _store.Docs.Values.Where(d => d.ParentID == parentDocID && d.DateDeleted == default(DateTime))
                     .OrderBy(d => d.DisplayName, StringComparer.OrdinalIgnoreCase).ToList();
                 var result = new AldenoDirectoriesAndFiles();
-                result.Directories.AddRange(children.OfType<AldenoDirectory>().Select(Output));
-                result.Files.AddRange(children.OfType<AldenoFile>().Select(Output));
+                result.Directories.AddRange(children.OfType<AldenoDirectory>().Select(d => Output(d, currentUserID)));
+                result.Files.AddRange(children.OfType<AldenoFile>().Select(d => Output(d, currentUserID)));
                 return result;
             }
         }
@@ -425,7 +435,7 @@ namespace ProductServer
                 {
                     throw Fault(AldenoServerError.ErrorCode.FileDoesNotExist);
                 }
-                return Output(doc);
+                return Output(doc, currentUserID);
             }
         }
 
@@ -547,7 +557,7 @@ namespace ProductServer
                 saved.SizeInBytes = version.Contents.Length;
                 saved.DateModified = DateTime.Now;
                 saved.ModifiedByUserID = data.UserID;
-                return new AldenoFileMessage { File = Output(saved), UserID = data.UserID };
+                return new AldenoFileMessage { File = Output(saved, data.UserID), UserID = data.UserID };
             }
         }
 
@@ -585,7 +595,7 @@ namespace ProductServer
                 var versions = _store.FileVersions[doc.DocID];
                 return new AldenoFileStream
                 {
-                    File = Output((AldenoFile)doc),
+                    File = Output((AldenoFile)doc, message.UserID),
                     UserID = message.UserID,
                     Action = ActionToExisting.None,
                     Stream = new MemoryStream(versions[versions.Count - 1].Contents, false)
