@@ -373,6 +373,12 @@ namespace selnoTo
                 user.Password = password ?? string.Empty;
             }
 
+            // Login fetches the user's settings through the recorded server, so it is recorded first.
+            if (server != null)
+            {
+                UserSettings.Instance.MostRecentServer = server;
+            }
+
             // The server is asked off the UI thread, so the wait dialog shows meanwhile; the
             // result is taken back on the UI thread.
             aldenoCommands.LogInAlowed = false;
@@ -401,10 +407,6 @@ namespace selnoTo
                     case LogInResultStatus.ManditoryPasswordUpdate:
                     case LogInResultStatus.SuggestedPasswordUpdate:
                         UserDecorator = user;
-                        if (server != null)
-                        {
-                            UserSettings.Instance.MostRecentServer = server;
-                        }
                         doPostLogin();
                         break;
                 }
