@@ -44,7 +44,7 @@ namespace melvaLia.GUI
                     _profileInfo.AttributesChanged += ProfileInfo_AttributesChanged;
                     _profileInfo.LoadProfileData();
                 }
-                RefreshAttributes();
+                Dispatcher.BeginInvoke(new Action(RefreshAttributes));
                 Changed("ProfileInfo");
             }
         }
