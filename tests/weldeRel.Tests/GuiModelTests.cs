@@ -118,8 +118,15 @@ namespace weldeRel.Tests
             root.AddFolder(new AldenoTemplateFolderTreeViewView("CLIENTS"));
 
             var clients = root.ChildNodes.Single();
-            Assert.Equal(new[] { "2024", "Invoice" }, clients.ChildNodes.Select(c => c.DisplayName));
+            Assert.Equal(new[] { "2024" }, clients.ChildNodes.Select(c => c.DisplayName));
+            Assert.Equal(new[] { "Invoice" }, clients.SuggestedNames);
             Assert.Same(root, clients.Parent);
+
+            // The preview takes the dialog's tree the same way, folders below folders included.
+            var preview = new AldenoTemplateFolderPreviewView("Drawer");
+            foreach (var folder in root.ChildNodes)
+                preview.AddFolder(folder);
+            Assert.Equal("2024", preview.ChildNodes.Single().ChildNodes.Single().DisplayName);
         }
 
         [Fact]

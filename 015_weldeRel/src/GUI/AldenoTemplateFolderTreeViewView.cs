@@ -118,40 +118,45 @@ namespace weldeRel.GUI
             : base(dName)
         {
             ChildNodes = new ObservableCollection<AldenoTemplateFolderTreeViewApplyDialogView>();
+            SuggestedNames = new ObservableCollection<string>();
         }
 
         public ObservableCollection<AldenoTemplateFolderTreeViewApplyDialogView> ChildNodes { get; private set; }
+
+        public ObservableCollection<string> SuggestedNames { get; private set; }
 
         public override bool HasChildren => ChildNodes.Count > 0;
 
         /// <summary>
         /// Adds a template folder and what is below it; a folder of the same name already here is
-        /// merged into. A defined name is added as a suggested name.
+        /// merged into. A defined name is added as a suggested name. A folder of this dialog's tree
+        /// (the preview adds those) is merged in the same way.
         /// </summary>
         public void AddFolder(BasicTreeViewBase folder)
         {
             var templateFolder = folder as AldenoTemplateFolderTreeViewView;
-            if (templateFolder == null)
+            var dialogFolder = folder as AldenoTemplateFolderTreeViewApplyDialogView;
+            if (templateFolder == null && dialogFolder == null)
             {
                 if (folder != null)
                     AddSuggestedName(folder.DisplayName);
                 return;
             }
-            var existing = Find(templateFolder.DisplayName);
+            var existing = Find(folder.DisplayName);
             if (existing == null)
             {
-                existing = NewNode(templateFolder.DisplayName);
+                existing = NewNode(folder.DisplayName);
                 existing.Parent = this;
                 ChildNodes.Add(existing);
             }
-            foreach (var child in templateFolder.ChildNodes)
+            foreach (var child in (IEnumerable<BasicTreeViewBase>)templateFolder?.ChildNodes ?? dialogFolder.ChildNodes)
                 existing.AddFolder(child);
         }
 
         public void AddSuggestedName(string name)
         {
-            if (Find(name) == null)
-                ChildNodes.Add(new AldenoTemplateFolderTreeViewApplyDialogView(name) { Parent = this });
+            if (!SuggestedNames.Contains(name, StringComparer.OrdinalIgnoreCase))
+                SuggestedNames.Add(name);
         }
 
         private AldenoTemplateFolderTreeViewApplyDialogView Find(string name)
