@@ -631,7 +631,7 @@ namespace selnoTo
 			{
 				// In list view, the parent drawer is asked from the server. In tree view, it is
 				// found by walking up the tree nodes.
-				if (ActiveWorkArea == ClientLastActiveWorkArea.ListView)
+				if (ActiveWorkArea == ClientLastActiveWorkArea.ndNavigation)
 				{
 					var drawerFromDatabase = GetParentDrawerFromDatabase(parent.DocID);
 					if (drawerFromDatabase != null)
