@@ -92,7 +92,7 @@ namespace weldeRel.Install
         #region Desktop Icon Creation
         public static void CreateDesktopShortcut(string shortcutName, string executablePath)
         {
-            // The name is used exactly as given, with no ".lnk" added.
+            // ShortcutCreator adds ".lnk" to the name when it lacks one.
             ShortcutCreator.Create(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory), shortcutName), executablePath, null, null, "Open " + shortcutName, "", null);
         }
 
