@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
 using weldeRel.Classes;
 using weldeRel.Commands;
 using weldeRel.Cryptography;
@@ -13,8 +16,9 @@ using Xunit;
 namespace ProductServer.Tests
 {
     /// <summary>
-    /// What an administrator sets on the server from the client (server settings, backup), the
-    /// system messages users send each other, and the OCR and full-text queues of a cabinet.
+    /// What an administrator sets on the server from the client (server settings, database,
+    /// backup, the online backup queue), the system messages users send each other, and the OCR
+    /// and full-text queues of a cabinet.
     /// </summary>
     public class SettingsJobTests : IDisposable
     {
@@ -69,6 +73,60 @@ namespace ProductServer.Tests
                 Assert.True(read.BackupEnabled);
                 Assert.Equal(start, read.BackupStartTime);
                 Assert.Equal(24, read.BackupPeriod);
+            }
+        }
+
+        [Fact]
+        public void TheBackupQueueListsWhatWasQueuedAndItsButtonsActOnIt()
+        {
+            var drawerID = StoreFile("scan.txt", true);
+            using (var client = _server.Client())
+            {
+                var fileID = client.DocGetFilesByParent(drawerID).Single().DocID;
+                // As an import queues each doc it stores; then as the backup page loads and its buttons.
+                client.BackupItem(drawerID, true);
+                client.BackupItem(fileID, false);
+                Assert.Equal(2, client.GetBackupQueueCount());
+                var queue = client.GetCurrentBackupQueue(0, 100);
+                Assert.Equal(new[] { "Acme:Create", "scan.txt:Update" }, queue.Select(i => i.DocName + ":" + i.SpecifiedBackupAction));
+                Assert.Equal(fileID, client.GetCurrentBackupQueue(1, 1).Single().docID);
+
+                Assert.True(client.RetryBackupQueuedItem(queue[0].ID));
+                Assert.Equal(new[] { fileID, drawerID }, client.GetCurrentBackupQueue(0, 100).Select(i => i.docID));
+                Assert.True(client.RemoveQueuedItem(queue[1].ID));
+                Assert.False(client.RemoveQueuedItem(queue[1].ID));
+                Assert.Equal(1, client.GetBackupQueueCount());
+                Assert.Equal(1, client.GetBackUpAuditLogCount());
+                Assert.True(client.ClearBackupQueue());
+                Assert.Empty(client.GetCurrentBackupQueue(0, 100));
+                Assert.Equal(2, client.GetBackUpAuditLogCount());
+
+                // Back up everything: each drawer and file is queued again, and no full backup runs after.
+                Assert.Null(client.GetInitialBackupResult());
+                client.InitializeCloudViewBackup(true);
+                Assert.False(client.IsInitialBackupRunning());
+                Assert.True(client.GetInitialBackupResult().ClearPreviousBackupsSuccess);
+                Assert.Equal(new[] { drawerID, fileID }, client.GetCurrentBackupQueue(0, 100).Select(i => i.docID));
+            }
+        }
+
+        [Fact]
+        public void TheDatabaseTabsConnectionTestAnswersTheFailureAndNoDatabaseIsMovedOrImported()
+        {
+            // A closed port on this machine: nothing answers there.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            using (var client = _server.Client())
+            {
+                var result = client.TestMsSqlConnection("127.0.0.1," + port, "sybeLix", false, "sa", "pw", string.Empty);
+                Assert.False(string.IsNullOrWhiteSpace(result));
+                // A custom connection string is taken as typed.
+                Assert.Contains("bogus key", client.TestMsSqlConnection(string.Empty, string.Empty, false, string.Empty, string.Empty, "Data Source=127.0.0.1," + port + ";Bogus Key=1").ToLowerInvariant());
+
+                Assert.Throws<FaultException<AldenoServerError>>(() => client.MoveAdminToNewDB());
+                Assert.Throws<FaultException<AldenoServerError>>(() => client.ServerImportDatabase(AldenoDatabaseProviderSelection.SqlServer, "<Settings />"));
             }
         }
 
@@ -133,9 +191,9 @@ namespace ProductServer.Tests
         }
 
         /// <summary>
-        /// A cabinet with one drawer holding one file; its CabinetID.
+        /// A cabinet with one drawer holding one file; its CabinetID, or the drawer's DocID.
         /// </summary>
-        private long StoreFile(string name)
+        private long StoreFile(string name, bool drawerID = false)
         {
             var cabinet = _server.Store.AddCabinet("Accounts");
             using (var client = _server.Client())
@@ -147,8 +205,8 @@ namespace ProductServer.Tests
                     UserID = AldenoUser.Current.UserID,
                     Stream = new MemoryStream(new byte[] { 65, 66, 67 })
                 });
+                return drawerID ? drawer.DocID : cabinet.CabinetID;
             }
-            return cabinet.CabinetID;
         }
     }
 }

@@ -1,8 +1,10 @@
 // Stand-in for the product's own server (not in the tree, can't be had): the console program that
-// hosts it. Usage: ProductServerHost --port N [--address 127.0.0.1] [--name NAME] [--root-password P] [--cabinet NAME]...
+// hosts it and announces it (its port and name) to the clients' server discovery.
+// Usage: ProductServerHost --port N [--address 127.0.0.1] [--name NAME] [--root-password P] [--cabinet NAME]...
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using pelvaLia;
 
 namespace ProductServer
 {
@@ -37,12 +39,16 @@ namespace ProductServer
             using (var host = new ProductServerHost(store, address, port, name))
             {
                 host.Open();
+                // Answers the clients' server discovery (the login page's list), as the product's server does.
+                var discovery = ServerDiscovery.AddInstance(port, name);
+                discovery.StartListening();
                 Console.WriteLine("Serving ServerTasks at {0} (user root). Press Enter to stop.", host.Address);
                 // Without a console input (stdin closed) it serves until the process is ended.
                 if (Console.ReadLine() == null)
                 {
                     Thread.Sleep(Timeout.Infinite);
                 }
+                discovery.StopListening();
             }
             return 0;
         }

@@ -58,9 +58,12 @@ namespace ProductServer
         public Dictionary<long, List<AldenoCabinetPermissions>> CabinetPermissions { get; private set; }
         public List<UserSession> Sessions { get; private set; }
         /// <summary>
-        /// DocIDs waiting for the backup, in the order they were queued.
+        /// The drawers, folders and files waiting for the online backup (docID), in the order they
+        /// were queued, and the result of the last full backup started; no backup service uploads them.
         /// </summary>
-        public List<long> BackupQueue { get; private set; }
+        public List<weldeRel.Classes.Data.BackupQueueItem> BackupQueue { get; private set; }
+        public weldeRel.Classes.Data.Backup.InitBackupResult InitialBackupResult { get; set; }
+        public const string BackupQueueKind = "BackupQueue";
         /// <summary>
         /// Comments on drawers, folders and files, by CommentID.
         /// </summary>
@@ -144,7 +147,7 @@ namespace ProductServer
             Profiles = new Dictionary<long, AldenoProfile>();
             CabinetPermissions = new Dictionary<long, List<AldenoCabinetPermissions>>();
             Sessions = new List<UserSession>();
-            BackupQueue = new List<long>();
+            BackupQueue = new List<weldeRel.Classes.Data.BackupQueueItem>();
             Comments = new Dictionary<long, AldenoComment>();
         }
 

@@ -241,7 +241,7 @@ namespace ProductServer
             {
                 _store.Docs.Remove(docID);
                 _store.FileVersions.Remove(docID);
-                _store.BackupQueue.Remove(docID);
+                _store.BackupQueue.RemoveAll(i => i.docID == docID);
             }
             foreach (var comment in _store.Comments.Values.Where(c => purged.Contains(c.DocID)).ToList())
             {

@@ -311,11 +311,6 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public int GetBackUpAuditLogCount(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
         public System.Collections.Generic.List<weldeRel.Data.AldenoAuditLog> AuditGetLogs( long currentUserID, System.DateTime startLogDate, System.DateTime endLogDate, weldeRel.Data.AldenoAuditLogItem item, long docID, long cabinetID, System.Collections.Generic.List<long> userIDs, System.Collections.Generic.List<long> itemActionValues)
         {
             throw new NotImplementedException();
@@ -341,57 +336,12 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public System.Collections.Generic.List<weldeRel.Classes.Data.BackupQueueItem> GetCurrentBackupQueue(long currentUserID, int page, int limit)
-        {
-            throw new NotImplementedException();
-        }
-
-        public int GetBackupQueueCount(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void InitializeCloudViewBackup(long currentUserID, bool cleanPreviousBackup)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool IsInitialBackupRunning(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public weldeRel.Classes.Data.Backup.InitBackupResult GetInitialBackupResult(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool RemoveBackupQueuedItem(long currentUserID, long itemId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool RetryBackupQueuedItem(long currentUserID, long itemId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool RetryAllBackupQueuedItems(long currentUserID)
-        {
-            throw new NotImplementedException();
-        }
-
         public bool DeleteBackupActions(long currentUserID, long docID)
         {
             throw new NotImplementedException();
         }
 
         public bool RemoveDocumentFromQueue(long currentUserID, long docID)
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool ClearBackupQueue(long currentUserID)
         {
             throw new NotImplementedException();
         }
@@ -661,22 +611,7 @@ namespace ProductServer
             throw new NotImplementedException();
         }
 
-        public string TestMsSqlConnection(long currentUserID, string serverAddress, string databaseName, bool useIntegratedAuthentication, string userName, string userPassword, string customConnectionString)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void ServerImportDatabase(long currentUserID, weldeRel.Settings.AldenoDatabaseProviderSelection sourceDb, string dbSettingsXml)
-        {
-            throw new NotImplementedException();
-        }
-
         public bool UserHasFeature(long userId, int featureId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void MoveAdminToNewDB(long currentUserID)
         {
             throw new NotImplementedException();
         }

@@ -1,13 +1,17 @@
 // Stand-in for the product's own server (not in the tree, can't be had): the operations of the
-// administrator's settings (server settings, database provider, backup), the system messages
-// and the OCR and full-text queues, each doing its work on the in-memory store. No OCR service
-// or indexer runs beside it: queued files wait. It holds no licence: licence keys are kept as
-// given and grant nothing.
+// administrator's settings (server settings, database provider, backup), the online backup queue,
+// the system messages and the OCR and full-text queues, each doing its work on the in-memory
+// store. No OCR service, indexer or backup service runs beside it: queued files wait. It holds
+// no licence: licence keys are kept as given and grant nothing. Its data stays in memory: it
+// tries a SQL Server connection the administrator typed, but moves or imports no database.
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Xml.Linq;
 using weldeRel.Classes;
+using weldeRel.Classes.Data;
+using weldeRel.Classes.Data.Backup;
 using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Settings;
@@ -83,6 +87,206 @@ namespace ProductServer
                 _store.BackupSettings = ProductServerStore.Copy(settings);
                 return true;
             }
+        }
+
+        /// <summary>
+        /// Tries the connection to SQL Server with what the administrator typed (or the custom
+        /// connection string), a short wait; the error's text, or empty when it opened.
+        /// </summary>
+        public string TestMsSqlConnection(long currentUserID, string serverAddress, string databaseName, bool useIntegratedAuthentication, string userName, string userPassword, string customConnectionString)
+        {
+            RequireSession(currentUserID);
+            try
+            {
+                var builder = string.IsNullOrWhiteSpace(customConnectionString)
+                    ? new SqlConnectionStringBuilder { DataSource = serverAddress, InitialCatalog = databaseName, IntegratedSecurity = useIntegratedAuthentication, ConnectTimeout = 5 }
+                    : new SqlConnectionStringBuilder(customConnectionString);
+                if (string.IsNullOrWhiteSpace(customConnectionString) && !useIntegratedAuthentication)
+                {
+                    builder.UserID = userName;
+                    builder.Password = userPassword;
+                }
+                using (var connection = new SqlConnection(builder.ConnectionString))
+                {
+                    connection.Open();
+                }
+                return string.Empty;
+            }
+            catch (Exception ex)
+            {
+                return ex.Message;
+            }
+        }
+
+        /// <summary>
+        /// The stand-in keeps its data in memory: it moves no administrator to another database
+        /// and imports none.
+        /// </summary>
+        public void MoveAdminToNewDB(long currentUserID)
+        {
+            RequireSession(currentUserID);
+            throw Fault(AldenoServerError.ErrorCode.GenericError);
+        }
+
+        public void ServerImportDatabase(long currentUserID, AldenoDatabaseProviderSelection sourceDb, string dbSettingsXml)
+        {
+            RequireSession(currentUserID);
+            throw Fault(AldenoServerError.ErrorCode.GenericError);
+        }
+
+        #endregion
+
+        #region Online backup queue
+
+        /// <summary>
+        /// Queues a drawer, folder or file (once) for the online backup. No backup service runs
+        /// beside the stand-in: queued items wait until removed or cleared.
+        /// </summary>
+        private void QueueForBackup(long docID, bool isNew)
+        {
+            if (!_store.BackupQueue.Exists(i => i.docID == docID))
+            {
+                _store.BackupQueue.Add(new BackupQueueItem { ID = _store.NextID(ProductServerStore.BackupQueueKind), docID = docID, SpecifiedBackupAction = isNew ? "Create" : "Update", Status = "Waiting" });
+            }
+        }
+
+        /// <summary>
+        /// A page (from 0) of the queue, each item with its doc's name.
+        /// </summary>
+        public List<BackupQueueItem> GetCurrentBackupQueue(long currentUserID, int page, int limit)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                return _store.BackupQueue.Skip(page * limit).Take(limit).Select(i =>
+                {
+                    var item = ProductServerStore.Copy(i);
+                    item.DocName = _store.Docs[i.docID].DisplayName;
+                    return item;
+                }).ToList();
+            }
+        }
+
+        public int GetBackupQueueCount(long currentUserID)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                return _store.BackupQueue.Count;
+            }
+        }
+
+        /// <summary>
+        /// The audit entries of the backup (its item's actions).
+        /// </summary>
+        public int GetBackUpAuditLogCount(long currentUserID)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                return _store.AuditLogs.Count(l => l.ItemActionValue - l.ItemActionValue % 1000 == (long)AldenoAuditLogItem.Backup);
+            }
+        }
+
+        /// <summary>
+        /// The full backup queues every drawer, folder and file not deleted as new before it
+        /// answers, so none is running after; nothing was backed up online to clear.
+        /// </summary>
+        public void InitializeCloudViewBackup(long currentUserID, bool cleanPreviousBackup)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                foreach (var doc in _store.Docs.Values.Where(d => d.DateDeleted == default(DateTime)).OrderBy(d => d.DocID).ToList())
+                {
+                    QueueForBackup(doc.DocID, true);
+                }
+                _store.InitialBackupResult = new InitBackupResult { InitializeSuccess = true, ClearPreviousBackupsSuccess = true };
+            }
+        }
+
+        public bool IsInitialBackupRunning(long currentUserID)
+        {
+            RequireSession(currentUserID);
+            return false;
+        }
+
+        /// <summary>
+        /// The result of the last full backup started; none before the first.
+        /// </summary>
+        public InitBackupResult GetInitialBackupResult(long currentUserID)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                return ProductServerStore.Copy(_store.InitialBackupResult);
+            }
+        }
+
+        /// <summary>
+        /// A retried item is queued again at the end, waiting; false when it is not queued.
+        /// </summary>
+        public bool RetryBackupQueuedItem(long currentUserID, long itemId)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                var item = _store.BackupQueue.Find(i => i.ID == itemId);
+                if (item == null)
+                {
+                    return false;
+                }
+                _store.BackupQueue.Remove(item);
+                _store.BackupQueue.Add(item);
+                item.Status = "Waiting";
+                return true;
+            }
+        }
+
+        public bool RetryAllBackupQueuedItems(long currentUserID)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                _store.BackupQueue.ForEach(i => i.Status = "Waiting");
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// Takes the item off the queue, logged as removed from the backup queue; false when it
+        /// is not queued.
+        /// </summary>
+        public bool RemoveBackupQueuedItem(long currentUserID, long itemId)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                var item = _store.BackupQueue.Find(i => i.ID == itemId);
+                if (item == null)
+                {
+                    return false;
+                }
+                RemoveFromBackupQueue(currentUserID, item);
+                return true;
+            }
+        }
+
+        public bool ClearBackupQueue(long currentUserID)
+        {
+            RequireSession(currentUserID);
+            lock (_store.Lock)
+            {
+                _store.BackupQueue.ToList().ForEach(i => RemoveFromBackupQueue(currentUserID, i));
+                return true;
+            }
+        }
+
+        private void RemoveFromBackupQueue(long currentUserID, BackupQueueItem item)
+        {
+            _store.BackupQueue.Remove(item);
+            var doc = _store.Docs[item.docID];
+            AuditAddDocLog(currentUserID, doc.DocID, doc.CabinetID, AldenoAuditLogItem.Backup, AldenoAuditLogAction.CloudViewRemoveFromQueue, doc.DisplayName);
         }
 
         #endregion

@@ -605,10 +605,7 @@ namespace ProductServer
                 {
                     throw Fault(AldenoServerError.ErrorCode.FileDoesNotExist);
                 }
-                if (!_store.BackupQueue.Contains(docId))
-                {
-                    _store.BackupQueue.Add(docId);
-                }
+                QueueForBackup(docId, isNew);
             }
         }
 
