@@ -1,11 +1,21 @@
 // Stand-in for the maker's PdfXpress PDF SDK, which ZonalOCR (012: PDF loaders, splitters, page
 // readers, the image previewer) uses and the tree lacks. Only the members the product calls. The
-// PDF engine itself (parsing, rendering, writing PDF) is not available here: a new empty document
-// can be made and filled with pages, but opening, rendering and saving a PDF fail with
-// NotSupportedException, which the callers report as a file that can't be opened.
+// SDK's engine can't be had, so the work is handed on to served packages: PDFsharp 6.2.4 opens,
+// builds (new pages, images drawn over them, pages imported from another document) and saves the
+// PDF; Docnet.Core 2.6.0 (pdfium) renders a page to a bitmap.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Runtime.InteropServices;
+using Docnet.Core;
+using Docnet.Core.Converters;
+using Docnet.Core.Models;
+using Docnet.Core.Readers;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
 
 namespace Drarivan.PdfXpressSdk
 {
@@ -85,67 +95,118 @@ namespace Drarivan.PdfXpressSdk
     }
 
     /// <summary>
-    /// A PDF document. Only its page count is kept; the page content needs the engine.
+    /// A PDF document, held by PDFsharp; an opened one keeps its bytes for pdfium to render.
     /// </summary>
     public class Document : IDisposable
     {
-        private const string NoEngine = "The PdfXpress PDF engine is not available.";
+        private readonly PdfDocument pdf;
+        private readonly byte[] data;
 
         /// <summary>A new, empty document.</summary>
         public Document(PdfXpress pdfXpress)
+            : this(pdfXpress, new PdfDocument(), null)
         {
-            if (pdfXpress == null)
-                throw new ArgumentNullException("pdfXpress");
         }
 
         public Document(PdfXpress pdfXpress, string fileName)
-            : this(pdfXpress)
+            : this(pdfXpress, new OpenOptions(), File.ReadAllBytes(fileName))
         {
-            throw new NotSupportedException(NoEngine);
         }
 
+        /// <summary>Opened for import, so its pages can be inserted into another document.</summary>
         public Document(PdfXpress pdfXpress, OpenOptions options, byte[] data)
-            : this(pdfXpress)
+            : this(pdfXpress, PdfReader.Open(new MemoryStream(data), PdfDocumentOpenMode.Import), (byte[])data.Clone())
         {
-            throw new NotSupportedException(NoEngine);
         }
 
-        public int PageCount { get; private set; }
+        private Document(PdfXpress pdfXpress, PdfDocument pdf, byte[] data)
+        {
+            if (pdfXpress == null)
+                throw new ArgumentNullException("pdfXpress");
+            this.pdf = pdf;
+            this.data = data;
+        }
 
+        public int PageCount
+        {
+            get { return pdf.PageCount; }
+        }
+
+        /// <summary>Page numbers are zero-based; -1 puts the new page first.</summary>
         public void CreatePage(int afterPageNumber, PageOptions options)
         {
-            PageCount++;
+            PdfPage page = pdf.InsertPage(afterPageNumber + 1);
+            page.Width = XUnit.FromPoint(options.MediaWidth);
+            page.Height = XUnit.FromPoint(options.MediaHeight);
         }
 
+        /// <summary>x and y (points) are the image's lower left corner, from the page's lower left.</summary>
         public void AddImage(int pageNumber, double x, double y, double width, double height, ImageFitSettings fit, byte[] image)
         {
-            if (pageNumber < 0 || pageNumber >= PageCount)
-                throw new ArgumentOutOfRangeException("pageNumber");
+            PdfPage page = pdf.Pages[pageNumber];
+            using (XGraphics graphics = XGraphics.FromPdfPage(page))
+            using (XImage picture = XImage.FromStream(new MemoryStream(image)))
+            {
+                graphics.DrawImage(picture, x, page.Height.Point - y - height, width, height);
+            }
         }
 
         public void InsertPages(InsertPagesOptions options)
         {
+            int at = options.InsertAtPageNumber;
             foreach (var range in options.PageList)
             {
-                if (options.SourceDocument == null || range.StartPageNumber < 0
-                    || range.StartPageNumber + range.PageCount > options.SourceDocument.PageCount)
-                    throw new ArgumentOutOfRangeException("options");
-                PageCount += range.PageCount;
+                pdf.Pages.InsertRange(at, options.SourceDocument.pdf, range.StartPageNumber, range.PageCount);
+                at += range.PageCount;
             }
         }
 
+        /// <summary>
+        /// Renders with pdfium at the asked resolution (a PDF point is 1/72 inch) on white; the
+        /// bitmap carries that resolution. A bitonal render is 1 bit per pixel.
+        /// </summary>
         public Bitmap RenderPageToBitmap(int pageNumber, RenderOptions options)
         {
-            throw new NotSupportedException(NoEngine);
+            using (IDocReader reader = DocLib.Instance.GetDocReader(data, new PageDimensions(options.ResolutionX / 72)))
+            using (IPageReader pageReader = reader.GetPageReader(pageNumber))
+            {
+                byte[] bgra = pageReader.GetImage(new NaiveTransparencyRemover(255, 255, 255),
+                    options.RenderAnnotations ? RenderFlags.RenderAnnotations : 0);
+                int width = pageReader.GetPageWidth(), height = pageReader.GetPageHeight();
+                var bitmap = new Bitmap(width, height, options.ReduceToBitonal ? PixelFormat.Format1bppIndexed : PixelFormat.Format32bppArgb);
+                BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, bitmap.PixelFormat);
+                var row = new byte[bits.Stride];
+                for (int y = 0; y < height; y++)
+                {
+                    if (options.ReduceToBitonal)
+                    {
+                        // Palette entry 1 is white: a pixel lighter than mid grey sets its bit.
+                        Array.Clear(row, 0, row.Length);
+                        for (int x = 0, i = y * width * 4; x < width; x++, i += 4)
+                            if (bgra[i] + bgra[i + 1] + bgra[i + 2] >= 384)
+                                row[x >> 3] |= (byte)(0x80 >> (x & 7));
+                    }
+                    else
+                    {
+                        Buffer.BlockCopy(bgra, y * width * 4, row, 0, width * 4);
+                    }
+                    Marshal.Copy(row, 0, bits.Scan0 + y * bits.Stride, row.Length);
+                }
+                bitmap.UnlockBits(bits);
+                bitmap.SetResolution((float)options.ResolutionX, (float)options.ResolutionY);
+                return bitmap;
+            }
         }
 
         public void Save(SaveOptions options)
         {
-            throw new NotSupportedException(NoEngine);
+            pdf.Options.CompressContentStreams = options.Compress;
+            pdf.Save(options.Filename);
         }
 
         public void Dispose()
         {
+            pdf.Dispose();
         }
     }
 }

@@ -8,7 +8,7 @@ using Xunit;
 namespace DrarivanOCR.Tests
 {
     // The converters FieldConverterAccessor picks for each field kind. Its own last step (the
-    // FormFix dropout instruction) runs in PageRecognitionTests, through the FormFix worker.
+    // FormFix dropout instruction) runs in ZonalOCR.Tests' FileRecognitionTests, through the FormFix worker.
     public class FieldConversionTests
     {
         private static readonly ComponentManager components = new ComponentManager(LicenseKeychain.GetLicense(), new DebugOptions());

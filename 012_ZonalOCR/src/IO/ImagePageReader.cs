@@ -19,7 +19,10 @@ namespace ZonalOCR.IO
             using (MemoryStream pageImageStream = new MemoryStream())
             {
                 bitmap.Save(pageImageStream, ImageFormat.Bmp);
-                return (Bitmap)Image.FromStream(pageImageStream);
+                // The copy keeps the frame's resolution, which the BMP round trip may drop.
+                Bitmap page = (Bitmap)Image.FromStream(pageImageStream);
+                page.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
+                return page;
             }
         }
     }
