@@ -2,17 +2,15 @@
 // readers, the image previewer) uses and the tree lacks. Only the members the product calls. The
 // SDK's engine can't be had, so the work is handed on to served packages: PDFsharp 6.2.4 opens,
 // builds (new pages, images drawn over them, pages imported from another document) and saves the
-// PDF; Docnet.Core 2.6.0 (pdfium) renders a page to a bitmap.
+// PDF; pdfium, the library that Docnet.Core 2.6.0 ships, renders a page to a bitmap, called
+// directly with its annotations' appearances, since Docnet's own reader keeps a form-fill
+// environment that pdfium reads again after Mono's garbage collector has moved it.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
-using Docnet.Core;
-using Docnet.Core.Converters;
-using Docnet.Core.Models;
-using Docnet.Core.Readers;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
@@ -163,38 +161,63 @@ namespace Drarivan.PdfXpressSdk
 
         /// <summary>
         /// Renders with pdfium at the asked resolution (a PDF point is 1/72 inch) on white; the
-        /// bitmap carries that resolution. A bitonal render is 1 bit per pixel.
+        /// bitmap carries that resolution. A bitonal render is 1 bit per pixel. Annotations are
+        /// drawn from their appearances (FPDF_ANNOT), with no form-fill environment.
         /// </summary>
         public Bitmap RenderPageToBitmap(int pageNumber, RenderOptions options)
         {
-            using (IDocReader reader = DocLib.Instance.GetDocReader(data, new PageDimensions(options.ResolutionX / 72)))
-            using (IPageReader pageReader = reader.GetPageReader(pageNumber))
+            lock (Pdfium.Lock)
             {
-                byte[] bgra = pageReader.GetImage(new NaiveTransparencyRemover(255, 255, 255),
-                    options.RenderAnnotations ? RenderFlags.RenderAnnotations : 0);
-                int width = pageReader.GetPageWidth(), height = pageReader.GetPageHeight();
-                var bitmap = new Bitmap(width, height, options.ReduceToBitonal ? PixelFormat.Format1bppIndexed : PixelFormat.Format32bppArgb);
-                BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, bitmap.PixelFormat);
-                var row = new byte[bits.Stride];
-                for (int y = 0; y < height; y++)
+                GCHandle pinned = GCHandle.Alloc(data, GCHandleType.Pinned);
+                IntPtr document = Pdfium.FPDF_LoadMemDocument(pinned.AddrOfPinnedObject(), data.Length, null);
+                IntPtr page = document == IntPtr.Zero ? IntPtr.Zero : Pdfium.FPDF_LoadPage(document, pageNumber);
+                IntPtr rendered = IntPtr.Zero;
+                try
                 {
-                    if (options.ReduceToBitonal)
+                    if (page == IntPtr.Zero)
+                        throw new InvalidOperationException("pdfium can't open page " + pageNumber + " (error " + Pdfium.FPDF_GetLastError() + ").");
+                    int width = (int)(Pdfium.FPDF_GetPageWidth(page) * options.ResolutionX / 72);
+                    int height = (int)(Pdfium.FPDF_GetPageHeight(page) * options.ResolutionY / 72);
+                    rendered = Pdfium.FPDFBitmap_Create(width, height, 1);
+                    Pdfium.FPDFBitmap_FillRect(rendered, 0, 0, width, height, 0xFFFFFFFF);
+                    Pdfium.FPDF_RenderPageBitmap(rendered, page, 0, 0, width, height, 0, options.RenderAnnotations ? Pdfium.FPDF_ANNOT : 0);
+                    IntPtr buffer = Pdfium.FPDFBitmap_GetBuffer(rendered);
+                    int stride = Pdfium.FPDFBitmap_GetStride(rendered);
+                    var bitmap = new Bitmap(width, height, options.ReduceToBitonal ? PixelFormat.Format1bppIndexed : PixelFormat.Format32bppArgb);
+                    BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, bitmap.PixelFormat);
+                    var bgra = new byte[width * 4];
+                    var row = new byte[bits.Stride];
+                    for (int y = 0; y < height; y++)
                     {
-                        // Palette entry 1 is white: a pixel lighter than mid grey sets its bit.
-                        Array.Clear(row, 0, row.Length);
-                        for (int x = 0, i = y * width * 4; x < width; x++, i += 4)
-                            if (bgra[i] + bgra[i + 1] + bgra[i + 2] >= 384)
-                                row[x >> 3] |= (byte)(0x80 >> (x & 7));
+                        Marshal.Copy(buffer + y * stride, bgra, 0, bgra.Length);
+                        if (options.ReduceToBitonal)
+                        {
+                            // Palette entry 1 is white: a pixel lighter than mid grey sets its bit.
+                            Array.Clear(row, 0, row.Length);
+                            for (int x = 0, i = 0; x < width; x++, i += 4)
+                                if (bgra[i] + bgra[i + 1] + bgra[i + 2] >= 384)
+                                    row[x >> 3] |= (byte)(0x80 >> (x & 7));
+                        }
+                        else
+                        {
+                            Buffer.BlockCopy(bgra, 0, row, 0, bgra.Length);
+                        }
+                        Marshal.Copy(row, 0, bits.Scan0 + y * bits.Stride, row.Length);
                     }
-                    else
-                    {
-                        Buffer.BlockCopy(bgra, y * width * 4, row, 0, width * 4);
-                    }
-                    Marshal.Copy(row, 0, bits.Scan0 + y * bits.Stride, row.Length);
+                    bitmap.UnlockBits(bits);
+                    bitmap.SetResolution((float)options.ResolutionX, (float)options.ResolutionY);
+                    return bitmap;
                 }
-                bitmap.UnlockBits(bits);
-                bitmap.SetResolution((float)options.ResolutionX, (float)options.ResolutionY);
-                return bitmap;
+                finally
+                {
+                    if (rendered != IntPtr.Zero)
+                        Pdfium.FPDFBitmap_Destroy(rendered);
+                    if (page != IntPtr.Zero)
+                        Pdfium.FPDF_ClosePage(page);
+                    if (document != IntPtr.Zero)
+                        Pdfium.FPDF_CloseDocument(document);
+                    pinned.Free();
+                }
             }
         }
 
@@ -208,5 +231,35 @@ namespace Drarivan.PdfXpressSdk
         {
             pdf.Dispose();
         }
+    }
+
+    /// <summary>
+    /// The few pdfium entry points a render needs: the pdfium that Docnet.Core ships, called
+    /// directly. pdfium is not thread-safe, so every call is made under Lock.
+    /// </summary>
+    internal static class Pdfium
+    {
+        public const int FPDF_ANNOT = 0x01;
+        public static readonly object Lock = new object();
+
+        static Pdfium()
+        {
+            FPDF_InitLibrary();
+        }
+
+        [DllImport("pdfium")] private static extern void FPDF_InitLibrary();
+        [DllImport("pdfium")] public static extern IntPtr FPDF_LoadMemDocument(IntPtr data, int size, string password);
+        [DllImport("pdfium")] public static extern uint FPDF_GetLastError();
+        [DllImport("pdfium")] public static extern IntPtr FPDF_LoadPage(IntPtr document, int pageIndex);
+        [DllImport("pdfium")] public static extern double FPDF_GetPageWidth(IntPtr page);
+        [DllImport("pdfium")] public static extern double FPDF_GetPageHeight(IntPtr page);
+        [DllImport("pdfium")] public static extern IntPtr FPDFBitmap_Create(int width, int height, int alpha);
+        [DllImport("pdfium")] public static extern void FPDFBitmap_FillRect(IntPtr bitmap, int left, int top, int width, int height, uint color);
+        [DllImport("pdfium")] public static extern void FPDF_RenderPageBitmap(IntPtr bitmap, IntPtr page, int startX, int startY, int sizeX, int sizeY, int rotate, int flags);
+        [DllImport("pdfium")] public static extern IntPtr FPDFBitmap_GetBuffer(IntPtr bitmap);
+        [DllImport("pdfium")] public static extern int FPDFBitmap_GetStride(IntPtr bitmap);
+        [DllImport("pdfium")] public static extern void FPDFBitmap_Destroy(IntPtr bitmap);
+        [DllImport("pdfium")] public static extern void FPDF_ClosePage(IntPtr page);
+        [DllImport("pdfium")] public static extern void FPDF_CloseDocument(IntPtr document);
     }
 }
