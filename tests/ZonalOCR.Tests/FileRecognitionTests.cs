@@ -11,6 +11,7 @@ using Drarivan.Forms;
 using DrarivanOCR;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
 using Xunit;
 using ZonalOCR.Common;
 using ZonalOCR.DataAccess;
@@ -267,6 +268,24 @@ namespace ZonalOCR.Tests
                     Assert.False(IsDark(page, 80, 1000));
                 }
             }
+        }
+
+        [Fact]
+        public void AScanWhoseHeaderGivesNoResolutionIsReadAndStoredAt96Dpi()
+        {
+            // Mono saves a JPEG as "no units, 1:1", whose frame reads 0 dpi there; Windows reads 96.
+            Form receipt = Template(2, "Receipt", Tiff(Receipt()), ".tif", new List<Field>());
+            var jpeg = new MemoryStream();
+            using (Bitmap page = Receipt())
+                page.Save(jpeg, ImageFormat.Jpeg);
+            string scan = Save("scan.jpg", jpeg.ToArray());
+
+            PageProcessingResult read = Process(scan, 0, receipt);
+
+            Assert.True(read.IsIdentified);
+            // Its 850 x 1100 pixels at 96 dpi are 637.5 x 825 points.
+            using (PdfDocument stored = PdfReader.Open(StorePart(scan, 0, new List<PageProcessingResult> { read }), PdfDocumentOpenMode.Import))
+                Assert.Equal(new XSize(637.5, 825), new XSize(stored.Pages[0].Width.Point, stored.Pages[0].Height.Point));
         }
 
         [Fact]

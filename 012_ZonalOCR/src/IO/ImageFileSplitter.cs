@@ -40,9 +40,9 @@ namespace ZonalOCR.IO
             {
                 bitmap.SelectActiveFrame(FrameDimension.Page, i);
                 // Converts pixels to PDF points at 72 per inch; 1700 px at 200 dpi gives 612
-                // points.
-                pageOptions.MediaHeight = 72f * (bitmap.Height / bitmap.VerticalResolution);
-                pageOptions.MediaWidth = 72f * (bitmap.Width / bitmap.HorizontalResolution);
+                // points. A frame that reads 0 dpi is 96 dpi, as Windows reads it.
+                pageOptions.MediaHeight = 72f * (bitmap.Height / (bitmap.VerticalResolution > 0 ? bitmap.VerticalResolution : 96));
+                pageOptions.MediaWidth = 72f * (bitmap.Width / (bitmap.HorizontalResolution > 0 ? bitmap.HorizontalResolution : 96));
                 using (MemoryStream pageImageStream = new MemoryStream())
                 {
                     pageImageStream.Seek(0, SeekOrigin.Begin);

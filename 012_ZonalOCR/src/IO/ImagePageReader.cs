@@ -19,9 +19,10 @@ namespace ZonalOCR.IO
             using (MemoryStream pageImageStream = new MemoryStream())
             {
                 bitmap.Save(pageImageStream, ImageFormat.Bmp);
-                // The copy keeps the frame's resolution, which the BMP round trip may drop.
+                // The copy keeps the frame's resolution, which the BMP round trip may drop; a frame
+                // that reads 0 dpi is 96 dpi, as Windows reads it.
                 Bitmap page = (Bitmap)Image.FromStream(pageImageStream);
-                page.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
+                page.SetResolution(bitmap.HorizontalResolution > 0 ? bitmap.HorizontalResolution : 96, bitmap.VerticalResolution > 0 ? bitmap.VerticalResolution : 96);
                 return page;
             }
         }
