@@ -83,17 +83,21 @@ namespace ProductServer.Tests
             clerks.SaveToServer();
             var bob = new AldenoUserModel(new AldenoUser { Name = "bob", PasswordHash = PasswordHasher.ComputePasswordHash("pw"), Groups = new List<AldenoUser> { clerks.User } });
             bob.SaveToServer();
+            var carol = new AldenoUserModel(new AldenoUser { Name = "carol", PasswordHash = PasswordHasher.ComputePasswordHash("pw") });
+            carol.SaveToServer();
             var cabinet = new AldenoCabinetModel(new AldenoCabinet { Name = "Legal" });
             cabinet.Permissions = new List<AldenoDocPermissionsModel> { new AldenoCabinetPermissionsModel(new AldenoCabinetPermissions { UserID = bob.UserID, UserCanViewCabinet = true }) };
             cabinet.SaveToServer();
             cabinet.AldenoDrawerCreate(new AldenoDrawer { DisplayName = "Acme" });
             cabinet.AldenoDrawerCreate(new AldenoDrawer { DisplayName = "Zenith" });
-            // As the drawer's rights editor saves: bob may open it, his group may edit it.
+            // As the drawer's rights editor saves: bob may open it, his group may edit it, and everyone
+            // with access to the cabinet (UserID 0, the row under the cabinet's name) may delete it.
             var acme = cabinet.Drawers.First().Drawer;
             acme.Permissions = new List<AldenoDocPermissionsModel>
             {
                 new AldenoDocPermissionsModel(new AldenoDocPermissions { UserID = bob.UserID, UserCanView = true, UserCanOpen = true }),
-                new AldenoDocPermissionsModel(new AldenoDocPermissions { UserID = clerks.UserID, UserCanEdit = true })
+                new AldenoDocPermissionsModel(new AldenoDocPermissions { UserID = clerks.UserID, UserCanEdit = true }),
+                new AldenoDocPermissionsModel(new AldenoDocPermissions { UserID = 0, UserCanDelete = true })
             };
             acme.SavePermissions();
 
@@ -107,7 +111,16 @@ namespace ProductServer.Tests
                 Assert.False(seen.EffectivePermissions.UserCanEditCabinet);
                 Assert.Equal(new[] { true, false }, seen.Drawers.Select(d => d.Permissions.UserCanOpen));
                 Assert.Equal(new[] { true, false }, seen.Drawers.Select(d => d.Permissions.UserCanEdit));
+                Assert.Equal(new[] { true, false }, seen.Drawers.Select(d => d.Permissions.UserCanDelete));
                 Assert.False(seen.Drawers.First().Permissions.UserCanAdmin);
+            }
+
+            // carol has no access to the cabinet, so the cabinet-wide entry gives her nothing.
+            _server.SignIn("carol", "pw");
+            using (var client = _server.Client())
+            {
+                var seen = new AldenoCabinetModel(client.CabinetGetList(true, GetCabinetsOption.AccessibleOnly).Single());
+                Assert.Equal(new[] { false, false }, seen.Drawers.Select(d => d.Permissions.UserCanDelete));
             }
         }
 

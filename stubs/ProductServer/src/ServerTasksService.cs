@@ -76,8 +76,11 @@ namespace ProductServer
         /// his groups (not deleted) together: any right one of them gives is his, and so is a
         /// restriction one sets (the contract's doc and system flags then read no other right).
         /// Root and the members of the Administrators group have every flag but the restriction.
+        /// On a drawer, folder or file (its cabinetID given) an entry for UserID 0 stands for everyone
+        /// with access to the cabinet: it joins them for a user who, or one of whose groups, has an
+        /// entry in that cabinet's rights.
         /// </summary>
-        private int RightsOf<T>(long userID, IEnumerable<T> entries, Func<T, long> holder, Func<T, int> flags, int restricted)
+        private int RightsOf<T>(long userID, IEnumerable<T> entries, Func<T, long> holder, Func<T, int> flags, int restricted, long cabinetID = 0)
         {
             var user = _store.Users.ContainsKey(userID) ? _store.Users[userID] : new AldenoUser();
             var holders = user.Groups.Where(g => _store.Users.ContainsKey(g.UserID)).Select(g => _store.Users[g.UserID])
@@ -86,7 +89,9 @@ namespace ProductServer
             {
                 return ~restricted;
             }
-            return (entries ?? new T[0]).Where(e => holders.Exists(h => h.UserID == holder(e))).Aggregate(0, (all, e) => all | flags(e));
+            List<AldenoCabinetPermissions> cabinet;
+            var everyone = _store.CabinetPermissions.TryGetValue(cabinetID, out cabinet) && cabinet.Exists(c => holders.Exists(h => h.UserID == c.UserID));
+            return (entries ?? new T[0]).Where(e => holders.Exists(h => h.UserID == holder(e)) || (everyone && holder(e) == 0)).Aggregate(0, (all, e) => all | flags(e));
         }
 
         #endregion
@@ -251,12 +256,13 @@ namespace ProductServer
         }
 
         /// <summary>
-        /// A drawer, folder or file as the user sees it: with his rights on it.
+        /// A drawer, folder or file as the user sees it: with his rights on it, the cabinet-wide
+        /// entry (UserID 0) among them if he has access to its cabinet.
         /// </summary>
         private T Output<T>(T doc, long userID) where T : AldenoDoc
         {
             var copy = ProductServerStore.Copy(doc);
-            copy.Permissions = new AldenoDocPermissions(RightsOf(userID, doc.AllUserPermissions, p => p.UserID, p => (int)p.PermissionFlag, (int)AldenoDocPermission.Restricted)) { UserID = userID };
+            copy.Permissions = new AldenoDocPermissions(RightsOf(userID, doc.AllUserPermissions, p => p.UserID, p => (int)p.PermissionFlag, (int)AldenoDocPermission.Restricted, doc.CabinetID)) { UserID = userID };
             var directory = copy as AldenoDirectory;
             if (directory != null)
             {
