@@ -24,7 +24,7 @@ namespace CSVGenerator
         /// </param>
         public DictionaryCSV(List<string> header, Dictionary<string, string>[] records)
         {
-            Headers = header;
+            Headers = header ?? new List<string>();
             Records = records;
         }
 
