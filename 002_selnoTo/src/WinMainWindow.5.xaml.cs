@@ -169,8 +169,8 @@ namespace selnoTo
                                 newDirectory = client.DocSaveDirectoryToDB(newDirectory);
                             }
                             // Only set when the save reached the server. On connection or server
-                            // faults, permissions are not applied, and the children are still
-                            // attempted under the unsaved directory.
+                            // faults, permissions are not applied, and the children are not
+                            // attempted.
                             targetParentRefresh = true;
                         }
                         catch (EndpointNotFoundException epnfe)
@@ -190,6 +190,10 @@ namespace selnoTo
                         // it does not, the cast to AldenoDirectory yields null, and the model
                         // built below would wrap null.
                         newDirectory = (ApplyPermissionsNewItem(newDirectory, newPermissions)) as AldenoDirectory;
+                    }
+                    else
+                    {
+                        return;
                     }
                 }
 
@@ -306,8 +310,7 @@ namespace selnoTo
                         
 
                         // The file stays open until the server call in SendFileToServer succeeds
-                        // and closes it. On a failed send this method never disposes it, so the
-                        // file handle remains open.
+                        // and closes it. On a failed send this method closes it after the call.
                         ProgressStream stream = new ProgressStream(File.OpenRead(file));
                         stream.Doc = newFile;
                         // Upload progress is reported through stream_BytesRead as the server side
@@ -335,7 +338,14 @@ namespace selnoTo
                                 UserID = AldenoUser.Current.UserID,
                             };
 
-                        soResult = this.SendFileToServer(eStream, newPermissions);
+                        try
+                        {
+                            soResult = this.SendFileToServer(eStream, newPermissions);
+                        }
+                        finally
+                        {
+                            stream.Close();
+                        }
 
                         // The parent is refreshed after every attempt, successful or not, so that
                         // the grid shows the server's state.
