@@ -623,11 +623,11 @@ namespace selnoTo
             e.CanExecute = true;
             List<DocModelBase> selectedItems = this.GetSelectedItems();
 
-            // Only the first item's type is tested. The foreach cast then assumes every selected
-            // item is a cabinet.
+            // Only the first item's type is tested. The foreach then checks only the selected
+            // items that are cabinets.
             if (selectedItems.Count > 0 && selectedItems[0] is AldenoCabinetModel)
             {
-                foreach (AldenoCabinetModel cabinet in selectedItems)
+                foreach (AldenoCabinetModel cabinet in selectedItems.OfType<AldenoCabinetModel>())
                 {
                     // Returning from the lambda only ends this drawer's check. The others still
                     // run, but nothing sets CanExecute back to true, so one denied drawer disables
