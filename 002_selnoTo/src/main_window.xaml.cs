@@ -142,7 +142,14 @@ namespace selnoTo
                                             // Close is called here and again by Dispose at the end
                                             // of the using block.
                                             if (client != null)
-                                                client.Close();
+                                            {
+                                                try { client.Close(); }
+                                                catch (Exception closeEx)
+                                                {
+                                                    weldeRel.Util.DebugLogger.WriteException(closeEx);
+                                                    client.Abort();
+                                                }
+                                            }
                                         }
                                     }
                                 }
