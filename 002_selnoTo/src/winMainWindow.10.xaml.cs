@@ -60,6 +60,11 @@ namespace selnoTo
                 {
                     storeWindow = new WindowStoreDialog(file) { SelectedFolderPath = command.Parameters["destiationFolderPath"] };
                 }
+                else
+                {
+                    e.Handled = true;
+                    return;
+                }
 
                 if (profile != null)
                 {
