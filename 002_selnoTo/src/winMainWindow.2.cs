@@ -328,7 +328,11 @@ namespace selnoTo
                 }
                 finally
                 {
-                    if (agent != null) agent.Close();
+                    if (agent != null)
+                    {
+                        if (agent.State == CommunicationState.Faulted) agent.Abort();
+                        else agent.Close();
+                    }
                 }
 
                 exitClient = true;
@@ -356,6 +360,10 @@ namespace selnoTo
                 while (bytesSent < update.UpdateSizeInBytes)
                 {
                     int bytes = update.UpdateData.Read(buffer, 0, bufferSize);
+                    if (bytes <= 0)
+                    {
+                        throw new CommunicationException("Update stream ended before the full update was received.");
+                    }
                     bytesSent += bytes;
                     fileStream.Write(buffer, 0, bytes);
                     //calculation to turn bytes into whole # percentage to send to the log
@@ -631,7 +639,10 @@ namespace selnoTo
             {
                 UpdateCheckedOutFilesStatus(files);
 
-                refreshable.Refresh();
+                if (refreshable != null)
+                {
+                    refreshable.Refresh();
+                }
 
                 CommandManager.InvalidateRequerySuggested();
             }));
