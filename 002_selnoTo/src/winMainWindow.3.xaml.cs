@@ -473,10 +473,17 @@ namespace selnoTo
                 }
                 finally
                 {
-                    // Close runs here and Dispose runs again at the end of the using block.
+                    // Close (or Abort when faulted) runs here and Dispose runs again at the end of the using block.
                     if (serverTasksClient != null)
                     {
-                        serverTasksClient.Close();
+                        if (serverTasksClient.State == CommunicationState.Faulted)
+                        {
+                            serverTasksClient.Abort();
+                        }
+                        else
+                        {
+                            serverTasksClient.Close();
+                        }
                     }
                 }
             }
@@ -511,7 +518,7 @@ namespace selnoTo
                             }
                         }
                     }
-                    catch { }
+                    catch { client?.Abort(); }
                 }
             }
         }
