@@ -557,6 +557,16 @@ namespace selnoTo
                     .ContinueWith(t =>
                     {
                         SetWaitDialogStatus(string.Empty);
+                        if (t.IsFaulted)
+                        {
+                            var error = t.Exception.GetBaseException();
+                            DebugLogger.WriteException(error);
+                            Dispatcher.BeginInvoke(new Action(() =>
+                            {
+                                MessageBox.Show(this, error.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                            }));
+                            return;
+                        }
                         // The flag is set before the tab switch is queued, so the tab-change
                         // handling sees that a save just finished.
                         _savingWorkflow = true;
@@ -936,7 +946,10 @@ namespace selnoTo
                 {
                     if (svrClient != null)
                     {
-                        svrClient.Close();
+                        if (svrClient.State == CommunicationState.Faulted)
+                            svrClient.Abort();
+                        else
+                            svrClient.Close();
                     }
                 }
             }
