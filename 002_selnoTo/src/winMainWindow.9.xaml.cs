@@ -624,11 +624,14 @@ namespace selnoTo
                 }
                 finally
                 {
-                    // Close is called here and Dispose runs again at the end of the using block;
-                    // both act on the same client.
+                    // Close (or Abort when faulted) is called here and Dispose runs again at the end
+                    // of the using block; both act on the same client.
                     if (cln != null)
                     {
-                        cln.Close();
+                        if (cln.State == CommunicationState.Faulted)
+                            cln.Abort();
+                        else
+                            cln.Close();
                     }
                 }
             }
@@ -742,7 +745,10 @@ namespace selnoTo
                 {
                     if (cln != null)
                     {
-                        cln.Close();
+                        if (cln.State == CommunicationState.Faulted)
+                            cln.Abort();
+                        else
+                            cln.Close();
                     }
                 }
             }
