@@ -713,7 +713,9 @@ namespace selnoTo
                     if (client != null)
                     {
                         // Close runs in finally, before the using block disposes the client.
-                        client.Close();
+                        // A faulted client cannot be closed, so it is aborted instead.
+                        if (client.State == CommunicationState.Faulted) client.Abort();
+                        else client.Close();
                     }
                 }
             }
