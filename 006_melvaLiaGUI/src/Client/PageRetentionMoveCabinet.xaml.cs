@@ -35,6 +35,7 @@ namespace melvaLia.GUI.Client
         private Object lockSaveDirectory = new Object();        
         private Object lockSaveDrawer = new Object();        
         private Thread _moveThread;
+        private bool _moveStarted;
         
         public PageRetentionMoveCabinet()
         {
@@ -101,7 +102,7 @@ namespace melvaLia.GUI.Client
                 }
                 catch (System.ServiceModel.EndpointNotFoundException ex) { DebugLogger.WriteException(ex); }
                 catch (System.ServiceModel.FaultException<AldenoServerError> err) { err.Detail.RunServerErrorHandler(); } 
-                finally { client.Close(); }
+                finally { if (client.State == System.ServiceModel.CommunicationState.Faulted) client.Abort(); else client.Close(); }
             }
 
             // If the drawer could not be fetched or saved, no document is touched and the progress
@@ -127,7 +128,7 @@ namespace melvaLia.GUI.Client
                             }
                             catch (System.ServiceModel.EndpointNotFoundException ex) { DebugLogger.WriteException(ex); }
                             catch (System.ServiceModel.FaultException<AldenoServerError> err){ err.Detail.RunServerErrorHandler(); } 
-                            finally { client.Close(); }
+                            finally { if (client.State == System.ServiceModel.CommunicationState.Faulted) client.Abort(); else client.Close(); }
                         }
                         // The counter is incremented even when the move failed, so the bar reaches
                         // 100 once every document has been tried. With 4 documents it shows 25,
@@ -162,7 +163,7 @@ namespace melvaLia.GUI.Client
                     }
                     catch (System.ServiceModel.EndpointNotFoundException ex) { DebugLogger.WriteException(ex); }
                     catch (System.ServiceModel.FaultException<AldenoServerError> err) { err.Detail.RunServerErrorHandler(); }
-                    finally { client.Close(); }
+                    finally { if (client.State == System.ServiceModel.CommunicationState.Faulted) client.Abort(); else client.Close(); }
                 }
                 int moved = Interlocked.Increment(ref filesMoved);
                 double percentDone = (double)moved / (double)FilesToMove.Count * 100d;
@@ -224,6 +225,8 @@ namespace melvaLia.GUI.Client
                     if (oldParent.ParentID > 0)
                     {
                         AldenoDirectory newGrandParent = GetNewParent(oldParent, client, archiveDrawer);
+                        if (newGrandParent == null)
+                            return null;
                         // The lookup and the create are inside one lock, so two threads that need
                         // the same folder cannot both copy it.
                         lock (lockSaveDirectory)
@@ -272,9 +275,14 @@ namespace melvaLia.GUI.Client
         {
             String action = IsCopyFile ? "Copying".GetStringFromResource() : "Moving".GetStringFromResource();
             // txtStatus.Text holds a format string from the XAML: {0} is the action and {1} is the
-            // cabinet name. The move starts as soon as the page loads, with no confirmation step.
+            // cabinet name. The move starts as soon as the page first loads, with no confirmation
+            // step; a revisit does not run it again.
             txtStatus.Text = String.Format(txtStatus.Text, action, TargetCabinet.Name).Trim();
-            BeginMove();
+            if (!_moveStarted)
+            {
+                _moveStarted = true;
+                BeginMove();
+            }
         }
 
 
