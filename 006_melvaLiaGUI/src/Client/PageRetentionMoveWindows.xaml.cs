@@ -37,6 +37,7 @@ namespace melvaLia.GUI.Client
         
         // Members
         private Thread _purgeThread;
+        private bool _exportStarted;
         
         public PageRetentionMoveWindows()
         {
@@ -91,11 +92,12 @@ namespace melvaLia.GUI.Client
                 {
                     try
                     {
-                        // Every file is deleted when the action is Delete, whether or not its
-                        // export produced an error message.
+                        // Files are deleted when the action is Delete, but only if the export
+                        // produced no error messages.
                         if (RetentionAction == SuggestedRetentionAction.Delete)
                         {
-                            decorator.Delete();
+                            if (messages.Count == 0)
+                                decorator.Delete();
                         }
                         else
                         {
@@ -139,7 +141,9 @@ namespace melvaLia.GUI.Client
                     }
                     finally
                     {
-                        if (tasks != null)
+                        if (tasks != null && tasks.State == System.ServiceModel.CommunicationState.Faulted)
+                            tasks.Abort();
+                        else if (tasks != null)
                             tasks.Close();
                     }
                 }
@@ -182,9 +186,12 @@ namespace melvaLia.GUI.Client
             // the page loads.
             txtStatus.Text = string.Format(txtStatus.Text, ExportDirectory);
 
-            // Starting on Loaded means every load of this page, including a revisit, runs the
-            // export again.
-            BeginExport();
+            // The export starts on the first load only; a revisit does not run it again.
+            if (!_exportStarted)
+            {
+                _exportStarted = true;
+                BeginExport();
+            }
         }
         #endregion EventHandlers
 
