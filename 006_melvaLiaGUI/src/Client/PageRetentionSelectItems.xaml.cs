@@ -126,9 +126,19 @@ namespace melvaLia.GUI.Client
                 {
                     AldenoUtil.RunServerErrorHandler(ex.Detail);
                 }
+                catch (System.ServiceModel.CommunicationException ex)
+                {
+                    DebugLogger.WriteException(ex);
+                }
+                catch (TimeoutException ex)
+                {
+                    DebugLogger.WriteException(ex);
+                }
                 finally
                 {
-                    if (tasks != null)
+                    if (tasks != null && tasks.State == System.ServiceModel.CommunicationState.Faulted)
+                        tasks.Abort();
+                    else if (tasks != null)
                         tasks.Close();
                 }
             }
