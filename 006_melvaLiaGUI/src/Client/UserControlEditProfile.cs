@@ -54,7 +54,7 @@ namespace melvaLia.GUI.Client
         /// </summary>
         public UserControlEditProfile(long profileID) : this()
         {
-            var profile = GetProfile(profileID);
+            var profile = GetProfile(profileID) ?? this.ProfileDecorator.Profile;
             this.ProfileDecorator.Profile = profile;
 
             // An ID below 1 means the profile is not stored yet, so the title switches to the
