@@ -865,6 +865,12 @@ namespace melvaLia.GUI.Client
             var selectedGUI = TemplateTreeView.SelectedItem as AldenoTemplateFolderTreeViewView;
             if (selectedGUI != null)
             {
+                if (_CutNode != null && (_CutNode == selectedGUI || _CutNode.IsAncestor(selectedGUI)))
+                {
+                    MessageBox.Show(CurentWindow, StringExt.GetStringFromResource("UserControlCoEditTemplateFolderIsAnsestorOfTargetError"),
+                                    Application.Current.MainWindow.Title);
+                    return;
+                }
                 if (clipBoardData.Parent != selectedGUI)
                 {
                     // A paste after Cut is handled as a move (isNewItem false); after Copy it is a
@@ -884,10 +890,11 @@ namespace melvaLia.GUI.Client
             {
                 if (_CutNode.Parent == null)
                 {
-                    // A top-level cut node is first given a throwaway parent, so
-                    // folder_PropertyChanged sees a non-null Parent and takes it out of the root
-                    // list. The next line then detaches it, and clearing the clipboard keeps the
+                    // A top-level cut node is taken out of the root list directly, since not every
+                    // root item has the Parent-change handler, and is given a throwaway parent.
+                    // The next line then detaches it, and clearing the clipboard keeps the
                     // cut payload from being pasted a second time.
+                    RemoveItemFromChildNodes(_CutNode);
                     _CutNode.Parent = new AldenoTemplateFolderTreeViewView("test"); ;
                 }
                 _CutNode.Parent = null;
