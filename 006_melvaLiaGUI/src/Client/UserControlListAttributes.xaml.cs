@@ -63,7 +63,7 @@ namespace melvaLia.GUI.Client
                     Attributes.Clear();
                     allAtts.ForEach(a => Attributes.Add(new AldenoAttributeModel(a)));
                     // The grid then shows a sorted copy, not Attributes, so later adds to
-                    // Attributes do not appear until the next load or delete rebinds it.
+                    // Attributes do not appear until the next load, add or delete rebinds it.
                     var attsSorted = Attributes.OrderBy(x => x.Name).ToList();
                     xamDataGridAttributes.DataSource = attsSorted;
                 }
@@ -131,6 +131,7 @@ namespace melvaLia.GUI.Client
                         else
                         {
                             Attributes.Add(new AldenoAttributeModel(result));
+                            xamDataGridAttributes.DataSource = Attributes;
                             xamDataGridAttributes.ActiveRecord = xamDataGridAttributes.Records[xamDataGridAttributes.Records.Count - 1];
                         }
                         // Reloads the full list so the grid reflects server state and sort order
