@@ -796,7 +796,7 @@ namespace melvaLia.GUI.Client
                     previewPaneHost.Visibility = Visibility.Visible;
                     restorePdfPreview = false;
                 }
-                else if (previewPaneHost.Visibility == Visibility.Visible)
+                else if (!show && previewPaneHost.Visibility == Visibility.Visible)
                 {
                     previewPaneHost.Visibility = Visibility.Collapsed;
                     restorePdfPreview = true;
