@@ -394,7 +394,7 @@ namespace melvaLia.GUI.Client
                 if (cabinet.CabinetID >= 0)
                 {
                     if (searchDecorator.SelectedDoc != null)
-                        searchDecorator.SelectedDoc.DocID = 0;
+                        searchDecorator.SelectedDoc = new AldenoDirectory() { DocID = 0 };
                     searchDecorator.SelectedCabinet = cmbCabinets.SelectedItem as AldenoCabinet;
                 }
                 else
