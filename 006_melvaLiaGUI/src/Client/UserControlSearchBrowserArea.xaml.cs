@@ -241,8 +241,8 @@ namespace melvaLia.GUI.Client
 
         void treeViewSearch_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // Clicks on a new or saved search node go through to the TreeView; every other click,
-            // scrollbar included, is swallowed here.
+            // Clicks on a new or saved search node go through to the TreeView and clicks on the
+            // scrollbar chrome go through to the scrollbar; every other click is swallowed here.
             if (!(e.OriginalSource is Microsoft.Windows.Themes.ScrollChrome)) 
             {
                 var elemnt = e.OriginalSource as FrameworkElement;
@@ -250,9 +250,9 @@ namespace melvaLia.GUI.Client
                 {
                     return; // Comment out this line to disable showing the treeview as greyed out
                 }
-            }
 
-            e.Handled = true;
+                e.Handled = true;
+            }
         }
 
         void treeViewSearch_PreviewMouseRightButtonDown(object sender, MouseButtonEventArgs e)
