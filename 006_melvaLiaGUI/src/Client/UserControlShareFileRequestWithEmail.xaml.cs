@@ -100,7 +100,6 @@ namespace melvaLia.GUI.Client
             if (InputValid())
             {
                 SendFile();
-                CallClose(true);
             }
         }
 
@@ -138,9 +137,10 @@ namespace melvaLia.GUI.Client
                 if (!stask.ShareFileRequestWithEmail(Subject, Body, emails, Downloads, Security, NotifyMe, Expires, sfFolderGuid))
                 {
                     weldeRel.Util.DebugLogger.WriteException(new Exception("Failed to send files through ShareFile!"));
-                    // On failure, CloseOutAction can be raised twice, first with false here and
-                    // then with true below, and the Send handler raises it a third time with true.
+                    MessageBox.Show("Failed to send files through ShareFile!", this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                    // On failure, CloseOutAction is raised once, with false.
                     CallClose(false);
+                    return;
                 }
                 emails.Clear();
             }
