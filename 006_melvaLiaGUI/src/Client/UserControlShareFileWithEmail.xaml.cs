@@ -23,6 +23,7 @@ namespace melvaLia.GUI.Client
         string _title;
         Window _currentWindow;
         AldenoShareFileFolderViewModel selectedFolder;
+        bool sendSucceeded;
 
         public UserControlShareFileWithEmail(List<AldenoDoc> selectedDocs)
         {
@@ -117,7 +118,7 @@ namespace melvaLia.GUI.Client
             if (InputValid())
             {
                 SendFile();
-                this.CallClose(true);
+                this.CallClose(sendSucceeded);
             }
         }
         private bool InputValid()
@@ -152,12 +153,14 @@ namespace melvaLia.GUI.Client
                 docIds.Add(docs[i].DocID);
             using (ServerTasksClient client = ServerTasksClient.CreateClient(weldeRel.Settings.UserSettings.Instance.MostRecentServer.Address, weldeRel.Settings.UserSettings.Instance.MostRecentServer.Port))
             {
-                // This is a synchronous call on the UI thread. A false result is only logged, and
-                // the Send handler still closes the dialog with true.
+                // This is a synchronous call on the UI thread. A false result is logged and shown
+                // to the user, and the Send handler closes the dialog with false.
                 bool sendResults = client.ShareFileSendFileWithEmail(subject, message, recipients, downloads, security, notifyEmail, expirationMinutes, docIds.ToArray(), this.SelectedFolder.FolderGUID);
+                sendSucceeded = sendResults;
                 if (!sendResults)
                 {
                     DebugLogger.WriteException(new Exception("Failed to send files through ShareFile!"));
+                    MessageBox.Show("Failed to send files through ShareFile!", this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 recipients.Clear();
                 docIds.Clear();
