@@ -162,7 +162,7 @@ namespace melvaLia.GUI.Client
                 docIds.Add(doc.DocID);
             });
             // The server call runs off the UI thread so the panel can close without waiting. Its
-            // result is shown through the client task channel, not by this control.
+            // result is shown through the client task channel; only a failure is reported here.
             var sendFileTask = new Task(() => {
                 using (var context = ServerTasksClient.CreateClient(UserSettings.Instance.MostRecentServer.Address, UserSettings.Instance.MostRecentServer.Port)) {
                     var result = context.ShareFileSendFileWithLink(maxDownloads, requireSecurity, notify, expiration, docIds.ToArray(), SelectedFolder.FolderGUID);
@@ -172,6 +172,8 @@ namespace melvaLia.GUI.Client
                 }
             });
             sendFileTask.Start();
+            sendFileTask.ContinueWith(t => System.Windows.MessageBox.Show(t.Exception.GetBaseException().Message, Title),
+                System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
             CallClose(true);
         }
 
