@@ -73,6 +73,11 @@ namespace melvaLia.GUI.Client
             UiSyncHelper.RunInUiThread(() => 
             {
                 SetWaitDialogStatus(StringExt.GetStringFromResource("UserControlPreviewTemplateStatus"), -1, false);
+                if (e.Error != null)
+                {
+                    DebugLogger.WriteException(e.Error);
+                    MessageBox.Show(e.Error.Message);
+                }
             }, true);
         }
 
