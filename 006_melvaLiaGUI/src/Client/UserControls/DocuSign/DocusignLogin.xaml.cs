@@ -64,7 +64,7 @@ namespace melvaLia.GUI.Client.UserControls.DocuSign
                                 UserSettings.Instance.SaveSettingsToDisk();
                                 UserSettings.Instance.SaveSettingsToServer();
                                 setupAction = SetupAction.PrivilegesGranted;
-                                CallClose(true);
+                                this.Dispatcher.Invoke(new Action(() => CallClose(true)));
                             }
                             else
                             {
