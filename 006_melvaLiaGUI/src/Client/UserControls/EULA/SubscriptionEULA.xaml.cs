@@ -17,6 +17,7 @@ namespace melvaLia.GUI.Client.UserControls.EULA
         private string eulaURL = "";
         private bool computerHasInternet;
         private int requestID;
+        private volatile bool isClosed;
 
 
         /// <summary>
@@ -38,7 +39,8 @@ namespace melvaLia.GUI.Client.UserControls.EULA
                 this.Height = 800;
                 this.Width = 600;
                 // The polling thread is not a background thread, so it keeps the process alive
-                // until the server reports a decision.
+                // until the server reports a decision or the window is closed.
+                this.Closed += (s, e) => { this.isClosed = true; };
                 Thread newThread = new Thread(GetIfAcceptOrNot);
                 newThread.Start();
             }
@@ -69,7 +71,7 @@ namespace melvaLia.GUI.Client.UserControls.EULA
         /// </summary>
         private void GetIfAcceptOrNot()
         {
-            while(true)
+            while(!this.isClosed)
             {
                 EulaHelper eulaHelper = new EulaHelper();
                 EulaRequestStatus status = eulaHelper.GetEulaStatus(this.requestID);
@@ -77,13 +79,13 @@ namespace melvaLia.GUI.Client.UserControls.EULA
                 {
                     
                     //Accepted
-                    Dispatcher.Invoke(new Action(() => { AcceptEULA();}));
+                    Dispatcher.Invoke(new Action(() => { if (!this.isClosed) AcceptEULA();}));
                     break;
                 }
                 else if (status.Declined)
                 {
                     //rejected
-                    Dispatcher.Invoke(new Action(() => { DeclineEULA(); }));
+                    Dispatcher.Invoke(new Action(() => { if (!this.isClosed) DeclineEULA(); }));
                     break;
                     
                 }
