@@ -150,7 +150,7 @@ namespace melvaLia.GUI.Client.UserControls.Evrinix
             // never stays selected.
             cbxCounty.SelectedItem = null;
             cbxCounty.Items.AddRange(EvrinixSettings.Instance.PublishCountys(cbxState.SelectedItem as String).ToArray());
-            var sCountie = EvrinixSettings.Instance.CurrentSIFO.DefaultCountie;
+            var sCountie = EvrinixSettings.Instance.CurrentSIFO != null ? EvrinixSettings.Instance.CurrentSIFO.DefaultCountie : null;
             // A saved county is preselected only when it exists in the newly loaded state's list.
             // Otherwise the county is left empty.
             if (ServerSettings.Instance.AllowEvrinixDefaultCounties && !String.IsNullOrEmpty(sCountie) && cbxCounty.Items.Contains(sCountie))
