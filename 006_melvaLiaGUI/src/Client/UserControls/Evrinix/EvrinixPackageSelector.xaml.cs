@@ -118,6 +118,7 @@ namespace melvaLia.GUI.Client.UserControls.Evrinix {
             // fails.
             lblSearching.Visibility = Visibility.Collapsed;
             evrinixPackages.Clear();
+            lbxPackages.Items.Clear();
             if (dPackages == null) {
                 return;
             }
