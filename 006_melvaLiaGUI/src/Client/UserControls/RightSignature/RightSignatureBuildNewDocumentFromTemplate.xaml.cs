@@ -96,7 +96,11 @@ namespace melvaLia.GUI.Client.UserControls.RightSignature
                 finally
                 {
                     // The channel is closed here while the enclosing using block also disposes it.
-                    if (client != null) ((ICommunicationObject)client).Close();
+                    if (client != null)
+                    {
+                        try { ((ICommunicationObject)client).Close(); }
+                        catch (Exception ex) { DebugLogger.WriteException(ex); ((ICommunicationObject)client).Abort(); }
+                    }
                 }
             }
 
