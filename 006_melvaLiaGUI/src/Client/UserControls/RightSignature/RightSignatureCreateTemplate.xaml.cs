@@ -69,7 +69,10 @@ namespace melvaLia.GUI.Client.UserControls.RightSignature
                 {
                     // Close is called here and again by Dispose at the end of the using block.
                     if (client != null)
-                        client.Close();
+                    {
+                        try { client.Close(); }
+                        catch (Exception ex) { DebugLogger.WriteException(ex); client.Abort(); }
+                    }
                 }
             }
 
