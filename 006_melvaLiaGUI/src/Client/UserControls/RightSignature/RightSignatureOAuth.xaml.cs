@@ -62,10 +62,17 @@ namespace melvaLia.GUI.Client.UserControls.RightSignature
                 }
                 catch (EndpointNotFoundException ex) { DebugLogger.WriteException(ex); }
                 catch (FaultException<AldenoServerError> ex) { AldenoUtil.RunServerErrorHandler(ex.Detail); }
+                catch (CommunicationException ex) { DebugLogger.WriteException(ex); }
+                catch (TimeoutException ex) { DebugLogger.WriteException(ex); }
                 finally
                 {
                     if (client != null)
-                        client.Close();
+                    {
+                        if (client.State == CommunicationState.Faulted)
+                            client.Abort();
+                        else
+                            client.Close();
+                    }
                 }
             }
 
