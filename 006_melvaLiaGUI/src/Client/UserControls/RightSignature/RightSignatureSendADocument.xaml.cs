@@ -87,7 +87,10 @@ namespace melvaLia.GUI.Client.UserControls.RightSignature
                 finally
                 {
                     if (client != null)
-                        client.Close();
+                    {
+                        try { client.Close(); }
+                        catch (Exception ex) { DebugLogger.WriteException(ex); client.Abort(); }
+                    }
                 }
             }
 
