@@ -71,10 +71,10 @@ namespace melvaLia.GUI.Client.UserControls.Templates
             if (editedTemplateName.Text == newTemplateDeq.Template.Name)
             {
                 // tempRename sets only DisplayName, so the value written back to the text box is
-                // Template.Name from before the rename.
+                // the DisplayName entered in the rename dialog.
                 if (tempRename(newTemplateDeq))
                 {
-                    editedTemplateName.Text = newTemplateDeq.Template.Name;
+                    editedTemplateName.Text = newTemplateDeq.DisplayName;
                     SaveTemplateWithSpecifiedName();
                 }
             }
@@ -130,10 +130,9 @@ namespace melvaLia.GUI.Client.UserControls.Templates
                 {
                     if (tempRename(newTemplateDeq))
                     {
-                        // The result of the retry is ignored, so true is returned even if the
+                        // The result of the retry is returned, so false is returned if the
                         // second save fails or collides again.
-                        SendTemplateToServer(newTemplateDeq);
-                        return true;
+                        return SendTemplateToServer(newTemplateDeq);
                     }
                 }
                 return false;
