@@ -6,7 +6,9 @@ namespace melvaLia.GUI.Client.UserControls.Templates
     using System.Linq;
     using System.Security.Cryptography;
     using System.Threading;
+    using System.Threading.Tasks;
     using System.Windows;
+    using System.Windows.Threading;
     using System.Windows.Controls;
     using weldeRel.Ext;
     using aldenoShareFileApi.Models.Items;
@@ -27,7 +29,7 @@ namespace melvaLia.GUI.Client.UserControls.Templates
         #region Fields
         /// <summary>
         /// Raised only after the bulk job has been polled to 100 percent or has failed, because
-        /// StartMassApplyProcess blocks the UI thread until then.
+        /// StartMassApplyProcess does not return until then.
         /// </summary>
         public event Action Apply;
         public event Action Cancel;
@@ -147,8 +149,8 @@ namespace melvaLia.GUI.Client.UserControls.Templates
         }
 
         /// <summary>
-        /// Runs on the UI thread and blocks it until the server reports 100 percent; Refresh is
-        /// called first so the wait overlay is drawn before the loop starts.
+        /// Runs on the UI thread and waits, while still pumping it, until the server reports 100
+        /// percent; Refresh is called first so the wait overlay is drawn before the loop starts.
         /// </summary>
         private void StartMassApplyProcess()
         {
@@ -170,11 +172,18 @@ namespace melvaLia.GUI.Client.UserControls.Templates
 
                 // There is no upper bound on the wait; if the server never reports 100 the loop
                 // never ends.
-                while (progress < 100)
+                var frame = new DispatcherFrame();
+                var poll = Task.Run(() =>
                 {
-                    Thread.Sleep(1000);
-                    progress = UpdateJobStatus(jobCode);
-                }
+                    while (progress < 100)
+                    {
+                        Thread.Sleep(1000);
+                        progress = UpdateJobStatus(jobCode);
+                    }
+                });
+                poll.ContinueWith(t => { frame.Continue = false; });
+                Dispatcher.PushFrame(frame);
+                poll.GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
