@@ -133,15 +133,17 @@ namespace melvaLia.GUI.Client.UserControls.Templates
             set;
         }
 
+        private string title = "Template Tutorial Notification";
+
         public string Title
         {
             get
             {
-                return "Template Tutorial Notification";
+                return title;
             }
             set
             {
-                Title = value;
+                title = value;
             }
         }
     }
