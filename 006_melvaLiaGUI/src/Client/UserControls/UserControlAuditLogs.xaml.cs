@@ -203,6 +203,14 @@ namespace melvaLia.GUI.Client.UserControls
             return user.Name;
         }
 
+        private static string EscapeCsvField(string value)
+        {
+            if (value == null)
+                return string.Empty;
+
+            return value.Replace("\"", "\"\"");
+        }
+
         /// <summary>
         /// Disables the main panel while the overlay is shown, so filters cannot change during a
         /// load or save. The message text is set even when hiding the overlay.
@@ -491,8 +499,14 @@ namespace melvaLia.GUI.Client.UserControls
         private void LoadDetailPanel()
         {
             // Assumes ActiveRecord is a DataRecord bound to a AldenoAuditLogDataGridView. When
-            // no record is active, this line throws before the null check runs.
-            AldenoAuditLog log = ((xamDataGridAuditLogs.ActiveRecord as DataRecord).DataItem as AldenoAuditLogDataGridView).GetLog();
+            // no record is active, the detail panel is cleared instead.
+            DataRecord activeRecord = xamDataGridAuditLogs.ActiveRecord as DataRecord;
+            if (activeRecord == null || !(activeRecord.DataItem is AldenoAuditLogDataGridView))
+            {
+                ClearDetailPanel();
+                return;
+            }
+            AldenoAuditLog log = (activeRecord.DataItem as AldenoAuditLogDataGridView).GetLog();
             if (log != null)
             {
                 txtblkFullDate.Text = log.LogDate.ToLongDateString();
@@ -846,8 +860,8 @@ namespace melvaLia.GUI.Client.UserControls
         }
 
         /// <summary>
-        /// records is captured on the UI thread and then enumerated on the worker thread while
-        /// writing the file.
+        /// records is captured on the UI thread and enumerated there, through the dispatcher,
+        /// before the worker thread writes the file.
         /// </summary>
         private void SaveCSVFile()
         {
@@ -910,16 +924,23 @@ namespace melvaLia.GUI.Client.UserControls
                 using (StreamWriter sw = File.CreateText(fileName))
                 {
                     sw.WriteLine("\"DateTime\",\"User\",\"Category\",\"Action\",\"IPAddress\",\"Detail\"");
-                    foreach (Record r in records)
+                    List<AldenoAuditLog> logs = new List<AldenoAuditLog>();
+                    this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                     {
-                        AldenoAuditLog log = ((r as DataRecord).DataItem as AldenoAuditLogDataGridView).GetLog();
+                        foreach (Record r in records)
+                        {
+                            logs.Add(((r as DataRecord).DataItem as AldenoAuditLogDataGridView).GetLog());
+                        }
+                    }));
+                    foreach (AldenoAuditLog log in logs)
+                    {
                         string logLine = string.Format("\"{0}\",\"{1}\",\"{2}\",\"{3}\",\"{4}\",\"{5}\"",
                                                        string.Format("{0} {1}", log.LogDate.ToShortDateString(), log.LogDate.ToLongTimeString()),
-                                                       FindUserName(log.UserID),
-                                                       AuditItemActionUtility.ItemDisplayName(log.ItemActionValue),
-                                                       AuditItemActionUtility.ActionDisplayName(log.ItemActionValue),
-                                                       log.IPAddress,
-                                                       log.Detail.Replace(Environment.NewLine, " "));
+                                                       EscapeCsvField(FindUserName(log.UserID)),
+                                                       EscapeCsvField(AuditItemActionUtility.ItemDisplayName(log.ItemActionValue)),
+                                                       EscapeCsvField(AuditItemActionUtility.ActionDisplayName(log.ItemActionValue)),
+                                                       EscapeCsvField(log.IPAddress),
+                                                       EscapeCsvField(log.Detail.Replace(Environment.NewLine, " ").Replace("\r", " ").Replace("\n", " ")));
                         sw.WriteLine(logLine);
                     }
                     sw.Flush();
