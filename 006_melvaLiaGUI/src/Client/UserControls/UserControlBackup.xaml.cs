@@ -42,10 +42,9 @@ namespace melvaLia.GUI.Client.UserControls {
 					BackupStartTime.Text = bk.BackupStartTime.ToString("t");
 					BackupPath.Text = bk.BackupPath;
 					int backupPeriod = bk.BackupPeriod;
-					// Hourly mode is told apart only by BackupHours above 1. A stored value of 1
-					// falls through to the period checks, and a period that is neither 24 nor 168
-					// leaves every radio button as it was.
-					if (bk.BackupHours > 1) {
+					// Hourly mode is told apart only by BackupHours above 0. A period that is
+					// neither 24 nor 168 leaves every radio button as it was.
+					if (bk.BackupHours > 0) {
 						rbHour.IsChecked = true;
 						txtblkHours.Text = bk.BackupHours.ToString();
 					} else if (backupPeriod == 24) {
@@ -102,8 +101,10 @@ namespace melvaLia.GUI.Client.UserControls {
 			}
 
 			if (rbHour.IsChecked == true) {
-				// txtblkHours is not validated, so empty or non-numeric text throws here.
-				backupPeriod = Convert.ToInt32(txtblkHours.Text);
+				// Empty or non-numeric text in txtblkHours leaves the panel open without saving.
+				if (!int.TryParse(txtblkHours.Text, out backupPeriod)) {
+					return;
+				}
 				bk.BackupHours = backupPeriod;
 			} else if (rbDay.IsChecked == true) {
 				backupPeriod = 24;
