@@ -24,6 +24,7 @@ namespace melvaLia.GUI.Client.UserControls
     private string _newPassword1;
     private string _newPassword2;
     private bool _requireChange;
+    private bool _passwordUpdated;
 
     public UserControlChangePassword()
     {
@@ -236,17 +237,20 @@ namespace melvaLia.GUI.Client.UserControls
       {
         try
         {
+          _passwordUpdated = false;
           var newpassword = PasswordHasher.ComputePasswordHash(NewPassword1);
           // The server receives the current hash together with the new one. The local hash and the
           // change date are updated only after this call returns without an exception.
           serverTasksClient.UserChangePassword(AldenoUser.Current.PasswordHash, newpassword);
           AldenoUser.Current.PasswordHash = newpassword;
           UserSettings.Instance.LastPasswordChangeDate = DateTime.Now;
+          _passwordUpdated = true;
 
         }
         catch (EndpointNotFoundException e)
         {
           DebugLogger.WriteException(e);
+          MessageBox.Show(Application.Current.MainWindow, e.Message);
         }
         catch (FaultException<weldeRel.Commands.AldenoServerError> ex)
         {
@@ -254,7 +258,10 @@ namespace melvaLia.GUI.Client.UserControls
         }
         finally
         {
-          serverTasksClient?.Close();
+          if (serverTasksClient?.State == CommunicationState.Faulted)
+            serverTasksClient.Abort();
+          else
+            serverTasksClient?.Close();
         }
       }
 
@@ -265,9 +272,12 @@ namespace melvaLia.GUI.Client.UserControls
       if (IsInfoValid())
       {
         UpdatePassword();
-        // UpdatePassword catches endpoint and server faults itself, so after those the panel still
-        // closes with true.
-        CloseOutAction(true);
+        // UpdatePassword catches endpoint and server faults itself, so the panel closes with true
+        // only after the server accepted the change.
+        if (_passwordUpdated)
+        {
+          CloseOutAction(true);
+        }
       }
     }
 
