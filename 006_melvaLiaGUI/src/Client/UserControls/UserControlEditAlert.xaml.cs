@@ -251,8 +251,8 @@ namespace melvaLia.GUI.Client.UserControls
             ucMessages.SaveSendMessageRecipients();
             Alert.MessageAndRecipientsXml = ucMessages.GetMessageAndRecipients();
 
-            Alert.WorkflowId = (cmbWorkflows.SelectedItem as WorkflowModel).Id;
-            Alert.WorkflowAssignUserId = (cmbWorkflowAssignUser.SelectedItem as AldenoUserModel).User.UserID;
+            if (cmbWorkflows.SelectedItem is WorkflowModel) Alert.WorkflowId = ((WorkflowModel) cmbWorkflows.SelectedItem).Id;
+            if (cmbWorkflowAssignUser.SelectedItem is AldenoUserModel) Alert.WorkflowAssignUserId = ((AldenoUserModel) cmbWorkflowAssignUser.SelectedItem).User.UserID;
 
             if (Alert.IsTemplateAlert)
             {
