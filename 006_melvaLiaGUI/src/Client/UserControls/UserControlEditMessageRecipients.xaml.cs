@@ -224,7 +224,14 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     if (proxy != null)
                     {
-                        proxy.Close();
+                        if (proxy.State == CommunicationState.Faulted)
+                        {
+                            proxy.Abort();
+                        }
+                        else
+                        {
+                            proxy.Close();
+                        }
                     }
                 }
             }
