@@ -180,6 +180,7 @@ namespace melvaLia.GUI.Client.UserControls
                 catch (System.ServiceModel.EndpointNotFoundException eex)
                 {
                     DebugLogger.WriteException(eex);
+                    throw;
                 }
                 catch (System.ServiceModel.FaultException<weldeRel.Commands.AldenoServerError> fex)
                 {
