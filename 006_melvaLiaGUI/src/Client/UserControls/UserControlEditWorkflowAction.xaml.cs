@@ -79,6 +79,11 @@ namespace melvaLia.GUI.Client.UserControls
 		/// </summary>
 		private const int SelectActionPromptId = -2;
 
+		/// <summary>
+		/// Set when the background load ends with an error, so Save does not store partly loaded data.
+		/// </summary>
+		private volatile bool _loadFailed;
+
 		#endregion Properties
 
 
@@ -1039,10 +1044,17 @@ namespace melvaLia.GUI.Client.UserControls
 			Keyboard.Focus(this.txtName);
 			this.txtName.SelectAll();
 			this.SetVisibleSections();
+			this._loadFailed = false;
 
 			// The task is not awaited. Load* methods return before their Dispatcher callbacks run,
 			// so controls fill in some time after Loaded.
 			var queueTask = Task.Factory.StartNew(LoadTypeSpecificInformation);
+			queueTask.ContinueWith(t =>
+			{
+				this._loadFailed = true;
+				DebugLogger.WriteException(t.Exception.GetBaseException());
+				this.SetErrorText("The action's details could not be loaded.");
+			}, TaskContinuationOptions.OnlyOnFaulted);
 		}
 
 
@@ -1050,6 +1062,12 @@ namespace melvaLia.GUI.Client.UserControls
 
 		private void btnSave_Click(object sender, RoutedEventArgs e)
 		{
+			if (this._loadFailed)
+			{
+				this.SetErrorText("The action's details could not be loaded.");
+				return;
+			}
+
 			if (this.IsInfoValid())
 			{
 				this.SaveTypeSpecificInformation();
