@@ -358,9 +358,13 @@ namespace melvaLia.GUI.Client.UserControls
         private void SaveProfileAndClose()
         {
             Profile.DocID = DocId;
-            // The result of the save is not checked, so the item is updated and the panel closes
-            // even if the server rejected the save.
-            SaveProfile(Profile);
+            // If the server rejects the save, an error is shown and the item and panel are left
+            // as they are.
+            if(!SaveProfile(Profile))
+            {
+                ShowErrorMessage("Communication Error. Please try again.");
+                return;
+            }
             Item.Profile = Profile;
             Item.LoadProfileData(true);
             CloseOut(true);
