@@ -151,13 +151,19 @@ namespace melvaLia.GUI.Client.UserControls
                                                SetWaitDialogStatus(StringExt.GetStringFromResource("UserControlImportDatabaseStatusImporting"));
 
                                                // The continuation runs whether or not the import
-                                               // task faulted, so the overlay is hidden and the
-                                               // panel closes with true whatever the outcome.
+                                               // task faulted, so the overlay is hidden either way.
+                                               // The panel closes with false if the task faulted.
                                                Task.Factory.StartNew(ImportThread).ContinueWith(t => this.Dispatcher.BeginInvoke(new Action(
                                                    () =>
                                                    {
                                                        SetWaitDialogStatus(String.Empty);
-                                                       CloseOutAction(true);
+                                                       if (t.IsFaulted)
+                                                       {
+                                                           var viewer = new WindowExceptionViewer {Owner = Window.GetWindow(this)};
+
+                                                           viewer.ShowDialog(t.Exception.GetBaseException().ToString());
+                                                       }
+                                                       CloseOutAction(!t.IsFaulted);
                                                    })));
                                            }
                                        };
@@ -173,17 +179,19 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     try
                     {
-                        // Only endpoint-not-found and typed server faults are handled. Any other
-                        // exception faults the task.
+                        // Endpoint-not-found and typed server faults are logged or handled and
+                        // then rethrown, so every failure faults the task.
                         client.ServerImportDatabase(_selectedProvider, _dbSettingsXml);
                     }
                     catch (EndpointNotFoundException exc)
                     {
                         DebugLogger.WriteException(exc);
+                        throw;
                     }
                     catch (FaultException<AldenoServerError> exc)
                     {
                         AldenoUtil.RunServerErrorHandler(exc.Detail);
+                        throw;
                     }
                     finally
                     {
@@ -275,6 +283,7 @@ namespace melvaLia.GUI.Client.UserControls
                 catch (EndpointNotFoundException exc)
                 {
                     DebugLogger.WriteException(exc);
+                    result = exc.ToString();
                 }
                 catch (FaultException<AldenoServerError> exc)
                 {
@@ -282,7 +291,9 @@ namespace melvaLia.GUI.Client.UserControls
                 }
                 finally
                 {
-                    if (client != null)
+                    if (client != null && client.State == CommunicationState.Faulted)
+                        client.Abort();
+                    else if (client != null)
                         client.Close();
                 }
             }
