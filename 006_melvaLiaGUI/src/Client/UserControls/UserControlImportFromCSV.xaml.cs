@@ -185,8 +185,8 @@ namespace melvaLia.GUI.Client.UserControls
 
         private void bgwLoadData()
         {
-            // we don't care when this completes, we can go on to profiles
-            Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(LoadCabinets));
+            // cabinets load on the UI thread and finish before profiles are loaded
+            Dispatcher.Invoke(DispatcherPriority.Background, new Action(LoadCabinets));
 
             LoadProfiles();
         }
@@ -232,7 +232,10 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        if (client.State == CommunicationState.Faulted)
+                            client.Abort();
+                        else
+                            client.Close();
                     }
                 }
             }
@@ -279,6 +282,7 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     DebugLogger.WriteLine("UserControlImportFromWindows", "Failed to talk to server in LoadProfiles");
                     DebugLogger.WriteException(ex);
+                    AddErrorMessage(string.Format("{0}:  {1}", "ERROR_COMMUNICATION_WITH_SERVER".GetStringFromResource(), ex.Message));
                 }
                 catch (FaultException<weldeRel.Commands.AldenoServerError> ex)
                 {
@@ -703,6 +707,12 @@ namespace melvaLia.GUI.Client.UserControls
         {
             // An empty status hides the overlay and removes the animated image.
             SetWaitDialogStatus(string.Empty);
+            if (e.Error != null)
+            {
+                DebugLogger.WriteException(e.Error);
+                WindowExceptionViewer.Show(Application.Current.MainWindow, e.Error.Message);
+                return;
+            }
             ShowImportResultsDialog();
         }
 
