@@ -175,10 +175,10 @@ namespace melvaLia.GUI.Client.UserControls
 
         private void bgwLoadData()
         {
-            // LoadCabinets sets the cabinet combo box, so it is posted to the UI thread at
-            // Background priority. LoadProfiles stays on the worker thread and marshals only its
-            // own UI updates.
-            this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(LoadCabinets));
+            // LoadCabinets sets the cabinet combo box, so it runs on the UI thread at Background
+            // priority and the worker waits for it. LoadProfiles stays on the worker thread and
+            // marshals only its own UI updates.
+            this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action(LoadCabinets));
             LoadProfiles();
         }
 
@@ -225,7 +225,10 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        if (client.State == CommunicationState.Faulted)
+                            client.Abort();
+                        else
+                            client.Close();
                     }
                 }
             }
@@ -611,6 +614,12 @@ namespace melvaLia.GUI.Client.UserControls
         private void bgwImport_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             SetImportingDialog(false);
+            if (e.Error != null)
+            {
+                DebugLogger.WriteException(e.Error);
+                WindowExceptionViewer.Show(Application.Current.MainWindow, e.Error.Message);
+                return;
+            }
 
             if (errorMessages.Count > 0)
             {
