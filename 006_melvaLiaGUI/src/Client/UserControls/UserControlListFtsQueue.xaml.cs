@@ -55,8 +55,8 @@ namespace melvaLia.GUI.Client.UserControls
                         Dispatcher.BeginInvoke((Action)(() =>
                         {
                             this.xamDgOcrItems.DataSource = dataItems;
-                            // The wait overlay is hidden only here, after a non-null reply. A null
-                            // list or a caught exception leaves it showing.
+                            // The wait overlay is also hidden in the finally below, so a null
+                            // list or a caught exception does not leave it showing.
                             SetWaitDialogStatus(string.Empty, false);
                         }));
                     }
@@ -69,6 +69,10 @@ namespace melvaLia.GUI.Client.UserControls
                 catch (FaultException<AldenoServerError> ex)
                 {
                     AldenoUtil.RunServerErrorHandler(ex.Detail);
+                }
+                finally
+                {
+                    SetWaitDialogStatus(string.Empty, false);
                 }
             }
             // Runs after the client above has been disposed and opens its own connection. It still
@@ -137,7 +141,11 @@ namespace melvaLia.GUI.Client.UserControls
             SetWaitDialogStatus(StringExt.GetStringFromResource("UserControlQueueLoadingItems"), true);
             // LoadItems runs on a thread-pool task. The wait overlay was queued first and shows
             // until the load finishes.
-            System.Threading.Tasks.Task.Factory.StartNew(LoadItems);
+            System.Threading.Tasks.Task.Factory.StartNew(LoadItems).ContinueWith(t =>
+            {
+                DebugLogger.WriteException(t.Exception);
+                SetWaitDialogStatus(string.Empty, false);
+            }, System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
         }
 
         private void SetWaitDialogStatus(String statusText, bool show)
