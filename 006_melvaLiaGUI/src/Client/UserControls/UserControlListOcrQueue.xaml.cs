@@ -53,8 +53,8 @@ namespace melvaLia.GUI.Client.UserControls
                         Dispatcher.BeginInvoke((Action)(() =>
                         {
                             this.xamDgOcrItems.DataSource = dataItems;
-                            // The overlay is hidden only when a list arrives. A caught exception
-                            // leaves it visible.
+                            // The overlay is hidden when a list arrives, and again once loading
+                            // ends on any path.
                             SetWaitDialogStatus(string.Empty, false);
                         }));
                     }
@@ -83,6 +83,10 @@ namespace melvaLia.GUI.Client.UserControls
                 catch (FaultException<AldenoServerError> ex)
                 {
                     AldenoUtil.RunServerErrorHandler(ex.Detail);
+                }
+                finally
+                {
+                    SetWaitDialogStatus(string.Empty, false);
                 }
             }
         }
