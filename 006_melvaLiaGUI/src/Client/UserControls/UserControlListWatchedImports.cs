@@ -66,10 +66,15 @@ namespace melvaLia.GUI.Client.UserControls
                 }
                 finally
                 {
-                    // Closes the client explicitly on every path, including after a caught fault,
-                    // before the using block disposes it.
+                    // Closes the client explicitly on every path, aborting it instead when a caught
+                    // fault left it faulted, before the using block disposes it.
                     if (svc != null)
-                        svc.Close();
+                    {
+                        if (svc.State == System.ServiceModel.CommunicationState.Faulted)
+                            svc.Abort();
+                        else
+                            svc.Close();
+                    }
                 }
             }
         }
