@@ -462,7 +462,14 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        try
+                        {
+                            client.Close();
+                        }
+                        catch
+                        {
+                            client.Abort();
+                        }
                     }
                 }
             }
@@ -498,7 +505,14 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        try
+                        {
+                            client.Close();
+                        }
+                        catch
+                        {
+                            client.Abort();
+                        }
                     }
                 }
             }
@@ -826,6 +840,7 @@ namespace melvaLia.GUI.Client.UserControls
         private void Thread_CreateAccounts()
         {
             long selectedCount = SelectedDetailsCount();
+            createdCount = 0;
             createGuestUsersResults.Clear();
             createMelreRaFolderResults.Clear();
             mapMelreRaFolderResults.Clear();
