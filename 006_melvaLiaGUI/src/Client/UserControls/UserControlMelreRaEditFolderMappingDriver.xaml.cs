@@ -155,12 +155,12 @@ namespace melvaLia.GUI.Client.UserControls
 
         #region [ucMelreRaSelectDestination]
         /// <summary>
-        /// Cancelling the destination picker closes the whole driver with true instead of returning
-        /// to the mapping panel.
+        /// Cancelling the destination picker returns to the mapping panel with its edits intact.
         /// </summary>
         private void ucMelreRaSelectDestination_Cancel()
         {
-            CallClosing(true);
+            ucMelreRaSelectDestination.Visibility = Visibility.Hidden;
+            ucMelreRaEditFolderMapping.Visibility = Visibility.Visible;
         }
 
         /// <summary>
