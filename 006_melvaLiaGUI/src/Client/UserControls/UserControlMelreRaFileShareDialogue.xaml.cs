@@ -25,6 +25,7 @@ namespace melvaLia.GUI.Client.UserControls
         private List<AldenoFileModel> _docs;
         private ObservableCollection<MelreRaShareViewItem> _sdDrawers;        
         private bool hasErrors = false;
+        private int refilterVersion = 0;
 
         private GifImage waitImage;        
         
@@ -43,13 +44,19 @@ namespace melvaLia.GUI.Client.UserControls
             spnlWaitContent.Children.Add(waitImage);                  
 
             // Load Account Drawers
-            string loadDrawerId = String.Empty;
+            string loadDrawerId = Guid.NewGuid().ToString();
             // Drawers load on a background task that the constructor never waits for. The first
             // list is built from whatever AccessableDrawers holds when RefilterList runs, so it
-            // can start out partial or empty.
+            // can start out partial or empty until the load finishes and the list is refiltered.
             System.Threading.Tasks.Task loadAccDrawers = new System.Threading.Tasks.Task(() =>
             {                
                 MelreRaClientInterface.LoadAccountDrawers(loadDrawerId);
+                Dispatcher.Invoke(new Action(() =>
+                {
+                    if (MelreRaErrors.HasError(loadDrawerId))
+                        MessageBox.Show(string.Format("Unable to load account drawers: {0}", MelreRaErrors.Error(loadDrawerId)));
+                    RefilterList(this.DrawerFilter.Text.ToString());
+                }));
             });
             loadAccDrawers.Start();           
 
@@ -238,6 +245,9 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     SetWaitDialogStatus(string.Empty , false);
 
+                    if (t.IsFaulted)
+                        resultsViewer.AddMessage(t.Exception.GetBaseException().Message);
+
                     // On errors the method returns before clearing the fields, so the create view
                     // stays open with the input kept for another try.
                     if (resultsViewer.HasMessages)
@@ -284,7 +294,9 @@ namespace melvaLia.GUI.Client.UserControls
                 // This runs on a worker thread and sends only to drawers marked IsSelected. Each
                 // drawer gets its own sender, so errors are collected per drawer into the shared
                 // resultsViewer.
-                foreach (MelreRaShareViewItem selectedDrawer in SdDrawers.Where(w => w.IsSelected))
+                List<MelreRaShareViewItem> selectedDrawers = null;
+                Dispatcher.Invoke(new Action(() => { selectedDrawers = SdDrawers.Where(w => w.IsSelected).ToList(); }));
+                foreach (MelreRaShareViewItem selectedDrawer in selectedDrawers)
                 {
                     MelreRaFileSender sender = CreateMelreRaFileSender(selectedDrawer);
 
@@ -308,6 +320,9 @@ namespace melvaLia.GUI.Client.UserControls
                 Dispatcher.Invoke(new Action(() =>
                 {
                     SetWaitDialogStatus(string.Empty, false);
+
+                    if (t.IsFaulted)
+                        resultsViewer.AddMessage(t.Exception.GetBaseException().Message);
 
                     if (resultsViewer.HasMessages)
                     {
@@ -368,6 +383,7 @@ namespace melvaLia.GUI.Client.UserControls
 
         private void RefilterList(string filter)
         {
+            int version = System.Threading.Interlocked.Increment(ref refilterVersion);
             System.Threading.Tasks.Task filterTask = new System.Threading.Tasks.Task(() =>
             {
                 List<SdFolder> filteredResults = new List<SdFolder>();
@@ -376,16 +392,16 @@ namespace melvaLia.GUI.Client.UserControls
                 filteredResults = FilterDrawers(filter);
 
                 // Clear the ui list
-                Dispatcher.Invoke(new Action(() => { SdDrawers.Clear(); }));
+                Dispatcher.Invoke(new Action(() => { if (version == refilterVersion) SdDrawers.Clear(); }));
 
                 // Refilter the ui list
                 foreach (SdFolder drawer in filteredResults)
                 {
                     Dispatcher.Invoke(new Action(() =>
                     {
-                        // Typing quickly can start overlapping refilter tasks whose adds
-                        // interleave. The id check keeps each drawer from being listed twice.
-                        if (SdDrawers.Where(w => w.DrawerId == drawer.id).ToList().Count < 1)
+                        // Typing quickly can start overlapping refilter tasks; only the newest one
+                        // changes the list. The id check keeps each drawer from being listed twice.
+                        if (version == refilterVersion && SdDrawers.Where(w => w.DrawerId == drawer.id).ToList().Count < 1)
                             SdDrawers.Add(new MelreRaShareViewItem(drawer));
                     }));
                 }
