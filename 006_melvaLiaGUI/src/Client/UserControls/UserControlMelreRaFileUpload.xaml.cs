@@ -381,7 +381,7 @@ namespace melvaLia.GUI.Client.UserControls
             //
             // figure out what the results should say
             //
-            if (fileUploadMessages.Length == 0)
+            if (fileUploadMessages.Length == 0 && !errorCompletingFileUpload)
             {
                 fileUploadMessages.AppendLine(StringExt.GetStringFromResource("UserControlMelreRaSendFilesComplete"));
             }
@@ -644,8 +644,7 @@ namespace melvaLia.GUI.Client.UserControls
         }
 
         /// <summary>
-        /// Only sets a flag. DisplayResultsDialog reads it and adds the unable-to-upload header,
-        /// but only when error messages were also recorded.
+        /// Only sets a flag. DisplayResultsDialog reads it and adds the unable-to-upload header.
         /// </summary>
         void fileSender_CompleteFileUploadError()
         {
