@@ -516,7 +516,7 @@ namespace melvaLia.GUI.Client.UserControls
         /// </summary>
         private string GetSelectedAttributeValue(AldenoProfile profile, string drawerName)
         {
-            AldenoAttribute foundAttribute = profile.Attributes.Find(c => c.AttributeID == SelectedAttribute.AttributeID);
+            AldenoAttribute foundAttribute = (profile == null) ? null : profile.Attributes.Find(c => c.AttributeID == SelectedAttribute.AttributeID);
             if (foundAttribute != null)
             {
                 if (string.IsNullOrEmpty(foundAttribute.Value))
@@ -585,7 +585,7 @@ namespace melvaLia.GUI.Client.UserControls
             List<SdGuestUser> guestUsers = MelreRaClientInterface.GetGuestUsersByAccount(errorId);
             if (guestUsers == null)
             {
-                ShowMessage(MelreRaErrors.Error(errorId), true);
+                this.Dispatcher.Invoke(new Action(() => ShowMessage(MelreRaErrors.Error(errorId), true)));
                 return null;
             }
 
@@ -626,7 +626,7 @@ namespace melvaLia.GUI.Client.UserControls
             SdGuestUser selectedUser = MelreRaClientInterface.GetGuestUserByLoginId(errorId, match.LoginId);
             if (selectedUser == null)
             {
-                ShowMessage(MelreRaErrors.Error(errorId), true);
+                this.Dispatcher.Invoke(new Action(() => ShowMessage(MelreRaErrors.Error(errorId), true)));
                 return null;
             }
 
@@ -878,7 +878,14 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     if (serverTask != null)
                     {
-                        serverTask.Close();
+                        try
+                        {
+                            serverTask.Close();
+                        }
+                        catch
+                        {
+                            serverTask.Abort();
+                        }
                     }
                 }
             }
@@ -917,7 +924,14 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     if (serverTask != null)
                     {
-                        serverTask.Close();
+                        try
+                        {
+                            serverTask.Close();
+                        }
+                        catch
+                        {
+                            serverTask.Abort();
+                        }
                     }
                 }
             }
