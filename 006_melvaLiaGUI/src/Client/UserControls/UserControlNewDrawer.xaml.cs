@@ -133,7 +133,7 @@ namespace melvaLia.GUI.Client.UserControls
         {
             List<AldenoCabinet> cabinets = null;
 
-            // Close in the finally block runs before the using block disposes the client.
+            // Close or Abort in the finally block runs before the using block disposes the client.
             using (ServerTasksClient client = ServerTaskClientExt.GetServerTaskClient())
             {
                 try
@@ -149,7 +149,12 @@ namespace melvaLia.GUI.Client.UserControls
                 finally
                 {
                     if (client != null)
-                        client.Close();
+                    {
+                        if (client.State == CommunicationState.Faulted)
+                            client.Abort();
+                        else
+                            client.Close();
+                    }
                 }
             }
             return cabinets;
