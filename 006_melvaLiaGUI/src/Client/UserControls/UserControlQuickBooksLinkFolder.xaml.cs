@@ -242,19 +242,18 @@ namespace melvaLia.GUI.Client.UserControls
         }
 
         /// <summary>
-        /// Walks up the logical tree from the parent until it reaches an element whose immediate
-        /// base type is Window. A window type derived more than one level from Window does not stop
-        /// the walk.
+        /// Walks up the logical tree from the parent until it reaches a Window. If the logical tree
+        /// ends first, the window hosting the control is used.
         /// </summary>
         private Window GetParentWindow()
         {            
-            DependencyObject parent = Parent;
+            DependencyObject parent = this;
             do
             {
                 parent = LogicalTreeHelper.GetParent(parent);
             }
-            while (parent.GetType().BaseType != typeof(Window));
-            return parent as Window;
+            while (parent != null && !(parent is Window));
+            return parent as Window ?? Window.GetWindow(this);
         }
 
         private void ShowApplyTemplateWindow(AldenoDirectoryModel directory, Window currentWindow)
