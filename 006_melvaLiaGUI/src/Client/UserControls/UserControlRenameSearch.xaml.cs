@@ -149,7 +149,14 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        if (client.State == CommunicationState.Faulted)
+                        {
+                            client.Abort();
+                        }
+                        else
+                        {
+                            client.Close();
+                        }
                     }
                 }
             }
