@@ -79,7 +79,19 @@ namespace melvaLia.GUI.Client.UserControls
 
             Task.Factory.StartNew(() => {
                 
-                file.CheckInFile_AsNewVersion(CheckInNewVersionProgress);
+                try
+                {
+                    file.CheckInFile_AsNewVersion(CheckInNewVersionProgress);
+                }
+                catch (Exception ex)
+                {
+                    this.Dispatcher.BeginInvoke(new Action(() => {
+                        spnlPleaseWait.Visibility = Visibility.Collapsed;
+                        spnlDialog.Visibility = Visibility.Visible;
+                        MessageBox.Show(ex.Message, Title);
+                    }));
+                    return;
+                }
                 // Runs on the worker thread after the upload finishes, so CloseOutAction handlers
                 // are invoked off the UI thread.
                 CallClosing(true);
@@ -99,7 +111,10 @@ namespace melvaLia.GUI.Client.UserControls
             // issued.
             Task.Factory.StartNew(() => {
                 file.CheckInFile();
-            });
+            }).ContinueWith(t => {
+                string msg = t.Exception.GetBaseException().Message;
+                this.Dispatcher.BeginInvoke(new Action(() => MessageBox.Show(msg, Title)));
+            }, TaskContinuationOptions.OnlyOnFaulted);
 
             CallClosing(false);
         }
@@ -107,8 +122,8 @@ namespace melvaLia.GUI.Client.UserControls
         private void CheckInNewVersionProgress(object sender, ProgressStreamReportEventArgs args)
         {
             // StreamPosition over StreamLength scaled to the bar's 0..100 range, e.g. 512 of 2048
-            // bytes gives 25; a zero length gives a non-finite value.
-            double val = ((double)args.StreamPosition) / ((double)args.StreamLength);
+            // bytes gives 25; a zero length counts as complete.
+            double val = args.StreamLength > 0 ? ((double)args.StreamPosition) / ((double)args.StreamLength) : 1.0;
             val *= 100.0;
 
             // Progress is reported from the worker task, so the bar is only touched through the
