@@ -901,6 +901,8 @@ namespace melvaLia.GUI.Client.UserControls
 
 					if (dataObject.GetDataPresent("aldenoTemplate"))
 						_toDrop = (AldenoTemplateTreeViewView)dataObject.GetData("aldenoTemplate");
+					else
+						_toDrop = null;
 
 					if (_toDrop != null)
 					{
