@@ -46,6 +46,11 @@ namespace melvaLia.GUI.Client.UserControls
             // rather than failing.
             worker.RunWorkerCompleted += (object sender, RunWorkerCompletedEventArgs e) =>
             {
+                if (e.Error != null)
+                {
+                    DebugLogger.WriteException(e.Error);
+                    return;
+                }
                 (e.Result as List<UserSession>)?.ForEach(session =>
                     {
                         sessions.Add(new UserSessionView(session));
