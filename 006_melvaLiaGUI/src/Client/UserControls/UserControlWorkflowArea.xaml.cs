@@ -454,7 +454,10 @@ namespace melvaLia.GUI.Client.UserControls
                     {
                         // A null result is treated as an error. The list stays empty and shows the
                         // "no pending items" text.
-                        WindowExceptionViewer.Show(Application.Current.MainWindow, "UnableToLoadAssignedWorkflowItems".GetStringFromResource());                        
+                        this.Dispatcher.Invoke(new Action(() =>
+                        {
+                            WindowExceptionViewer.Show(Application.Current.MainWindow, "UnableToLoadAssignedWorkflowItems".GetStringFromResource());
+                        }), null);
                     }
 
                     // ItemsSource is assigned after filling, and the empty-state text is chosen
@@ -521,7 +524,10 @@ namespace melvaLia.GUI.Client.UserControls
                     }
                     else
                     {
-                        WindowExceptionViewer.Show(Application.Current.MainWindow, "UnableToLoadTrackedWorkflowItems".GetStringFromResource());                        
+                        this.Dispatcher.Invoke(new Action(() =>
+                        {
+                            WindowExceptionViewer.Show(Application.Current.MainWindow, "UnableToLoadTrackedWorkflowItems".GetStringFromResource());
+                        }), null);
                     }
 
                     this.Dispatcher.BeginInvoke(new Action(() =>
@@ -580,7 +586,10 @@ namespace melvaLia.GUI.Client.UserControls
                     }
                     else
                     {
-                        WindowExceptionViewer.Show(Application.Current.MainWindow, "UnableToLoadFinishedWorkflowItems".GetStringFromResource());                        
+                        this.Dispatcher.Invoke(new Action(() =>
+                        {
+                            WindowExceptionViewer.Show(Application.Current.MainWindow, "UnableToLoadFinishedWorkflowItems".GetStringFromResource());
+                        }), null);
                     }
 
                     this.Dispatcher.BeginInvoke(new Action(() =>
