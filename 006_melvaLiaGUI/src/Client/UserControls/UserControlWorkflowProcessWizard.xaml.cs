@@ -135,15 +135,18 @@ namespace melvaLia.GUI.Client.UserControls
             _nextAction = nextAction;
             if (this.IsCurrentActionDataValid())
             {
+                SetNextEnabled(false);
                 // The step runs on a thread-pool thread so the UI stays responsive during server
                 // calls. For that reason every step method reads and writes controls only through
                 // the Dispatcher.
                 Task.Factory.StartNew(ExecuteCurrentAction)
                     .ContinueWith(t =>
                     {
-                        if (t.Result)
+                        if (!t.IsFaulted && t.Result)
                         {
                             SetWaitDialogStatus("Saving workflow...");
+                            WorkflowActionModel shownAction = Instance.CurrentAction;
+                            long assignedUserId = Instance.AssignedUserId;
                             Instance.CurrentAction = _nextAction;
 
                             // A null next action means the workflow ends here. Clearing the
@@ -155,8 +158,22 @@ namespace melvaLia.GUI.Client.UserControls
 
                             // The save result decides whether the next continuation redraws the
                             // wizard. A failed step returns false and skips the save, so
-                            // CurrentAction stays on the step that failed.
-                            return this.SaveWorkflowInstance();
+                            // CurrentAction stays on the step that failed; a failed save puts
+                            // CurrentAction and the assignee back to match the step still shown.
+                            bool saved = false;
+                            try
+                            {
+                                saved = this.SaveWorkflowInstance();
+                            }
+                            finally
+                            {
+                                if (!saved)
+                                {
+                                    Instance.CurrentAction = shownAction;
+                                    Instance.AssignedUserId = assignedUserId;
+                                }
+                            }
+                            return saved;
                         }
                         else
                         {
@@ -167,7 +184,7 @@ namespace melvaLia.GUI.Client.UserControls
                     .ContinueWith(t =>
                     {
                         SetWaitDialogStatus(string.Empty);
-                        if (t.Result)
+                        if (!t.IsFaulted && t.Result)
                         {
                             // The continuation runs off the UI thread, so the redraw is
                             // marshalled. The redraw can start GoToNextAction again through
@@ -270,7 +287,8 @@ namespace melvaLia.GUI.Client.UserControls
                         catch (Exception ex)
                         {
                             DebugLogger.WriteExceptionWithComments(ex, "When storing document to workflow!");
-                            MessageBox.Show(StringExt.GetStringFromResource("ErrorNoOpenPermissionAction"), StringExt.GetStringFromResource("ErrorNoOpenPermissionTitle"));
+                            this.SetErrorMessage("There was an error storing the file. See the debug logs for more information.");
+                            return false;
                         }
                         finally
                         {
@@ -390,6 +408,7 @@ namespace melvaLia.GUI.Client.UserControls
                     }
                     finally
                     {
+                        fs.Close();
                         if (client != null) { client.Close(); }
                     }
                 }
@@ -758,10 +777,13 @@ namespace melvaLia.GUI.Client.UserControls
                     catch (EndpointNotFoundException ex)
                     {
                         DebugLogger.WriteException(ex);
+                        this.SetErrorMessage("There was an error updating the profile. See the debug logs for more information.");
+                        return false;
                     }
                     catch (FaultException<AldenoServerError> ex)
                     {
                         AldenoUtil.RunServerErrorHandler(ex.Detail);
+                        return false;
                     }
                     finally
                     {
@@ -1017,10 +1039,13 @@ namespace melvaLia.GUI.Client.UserControls
                 catch (EndpointNotFoundException ex)
                 {
                     DebugLogger.WriteException(ex);
+                    this.SetErrorMessage("There was an error saving the workflow. See the debug logs for more information.");
+                    return false;
                 }
                 catch (FaultException<AldenoServerError> ex)
                 {
                     AldenoUtil.RunServerErrorHandler(ex.Detail);
+                    return false;
                 }
                 finally
                 {
@@ -1617,7 +1642,7 @@ namespace melvaLia.GUI.Client.UserControls
                 if (route.AttributeId > 0)
                 {
                     AldenoAttribute attribute = aldenoProfile.Attributes.Find(a => a.AttributeID == route.AttributeId);
-                    AldenoAttributeModel attributeModel = new AldenoAttributeModel(attribute);
+                    AldenoAttributeModel attributeModel = attribute != null ? new AldenoAttributeModel(attribute) : null;
                     if (attributeModel != null)
                     {
                         string attributeValue = "";
@@ -1633,6 +1658,7 @@ namespace melvaLia.GUI.Client.UserControls
                                 switch(attributeModel.Language)
                                 {                                        
                                     case "en-US":
+                                    default:
                                         attributeValue = Regex.Replace(attributeModel.Value, @"[^0-9\.]", "");
                                         attributeSearchResultValue = Regex.Replace(route.CompareValue, @"[^0-9\.]", "");
                                         break;
@@ -1734,6 +1760,7 @@ namespace melvaLia.GUI.Client.UserControls
                                 }
                                 break;
                             case WorkflowAttributeCompareMethod.GreaterThan:
+                                if (string.IsNullOrWhiteSpace(attributeModel.Value)) { break; }
                                 switch (attributeModel.Type)
                                 {
                                     case AldenoAttributeType.Number:
@@ -1753,6 +1780,7 @@ namespace melvaLia.GUI.Client.UserControls
                                 }
                                 break;
                             case WorkflowAttributeCompareMethod.GreaterThanOrEqualTo:
+                                if (string.IsNullOrWhiteSpace(attributeModel.Value)) { break; }
                                 switch (attributeModel.Type)
                                 {
                                     case AldenoAttributeType.Number:
@@ -2398,6 +2426,11 @@ namespace melvaLia.GUI.Client.UserControls
                             if (client != null) { client.Close(); }
                         }
                     }
+                }
+
+                if (destinationDoc.Permissions == null)
+                {
+                    return false;
                 }
 
                 switch (typeToCheck)
