@@ -94,7 +94,14 @@ namespace melvaLia.GUI
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        try
+                        {
+                            client.Close();
+                        }
+                        catch (Exception)
+                        {
+                            client.Abort();
+                        }
                     }
                 }
             }
@@ -142,7 +149,14 @@ namespace melvaLia.GUI
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        try
+                        {
+                            client.Close();
+                        }
+                        catch (Exception)
+                        {
+                            client.Abort();
+                        }
                     }
                 }
             }
@@ -233,7 +247,14 @@ namespace melvaLia.GUI
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        try
+                        {
+                            client.Close();
+                        }
+                        catch (Exception)
+                        {
+                            client.Abort();
+                        }
                     }
                 }
             }
@@ -282,6 +303,12 @@ namespace melvaLia.GUI
 
             dpnlMain.DataContext = searchDecorator;
             SetWaitDialog(false);
+
+            if (e.Error != null)
+            {
+                DebugLogger.WriteException(e.Error);
+                this.AddErrorMessage(StringExt.GetStringFromResource("ERROR_COMMUNICATION_WITH_SERVER"), e.Error.Message);
+            }
 
             if (errorMessages.Count > 0)
             {
@@ -346,11 +373,11 @@ namespace melvaLia.GUI
 
             // A start date that cannot be parsed becomes DateTime.MinValue and an end date becomes
             // DateTime.MaxValue, which leaves that end of the range open.
-            if (DateTime.TryParse(dpkStart.Value.ToString(), out dateToCheck) == false)
+            if (DateTime.TryParse(Convert.ToString(dpkStart.Value), out dateToCheck) == false)
             {
                 dpkStart.Value = DateTime.MinValue;
             }
-            if (DateTime.TryParse(dpkEnd.Value.ToString(), out dateToCheck) == false)
+            if (DateTime.TryParse(Convert.ToString(dpkEnd.Value), out dateToCheck) == false)
             {
                 dpkEnd.Value = DateTime.MaxValue;
             }
