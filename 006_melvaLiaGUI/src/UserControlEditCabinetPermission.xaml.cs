@@ -43,19 +43,25 @@ namespace melvaLia.GUI
             if (PermissionsInfo != null)
             {
 
-                // Both casts assume the model and its Permissions are the cabinet variants.
+                // The cabinet fields are filled only when the model and its Permissions are the cabinet variants.
                 AldenoCabinetPermissionsModel cabinetPermissionsModel = (PermissionsInfo as AldenoCabinetPermissionsModel);
 
                 txtblkUserName.Text = PermissionsInfo.User.Name;
-                txtblkCabinetName.Text = cabinetPermissionsModel.Cabinet.Name;
+                if (cabinetPermissionsModel != null)
+                {
+                    txtblkCabinetName.Text = cabinetPermissionsModel.Cabinet.Name;
+                }
 
 
                 AldenoDocPermissions docPermissions = PermissionsInfo.Permissions;
                 AldenoCabinetPermissions cabPermissions = docPermissions as AldenoCabinetPermissions;
-                chkViewCabinet.IsChecked = cabPermissions.UserCanViewCabinet;
-                chkEditCabinet.IsChecked = cabPermissions.UserCanEditCabinet;
-                chkPurgeItemsInCabinet.IsChecked = cabPermissions.UserCanPurgeItemsInCabinet;
-                chkRestrictAllOnCabinet.IsChecked = cabPermissions.UserRestrictedOnCabinet;
+                if (cabPermissions != null)
+                {
+                    chkViewCabinet.IsChecked = cabPermissions.UserCanViewCabinet;
+                    chkEditCabinet.IsChecked = cabPermissions.UserCanEditCabinet;
+                    chkPurgeItemsInCabinet.IsChecked = cabPermissions.UserCanPurgeItemsInCabinet;
+                    chkRestrictAllOnCabinet.IsChecked = cabPermissions.UserRestrictedOnCabinet;
+                }
 
                 chkView.IsChecked = docPermissions.UserCanView;
                 chkOpen.IsChecked = docPermissions.UserCanOpen;
@@ -115,10 +121,13 @@ namespace melvaLia.GUI
             
             AldenoDocPermissions docPermissions = PermissionsInfo.Permissions;
             AldenoCabinetPermissions cabinetPermissions = docPermissions as AldenoCabinetPermissions;
-            cabinetPermissions.UserCanViewCabinet = chkViewCabinet.IsChecked.GetValueOrDefault();
-            cabinetPermissions.UserCanEditCabinet = chkEditCabinet.IsChecked.GetValueOrDefault();
-            cabinetPermissions.UserCanPurgeItemsInCabinet = chkPurgeItemsInCabinet.IsChecked.GetValueOrDefault();
-            cabinetPermissions.UserRestrictedOnCabinet = chkRestrictAllOnCabinet.IsChecked.GetValueOrDefault();
+            if (cabinetPermissions != null)
+            {
+                cabinetPermissions.UserCanViewCabinet = chkViewCabinet.IsChecked.GetValueOrDefault();
+                cabinetPermissions.UserCanEditCabinet = chkEditCabinet.IsChecked.GetValueOrDefault();
+                cabinetPermissions.UserCanPurgeItemsInCabinet = chkPurgeItemsInCabinet.IsChecked.GetValueOrDefault();
+                cabinetPermissions.UserRestrictedOnCabinet = chkRestrictAllOnCabinet.IsChecked.GetValueOrDefault();
+            }
 
             docPermissions.UserCanView = chkView.IsChecked.GetValueOrDefault();
             docPermissions.UserCanOpen = chkOpen.IsChecked.GetValueOrDefault();
