@@ -79,11 +79,13 @@ namespace melvaLia.GUI
             get { return ServerSettings.Instance.KeyEnabledHIPAACompliance; }
             set
             {
+                bool keyChanged = ServerSettings.Instance.KeyEnabledHIPAACompliance != value;
                 ServerSettings.Instance.KeyEnabledHIPAACompliance = value;
                 Changed("CanTrackUserActions");
-                // Tracking follows the key: whatever this is set to overrides the user's checkbox
-                // choice.
-                TrackUserActions = value;
+                // Tracking follows the key when the key changes; setting the same value again keeps
+                // the user's checkbox choice.
+                if (keyChanged)
+                    TrackUserActions = value;
             }
         }
 
@@ -765,7 +767,9 @@ namespace melvaLia.GUI
 				}
 				finally
 				{
-					if(client != null)
+					if(client != null && client.State == CommunicationState.Faulted)
+						client.Abort();
+					else if(client != null)
 						client.Close();
 					SetWaitDialogStatus(string.Empty);
 					this.ReportTestConnectionResults(result);
@@ -849,8 +853,7 @@ namespace melvaLia.GUI
         {
 	       if (ServerSettings.Instance.SelectedDatabaseProvider == AldenoDatabaseProviderSelection.SqlServer)
 				ServerSettings.Instance.MsSqlUserPassword = this.pwdMsSqlPassword.Password;
-	       else
-				ServerSettings.Instance.WorkflowMsSqlUserPassword = this.pwdMsSqlPasswordWF.Password;
+	       ServerSettings.Instance.WorkflowMsSqlUserPassword = this.pwdMsSqlPasswordWF.Password;
 		}
 
         #endregion
