@@ -152,6 +152,13 @@ namespace melvaLia.GUI
       // the control closes.
       removeTemps.RunWorkerCompleted += (s, e) =>
         {
+          if (e.Error != null)
+          {
+            SetWaitDialogStatus(string.Empty, false);
+            MessageBox.Show(e.Error.Message, Application.Current.MainWindow.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+            return;
+          }
+
           if (IsMass)
           {
             ActiveCabinetNodes.ForEach(activeNode =>
@@ -192,6 +199,13 @@ namespace melvaLia.GUI
 
       removeTemps.RunWorkerCompleted += (s, e) =>
         {
+          if (e.Error != null)
+          {
+            SetWaitDialogStatus(string.Empty, false);
+            MessageBox.Show(e.Error.Message, Application.Current.MainWindow.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+            return;
+          }
+
           ActiveNodes.ForEach(activeNode =>
             {
               activeNode.Refresh();
