@@ -156,9 +156,15 @@ namespace melvaLia.GUI
                     }
                     finally
                     {
-                        // Close runs here, and the using block then also disposes the client.
+                        // Close (or Abort, when the channel has faulted) runs here, and the using
+                        // block then also disposes the client.
                         if (client != null)
-                            client.Close();
+                        {
+                            if (client.State == CommunicationState.Faulted)
+                                client.Abort();
+                            else
+                                client.Close();
+                        }
                     }
                 }
             }
