@@ -201,15 +201,20 @@ namespace melvaLia.GUI
             _applyTemplateWorker.DoWork += (s, e) =>
             {
                 // Runs on a thread-pool thread. An exception here is passed to RunWorkerCompleted
-                // through e.Error, which is not checked, so the node is refreshed and the dialog
-                // closes anyway.
+                // through e.Error, which is shown to the user and keeps the dialog open.
                 ActiveNode.ApplyTemplates(Tids, overwritePermissions);
             };
             // RunWorkerCompleted runs on the UI thread when the worker is created there, so
-            // Refresh and closing can touch the UI. The wait overlay is never hidden, but the
-            // dialog closes.
+            // Refresh and closing can touch the UI. On success the wait overlay is not hidden,
+            // but the dialog closes.
             _applyTemplateWorker.RunWorkerCompleted += (s, e) =>
             {
+                if (e.Error != null)
+                {
+                    this.SetWaitDialogStatus(string.Empty, false);
+                    MessageBox.Show(CurentWindow, e.Error.Message, Application.Current.MainWindow.Title, MessageBoxButton.OK);
+                    return;
+                }
                 ActiveNode.Refresh();
                 this.CallClosing();
             };
