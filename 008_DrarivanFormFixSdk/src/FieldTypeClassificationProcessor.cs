@@ -278,8 +278,10 @@ namespace Drarivan.FormFixSdk
 			// already a multiple of 4, so the locked rows have no padding.
 			Size desired_input = new Size() { Width = 132, Height = 96 };
 
-			using (bnw original = formImage.ToBitmap(false))
+			using (bnw full = formImage.ToBitmap(false))
+			using (bnw original = full.Clone(Area, full.PixelFormat))
 			{
+				original.SetResolution(full.HorizontalResolution, full.VerticalResolution);
 				List<bnw> splits = Split(original, desired_input.Width, desired_input.Height);
 
 				foreach (bnw split in splits)
