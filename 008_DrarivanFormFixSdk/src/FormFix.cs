@@ -86,6 +86,7 @@ namespace Drarivan.FormFixSdk
                 availableExtensions.AppendLine();
 
                 // Initialize our Worker.
+                ptrDesignRun = new WorkerImports.DesignRunProc(OnDesignRun);
                 ErrorInfo errorInfo = new ErrorInfo();
                 if (0 != WorkerImports.WorkerInitialize(out worker,
 					availableExtensions.ToString(),
