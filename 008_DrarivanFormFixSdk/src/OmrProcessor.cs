@@ -784,14 +784,18 @@ namespace Drarivan.FormFixSdk
         /// if false, then only unmanaged resources will be disposed.</param>
         protected virtual void Dispose(bool disposing)
         {
-            // The block runs only when disposing is true and the handle is still open, so the
-            // finalizer's Dispose(false) leaves both alone. After the first run pObject is null,
+            // The GCHandle is freed on both paths so the SatelliteHandle can be finalized.
+            // The block below runs only when disposing is true and the handle is still open, so the
+            // finalizer's Dispose(false) leaves the SatelliteHandle alone. After the first run pObject is null,
             // and repeated Dispose calls do nothing.
+            if (pObj_GCHandle.IsAllocated)
+            {
+                pObj_GCHandle.Free();
+            }
             if (pObject != null && !pObject.IsInvalid && !pObject.IsClosed && disposing)
             {
                 // The GCHandle is freed before the SatelliteHandle is disposed and the field
                 // cleared.
-                pObj_GCHandle.Free();
                 pObject.Dispose();
                 pObject = null;
             }
