@@ -152,7 +152,7 @@ namespace Drarivan.FormFixSdk
                 float single12 = System.Convert.ToSingle(element12);
                 float single22 = System.Convert.ToSingle(element22);
                 float single32 = System.Convert.ToSingle(element32);
-                matrix = new Matrix(single11, single12, single31, single21, single22, single32);
+                matrix = new Matrix(single11, single12, single21, single22, single31, single32);
             }
             catch(Exception)
             {
