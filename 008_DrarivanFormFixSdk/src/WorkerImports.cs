@@ -729,7 +729,7 @@ namespace Drarivan.FormFixSdk
         /// </summary>
         [DllImport("Drarivan.FormFix5.Common.5.2.0.108.ssm", EntryPoint = "WorkerFieldTypeProcessor_LoadModel")]
         internal static extern Int32 WorkerFieldTypeProcessor_LoadModel([In] SatelliteHandle pObject,
-       [In, MarshalAs(UnmanagedType.LPArray, ArraySubType= UnmanagedType.U8)] byte[] modelData, [In] Int32 modelDataSize,
+       [In, MarshalAs(UnmanagedType.LPArray, ArraySubType= UnmanagedType.U1)] byte[] modelData, [In] Int32 modelDataSize,
        [In, Out] ErrorInfo errorInfo);
 
         /// <summary>
@@ -808,7 +808,10 @@ namespace Drarivan.FormFixSdk
             {
                 // The loader is assigned before the try block so the catch can ask it for the
                 // extraction path.
-                workerLoader = new WorkerLoader();
+                if (!workerDllLoaded)
+                {
+                    workerLoader = new WorkerLoader();
+                }
                 try
                 {
                     if (!workerDllLoaded)
