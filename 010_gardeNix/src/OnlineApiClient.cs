@@ -184,7 +184,7 @@ namespace gardeNix
         }
 
         /// <summary>
-        /// Sends a user id but posts to the same user-name token endpoint as the overload above.
+        /// Sends a user id and posts to the user-id token endpoint.
         /// </summary>
         public string Login(string applicationId, long userId, string password)
         {
@@ -193,7 +193,7 @@ namespace gardeNix
             headers.Add(HeaderNameAldenoUserId, userId.ToString());
             headers.Add(HeaderNameAldenoUserPassword, password);
 
-            using (var response = this.ExecuteHttpRequest(RequestUrlGenerateUserAuthToken, headers, string.Empty))
+            using (var response = this.ExecuteHttpRequest(RequestUrlGenerateUserAuthTokenByUserId, headers, string.Empty))
             {
                 if (response == null || response.Content == null)
                 {
@@ -258,7 +258,7 @@ namespace gardeNix
                     jsonContent = string.Empty;
                 }
 
-                using (var content = new StringContent(jsonContent))
+                using (var content = new StringContent(jsonContent, System.Text.Encoding.UTF8, AppJsonContentType))
                 {
                     response = this.httpClient.PostAsync(requestUrl, content).Result;
                     // Every non-success status is turned into UnauthorizedException, whatever the
@@ -537,8 +537,7 @@ namespace gardeNix
 
         /// <summary>
         /// Gives the child each parent permission it lacks, matched on user id and permission type.
-        /// The loop ends at the first permission the child already holds, so later parent
-        /// permissions are not applied.
+        /// Parent permissions the child already holds are skipped.
         /// </summary>
         public void CopyParentPermissionsToChild(long parentId, long childId)
         {
@@ -548,10 +547,10 @@ namespace gardeNix
 
             foreach (var permission in parentPermissions)
             {
-                //if node already has permissions copy - stop. 
+                //if node already has this permission - skip it. 
                 if (childPermissions.Any(item => item.AldenoUserId == permission.AldenoUserId && item.PermissionType == permission.PermissionType))
                 {
-                    break;
+                    continue;
                 }
 
                 // The parent's permission object is reused with its object id changed, then sent
@@ -723,8 +722,8 @@ namespace gardeNix
         #endregion
 
         /// <summary>
-        /// The static instance still points at this object after disposal, so GetInstance keeps
-        /// returning it.
+        /// The static instance no longer points at this object after disposal, so GetInstance
+        /// makes a new one.
         /// </summary>
         public void Dispose()
         {
@@ -732,6 +731,10 @@ namespace gardeNix
             {
                 this.httpClient.Dispose();
                 this.httpClient = null;
+            }
+            if (ReferenceEquals(onlineApiClient, this))
+            {
+                onlineApiClient = null;
             }
         }
     }
