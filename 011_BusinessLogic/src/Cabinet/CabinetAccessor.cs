@@ -153,8 +153,11 @@ namespace BusinessLogic.Cabinet
             var cabinet = new AldenoCabinet { Name = name };
             if (expressAccessor != null)
             {
-                // In Utopia mode a null accountId reaches this line, because GetByName returned
-                // null, and .Value throws InvalidOperationException.
+                // In Utopia mode a cabinet needs an account, so a null accountId gives null.
+                if (accountId == null)
+                {
+                    return null;
+                }
                 return expressAccessor.SaveCabinet(cabinet, accountId.Value);
             }
 
@@ -276,7 +279,11 @@ namespace BusinessLogic.Cabinet
                createdBy = apiClient.UserName
             };
             node = apiClient.CreateNode(oNode);
-          
+            // A null node means the server did not create it, and null is returned.
+            if (node == null)
+            {
+                return null;
+            }
 
             cabinet.CabinetID = Convert.ToInt64(node.id);
             return cabinet;
@@ -356,7 +363,14 @@ namespace BusinessLogic.Cabinet
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        try
+                        {
+                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
+                        }
+                        catch (Exception)
+                        {
+                            client.Abort();
+                        }
                     }
                 }
             }
@@ -403,7 +417,14 @@ namespace BusinessLogic.Cabinet
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        try
+                        {
+                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
+                        }
+                        catch (Exception)
+                        {
+                            client.Abort();
+                        }
                     }
                 }
             }
