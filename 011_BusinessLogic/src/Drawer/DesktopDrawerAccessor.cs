@@ -46,7 +46,17 @@ namespace BusinessLogic.Drawer
                 {
                     // Close also runs from the using block's Dispose; the explicit call comes
                     // first in finally.
-                    if (client != null) { client.Close(); }
+                    if (client != null)
+                    {
+                        try
+                        {
+                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
+                        }
+                        catch (Exception)
+                        {
+                            client.Abort();
+                        }
+                    }
                 }
             }
 
@@ -90,7 +100,17 @@ namespace BusinessLogic.Drawer
                 }
                 finally
                 {
-                    if (client != null) { client.Close(); }
+                    if (client != null)
+                    {
+                        try
+                        {
+                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
+                        }
+                        catch (Exception)
+                        {
+                            client.Abort();
+                        }
+                    }
                 }
             }
             return aldenoDrawer;
@@ -149,7 +169,17 @@ namespace BusinessLogic.Drawer
                 }
                 finally
                 {
-                    if (client != null) { client.Close(); }
+                    if (client != null)
+                    {
+                        try
+                        {
+                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
+                        }
+                        catch (Exception)
+                        {
+                            client.Abort();
+                        }
+                    }
                 }
             }
         }
@@ -174,7 +204,17 @@ namespace BusinessLogic.Drawer
                 }
                 finally
                 {
-                    if (client != null) { client.Close(); }
+                    if (client != null)
+                    {
+                        try
+                        {
+                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
+                        }
+                        catch (Exception)
+                        {
+                            client.Abort();
+                        }
+                    }
                 }
             }
         }
