@@ -57,9 +57,13 @@ namespace BusinessLogic.Drawer
                 accountID = apiClient.CurrentAccount.accountID,
                 createdBy = apiClient.UserName,
             };
-            // A null node skips caching but the next line then throws NullReferenceException on
-            // node.id.
+            // A null node means the server did not create it; nothing is cached and null is
+            // returned.
             node = apiClient.CreateNode(nodeToSave);
+            if (node == null)
+            {
+                return null;
+            }
             if (node != null && ShouldCache)
             {
                 // The drawer is cached before DocID is set from the server node, so the cached
