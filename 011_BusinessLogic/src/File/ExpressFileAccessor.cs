@@ -152,9 +152,8 @@ namespace BusinessLogic.File
             ExpressApiClient.Models.ExpressProfile profile = apiClient.GetProfileById(file.ProfileID, apiClient.CurrentAccount.accountID);
             ExpressNodeProfile fileProfile = apiClient.GetNodeProfile((int)file.DocID);
 
-            // fileProfile is dereferenced before the null check below, so GetNodeProfile returning
-            // null throws here.
-            if (fileProfile.profileID.HasValue == false || fileProfile.profileID.Value <= 0)
+            // A node with no profile returned by GetNodeProfile is treated as having none.
+            if (fileProfile == null || fileProfile.profileID.HasValue == false || fileProfile.profileID.Value <= 0)
             {
                 fileProfile = CreateDocProfile(file, profile);
             }
