@@ -79,13 +79,16 @@ namespace BusinessLogic.File
         public AldenoObject GetOrCreateAldenoObject(AldenoFile file, bool storeAsNewVersion)
         {
             AldenoObject onlineNode;
+            int dotIndex = file.DisplayName.LastIndexOf('.');
+            string nameWithoutExtension = dotIndex < 0 ? file.DisplayName : file.DisplayName.Substring(0, dotIndex);
+            string extension = dotIndex < 0 ? string.Empty : file.DisplayName.Substring(dotIndex + 1);
 
             if(storeAsNewVersion){
-                // The stored name has no extension, so it is compared without one: "Report.v2.pdf"
-                // searches for "Report.v2". A DisplayName with no '.' makes LastIndexOf return -1
-                // and Substring throw.
-                string nameWithoutExtension = file.DisplayName.Substring(0, file.DisplayName.LastIndexOf('.'));
-                onlineNode = GetFileByName(nameWithoutExtension, file.ParentID);
+                // The stored name has no extension, so it is compared without one and the extension
+                // is compared separately: "Report.v2.pdf" searches for "Report.v2" with "pdf".
+                // A DisplayName with no '.' has an empty extension.
+                onlineNode = apiClient.GetFilesByFolderId(file.ParentID)?
+                    .FirstOrDefault(item => item.Name == nameWithoutExtension && (item.Extension ?? string.Empty) == extension);
                 // With no match, execution falls through and a new node is created.
                 if(onlineNode != null)
                 {
@@ -96,8 +99,8 @@ namespace BusinessLogic.File
             // The split is at the last dot: "a.b.pdf" gives Name "a.b" and Extension "pdf".
             onlineNode = new AldenoObject
             {
-                Name = file.DisplayName.Substring(0, file.DisplayName.LastIndexOf('.')),
-                Extension = file.DisplayName.Substring(file.DisplayName.LastIndexOf('.') + 1),
+                Name = nameWithoutExtension,
+                Extension = extension,
                 TypeEnum = AldenoObjectType.File,
                 ParentAldenoObjectId = file.ParentID,
                 CreatedByUser = apiClient.GetCurrentUser(),
