@@ -112,12 +112,15 @@ namespace BusinessLogic.Folder
             newFolder = apiClient.CreateNode(AldenoDirectory);
 
             //after create node
-            if (newFolder != null && ShouldCache)
+            if (newFolder != null && ShouldCache && CachedChildDirectoriesByParentId.ContainsKey(directory.ParentID))
             {
                 AddToCache(directory);
             }
-            // If CreateNode returned null this line throws, so a failed create surfaces as an
-            // exception here.
+            // A null node means the server did not create it, and null is returned.
+            if (newFolder == null)
+            {
+                return null;
+            }
             directory.DocID = Convert.ToInt64(newFolder.id);
 
             // A ProfileID of -1 means no profile, so no profile data is written for the folder.
@@ -209,6 +212,10 @@ namespace BusinessLogic.Folder
                 }
 
                 directory = CreateByName(id, parts[i], saveProfileFieldsInFolder, parentProfileId, form);
+                if (directory == null)
+                {
+                    return null;
+                }
                 id = directory.DocID;
             }
             return directory;
