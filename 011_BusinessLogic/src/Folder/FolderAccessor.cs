@@ -182,13 +182,13 @@ namespace BusinessLogic.Folder
                         return directory.First();
                     }
                 }
-                // The recursive search passes create on, so a deeper level with no match can
-                // create defaultName there before siblings are tried.
+                // The recursive search does not create, so every subtree is tried before
+                // defaultName is created at this level.
                 if (recursive)
                 {
                     foreach (var item in directories)
                     {
-                        var found = GetByName(item.DocID, name, recursive, create, defaultName, saveProfileFieldsInDrawer, parentProfileId, form);
+                        var found = GetByName(item.DocID, name, recursive, false, defaultName, saveProfileFieldsInDrawer, parentProfileId, form);
                         if (found != null)
                         {
                             return found;
@@ -200,8 +200,7 @@ namespace BusinessLogic.Folder
             {
                 return null;
             }
-            // The new folder is made under the level where the search ended, not at the original
-            // parent.
+            // The new folder is made under the original parent.
             return CreateByName(parentId, defaultName, saveProfileFieldsInDrawer, parentProfileId, form);
         }
 
