@@ -234,6 +234,11 @@ namespace BusinessLogic.Login
                     }
                 }
             }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+                rs.MfaIsRememeberedHash = null;
+            }
             rs.ConnectionResults = ConnectionResults.NotConnected;
             return rs;
         }
