@@ -79,14 +79,13 @@ namespace BusinessLogic.Profile
                     }
                 }
                 // Put results into custom dictionary ( to deal with duplicated keys ) and add values to cache (including nulls)
-                Dictionary<long,AldenoProfile> profilesDictionary = idsProfiles.Where(p => p != null).ToDictionary(k => k.DocID);
+                Dictionary<long,AldenoProfile> profilesDictionary = idsProfiles.Where(p => p != null).GroupBy(k => k.DocID).ToDictionary(g => g.Key, g => g.First());
                 foreach (var id in idsToFind) {
                     AldenoProfile newProfile;
                     profilesDictionary.TryGetValue( id, out newProfile);
                     // Null results are cached too, so documents without a profile are not
-                    // requested again; Add throws if docIds holds the same uncached id twice while
-                    // caching.
-                    if (ShouldCache) DocIdToProfileCache.Add( id, newProfile);
+                    // requested again.
+                    if (ShouldCache) DocIdToProfileCache[id] = newProfile;
                     if (newProfile != null) profiles.Add( newProfile );
                 }
             }
