@@ -105,9 +105,9 @@ namespace BusinessLogic
             if (success)
             {
                 AldenoCabinet cabinet;
-                // A route must exist at this position, because ElementAtOrDefault yields null and
-                // reading Name would throw.
-                if (routes.ElementAtOrDefault(index).Name != "(No cabinet)")
+                // A missing route at this position makes ElementAtOrDefault yield null, and the
+                // cabinet step then fails.
+                if (routes.ElementAtOrDefault(index)?.Name != "(No cabinet)")
                 {
                     if (account == null)
                     {
@@ -179,7 +179,7 @@ namespace BusinessLogic
         private bool DefineCabinetRoute(Route route, out AldenoCabinet cabinet, int? accountId = null)
         {
             cabinet = null;
-            if (route == null || route.RouteTypeId != RouteIndexCabinet || !route.AldenoRouteId.HasValue)
+            if (route == null || route.RouteTypeId != RouteIndexCabinet)
             {
                 return false;
             }
@@ -247,14 +247,14 @@ namespace BusinessLogic
                                     doc = foldersManager.GetByAccountId(account.Id, route.AldenoRouteId.Value); ;
                                 }
                             }
-                            else
+                            else if (parent != null)
                             {
                                 // With no usable ID the folder is found by path under the parent,
-                                // which must be non-null here or the call throws.
+                                // when there is one.
                                 doc = foldersManager.GetByPath(parent.DocID, route.Path);
                             }
                             break;
-                        case ActionType.Find: { doc = FindFolder(form, route, parent, doc); break; }
+                        case ActionType.Find: { if (parent != null) { doc = FindFolder(form, route, parent, doc); } break; }
                     }
                 }
             }
