@@ -14,8 +14,8 @@ namespace ZonalOCR.Behaviors
         public static ICommand GetCheckSelectedItemCommand(DependencyObject o) { return (ICommand)o.GetValue(CheckSelectedItemCommandProperty); }
 
         /// <summary>
-        /// Each non-null assignment subscribes again without unsubscribing, so setting it twice
-        /// runs the command twice per selection.
+        /// Each non-null assignment replaces any earlier subscription, so the command runs once
+        /// per selection.
         /// </summary>
         private static void OnCheckSelectedItemCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -28,6 +28,7 @@ namespace ZonalOCR.Behaviors
                     // The command is stored in Tag, so any other use of the ListBox Tag overwrites
                     // it.
                     item.Tag = ic;
+                    item.SelectionChanged -= OnSelectionChanged;
                     item.SelectionChanged += OnSelectionChanged;
                 }
             }
