@@ -56,6 +56,9 @@ namespace ZonalOCR.Helpers
         private MemoryStream bitmapStream;
         private Bitmap imageBitmap;
         private string lastSelectedZone;
+        // Zones that DeselectZone locked; selecting one again unlocks it. Zones locked in view
+        // mode are not among them and stay locked.
+        private readonly HashSet<RectangleTool> zonesLockedOnDeselect = new HashSet<RectangleTool>();
 
         private Layer mainLayer;
 
@@ -602,6 +605,9 @@ namespace ZonalOCR.Helpers
             selectedZone = e_RectangleTool;
             e_RectangleTool.PenColor = selectedborderAnnotationColor;
             e_RectangleTool.ShowHandles = false;
+            var unlock = zonesLockedOnDeselect.Remove(e_RectangleTool);
+            if (unlock)
+                e_RectangleTool.Locked = false;
             lastSelectedZone = e_RectangleTool.UserString;
             foreach (var element in mainLayer.Elements)
             {
@@ -610,6 +616,8 @@ namespace ZonalOCR.Helpers
                     (element as TextTool).BackColor = selectedborderAnnotationColor;
                     (element as TextTool).TextColor = selectedAnnotationTextColor;
                     (element as TextTool).PenColor = selectedborderAnnotationColor;
+                    if (unlock)
+                        (element as TextTool).Locked = false;
                     break;
                 }
             }
@@ -651,6 +659,8 @@ namespace ZonalOCR.Helpers
             zone.PenColor = borderAnnotationColor;
             lastSelectedZone = zone.UserString;
             // Deselected zones are locked so they cannot be moved until selected again.
+            if (!zone.Locked)
+                zonesLockedOnDeselect.Add(zone);
             zone.Locked = true;
             foreach (var element in mainLayer.Elements)
             {
@@ -709,6 +719,7 @@ namespace ZonalOCR.Helpers
                 }
             }
             mainLayer.Elements.Clear();
+            zonesLockedOnDeselect.Clear();
             notateXpress.AnnotationDeleted += notate_AnnotationDeleted;
         }
 
