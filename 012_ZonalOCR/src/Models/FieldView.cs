@@ -88,10 +88,9 @@ namespace ZonalOCR.Models
         }
         public bool IsShownAsRecognized
         {
-            // Reads RecognitionResult without a null check, so this getter throws until a result
-            // has been assigned unless IsRecognized is already true. Text that differs from the
+            // Until a result has been assigned, only IsRecognized decides. Text that differs from the
             // raw OCR result counts as recognized, for example after a manual edit.
-            get { return IsRecognized || RecognitionResult.ocrResult != OcrText; }
+            get { return IsRecognized || (RecognitionResult != null && RecognitionResult.ocrResult != OcrText); }
         }
         
         public bool ZoneSelected { get { return Zone != null; } }
