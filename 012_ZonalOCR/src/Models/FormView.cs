@@ -93,7 +93,7 @@ namespace ZonalOCR.Models
 
         /// <summary>
         /// A long view of the same int ProfileId, for controls bound to long profile ids. The
-        /// setter reads value.Value and narrows it to int.
+        /// setter narrows value to int and keeps null as null.
         /// </summary>
         public long? ProfileLongId
         {
@@ -103,7 +103,7 @@ namespace ZonalOCR.Models
             }
             set
             {
-                Form.ProfileId = (int)value.Value;
+                Form.ProfileId = (int?)value;
                 NotifyPropertyChanged("ProfileId");
                 NotifyPropertyChanged("ProfileLongId");
             }
