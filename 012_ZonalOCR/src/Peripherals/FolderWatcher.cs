@@ -484,9 +484,12 @@ namespace ZonalOCR.Peripherals
 
             var sub = new Stack();
             var rootDir = fi.Directory;
-            // The loop stops only on an exact string match with the setting, so a trailing slash
-            // or different casing walks all the way up to the drive root.
-            while ((rootDir != null) && (rootDir.FullName != Properties.Settings.Default.WatchedFolderPath))
+            // The loop stops when the folder matches the setting, ignoring letter case and a
+            // trailing separator.
+            var watchedRoot = (Properties.Settings.Default.WatchedFolderPath ?? string.Empty)
+                .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            while ((rootDir != null) && !string.Equals(rootDir.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar),
+                watchedRoot, StringComparison.OrdinalIgnoreCase))
             {
                 sub.Push(rootDir.Name);
                 rootDir = rootDir.Parent;
