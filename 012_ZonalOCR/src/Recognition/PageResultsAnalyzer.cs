@@ -167,6 +167,7 @@ namespace ZonalOCR.Recognition
 
                 identificationResults.Add(identificationResult);
                 allProccessingResults.Clear();
+                templatePageNumber = 0;
                 
                 if (IsSingleFormOcrMode(bestResult))
                 {
