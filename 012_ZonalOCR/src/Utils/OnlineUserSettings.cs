@@ -298,9 +298,8 @@ namespace ZonalOCR.Utils
         }
 
         /// <summary>
-        /// Writes only the IsOnline row and leaves the cache as it was. IsOnline keeps returning
-        /// the old value until UpdateSettingsFromDB runs, and a later SaveSettingsToDisk writes the
-        /// cached value back over this one.
+        /// Writes only the IsOnline row and sets the cached IsOnline value to match, so IsOnline
+        /// and a later SaveSettingsToDisk both use the new value.
         /// </summary>
         public void UpdateOnlineFlag(bool value)
         {
@@ -325,6 +324,7 @@ namespace ZonalOCR.Utils
                     }
 
                     trans.Commit();
+                    SetBoolValue(OnlineSettingsUser.IsOnline, value);
                 }
             }
         }
