@@ -434,6 +434,18 @@ namespace ZonalOCR.Utils
             }
         }
 
+        private static Version ParseVersionName(string name)
+        {
+            try
+            {
+                return new Version(name);
+            }
+            catch (Exception)
+            {
+                return new Version(0, 0);
+            }
+        }
+
         private static FileInfo GetPreviousConfigFile()
         {
             string currentConfTempLocation = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal).FilePath;
@@ -446,7 +458,7 @@ namespace ZonalOCR.Utils
             {
                 // it shouldn't be previous version because it's not accessable on update. Now we have next version.
                 var prevConfigLocationMainFolder = mainFolder.GetDirectories().Where(dir => dir.Name != fi.Directory.Name)
-                .OrderByDescending(dir => dir.Name).FirstOrDefault();
+                .OrderByDescending(dir => ParseVersionName(dir.Name)).ThenByDescending(dir => dir.Name).FirstOrDefault();
 
                 if (prevConfigLocationMainFolder != null)
                 {
