@@ -428,7 +428,16 @@ namespace ZonalOCR.ViewModels
             dialog.Show();
             Task.Factory.StartNew(() => Authorized(window)).ContinueWith(task =>
             {
-                var success = task.Result;
+                var success = false;
+                try
+                {
+                    success = task.Result;
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.Error(ex);
+                    LogInResult = LogInResult.Error;
+                }
                 task.Dispose();
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
                 {
@@ -509,11 +518,14 @@ namespace ZonalOCR.ViewModels
 
         private void SaveSettings()
         {
-            if (!RememberMe)
-                return;
             try
             {
                 UserSettings.Instance.AttemptAutoLogin = RememberMe;
+                if (!RememberMe)
+                {
+                    UserSettings.Instance.SaveSettingsToDisk();
+                    return;
+                }
                 DesktopLoginModel.SaveSettings();
                 OnlineLoginModel.SaveSettings(LoginType == LoginType.Online);
             }
