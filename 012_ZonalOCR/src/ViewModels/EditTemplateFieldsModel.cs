@@ -145,13 +145,15 @@ namespace ZonalOCR.ViewModels
                     PreviewerModel.DeleteZone(field);
                     dataService.DeleteField(field.Field);
                     currentForm.Fields.Remove(field.Field);
-                    // The selection moves before the field is removed, so the index still refers
-                    // to the old list: the next field is selected, or the first when the deleted
-                    // one was last. With only one field left, the selection is not changed.
-                    if (FieldList.Count - 1 > 0)
-                        CurrentFieldIndex = CurrentFieldIndex < FieldList.Count - 1 ? CurrentFieldIndex + 1 : 0;
+                    // The field to select is picked on the old list and its index is taken after
+                    // removal: when the deleted field was selected, the next field is selected, or
+                    // the first when the deleted one was last. Otherwise the selection is kept.
+                    // With only one field left, the selection is not changed.
+                    var nextField = field == CurrentField && FieldList.Count - 1 > 0 ? FieldList[(FieldList.IndexOf(field) + 1) % FieldList.Count] : CurrentField;
 
                     FieldList.Remove(field);
+                    if (FieldList.Count > 0)
+                        CurrentFieldIndex = FieldList.IndexOf(nextField);
 
                     // Routes built on this form's fields are told to reload after a delete.
                     Messenger.Default.Send(new RefreshReceived {Sender = this.GetType(), Receiver = typeof(EditTemplateRoutesModel)});
