@@ -513,11 +513,15 @@ namespace ZonalOCR.ViewModels
                 ContinueWith(task => {
                     // A manual save always counts as saved, so the success note is shown whatever
                     // the file state.
-                    bool isSaved = task.Result || isManual;
+                    Exception error = task.IsFaulted ? task.Exception.GetBaseException() : null;
+                    bool isSaved = error == null && (task.Result || isManual);
                     task.Dispose();
                     DispatcherHelper.CheckBeginInvokeOnUI(() => {
                         wait.Close();
                         Messenger.Default.Send(new DialogActivity(this.GetType().Name, false));                            
+                        if (error != null) {
+                            ExceptionHandlingHelper.LogAndShow(error);
+                        }
                         string note = isSaved ? successNote : failNote;
                         // The fail notes passed in are null, so a failed save shows no note.
                         if (!String.IsNullOrEmpty(note)) {
@@ -539,6 +543,8 @@ namespace ZonalOCR.ViewModels
 
         private void ClearFormResults() {
             FormsResults.Clear();
+            BindFormsResults.Clear();
+            FormFile = null;
             currentFormResultIndex = -1;
             currentFormResult = null;
             FieldsResults.Clear();
