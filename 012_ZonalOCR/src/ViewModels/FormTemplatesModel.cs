@@ -652,15 +652,21 @@ namespace ZonalOCR.ViewModels
             WaitDialog wait = new WaitDialog(Resources.SaveTemplateWaitMessage);
             wait.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             Messenger.Default.Send(new DialogActivity(GetType().Name, true));
-            // Saving runs off the UI thread. SaveFormInternal catches its own errors, so the
-            // continuation always runs, clears FormError and leaves edit mode, even after a failed
-            // save.
+            // Saving runs off the UI thread. SaveFormInternal shows its own errors and rethrows, so
+            // the continuation clears FormError and leaves edit mode only after a successful save.
             System.Threading.Tasks.Task.Run(() => SaveFormInternal())
                 .ContinueWith((task) =>
                 {
+                    var failed = task.Exception != null;
                     task.Dispose();
                     DispatcherHelper.CheckBeginInvokeOnUI(new Action(() =>
                     {
+                        if (failed)
+                        {
+                            Messenger.Default.Send(new DialogActivity(GetType().Name, false));
+                            wait.Close();
+                            return;
+                        }
                         // CurrentForm is read on the UI thread after the save. It is assumed to be
                         // unchanged, since DialogActivity signals the other views that a dialog is
                         // active.
@@ -747,6 +753,7 @@ namespace ZonalOCR.ViewModels
             catch (Exception ex)
             {
                 DispatcherHelper.CheckBeginInvokeOnUI(() => ExceptionHandlingHelper.LogAndShow(ex));
+                throw;
             }
         }
 
@@ -1202,6 +1209,8 @@ namespace ZonalOCR.ViewModels
                 RoutesAndFieldsModels = null;
                 editModeInitialized = false;
                 validatableView = null;
+                currentProfile = null;
+                profileSelectedIndex = -1;
 
                 CurrentForm.IsEditing = false;
                 UpdateFieldList();
