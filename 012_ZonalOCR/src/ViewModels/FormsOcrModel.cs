@@ -690,6 +690,9 @@ namespace ZonalOCR.ViewModels
                             RemoveFileAfterSaveCommand(previousFile);
                         }
 
+                        if (file == null)
+                            return;
+
                         // Selection is set again from the chosen file because the removal above
                         // may have shifted indexes.
                         this.SelectedIndex = FileList.IndexOf(file);
