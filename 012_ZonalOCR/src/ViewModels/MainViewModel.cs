@@ -471,9 +471,9 @@ namespace ZonalOCR.ViewModels
                 var formTemplatesModel = (selectedViewModel as FormTemplatesModel);
                 if (formTemplatesModel.ControlMode == ControlMode.EditMode)
                 {
-                    // The confirmation is asked only when IsChanged is false; in either case
+                    // The confirmation is asked only when IsChanged is true; in either case
                     // editing is cancelled once leaving is allowed.
-                    if (!formTemplatesModel.IsChanged)
+                    if (formTemplatesModel.IsChanged)
                     {
                         var result =
                             new ConfirmationDialog(Resources.Confirmation_ExitFromTemplateEdit_Caption,
