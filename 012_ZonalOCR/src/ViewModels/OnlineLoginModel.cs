@@ -44,7 +44,11 @@ namespace ZonalOCR.ViewModels
 
         private string _customUrl;
 
-        public event PropertyChangedEventHandler PropertyChanged;
+        public new event PropertyChangedEventHandler PropertyChanged
+        {
+            add { base.PropertyChanged += value; }
+            remove { base.PropertyChanged -= value; }
+        }
 
         public ICommand MultiAccountLogin { get; set; }
 
@@ -85,10 +89,7 @@ namespace ZonalOCR.ViewModels
 
         protected virtual void Changed(string propertyName)
         {
-            if (this.PropertyChanged != null)
-            {
-                this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-            }
+            this.RaisePropertyChanged(propertyName);
         }
 
         public Visibility ShowLimitedAccess
