@@ -139,7 +139,7 @@ namespace ZonalOCR.ViewModels
             {
                 // SaveForm only starts the background store and returns at once. The window
                 // therefore closes with DialogResult true before the outcome is known, and the
-                // result is reported later through FileSaved.
+                // result is reported later: through FileSaved, or a note when the store failed.
                 this.SaveForm();
                 this.alreadyInitialized = false;
                 window.DialogResult = true;
@@ -215,12 +215,17 @@ namespace ZonalOCR.ViewModels
                 this.SelectLocationModel.InitViewModel(SelectedPath, false, false);
             }).ContinueWith((task) =>
             {
+                Exception error = task.IsFaulted ? task.Exception.GetBaseException() : null;
                 task.Dispose();
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
                 {
                     wait.Close();
                     this.IsDialogMode = false;
                     this.RaisePropertyChanged(() => this.SelectLocationModel);
+                    if (error != null)
+                    {
+                        Helpers.ExceptionHandlingHelper.LogAndShow(error, true);
+                    }
                 });
             });
             wait.Show();
@@ -259,7 +264,7 @@ namespace ZonalOCR.ViewModels
             // destination exists.
             if (this.FilePath != newFilePath)
             {
-                if (System.IO.File.Exists(newFilePath))
+                if (System.IO.File.Exists(newFilePath) && !string.Equals(this.FilePath, newFilePath, StringComparison.OrdinalIgnoreCase))
                 {
                     System.IO.File.Delete(newFilePath);
                 }
@@ -318,11 +323,16 @@ namespace ZonalOCR.ViewModels
                     Messenger.Default.Send(new Messaging.DialogActivity(this.GetType().Name, false));
                     wait.Close();
 
-                    // Only a successful store sends FileSaved. A failed store, including one that
-                    // threw and was logged, closes the wait dialog without a message.
+                    // Only a successful store sends FileSaved, whose receiver marks the file saved
+                    // and may remove it from the list. A failed store, including one that threw
+                    // and was logged, shows the not-saved note instead.
                     if (isSaved)
                     {
                         Messenger.Default.Send(new FileSaved(this.FileView, isSaved, String.Format(Properties.Resources.File_SavedMessage, this.FileName), Properties.Resources.File_NotSavedMessage));
+                    }
+                    else
+                    {
+                        Helpers.NoteHelper.ShowNote(Properties.Resources.File_NotSavedMessage);
                     }
                 });
             });
