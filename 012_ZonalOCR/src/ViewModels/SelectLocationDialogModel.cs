@@ -110,12 +110,17 @@ namespace ZonalOCR.ViewModels
             // fetched, though the tree itself may still be filling on the UI thread.
             Task.Run(() => SelectLocationModel.InitViewModel(SelectedPath, ShowOnlySelectedBranch, IsParent)).ContinueWith(task =>
             {
+                Exception error = task.IsFaulted ? task.Exception.GetBaseException() : null;
                 task.Dispose();
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
                 {
                     wait.Close();
                     IsDialogMode = false;
                     RaisePropertyChanged(() => SelectLocationModel);
+                    if (error != null)
+                    {
+                        ExceptionHandlingHelper.LogAndShow(error, true);
+                    }
                 });
             });
             wait.Show();
