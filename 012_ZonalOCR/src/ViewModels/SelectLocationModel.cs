@@ -69,8 +69,16 @@ namespace ZonalOCR.ViewModels
                     obj.ExpandNode(ExpandedNodeType.All);
                 }).ContinueWith(task =>
                 {
+                    var error = task.Exception;
                     task.Dispose();
-                    DispatcherHelper.CheckBeginInvokeOnUI(() => { wait.Close(); });
+                    DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                    {
+                        wait.Close();
+                        if (error != null)
+                        {
+                            ExceptionHandlingHelper.LogAndShow(error.GetBaseException(), true);
+                        }
+                    });
                 });
                 // Shown after the task starts; if loading finishes first, the queued Close still
                 // runs after Show on the UI thread.
