@@ -1,6 +1,7 @@
 using System;
 using Newtonsoft.Json;
 using System.Net;
+using System.Threading;
 
 namespace weldeRel
 {
@@ -22,6 +23,7 @@ namespace weldeRel
         /// </summary>
         private static string AccountID = 0.ToString();
         private static string UserID = 0.ToString();
+        private static int uploadPending = 0;
 
         [JsonObject]
         public class AppUsageItem
@@ -66,7 +68,7 @@ namespace weldeRel
         {
             // Uses >= because items can still be added while an upload is in progress, so the
             // count may already be past the limit.
-            if (cache.Count >= CACHE_ITEM_LIMIT) SendData();
+            if (cache.Count >= CACHE_ITEM_LIMIT && Interlocked.CompareExchange(ref uploadPending, 1, 0) == 0) SendData();
         }
 
         private static void SendData()
@@ -81,10 +83,10 @@ namespace weldeRel
                 // The cache is cleared only after a successful upload, which also drops any events
                 // added while the upload was running; after a failure every cached item is kept
                 // and sent again with the next batch.
-                webClient.UploadStringCompleted += (sender, e) => { if (e.Error == null) cache.Clear(); };
+                webClient.UploadStringCompleted += (sender, e) => { if (e.Error == null) cache.Clear(); Interlocked.Exchange(ref uploadPending, 0); };
                 webClient.UploadStringAsync(new Uri(REPORT_USAGE_URL), "POST", serializedObject);
             }
-            catch (Exception) { return; }
+            catch (Exception) { Interlocked.Exchange(ref uploadPending, 0); return; }
         }
 
     }
