@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -67,6 +68,8 @@ namespace weldeRel.Classes
                     newPermissions = ClientPermissionsManager.GetInstance(instancePort).GetPermissionsSetForNewItem(target.DocID, AldenoUser.Current.UserID);
 
                     // uses TPL's parallel class for multi-threading the move operations
+                    try
+                    {
                     Parallel.ForEach(SelectedItems.ConvertAll(d => d as AldenoDocModel), new ParallelOptions { MaxDegreeOfParallelism = Environment.ProcessorCount }, item =>
                     {
                         if (item is AldenoDrawerModel)
@@ -94,6 +97,11 @@ namespace weldeRel.Classes
                             }
                         } 
                     });
+                    }
+                    catch (AggregateException ae)
+                    {
+                        RethrowServerError(ae);
+                    }
 
 
                     if (changeHappened)
@@ -133,7 +141,10 @@ namespace weldeRel.Classes
                 }
                 finally
                 {
-                    client?.Close();
+                    if (client?.State == System.ServiceModel.CommunicationState.Faulted)
+                        client.Abort();
+                    else
+                        client?.Close();
                 }                
             }
 
@@ -156,6 +167,8 @@ namespace weldeRel.Classes
                     newPermissions = ClientPermissionsManager.GetInstance(instancePort).GetPermissionsSetForNewItem(target.DocID, AldenoUser.Current.UserID);
 
                     // uses TPL's parallel class for multi-threading the move operations
+                    try
+                    {
                     Parallel.ForEach(SelectedItems.ConvertAll(d => d as AldenoDocModel), new ParallelOptions { MaxDegreeOfParallelism = Environment.ProcessorCount }, item =>
                     {
                         // Drawers are never moved onto a document node.
@@ -168,6 +181,11 @@ namespace weldeRel.Classes
                             }
                         }
                     });
+                    }
+                    catch (AggregateException ae)
+                    {
+                        RethrowServerError(ae);
+                    }
 
                     if (changeHappened)
                         (target as IRefreshable)?.Refresh();
@@ -183,13 +201,24 @@ namespace weldeRel.Classes
                 }
                 finally
                 {
-                    client?.Close();
+                    if (client?.State == System.ServiceModel.CommunicationState.Faulted)
+                        client.Abort();
+                    else
+                        client?.Close();
                 }
             }
 
             FinishDrop(changeHappened);
 
             return changeHappened;
+        }
+
+        private static void RethrowServerError(AggregateException ae)
+        {
+            var inner = ae.Flatten().InnerExceptions.FirstOrDefault(x => x is System.ServiceModel.EndpointNotFoundException || x is System.ServiceModel.FaultException<AldenoServerError>);
+            if (inner == null)
+                ExceptionDispatchInfo.Capture(ae).Throw();
+            ExceptionDispatchInfo.Capture(inner).Throw();
         }
 
         public static void FinishDrop(bool refreshItems)
