@@ -83,7 +83,7 @@ namespace weldeRel.Classes.Integrations.Fishbowl
             // The status code comes from the first GetPOListRs anywhere in the document. It is
             // read before any order is matched, but it only reaches the caller when an order is
             // found, because a miss returns null.
-            po.StatusCode = GetPOListRs.Attribute("statusCode").Value;
+            po.StatusCode = GetPOListRs == null ? null : (string)GetPOListRs.Attribute("statusCode");
 
             //Find Purchase Order Number
             foreach (XElement purchaseOrder in root.Descendants("PurchaseOrder"))
