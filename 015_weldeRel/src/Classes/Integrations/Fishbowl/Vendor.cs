@@ -25,8 +25,8 @@ namespace weldeRel.Classes.Integrations.Fishbowl
         public string StatusCode { get; set; }
 
         /// <summary>
-        /// Returns null when the response has no Vendor element, but StatusCode is read before that
-        /// check, so a missing VendorGetRs element or statusCode attribute throws instead.
+        /// Returns null when the response has no Vendor element; StatusCode is read before that
+        /// check and stays null when the VendorGetRs element or statusCode attribute is missing.
         /// </summary>
         public static Vendor Parse(string xml)
         {
@@ -34,7 +34,7 @@ namespace weldeRel.Classes.Integrations.Fishbowl
 
             XElement xmlElement = XElement.Parse(xml);
             var vendorResponse = xmlElement.Descendants("VendorGetRs").FirstOrDefault();
-            vendor.StatusCode = vendorResponse.Attribute("statusCode").Value;
+            vendor.StatusCode = vendorResponse == null ? null : (string)vendorResponse.Attribute("statusCode");
             var nodeVendor = xmlElement.Descendants("Vendor").FirstOrDefault();
             if (nodeVendor != null)
             {
