@@ -111,10 +111,10 @@ namespace weldeRel.Classes.Util
                         var memberships = new List<AldenoActiveDirectoryGroup>();
                         for (var i = 0; i < result.Properties["memberOf"].Count; i++)
                         {
-                            // The repeated group captures every name matching CN=... in the DN.
+                            // The pattern captures only the leading CN=... of the DN, the group's own name.
                             // Names with characters outside letters, space, _ and - are not
                             // matched.
-                            var match = Regex.Match(result.Properties["memberOf"][i] as string, @"(CN=(?<name>[A-Za-z _-]+),)+");
+                            var match = Regex.Match(result.Properties["memberOf"][i] as string, @"^CN=(?<name>[A-Za-z _-]+),");
                             if (match.Success && match.Groups.Count > 0)
                             {
                                 foreach (Capture cap in match.Groups["name"].Captures)
