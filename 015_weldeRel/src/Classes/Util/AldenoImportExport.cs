@@ -236,16 +236,17 @@ namespace weldeRel.Classes.Util
                     // The data file is written before the audit log and metadata. A failed write
                     // inside CreateDataFile is only recorded as a message, so both later steps
                     // still run.
-                    CreateDataFile(Path.Combine(currentDirectory, file.DisplayName), outFileStream, ref messages, overwriteExisting);
+                    var dataFilePath = GetAvailableFilePath(Path.Combine(currentDirectory, file.DisplayName), overwriteExisting);
+                    CreateDataFile(dataFilePath, outFileStream, ref messages, overwriteExisting);
 
                     if (ServerSettings.GetInstance(UserSettings.Instance.MostRecentServer.Port).CanTrackAuditLogs())
                     {
-                        CreateExportDocAuditLog(file, Path.Combine(currentDirectory, file.DisplayName), ref messages);
+                        CreateExportDocAuditLog(file, dataFilePath, ref messages);
                     }
 
                     if (exportMetaData)
                     {
-                        CreateMetaFile(Path.Combine(currentDirectory, string.Format("{0}.xml", file.DisplayName)),
+                        CreateMetaFile(string.Format("{0}.xml", dataFilePath),
                                 DocProfileToXML(file.DocID), ref messages);
                     }
                 }
@@ -268,6 +269,26 @@ namespace weldeRel.Classes.Util
                 {
                     if (serverClient != null) serverClient.Close();
                 }
+        }
+
+        /// <summary>
+        /// Returns fullPath, or the first free versioned path when overwriting is off and fullPath
+        /// already exists.
+        /// </summary>
+        private static string GetAvailableFilePath(string fullPath, bool overwriteExisting)
+        {
+            if (overwriteExisting || !File.Exists(fullPath)) return fullPath;
+
+            string directory = Path.GetDirectoryName(fullPath);
+            string extension = Path.GetExtension(fullPath);
+
+            foreach (var fileName in GetNextVersionName(Path.GetFileNameWithoutExtension(fullPath)))
+            {
+                var path = Path.Combine(directory, fileName + extension);
+                if (!File.Exists(path)) return path;
+            }
+
+            return fullPath;
         }
 
         /// <summary>
@@ -1036,6 +1057,7 @@ namespace weldeRel.Classes.Util
                 // every read.
                 reportingFileStream.Doc = fileStream.File;
                 var outFile = importData.ImportFile(fileStream);
+                fileStream.Stream.Close();
                 if (outFile == null)
                 {
                     messages.Add(errorMessage);
@@ -1043,7 +1065,6 @@ namespace weldeRel.Classes.Util
                 }
                 else
                 {
-                    fileStream.Stream.Close();
                     if (ServerSettings.GetInstance(UserSettings.Instance.MostRecentServer.Port).CanTrackAuditLogs())
                     {
                         CreateImportDocAuditLog(importData.CreateImportDocAuditLog, outFile.File, file.FullName, importData.CurrentUserID);
