@@ -45,8 +45,9 @@ namespace weldeRel.Classes.Util
                         int pageIndex = 0, pageSize = 1000;
                         while (selectMore)
                         {
-                            // Pages of 1000 drawers are requested until an empty page comes back.
-                            var drawers = serverClient.DocGetSetOfDrawersByCabinet(cabinet.CabinetID, null, true, pageIndex, pageSize);
+                            // Pages of 1000 drawers are requested until an empty page comes back; the server
+                            // takes the position of the page's first drawer.
+                            var drawers = serverClient.DocGetSetOfDrawersByCabinet(cabinet.CabinetID, null, true, pageIndex * pageSize, pageSize);
 
                             if (drawers.Count() != 0)
                             {
@@ -74,9 +75,6 @@ namespace weldeRel.Classes.Util
                                 records = new List<Dictionary<string, string>>();
 
                                 pageIndex++;
-                                // The next page index is multiplied by pageSize. After the first
-                                // page, 1 becomes 1000.
-                                pageIndex = pageIndex * pageSize;
                             }
                             else
                             {
@@ -110,9 +108,9 @@ namespace weldeRel.Classes.Util
             }
             catch (System.IO.IOException ex)
             {
-                // A locked file is logged and that page is skipped, but the export still reports
-                // success.
+                // A locked file is logged and the error is passed on, so the export reports failure.
                 ex.Warn("File is being used by another process.");
+                throw;
             }
         } //private static void WriteProfileDataToCSV(List<string> headers, List<Dictionary<string, string>> records, string path)
 
