@@ -50,7 +50,7 @@ namespace weldeRel.Classes.Util.MelreRa
                     // The finally block closes the client on every path, including the early
                     // return inside try. The using block then disposes it after that.
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -90,7 +90,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -128,7 +128,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -164,7 +164,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -211,7 +211,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
         }
@@ -252,7 +252,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -293,7 +293,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -331,7 +331,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -369,7 +369,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -417,7 +417,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -456,7 +456,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -494,7 +494,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -531,7 +531,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -569,7 +569,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -609,7 +609,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
         }
@@ -645,7 +645,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -683,7 +683,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -719,7 +719,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -754,7 +754,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -792,7 +792,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -827,7 +827,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
@@ -867,7 +867,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
         }
@@ -910,7 +910,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
         }
@@ -943,11 +943,27 @@ namespace weldeRel.Classes.Util.MelreRa
                 finally
                 {
                     if (eht != null)
-                        eht.Close();
+                        CloseOrAbort(eht);
                 }
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// Closes the client. Close throws on a faulted channel, for example after the server could
+        /// not be reached; the client is then aborted, so no exception escapes.
+        /// </summary>
+        private static void CloseOrAbort(ServerTasksClient eht)
+        {
+            try
+            {
+                eht.Close();
+            }
+            catch (Exception)
+            {
+                eht.Abort();
+            }
         }
     }
 }
