@@ -75,10 +75,9 @@ namespace weldeRel.Classes.Util
         {
             try
             {
-                // This deletes the whole Software\sybeLix tree, not only the QuickBooksAddin
-                // subkey, so any sibling keys under it are removed too; a missing tree throws and
-                // is only logged.
-                Registry.LocalMachine.DeleteSubKeyTree(@"Software\sybeLix\", true);
+                // This deletes only the QuickBooksAddin subkey tree, so sibling keys under
+                // Software\sybeLix are kept; a missing key throws and is only logged.
+                Registry.LocalMachine.DeleteSubKeyTree(@"Software\sybeLix\QuickBooksAddin\", true);
             }
             catch (Exception e)
             {
