@@ -69,17 +69,21 @@ namespace weldeRel.Classes.Util
                 {
                     ++launchWaitCnt;
                     // The connection is retried once a second, up to 30 times, while the started
-                    // client comes up. The callback runs at most once, and true is returned right
-                    // after it.
+                    // client comes up: the callback runs again only when its call found no client
+                    // listening. Any other failure returns false, so its work is done at most once.
                     using (ClientTasksClient client = ServerTaskClientExt.GetClientTaskClient())
                     {
                         callBackMethod(client);
                         return true;
                     }
                 }
-                catch
+                catch (System.ServiceModel.EndpointNotFoundException)
                 {
                     Thread.Sleep(1000);
+                }
+                catch
+                {
+                    return false;
                 }
             } while (launchWaitCnt < clientLaunchAttempts);
 
