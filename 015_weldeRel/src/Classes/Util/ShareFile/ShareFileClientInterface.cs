@@ -28,6 +28,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           return (true);
         } catch (Exception ex) {
           DebugLogger.WriteExceptionWithComments(ex, "Failed to download file: " + fileGuid);
+          client.Abort();
           return (false);
         }
       }
@@ -50,7 +51,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteException(exception);
         } finally {
           if (client != null)
-            client.Close();
+            CloseOrAbort(client);
         }
       }
       return (100);
@@ -63,6 +64,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           return (true);
         } catch (Exception ex) {
           DebugLogger.WriteExceptionWithComments(ex, "Failed to download folder: " + folderGuid);
+          client.Abort();
           return (false);
         }
       }
@@ -92,7 +94,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteException(exception);
         } finally {
           if (client != null)
-            client.Close();
+            CloseOrAbort(client);
         }
       }
       return (null);
@@ -116,7 +118,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteException(exception);
         } finally {
           if (client != null)
-            client.Close();
+            CloseOrAbort(client);
         }
       }
       return (false);
@@ -139,7 +141,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteException(exception);
         } finally {
           if (client != null)
-            client.Close();
+            CloseOrAbort(client);
         }
       }
       return (false);
@@ -162,7 +164,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteException(exception);
         } finally {
           if (client != null)
-            client.Close();
+            CloseOrAbort(client);
         }
       }
       return false;
@@ -189,7 +191,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteExceptionWithComments(exception, "Unable to get the drawer list in GetDrawersByAccount()");
         } finally {
           if (client != null)
-            client.Close();
+            CloseOrAbort(client);
         }
       }
     }
@@ -215,7 +217,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteExceptionWithComments(exception, "Unable to get the admin group list in GetFolderMappingIdentifier()");
         } finally {
           if (client != null)
-            client.Close();
+            CloseOrAbort(client);
         }
       }
       return string.Empty;
@@ -234,7 +236,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteException(exception);
         } finally {
           if (client != null)
-            client.Close();
+            CloseOrAbort(client);
         }
       }
       return (null);
@@ -253,7 +255,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteException(exception);
         } finally {
           if (client != null)
-            client.Close();
+            CloseOrAbort(client);
         }
       }
       return (null);
@@ -276,7 +278,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteException(exception);
         } finally {
           if (client != null)
-            client.Close();
+            CloseOrAbort(client);
         }
       }
       return (100);
@@ -299,7 +301,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteException(exception);
         } finally {
           if (client != null)
-            client.Close();
+            CloseOrAbort(client);
         }
       }
     }
@@ -319,9 +321,19 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteExceptionWithComments(exception, "Unable to get the admin group list in RemapMelreRaMappingsByLogin()");
         } finally {
           if (client != null)
-            client.Close();
+            CloseOrAbort(client);
         }
       return (false);
+    }
+    /// <summary>
+    /// Close throws on a faulted channel, for example after the server could not be reached, so
+    /// such a client is aborted instead and the fallback value is still returned.
+    /// </summary>
+    private static void CloseOrAbort(ServerTasksClient client) {
+      if (client.State == CommunicationState.Faulted)
+        client.Abort();
+      else
+        client.Close();
     }
   }
 }
