@@ -141,10 +141,22 @@ namespace weldeRel.Data
             // The input is read until GetEncryptedStream returns; fs is not closed here.
             bool cacheToDisk = fsLength > MaxBufferedFileSizeInBytes;
 
-            WriteAldenoFile(
-                instancePort, meta, header, outPath,
-                GetEncryptedStream(
-                instancePort, fs, cacheToDisk));
+            Stream encryptedContent = GetEncryptedStream(
+                instancePort, fs, cacheToDisk);
+            FileStream cacheFile = encryptedContent as FileStream;
+            string cacheFilePath = cacheFile != null ? cacheFile.Name : null;
+            try
+            {
+                WriteAldenoFile(
+                    instancePort, meta, header, outPath,
+                    encryptedContent);
+            }
+            finally
+            {
+                encryptedContent.Close();
+                if (cacheFilePath != null && File.Exists(cacheFilePath))
+                    File.Delete(cacheFilePath);
+            }
         }
 
         private static void WriteAldenoFile(int instancePort, aldenoArchiveMeta meta, aldenoArchiveHeader header, string outPath, Stream content)
@@ -159,17 +171,16 @@ namespace weldeRel.Data
 
             
 
-            // Meta is always encrypted with the active key, while the header keeps whatever
-            // KeyVersion it carries; a re-written document must hold the active version or its
-            // meta will not decrypt.
+            // Meta is encrypted with the key of the KeyVersion the header carries, so readers
+            // decrypt it with that same version.
             ICryptoTransform eTransform =
                 new AesCryptoServiceProvider().CreateEncryptor(
-                    weldeRel.Settings.ServerSettings.GetInstance(instancePort).GetKey,
-                    weldeRel.Settings.ServerSettings.GetInstance(instancePort).GetIV);
+                    weldeRel.Settings.ServerSettings.GetInstance(instancePort).GetKeyArray(header.KeyVersion),
+                    weldeRel.Settings.ServerSettings.GetInstance(instancePort).GetIVArray(header.KeyVersion));
 
             MemoryStream encryptedMetaBuffer = new MemoryStream();
 
-            EncriptFile(Encoding.Default.GetBytes(meta.ToXml()), encryptedMetaBuffer, eTransform);
+            EncriptFile(Encoding.UTF8.GetBytes(meta.ToXml()), encryptedMetaBuffer, eTransform);
 
             byte[] encBuff = encryptedMetaBuffer.ToArray();
 
