@@ -279,7 +279,12 @@ namespace weldeRel.Data
                 finally
                 {
                     if (client != null)
-                        client.Close();
+                    {
+                        if (client.State == CommunicationState.Faulted)
+                            client.Abort();
+                        else
+                            client.Close();
+                    }
                 }
             }
         }
@@ -324,10 +329,13 @@ namespace weldeRel.Data
         /// <returns>A copy of the 'this' user.</returns>
 		public object Clone()
 		{
-            // Only identity, password, rank, deletion and group fields are copied. Permissions,
-            // EffectivePermissions, ActiveDirectoryGuid, PropertiesXml and MelreRaAccountData
-            // keep the fresh defaults from the constructor.
+            // All fields are copied; permissions and account data are copied through serialization.
             AldenoUser result = new AldenoUser();
+            result.Permissions = DeepCopy(this.Permissions);
+            result.EffectivePermissions = DeepCopy(this.EffectivePermissions);
+            result.MelreRaAccountData = DeepCopy(this.MelreRaAccountData);
+            result.ActiveDirectoryGuid = this.ActiveDirectoryGuid;
+            result.PropertiesXml = this.PropertiesXml;
             result._name = this._name;
             result._isGroup = this._isGroup;
             result._pwd = this._pwd;
@@ -342,6 +350,19 @@ namespace weldeRel.Data
 
             return result;
 		}
+
+        private static T DeepCopy<T>(T source) where T : class
+        {
+            if (source == null)
+                return null;
+            DataContractSerializer serializer = new DataContractSerializer(typeof(T));
+            using (MemoryStream stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, source);
+                stream.Position = 0;
+                return (T)serializer.ReadObject(stream);
+            }
+        }
 
         /// <summary>
         /// Compares the two AldenoUsers to adhere to the .NET equality spec.
