@@ -373,7 +373,7 @@ namespace weldeRel.Data
 		/// The element names read here must match the ones ToXMLE writes, so that a round trip
 		/// restores every field. The values go through the property setters.
 		/// </summary>
-		public DrawerInfo(XElement xElement)
+		public DrawerInfo(XElement xElement) : this()
 		{
 			FirstName = xElement.ElementOrDummy("NameFirst", true).Value;
 			LastName = xElement.ElementOrDummy("NameLast", true).Value;
@@ -700,7 +700,15 @@ namespace weldeRel.Data
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			unchecked
+			{
+				int hash = 17;
+				hash = hash * 31 + (_customerID == null ? 0 : _customerID.GetHashCode());
+				hash = hash * 31 + (_firstName == null ? 0 : _firstName.GetHashCode());
+				hash = hash * 31 + (_lastName == null ? 0 : _lastName.GetHashCode());
+				hash = hash * 31 + (DrawerName == null ? 0 : DrawerName.GetHashCode());
+				return hash;
+			}
 		}
 		#endregion
 	}
