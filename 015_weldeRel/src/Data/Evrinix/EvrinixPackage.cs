@@ -210,7 +210,7 @@ namespace weldeRel.Data.Evrinix
                 throw new ApplicationException("Invalid Password");
 
             string response = string.Empty;
-            foreach (var sDoc in _docsToBeAdded)
+            foreach (var sDoc in _docsToBeAdded.ToList())
             {
                 string url = string.Format("https://{0}/api/packages/{1}/documents{2}",
                     EvrinixWebRequest.GetWebHost(), EvriNixID, EvrinixWebRequest.getUrlPramsString(urlMethod.PUT, true, UserName, Password));
@@ -253,6 +253,7 @@ namespace weldeRel.Data.Evrinix
                 {
                     ErrorMessage = string.Empty;
                     _documents.Add(sDoc);
+                    _docsToBeAdded.Remove(sDoc);
                 }
             }
             Status = EvrinixStatus.Draft;
@@ -263,7 +264,7 @@ namespace weldeRel.Data.Evrinix
         {
             string url = string.Format("https://{0}/api/packages/{1}{2}",
                     EvrinixWebRequest.GetWebHost(), EvriNixID, EvrinixWebRequest.getUrlPramsString(urlMethod.GET, true, UserName, Password));
-            urlMethod method = urlMethod.PUT;
+            urlMethod method = urlMethod.GET;
 
             HttpWebRequest request = EvrinixWebRequest.BuildWebRequestObject(url, method, null);
             string response = string.Empty;
