@@ -111,7 +111,7 @@ namespace weldeRel.Data.Evrinix
             }
             catch (Exception)
             {
-
+                return null;
             }
 
             if (!string.IsNullOrEmpty(response))
