@@ -206,7 +206,7 @@ namespace weldeRel.Data.FolderTemplates
 		public int CompareTo(object comp)  // implementing comparable interface
 		{
             Template c = (Template)comp;
-            if (this.TID >= c.TID)
+            if (this.TID < c.TID)
             {
                 return -1;
             }
@@ -303,7 +303,7 @@ namespace weldeRel.Data.FolderTemplates
 		{
 			string nodePath = nNode.GetElementFolderPath();
 			addNodePath(nodePath, tid);
-			foreach (XElement cNodes in nNode.Elements("folders"))
+			foreach (XElement cNodes in nNode.Elements("folder"))
 			{
 				TemplateApplyNode match = Children.Find(delegate(TemplateApplyNode c) { return c.fName.ToLower() == cNodes.GetFolderName().ToLower(); });
 				if (match != null)
@@ -456,7 +456,7 @@ namespace weldeRel.Data.FolderTemplates
 		public int CompareTo(object comp)  // implementing comparable interface
 		{
 			TemplateLibrary c = comp as TemplateLibrary;
-			if (this.LID >= c.LID)
+			if (this.LID < c.LID)
 			{
 				return -1;
 			}
