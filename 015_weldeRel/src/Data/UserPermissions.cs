@@ -289,14 +289,15 @@ namespace weldeRel.Data
         public static void SetDefaultValues(List<UserPermissions> permissions)
         {
             // The previous override is replaced completely, not merged. A duplicate Permission in
-            // the list throws ArgumentException, leaving a partly filled dictionary as the active
-            // override. Each p.IntValue is read through the defaults in force before this call,
-            // because the field was already replaced with an empty dictionary, and an empty one
-            // falls back to the hard-coded table.
-            _setDefaultValues = new Dictionary<UserPermission, int>();
+            // the list throws ArgumentException and leaves the previous override in place. Each
+            // p.IntValue is read through the defaults in force before this call, because the new
+            // dictionary is only assigned once it is complete.
+            var values = new Dictionary<UserPermission, int>();
 
             foreach (var p in permissions)
-                _setDefaultValues.Add(p.Permission, p.IntValue);
+                values.Add(p.Permission, p.IntValue);
+
+            _setDefaultValues = values;
         }
 
         public static void SetDefaultValues(Dictionary<UserPermission,int> values)
