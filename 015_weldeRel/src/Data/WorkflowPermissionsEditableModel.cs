@@ -66,9 +66,14 @@ namespace weldeRel.Data
                     }
                     finally
                     {
-                        // Close runs here. The using block still disposes the client afterwards.
+                        // Close, or Abort on a faulted channel, runs here. The using block still disposes the client afterwards.
                         if (client != null)
-                            client.Close();
+                        {
+                            if (client.State == CommunicationState.Faulted)
+                                client.Abort();
+                            else
+                                client.Close();
+                        }
                     }
                 }
                 XElement xml = XElement.Parse(Xml);
