@@ -56,11 +56,11 @@ namespace weldeRel.Ext
         public static void Sort<T>(this ObservableCollection<T> collection) where T : IComparable
         {
             // Items are moved in place rather than replaced, so bound views see Move notifications
-            // instead of a reset. With duplicate values, IndexOf finds the first equal item, which
-            // still gives sorted order.
+            // instead of a reset. With duplicate values, the search starts at position i so items
+            // already placed are not moved again.
             List<T> sorted = collection.OrderBy(x => x).ToList();
             for (int i = 0; i < sorted.Count(); i++)
-                collection.Move(collection.IndexOf(sorted[i]), i);
+                collection.Move(collection.Skip(i).ToList().IndexOf(sorted[i]) + i, i);
         }
     }
 }
