@@ -13,9 +13,27 @@ namespace weldeRel.Ext
 
             // ContainerFromItem returns null when no container has been generated for the item,
             // and the selection is then left unchanged.
-            TreeViewItem container = input.ItemContainerGenerator.ContainerFromItem(item) as TreeViewItem;
+            TreeViewItem container = FindContainer(input, item);
             if (container != null)
                 container.IsSelected = false;
+        }
+
+        private static TreeViewItem FindContainer(ItemsControl parent, object item)
+        {
+            TreeViewItem container = parent.ItemContainerGenerator.ContainerFromItem(item) as TreeViewItem;
+            if (container != null)
+                return container;
+            foreach (object child in parent.Items)
+            {
+                ItemsControl childControl = parent.ItemContainerGenerator.ContainerFromItem(child) as ItemsControl;
+                if (childControl != null)
+                {
+                    container = FindContainer(childControl, item);
+                    if (container != null)
+                        return container;
+                }
+            }
+            return null;
         }
     }
 }
