@@ -214,6 +214,7 @@ namespace weldeRel.GUI
                         return;
                     }
 
+                    _foldersToLoad.Clear();
                     int i = 0;
                     foreach (AldenoShareFileFolderViewModel folder in model.Children)
                     {
@@ -226,9 +227,8 @@ namespace weldeRel.GUI
                         
                         if (folder.IsShareFileFolder)
                         {
-                            // _foldersToLoad is never cleared, so every reload adds another set of
-                            // nodes; the id check in AddItemsToChildren keeps only the first node
-                            // per id.
+                            // _foldersToLoad is cleared at the start of each reload; the id check
+                            // in AddItemsToChildren keeps only the first node per id.
                             _foldersToLoad.Add(new AldenoShareFileTreeViewView(folder));
                         }      
                     }
@@ -240,6 +240,14 @@ namespace weldeRel.GUI
                          lock (_lockChildrenIds)
                          {
                              this._childrenIds.Clear();
+                             foreach (AldenoDirectoryTreeViewView child in Children)
+                             {
+                                 AldenoShareFileTreeViewView shareFileChild = child as AldenoShareFileTreeViewView;
+                                 if (shareFileChild != null)
+                                 {
+                                     shareFileChild.DetachFromModel();
+                                 }
+                             }
                              Children.Clear();
 
                              this.BeforeLoadChildren();
@@ -297,6 +305,10 @@ namespace weldeRel.GUI
                         _childrenIds.Add(item.DocID, item.DisplayName);
                         Children.Add(item);
                     }
+                    else
+                    {
+                        item.DetachFromModel();
+                    }
                 }
             }
         }
@@ -312,6 +324,22 @@ namespace weldeRel.GUI
         protected override void BeforeLoadChildren()
         {
             base.BeforeLoadChildren();
+        }
+
+        private void DetachFromModel()
+        {
+            model.PropertyChanged -= _folder_PropertyChanged;
+            lock (_lockChildrenIds)
+            {
+                foreach (AldenoDirectoryTreeViewView child in Children)
+                {
+                    AldenoShareFileTreeViewView shareFileChild = child as AldenoShareFileTreeViewView;
+                    if (shareFileChild != null)
+                    {
+                        shareFileChild.DetachFromModel();
+                    }
+                }
+            }
         }
 
         #endregion
