@@ -269,7 +269,7 @@ namespace weldeRel.GUI.Legacy
             // The overlay is hidden before any message box is shown.
             SetWaitDialogStatus(String.Empty);
 
-            List<string> resultList = e.Result as List<string>;
+            List<string> resultList = e.Error != null ? new List<string> { e.Error.Message } : e.Result as List<string>;
             if (resultList != null)
             {
                 // A success message is shown only for a user-started apply. Failures are shown in
