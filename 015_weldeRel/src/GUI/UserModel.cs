@@ -157,7 +157,14 @@ namespace weldeRel.GUI
                 }
                 finally
                 {
-                    wcfClient.Close();
+                    if (wcfClient.State == System.ServiceModel.CommunicationState.Faulted)
+                    {
+                        wcfClient.Abort();
+                    }
+                    else
+                    {
+                        wcfClient.Close();
+                    }
                 }
             }
 
