@@ -46,13 +46,13 @@ namespace weldeRel.Install
             ChangeAddRemoveRegistry(String.Format("sybeLix {0} Client", from), String.Format("sybeLix {0} Client", to), Path.Combine(clientDir, "aldeno_blue.ico"));
 
             ReplaceDesktopShortcuts(String.Format("sybeLix {0}", from), String.Format("sybeLix {0}", to), Path.Combine(clientDir, "selnoTo.exe"));
-            ReplaceDesktopShortcuts(String.Format("sybeLix {0}", from), String.Format("sybeLix {0}", to), Path.Combine(clientDir, @"eFileScanner\eFileScanner.exe"));
+            ReplaceDesktopShortcuts(String.Format("eFileScanner {0}", from), String.Format("eFileScanner {0}", to), Path.Combine(clientDir, @"eFileScanner\eFileScanner.exe"));
 
             // Of the Start-menu calls here, only the first deletes the old folder; the rest just
             // add shortcuts to the new one.
             ReplaceStartMenuShortcuts(from, to, String.Format("sybeLix {0}", from), String.Format("sybeLix {0}", to), Path.Combine(clientDir, "selnoTo.exe"));
             ReplaceStartMenuShortcuts(from, to, String.Format("sybeLix {0} Client Uninstall", from), String.Format("sybeLix {0} Client Uninstall", to), Path.Combine(clientDir, "welteRen.exe"));
-            ReplaceStartMenuShortcuts(from, to, String.Format("sybeLix {0}", from), String.Format("sybeLix {0}", to), Path.Combine(clientDir, @"\eFileScanner\eFileScanner.exe"));
+            ReplaceStartMenuShortcuts(from, to, String.Format("eFileScanner {0}", from), String.Format("eFileScanner {0}", to), Path.Combine(clientDir, @"eFileScanner\eFileScanner.exe"));
 
             RefreshDesktopIcons();
 
