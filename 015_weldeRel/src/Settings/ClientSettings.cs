@@ -23,8 +23,8 @@ namespace weldeRel.Settings
 
         private ClientSettings()
         {
-            // Replaces the dictionary built by the field initializer, so the DatabasePath default
-            // given there is discarded before any key is read.
+            // Replaces the dictionary built by the field initializer; the DatabasePath getter
+            // gives that default while the stored value is empty.
             _cache = new Dictionary<SettingsClient, String>();
             // Every key from 0 up to, but not including, SettingsClient.Count gets an entry, so the
             // getters below only throw SettingMissingException when a caller has removed a key or
@@ -93,6 +93,8 @@ namespace weldeRel.Settings
                 {
                     _cache.Add(SettingsClient.DatabasePath, DirectoryExt.GetSybeLixDataDir());
                 }
+                if (String.IsNullOrEmpty(_cache[SettingsClient.DatabasePath]))
+                    return DirectoryExt.GetSybeLixDataDir() + @"Common\";
                 return _cache[SettingsClient.DatabasePath];
             }
             set
