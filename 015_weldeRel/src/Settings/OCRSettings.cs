@@ -115,10 +115,16 @@ namespace weldeRel.Settings
             if (other.SaveAsPDF != this.SaveAsPDF)
                 return false;
 
+            if (other.Schedule.Count != this.Schedule.Count)
+                return false;
+
             //iterate over the schedule
             foreach (KeyValuePair<DayOfWeek, SortedList<DateTime, DateTime>> pair in this.Schedule)
             {
                 if (!other.Schedule.ContainsKey(pair.Key))
+                    return false;
+
+                if (other.Schedule[pair.Key].Count != pair.Value.Count)
                     return false;
 
                 foreach (KeyValuePair<DateTime, DateTime> period in pair.Value)
