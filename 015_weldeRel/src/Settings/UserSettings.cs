@@ -557,14 +557,14 @@ namespace weldeRel.Settings
 						string value = _cache[SettingsUser.WindowSize];
 						if (string.IsNullOrEmpty(value))
 						{
-							return new Size(-1.0, -1.0);
+							return Size.Empty;
 						}
 						else
 						{
 							int i = value.IndexOf('x');
 							string x = value.Substring(0, i);
 							string y = value.Substring(i + 1);
-							return new Size(Int32.Parse(x), Int32.Parse(y));
+							return new Size(Double.Parse(x), Double.Parse(y));
 						}
 					}
 				}
@@ -601,7 +601,7 @@ namespace weldeRel.Settings
 							int i = value.IndexOf('x');
 							string x = value.Substring(0, i);
 							string y = value.Substring(i + 1);
-							return new Point(Int32.Parse(x), Int32.Parse(y));
+							return new Point(Double.Parse(x), Double.Parse(y));
 						}
 					}
 				}
