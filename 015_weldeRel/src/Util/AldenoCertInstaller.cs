@@ -196,7 +196,7 @@ namespace weldeRel.Util
             else
                 DebugLogger.WriteLine("AldenoCertInstaller", "Failed to find path for private key file.");
 
-            SetPermissionsForPrivateKey("EVERYONE");
+            SetPermissionsForPrivateKey("\"NETWORK SERVICE\"");
             SetPermissionsForPrivateKey("\"LOCAL SERVICE\"");
         }
 
@@ -249,7 +249,7 @@ namespace weldeRel.Util
                 Process cacls = new Process();
 
                 cacls.StartInfo.FileName = "cacls.exe";
-                cacls.StartInfo.Arguments = String.Format("\"{0}\" /E /G \"EVERYONE\":R", keyPath);
+                cacls.StartInfo.Arguments = String.Format("\"{0}\" /E /G \"LOCAL SERVICE\":R \"NETWORK SERVICE\":R", keyPath);
 
                 if (cacls.Start())
                 {
