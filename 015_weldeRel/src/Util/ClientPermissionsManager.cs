@@ -196,7 +196,14 @@ namespace weldeRel.Util
                 {
                     if (serverTasksClient != null)
                     {
-                        serverTasksClient.Close();
+                        if (serverTasksClient.State == System.ServiceModel.CommunicationState.Faulted)
+                        {
+                            serverTasksClient.Abort();
+                        }
+                        else
+                        {
+                            serverTasksClient.Close();
+                        }
                     }
                 }
             }
