@@ -302,8 +302,8 @@ namespace weldeRel.Util
                                         continue; 
                                     }
 
-                                    // Non-null values of any type other than these four are not
-                                    // added, so such a row ends up shorter than ColumnNames.
+                                    // Non-null values of any type other than these four are added
+                                    // as read, so every row keeps one value per column.
                                     Type t = sqlReader.GetFieldType(i);
 
                                     if (t == typeof(Int32))
@@ -321,6 +321,10 @@ namespace weldeRel.Util
                                     else if (t == typeof(DateTime))
                                     {
                                         list.Add(sqlReader.GetDateTime(i));
+                                    }
+                                    else
+                                    {
+                                        list.Add(sqlReader.GetValue(i));
                                     }
                                 }
                                 table.TableValues.Add(list);
@@ -388,8 +392,7 @@ namespace weldeRel.Util
                     // only write to the newly created aldeNo database if there is data to write
                     if (table.TableValues.Count > 0)
                     {
-                        // SetDbTable runs its own DELETE first, so each chunk replaces what that
-                        // table already holds.
+                        // SetDbTable appends the chunk to what that table already holds.
                         SetDbTable(dbName, databasePath, table);
                     }
                 }
@@ -511,7 +514,7 @@ namespace weldeRel.Util
         /// <summary>
         /// Write Database content from the DataTable passed in. The DataTable TableName is used
         /// as the table in the database.
-        /// The current database content will be deleted for any DataTable tableNames.
+        /// Rows are appended; the current database content is not deleted here.
         /// Table already exists.
         /// </summary>
         private static void SetDbTable(string dbName, string dbPath, AldenoDbTable table)
@@ -524,9 +527,6 @@ namespace weldeRel.Util
                 {
                     using (SQLiteCommand dbDelCmd = new SQLiteCommand(string.Empty, dbCon, trans))
                     {
-                        dbDelCmd.CommandText = string.Format("DELETE FROM {0}", QuoteIdentifier(table.TableName));
-                        dbDelCmd.ExecuteNonQuery();
-
                         if (table.TableValues.Count > 0)
                         {
                             List<SQLiteParameter> columnParams = new List<SQLiteParameter>();
