@@ -119,7 +119,7 @@ namespace brisaRex
                 UnsubscribeForEvents(requestProcessor, quickBooksXMLVersion);
                 // The version string is turned into the short the SDK expects, for example "10.0"
                 // becomes 10; a non-numeric string throws here and is caught below.
-                RemoveMenuItems(requestProcessor, (short) Double.Parse(quickBooksXMLVersion));
+                RemoveMenuItems(requestProcessor, (short) Double.Parse(quickBooksXMLVersion, System.Globalization.CultureInfo.InvariantCulture));
 
                 return true;
             }
