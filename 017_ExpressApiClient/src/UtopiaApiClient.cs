@@ -62,7 +62,7 @@ namespace ExpressApiClient
         }
 
         /// <summary>
-        /// Disposes the shared HttpClient; the static instance still points to this object
+        /// Disposes the shared HttpClient; the static instance no longer points to this object
         /// afterwards.
         /// </summary>
         public void Dispose()
@@ -70,6 +70,10 @@ namespace ExpressApiClient
             if (this._httpClient != null)
             {
                 this._httpClient.Dispose();
+            }
+            if (ReferenceEquals(utopiaApiClient, this))
+            {
+                utopiaApiClient = null;
             }
         }
     }
