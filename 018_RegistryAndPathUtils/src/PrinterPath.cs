@@ -17,9 +17,9 @@ namespace RegistryAndPathUtils
                 // The subkey name is the printer product name itself, so a rename of the constant
                 // changes which key is found.
                 var regPath = $@"Software\{ZonalOcrPrinterRegKeyName}";
-                // Opened writable from CurrentConfig; any failure, such as denied access, is
-                // logged and reported as null.
-                return Microsoft.Win32.Registry.CurrentConfig.OpenSubKey(regPath, true);
+                // Opened read-only from CurrentConfig, where the printer's installer keeps it; any
+                // failure is logged and reported as null.
+                return Microsoft.Win32.Registry.CurrentConfig.OpenSubKey(regPath, false);
 
             }
             catch (Exception ex)
