@@ -115,6 +115,7 @@ namespace DataTransmission.DTO
                         if (acc != null)
                         {
                             entityObject.AldenoRouteId = acc.Id;
+                            this.AldenoRouteId = acc.Id;
                         }
                         else
                         {
@@ -133,8 +134,8 @@ namespace DataTransmission.DTO
                             {
                                 if (parent.AldenoRouteId.HasValue)
                                 {
-                                    // This id comes from the exported file, not from the account
-                                    // resolved in this import.
+                                    // This id is the account resolved when the parent route was
+                                    // imported.
                                     parentAccountId = (int)parent.AldenoRouteId;
                                 }
                             }
@@ -143,7 +144,7 @@ namespace DataTransmission.DTO
                         if (cabinet != null)
                         {
                             entityObject.AldenoRouteId = cabinet.CabinetID;
-                            
+                            this.AldenoRouteId = cabinet.CabinetID;
                         }
                         else
                         {
