@@ -181,8 +181,9 @@ namespace DocuSignAPI
         {
             // Create instances of the EnvelopesApi and the 
             // FoldersApi
-            EnvelopesApi envelopesApi = new EnvelopesApi();
-            FoldersApi folderApi = new FoldersApi();
+            var config = GetConfiguration(OAuth);
+            EnvelopesApi envelopesApi = new EnvelopesApi(config);
+            FoldersApi folderApi = new FoldersApi(config);
 
             // Find the first folder Id
             FoldersResponse folderResponse = folderApi.List(accountId);
