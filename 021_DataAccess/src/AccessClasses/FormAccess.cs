@@ -48,8 +48,8 @@ namespace DataAccess.AccessClasses {
             if (db.ChangeTracker.Entries<Route>().Any(e => e.Entity.FormId == form.Id && (e.State == EntityState.Modified || e.State == EntityState.Deleted || e.State == EntityState.Added)) || db.ChangeTracker.Entries<Route>().Any(e => e.State == EntityState.Added))
                 return true;
             
-            // Route fields are only checked under routes that are themselves Modified.
-            foreach (var route in form.Routes.Where(r => db.Entry(r).State == EntityState.Modified))
+            // Route fields are checked under every route of the form.
+            foreach (var route in form.Routes)
                 if (route.RouteFields.Any(r => db.Entry(r).State == EntityState.Deleted || db.Entry(r).State == EntityState.Modified || db.Entry(r).State == EntityState.Added) || db.ChangeTracker.Entries<RouteField>().Any(e => e.State == EntityState.Added))
                     return true;
 
@@ -72,7 +72,14 @@ namespace DataAccess.AccessClasses {
             db.Entry(form).Reload();
 
             // routes
-            db.Routes.RemoveRange(form.Routes.Where(r => db.Entry(r).State == EntityState.Deleted));
+            foreach (var entry in db.ChangeTracker.Entries<RouteField>().Where(e => e.State == EntityState.Added).ToList())
+                entry.State = EntityState.Detached;
+            foreach (var entry in db.ChangeTracker.Entries<Route>().Where(e => e.State == EntityState.Added).ToList())
+                entry.State = EntityState.Detached;
+            foreach (var entry in db.ChangeTracker.Entries<Route>().Where(e => e.State == EntityState.Deleted).ToList())
+                entry.State = EntityState.Unchanged;
+            foreach (var entry in db.ChangeTracker.Entries<RouteField>().Where(e => e.State == EntityState.Deleted).ToList())
+                entry.State = EntityState.Unchanged;
             foreach (var route in form.Routes.Where(r => db.Entry(r).State == EntityState.Modified)) {
                 db.Entry(route).Reload();
                 db.RouteFields.RemoveRange(route.RouteFields.Where(r => db.Entry(r).State == EntityState.Deleted));
@@ -85,9 +92,9 @@ namespace DataAccess.AccessClasses {
             foreach (var field in form.Fields.Where(f => db.Entry(f).State == EntityState.Modified))
                 db.Entry(field).Reload();
 
-            // Reload on an Added field that has no stored row throws an exception.
-            foreach (var field in db.ChangeTracker.Entries<Field>().Where(e => e.State == EntityState.Added))
-                field.Reload();
+            // An Added field has no stored row to reload from, so it is detached.
+            foreach (var field in db.ChangeTracker.Entries<Field>().Where(e => e.State == EntityState.Added).ToList())
+                field.State = EntityState.Detached;
 
             // A final pass refreshes every stored field of this form from the database.
             foreach (var field in db.Fields.Where(field => field.FormId == form.Id).ToList())
@@ -214,11 +221,11 @@ namespace DataAccess.AccessClasses {
         } 
 
         public void DeleteRoutes(IEnumerable<Route> routes) {
-            // Only routes that still have a stored row are removed. A single save covers all of
+            // Only routes that still have a stored row, or are staged as Added, are removed. A single save covers all of
             // them, and an empty input skips the save.
             if (routes.Any()) {
                 foreach (Route route in routes) {
-                    if (db.Routes.Where(r => r.Id == route.Id).FirstOrDefault() != null)
+                    if (db.Entry(route).State == EntityState.Added || db.Routes.Where(r => r.Id == route.Id).FirstOrDefault() != null)
                        db.Routes.Remove(route);
                 }
                 db.SaveChanges();
@@ -265,7 +272,7 @@ namespace DataAccess.AccessClasses {
             {
                 // The comparison is translated to SQL, so case handling follows the store's
                 // collation. On a query failure this returns an empty setting, which is not null.
-                return db.Configurations.Where(c => c.name.Equals(name, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+                return db.Configurations.Where(c => c.name == name).FirstOrDefault();
             }
             catch (Exception)
             {
