@@ -97,8 +97,7 @@ namespace DataAccess.EntityModel {
 
         /// <summary>
         /// Shallow copy. The Form and RouteFields references are shared with the source, and
-        /// OcrText and FieldType are not copied, so the clone keeps the constructor's FieldType of
-        /// a plain OCR field.
+        /// OcrText is not copied.
         /// </summary>
         public object Clone() {
             return new Field {
@@ -114,6 +113,7 @@ namespace DataAccess.EntityModel {
                 ProfileItemId = ProfileItemId,
                 RouteFields = RouteFields,
                 Type = Type,
+                FieldType = FieldType,
                 Width = Width,
                 X = X,
                 Y = Y
