@@ -241,6 +241,8 @@ namespace Drarivan.Loader.Net
 				// Simple increment of a counter w/ zero beginning refCount
 				if ((++m_iRefCount) == 1)
 				{
+					try
+					{
 					StringBuilder sbSystemPath = new StringBuilder(MAX_PATH_AND_FILENAME);
 					GetSystemDirectory(sbSystemPath, MAX_PATH_AND_FILENAME);
 					string strSlash = new string(Path.DirectorySeparatorChar, 1);
@@ -267,11 +269,17 @@ namespace Drarivan.Loader.Net
 							// worker cleanup class...
 							WorkerCleanUp.Initialize(GetExtractionNameAndPath(), WorkerLoader.m_hWorkerLib);
 							// Set only after both extraction and cleanup registration succeed. If
-							// extraction throws, the count has already been incremented and this
+							// extraction throws, the count is restored and this
 							// flag stays false.
 							WorkerLoader.m_bInitialized = true;
 						} // if( ! m_bInitialized )
 					}  // File.Exists( sbSystemPath.ToString() ) != true
+					}
+					catch
+					{
+						m_iRefCount--;
+						throw;
+					}
 				} // increment iRefCount == 1...
 			} // lock
 
@@ -331,8 +339,8 @@ namespace Drarivan.Loader.Net
 				}
 
 				// Convert the DLL name for an SSM resource name...
-				String strResourceSSM = strWorkerDllName.ToUpper(CultureInfo.CurrentCulture);
-				// The name is upper-cased with the current culture before the extension is
+				String strResourceSSM = strWorkerDllName.ToUpper(CultureInfo.InvariantCulture);
+				// The name is upper-cased with the invariant culture before the extension is
 				// changed. The resulting resource name must match the embedded name exactly,
 				// because GetManifestResourceStream is case-sensitive.
 				strResourceSSM = Path.ChangeExtension(strResourceSSM, ".ssm");
