@@ -728,10 +728,11 @@ namespace Drarivan.FormDirectorSdk
             // initialize, or unload while another thread is loading.
             lock (_workerImportLock)
             {
-                // A new loader is created on every call, even when the library is already loaded,
-                // so this field always refers to the most recent loader; UnloadWorkerDll
-                // terminates through whichever loader is stored here.
-                workerLoader = new Drarivan.Loader.Net.WorkerLoader();
+                // A new loader is created only when the library is not loaded, so this field keeps
+                // the loader that initialized it; UnloadWorkerDll terminates through whichever
+                // loader is stored here.
+                if (!workerDllLoaded)
+                    workerLoader = new Drarivan.Loader.Net.WorkerLoader();
                 try
                 {
                     // The flag makes repeated calls cheap and keeps the native library from being
