@@ -160,5 +160,19 @@ namespace DataTransmission.Tests
             Assert.Null(kept.AldenoRouteId);
             Assert.Equal(20, result.Form.Routes.Single(r => r.RouteTypeId == (int)RouteType.Default).AldenoRouteId);
         }
+
+        [Fact]
+        public void ImportFromAnotherSystem_LooksTheDrawerUpInThisSystemsCabinet()
+        {
+            JArray exported = SaveAndExport("Order");
+            // The exporting system numbered its cabinet and drawer differently.
+            RouteOf(exported.Single(), RouteType.Cabinet)["AldenoRouteId"] = 77;
+            RouteOf(exported.Single(), RouteType.Drawer)["AldenoRouteId"] = 78;
+
+            var result = Import(exported, "Order").Single();
+
+            Assert.Empty(result.Exceptions);
+            Assert.Equal(20, result.Form.Routes.Single(r => r.RouteTypeId == (int)RouteType.Drawer).AldenoRouteId);
+        }
     }
 }
