@@ -111,8 +111,8 @@ namespace DataTransmission.DTO
                     entityRoute = new DataAccess.EntityModel.Route { RouteTypeId = route.RouteTypeId };
                 }
                 entityObject.Routes.Add(entityRoute);
-                // The previous DTO route, not the entity route, is passed on, so a child reads the
-                // parent's exported AldenoRouteId.
+                // The previous DTO route, not the entity route, is passed on; a resolved account or
+                // cabinet route has set its AldenoRouteId to this system's id.
                 previousRoute = route;
             }
             return new ImportFormResult(entityObject, exceptions);
