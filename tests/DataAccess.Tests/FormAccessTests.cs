@@ -102,6 +102,31 @@ namespace DataAccess.Tests
         }
 
         [Fact]
+        public void DiscardingADeletedRouteAndANewFieldKeepsTheStoredForm()
+        {
+            int formId;
+            using (var access = new FormAccess())
+            {
+                Form form = NewForm("Delivery", 1);
+                access.SaveForm(form);
+                formId = form.Id;
+                access.DeleteRoute(form.Routes.Single());
+                access.InsertField(new Field { FormId = form.Id, Name = "Extra", PageNumber = 1 });
+
+                access.ReloadForm(form);
+                Assert.False(access.IsFormChanged(form));
+                access.UpdateForm(form);
+            }
+            using (var access = new FormAccess())
+            {
+                Form form = access.GetForm(formId);
+                Assert.Single(form.Routes);
+                Assert.Equal("Total", form.Fields.Single().Name);
+                access.DeleteForm(form);
+            }
+        }
+
+        [Fact]
         public void MaxFolderIndexSkipsRoutesWithoutIndex()
         {
             using (var access = new FormAccess())
