@@ -663,14 +663,18 @@ namespace ExpressApiClient
 
 
         /// <summary>
-        /// Disposes only the shared HttpClient. The static instance still points at this object
-        /// afterwards, so GetInstance goes on returning a disposed client.
+        /// Disposes only the shared HttpClient. The static instance no longer points at this object
+        /// afterwards.
         /// </summary>
         public void Dispose()
         {
             if (httpClient != null)
             {
                 httpClient.Dispose();
+            }
+            if (ReferenceEquals(expressApiClient, this))
+            {
+                expressApiClient = null;
             }
         }
     }
