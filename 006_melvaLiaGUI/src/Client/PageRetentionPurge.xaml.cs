@@ -29,6 +29,7 @@ namespace melvaLia.GUI.Client
 
         // Members
         private Thread _purgeThread;
+        private bool _purgeStarted;
 
         public PageRetentionPurge()
         {
@@ -117,7 +118,12 @@ namespace melvaLia.GUI.Client
 
         private void PageRetentionPurge_Loaded(object sender, RoutedEventArgs e)
         {
-            BeginPurge();
+            // The purge starts on the first load only; a revisit does not run it again.
+            if (!_purgeStarted)
+            {
+                _purgeStarted = true;
+                BeginPurge();
+            }
         }
         
         #region IWizardPage Members
