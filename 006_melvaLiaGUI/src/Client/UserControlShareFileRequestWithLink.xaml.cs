@@ -121,8 +121,10 @@ namespace melvaLia.GUI.Client
                 }
             });
             task.Start();
-            // Closes without waiting for the task, so the user never sees a failure here. Only the
-            // message shown by the task reports the result.
+            task.ContinueWith(t => MessageBox.Show(t.Exception.GetBaseException().Message, Title),
+                System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
+            // Closes without waiting for the task. The message shown by the task reports the
+            // result; only a failure is reported here.
             CallClose(true);
         }
     }
