@@ -185,7 +185,8 @@ namespace melvaLia.GUI.Client.UserControls.RightSignature
                     {
                         if (tasksClient != null)
                         {
-                            tasksClient.Close();
+                            try { tasksClient.Close(); }
+                            catch (Exception ex) { DebugLogger.WriteException(ex); tasksClient.Abort(); }
                         }
                     }
                 }
@@ -375,7 +376,8 @@ namespace melvaLia.GUI.Client.UserControls.RightSignature
                 {
                     if (tasksClient != null)
                     {
-                        tasksClient.Close();
+                        try { tasksClient.Close(); }
+                        catch (Exception ex) { DebugLogger.WriteException(ex); tasksClient.Abort(); }
                     }
                 }
 
