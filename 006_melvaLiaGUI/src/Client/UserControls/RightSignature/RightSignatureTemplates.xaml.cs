@@ -101,7 +101,8 @@ namespace melvaLia.GUI.Client.UserControls.RightSignature
                     {
                         if (aldeNoServices != null)
                         {
-                            aldeNoServices.Close();
+                            try { aldeNoServices.Close(); }
+                            catch (Exception ex) { DebugLogger.WriteException(ex); aldeNoServices.Abort(); }
                         }
                     }
                 }
