@@ -199,9 +199,20 @@ namespace melvaLia.GUI.Client.UserControls
             ucMelreRaSelectDestination.Visibility = Visibility.Visible;
         }
         
+        /// <summary>
+        /// With a folder the picker came from the mapping editor, so cancelling returns to it.
+        /// </summary>
         private void ucMelreRaSelectDestination_Cancel()
         {
-            CallClosing(true);
+            if (melreRaFolder != null)
+            {
+                ucMelreRaSelectDestination.Visibility = Visibility.Collapsed;
+                ucMelreRaEditFolderMapping.Visibility = Visibility.Visible;
+            }
+            else
+            {
+                CallClosing(true);
+            }
         }
 
         /// <summary>
