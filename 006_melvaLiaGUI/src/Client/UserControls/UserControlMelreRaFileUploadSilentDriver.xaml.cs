@@ -94,7 +94,7 @@ namespace melvaLia.GUI.Client.UserControls {
 		private void DisplayErrors() {
 			// Nothing is shown when no error was recorded; a run in which all files succeed stays
 			// silent.
-			if (fileUploadMessages.Length > 0) {
+			if (fileUploadMessages.Length > 0 || errorCompletingFileUpload) {
 				fileUploadMessages.Insert(0, string.Format("MelreRaFileSenderErrorsUploadingFiles".GetStringFromResource(), Environment.NewLine));
 				// Both headers are inserted at index 0, so the completion failure text ends up
 				// above the per-file error header.
