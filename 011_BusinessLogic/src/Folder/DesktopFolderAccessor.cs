@@ -56,7 +56,14 @@ namespace BusinessLogic.Folder
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        try
+                        {
+                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
+                        }
+                        catch (System.Exception)
+                        {
+                            client.Abort();
+                        }
                     }
                 }
             }
@@ -91,7 +98,14 @@ namespace BusinessLogic.Folder
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        try
+                        {
+                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
+                        }
+                        catch (System.Exception)
+                        {
+                            client.Abort();
+                        }
                     }
                 }
             }
@@ -138,7 +152,14 @@ namespace BusinessLogic.Folder
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        try
+                        {
+                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
+                        }
+                        catch (System.Exception)
+                        {
+                            client.Abort();
+                        }
                     }
                 }
             }
@@ -183,7 +204,14 @@ namespace BusinessLogic.Folder
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        try
+                        {
+                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
+                        }
+                        catch (System.Exception)
+                        {
+                            client.Abort();
+                        }
                     }
                 }
             }
@@ -226,7 +254,14 @@ namespace BusinessLogic.Folder
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        try
+                        {
+                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
+                        }
+                        catch (System.Exception)
+                        {
+                            client.Abort();
+                        }
                     }
                 }
             }
