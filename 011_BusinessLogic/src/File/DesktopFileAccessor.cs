@@ -118,7 +118,14 @@ namespace BusinessLogic.File
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        try
+                        {
+                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
+                        }
+                        catch (Exception)
+                        {
+                            client.Abort();
+                        }
                     }
 
                 }
