@@ -68,7 +68,14 @@ namespace BusinessLogic.Profile
                 {
                     if (client != null)
                     {
-                        client.Close();
+                        try
+                        {
+                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
+                        }
+                        catch (Exception)
+                        {
+                            client.Abort();
+                        }
                     }
                 }
             }
