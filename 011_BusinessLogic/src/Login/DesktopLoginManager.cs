@@ -93,7 +93,14 @@ namespace BusinessLogic.Login
                 }
                 finally
                 {
-                    client.Close();
+                    try
+                    {
+                        if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
+                    }
+                    catch (Exception)
+                    {
+                        client.Abort();
+                    }
                 }
             }
         }
