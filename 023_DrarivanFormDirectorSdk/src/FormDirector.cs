@@ -105,9 +105,9 @@ namespace Drarivan.FormDirectorSdk
 
 				String tempVersion = sb.ToString();
 
-				// ptrDesignRun is still null here, because the delegate is only created a few
-				// lines below. The engine therefore gets no design-run callback at initialization
-				// time.
+				// The delegate is kept in a field so it stays reachable for as long as this object
+				// lives, and it is created before WorkerInitialize so that call receives it.
+				ptrDesignRun = new WorkerImports.DesignRunProc(OnDesignRun);
 				retVal = WorkerImports.WorkerInitialize(out worker,
 														"Drarivan.FormDirector3.Net.dll",
 														tempVersion,
@@ -124,11 +124,6 @@ namespace Drarivan.FormDirectorSdk
 
 				// Increment FormDirector reference count
 				WorkerImports.WorkerAddReference(worker);
-
-				// The delegate is kept in a field so it stays reachable for as long as this object
-				// lives. It is created after WorkerInitialize, so it is not the value that call
-				// received.
-				ptrDesignRun = new WorkerImports.DesignRunProc(OnDesignRun);
 
 				// retVal has not changed since the check above, so this test repeats that result.
 				if (retVal != 0)
