@@ -146,6 +146,23 @@ namespace BusinessLogic.Tests
             var copied = Assert.Single(session.Api.Applied);
             Assert.Equal(new object[] { created.DocID, AldenoPermissionType.Admin }, new object[] { copied.AldenoObjectId, copied.PermissionType });
         }
+
+        [Fact]
+        public void StoreAsNewVersion_DoesNotReuseAFileOfTheSameNameWithAnotherExtension()
+        {
+            lock (session.Api.Objects)
+            {
+                session.Api.Objects.Add(new AldenoObject { AldenoObjectId = 50, Name = "Report", Extension = "docx", TypeEnum = AldenoObjectType.File, ParentAldenoObjectId = 3 });
+            }
+            var creator = new BusinessLogic.File.OnlineFileNodeCreator(OnlineApiClient.GetInstance());
+
+            var pdf = creator.GetOrCreateAldenoObject(new weldeRel.Data.AldenoFile { DisplayName = "Report.pdf", ParentID = 3 }, true);
+            var readme = creator.GetOrCreateAldenoObject(new weldeRel.Data.AldenoFile { DisplayName = "README", ParentID = 3 }, true);
+
+            Assert.NotEqual(50, pdf.AldenoObjectId);
+            Assert.Equal(new object[] { "Report", "pdf" }, new object[] { pdf.Name, pdf.Extension });
+            Assert.Equal(new object[] { "README", "" }, new object[] { readme.Name, readme.Extension });
+        }
     }
 
     /// <summary>
