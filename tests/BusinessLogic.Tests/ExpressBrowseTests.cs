@@ -117,6 +117,21 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public void FolderByName_RecursiveWithCreate_SearchesEverySubtreeAndCreatesUnderTheParent()
+        {
+            Api.AddNode(90, "Post", ExpressNodeType.Cabinet, 1, 501);
+            Api.AddNode(91, "Letters", ExpressNodeType.Drawer, 90, 501);
+            Api.AddNode(92, "Archive", ExpressNodeType.Folder, 91, 501);
+            Api.AddNode(93, "Clients", ExpressNodeType.Folder, 91, 501).hasChildren = true;
+            Api.AddNode(94, "Tailspin Toys", ExpressNodeType.Folder, 93, 501);
+            var folders = new FolderAccessorManager(LoginMode.Utopia);
+
+            Assert.Equal(94, folders.GetByName(91, "Tailspin", true, true, "Inbox", false, 300, null).DocID);
+            var created = folders.GetByName(91, "Wingtip", true, true, "Inbox", false, 300, null);
+            Assert.Equal(new object[] { "Inbox", "91" }, new object[] { Api.Nodes[created.DocID].name, Api.Nodes[created.DocID].parentID });
+        }
+
+        [Fact]
         public void FolderByPath_WithoutCreate_CreatesNothing()
         {
             var sep = System.IO.Path.DirectorySeparatorChar;
