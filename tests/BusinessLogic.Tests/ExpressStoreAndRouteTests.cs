@@ -102,6 +102,24 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public void Route_ACabinetRouteThatCreatesMakesTheCabinetByName()
+        {
+            var form = RoutedForm(0);
+            var cabinetRoute = form.Routes.Single(r => r.RouteTypeId == (int)RouteType.Cabinet);
+            cabinetRoute.ActionTypeId = (int)ActionType.Create;
+            cabinetRoute.AldenoRouteId = null;
+            cabinetRoute.Name = "Vendors";
+
+            AldenoDoc target;
+            bool routed = new RoutingManager(LoginMode.Utopia).GetRoute(form, out target);
+
+            Assert.True(routed);
+            var drawer = Api.Nodes[long.Parse(Api.Nodes[target.DocID].parentID)];
+            var cabinet = Api.Nodes[long.Parse(drawer.parentID)];
+            Assert.Equal(new object[] { "Vendors", ExpressNodeType.Cabinet }, new object[] { cabinet.name, cabinet.systemType });
+        }
+
+        [Fact]
         public void Route_AMissingCabinetFallsBackToTheDefaultPath()
         {
             AldenoDoc target;
