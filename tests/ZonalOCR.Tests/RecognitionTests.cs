@@ -109,6 +109,27 @@ namespace ZonalOCR.Tests
         }
 
         [Fact]
+        public void AFirstPageWhileAFormIsHalfReadIsTheNewFormsFirstPage()
+        {
+            var form = OnePageForm(1);
+            var pagesCount = new Dictionary<Form, int> { { form, 3 } };
+            var analyzer = new PageResultsAnalyzer(pagesCount, OcrMode.Normal, SingleOcrMode.Split);
+            var results = new List<IdentificationResult>();
+            var collected = new List<PageProcessingResult>();
+            int templatePageNumber = 0;
+
+            for (int pageNumber = 0; pageNumber < 2; pageNumber++)
+            {
+                analyzer.ProcessCurrentPageResults(new List<PageProcessingResult> { Page(pageNumber, form, true, firstPage: true) },
+                    results, collected, ref templatePageNumber, ref pageNumber);
+            }
+
+            // The first form is closed; the next page is read against the template's second page.
+            Assert.Single(results);
+            Assert.Equal(1, templatePageNumber);
+        }
+
+        [Fact]
         public void SingleDocumentTemplateStopsAfterItsDocument()
         {
             var single = OnePageForm(1, TemplateOcrMode.SingleDocument);
