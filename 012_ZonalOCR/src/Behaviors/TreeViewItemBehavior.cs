@@ -15,8 +15,8 @@ namespace ZonalOCR.Behaviors
         public static ICommand GetExpandingBehaviour(DependencyObject o) { return (ICommand)o.GetValue(ExpandingBehaviourProperty); }
 
         /// <summary>
-        /// Each time a command is assigned another Expanded handler is added, and old ones are
-        /// never removed.
+        /// Each non-null assignment replaces any earlier subscription, so the command runs once
+        /// per expansion.
         /// </summary>
         private static void OnExpandingBehaviourChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -28,30 +28,33 @@ namespace ZonalOCR.Behaviors
                 {
                     // Expanded bubbles up, so this handler also sees child items expanding;
                     // marking it handled stops parent items from acting on it again.
-                    item.Expanded += (s, a) =>
-                    {
-                        var tv = s as TreeViewItem;
-                        if (tv == null)
-                        {
-                            return;
-                        }
-                        if (!tv.IsExpanded)
-                        {
-                            return;
-                        }
-                        // A DataContext that is not a HierarchicalBaseNode reaches the command as
-                        // null.
-                        ic.Execute(tv.DataContext as HierarchicalBaseNode);
-
-                        // The expanded node is selected and scrolled into view after the command
-                        // has run.
-                        tv.IsSelected = true;
-                        tv.BringIntoView();
-
-                        a.Handled = true;
-                    };
+                    item.Expanded -= OnExpanded;
+                    item.Expanded += OnExpanded;
                 }
             }
+        }
+
+        private static void OnExpanded(object s, RoutedEventArgs a)
+        {
+            var tv = s as TreeViewItem;
+            if (tv == null)
+            {
+                return;
+            }
+            if (!tv.IsExpanded)
+            {
+                return;
+            }
+            // A DataContext that is not a HierarchicalBaseNode reaches the command as
+            // null.
+            GetExpandingBehaviour(tv)?.Execute(tv.DataContext as HierarchicalBaseNode);
+
+            // The expanded node is selected and scrolled into view after the command
+            // has run.
+            tv.IsSelected = true;
+            tv.BringIntoView();
+
+            a.Handled = true;
         }
     }
 }
