@@ -67,6 +67,41 @@ namespace weldeRel.Tests
             Assert.True(loaded.DoPauseSmall);
             Assert.Equal("16.3.215", loaded.ClientVersion);
         }
+
+        [Fact]
+        public void ADatabaseCopiedInChunksKeepsEveryRowAndColumn()
+        {
+            string from = Path.Combine(Path.GetTempPath(), "copy" + Guid.NewGuid().ToString("N"));
+            string to = Path.Combine(Path.GetTempPath(), "copy" + Guid.NewGuid().ToString("N"));
+            SQLiteSharedDAO.CreateDBAndTables(from, false, true, "Data", "Items", "ID INTEGER, Amount REAL, Name TEXT");
+            SQLiteSharedDAO.CreateDBAndTables(to, false, true, "Data", "Items", "ID INTEGER, Amount REAL, Name TEXT");
+            using (var con = new SQLiteConnection(SQLiteSharedDAO.CreateSQLiteConnectionString("Data", true, from)))
+            {
+                con.Open();
+                using (var trans = con.BeginTransaction())
+                {
+                    var insert = new SQLiteCommand("INSERT INTO Items VALUES (@id, 2.5, 'item')", con, trans);
+                    var id = insert.Parameters.Add("@id", System.Data.DbType.Int64);
+                    // One row more than a chunk, so the copy takes two chunks.
+                    for (int i = 0; i <= 100000; i++)
+                    {
+                        id.Value = i;
+                        insert.ExecuteNonQuery();
+                    }
+                    trans.Commit();
+                }
+            }
+
+            SQLiteSharedDAO.SetDbTables(to, "Data", (limit, offset) => SQLiteSharedDAO.GetDbTables(from, "Data", true, limit, offset));
+
+            using (var con = new SQLiteConnection(SQLiteSharedDAO.CreateSQLiteConnectionString("Data", true, to)))
+            {
+                con.Open();
+                Assert.Equal(100001L, new SQLiteCommand("SELECT COUNT(*) FROM Items", con).ExecuteScalar());
+                Assert.Equal(2.5, new SQLiteCommand("SELECT Amount FROM Items WHERE ID = 7", con).ExecuteScalar());
+                Assert.Equal("item", new SQLiteCommand("SELECT Name FROM Items WHERE ID = 7", con).ExecuteScalar());
+            }
+        }
     
         [Fact]
         public void AFileWithoutAPasswordGetsOneOnFirstUse()
