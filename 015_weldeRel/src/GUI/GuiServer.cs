@@ -54,7 +54,9 @@ namespace weldeRel.GUI
                 }
                 finally
                 {
-                    if (client != null)
+                    if (client != null && client.State == CommunicationState.Faulted)
+                        client.Abort();
+                    else if (client != null)
                         client.Close();
                 }
             }
