@@ -186,6 +186,16 @@ namespace BusinessLogic.Tests
         }
 
         [Fact]
+        public void SigningOutAndInAgain_GivesAWorkingClient()
+        {
+            OnlineLoginManager.Login(7, "pw", api.Url, null, null);
+            OnlineLoginManager.Logout();
+
+            Assert.Equal(LogInResultStatus.OK, OnlineLoginManager.Login(7, "pw", api.Url, null, null).Result);
+            Assert.True(new OnlineLoginManager().UserCanAdminProfiles());
+        }
+
+        [Fact]
         public void FeatureNotEnabled_IsNoLicence()
         {
             Assert.Equal(LogInResultStatus.NoLicenseAssigned, OnlineLoginManager.Login(7, "unlicensed", api.Url, null, null).Result);
