@@ -42,9 +42,9 @@ namespace weldeRel.Tests
 
             Assert.Equal("Clients\\2024\\Invoices", leaf.FullPath);
             // A folder may not go below itself or below one of its own descendants.
-            Assert.True(leaf.IsAncestor(root));
+            Assert.True(root.IsAncestor(leaf));
             Assert.True(leaf.IsAncestor(leaf));
-            Assert.False(root.IsAncestor(leaf));
+            Assert.False(leaf.IsAncestor(root));
 
             var copy = (AldenoTemplateFolderTreeViewView)year.Clone();
             var copiedLeaf = (AldenoTemplateFolderTreeViewView)copy.ChildNodes[0];

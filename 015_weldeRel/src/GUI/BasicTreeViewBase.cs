@@ -112,14 +112,14 @@ namespace weldeRel.GUI
         }
 
         /// <summary>
-        /// True when folder is this node or one of the nodes above it, so this node cannot be
-        /// dropped into folder's subtree without making a loop.
+        /// True when this node is folder or one of the nodes above it, so this node cannot be
+        /// dropped into folder without making a loop.
         /// </summary>
         public virtual bool IsAncestor(AldenoTemplateFolderTreeViewView folder)
         {
-            for (BasicTreeViewBase n = this; n != null; n = n.Parent)
+            for (BasicTreeViewBase n = folder; n != null; n = n.Parent)
             {
-                if (ReferenceEquals(n, folder))
+                if (ReferenceEquals(n, this))
                     return true;
             }
             return false;
