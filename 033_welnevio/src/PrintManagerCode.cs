@@ -298,9 +298,16 @@ namespace welnevio
                 // print job.
                 File.Delete(quickBooksDataFilePath);
 
-                StoreQuickBooksItem(filePath, quickBooksItemName, quickBooksItemXml);
+                if (!StoreQuickBooksItem(filePath, quickBooksItemName, quickBooksItemXml))
+                {
+                    DebugLogger.WriteLine("StoreQuickBooksItem", "Failed to store the accounting item.");
+                }
             }
-            catch { }
+            catch (Exception exc)
+            {
+                DebugLogger.WriteLine("StoreQuickBooksItem", "Failed to read or store the accounting item.");
+                DebugLogger.WriteException(exc);
+            }
         }
 
         private bool StoreQuickBooksItem(string filePath, string quickBooksItemName, string quickBooksItemXml)
@@ -368,9 +375,9 @@ namespace welnevio
             }
 
             int attempts = 0;
-            using (ClientTasksClient clientTaskClient = ServerTaskClientExt.GetClientTaskClient())
+            do
             {
-                do
+                using (ClientTasksClient clientTaskClient = ServerTaskClientExt.GetClientTaskClient())
                 {
                     try
                     {
@@ -378,17 +385,17 @@ namespace welnevio
                         clientTaskClient.ClientStoreDocument(filePath, string.Empty, args);
                         return true;
                     }
-                    catch (EndpointNotFoundException) { Thread.Sleep(2000); }
+                    catch (EndpointNotFoundException) { clientTaskClient.Abort(); Thread.Sleep(2000); }
                     catch (Exception exc)
                     {
                         DebugLogger.WriteLine("launchClient", "Failed to talk to server in lanuchClient");
                         DebugLogger.WriteException(exc);
                         break;
                     }
-                } while (attempts < LAUNCH_CLIENT_ATTEMPTS);
+                }
+            } while (attempts < LAUNCH_CLIENT_ATTEMPTS);
 
-                return false;
-            }
+            return false;
         }
 
         /// <summary>
