@@ -73,7 +73,16 @@ namespace weldeRel.Classes.Util
                     // listening. Any other failure returns false, so its work is done at most once.
                     using (ClientTasksClient client = ServerTaskClientExt.GetClientTaskClient())
                     {
-                        callBackMethod(client);
+                        try
+                        {
+                            callBackMethod(client);
+                        }
+                        catch (System.ServiceModel.EndpointNotFoundException)
+                        {
+                            // Aborted, so that closing the faulted proxy does not hide this exception.
+                            client.Abort();
+                            throw;
+                        }
                         return true;
                     }
                 }
