@@ -328,11 +328,7 @@ namespace selnoTo
                 }
                 finally
                 {
-                    if (agent != null)
-                    {
-                        if (agent.State == CommunicationState.Faulted) agent.Abort();
-                        else agent.Close();
-                    }
+                    agent.CloseOrAbort();
                 }
 
                 exitClient = true;

@@ -474,17 +474,7 @@ namespace selnoTo
                 finally
                 {
                     // Close (or Abort when faulted) runs here and Dispose runs again at the end of the using block.
-                    if (serverTasksClient != null)
-                    {
-                        if (serverTasksClient.State == CommunicationState.Faulted)
-                        {
-                            serverTasksClient.Abort();
-                        }
-                        else
-                        {
-                            serverTasksClient.Close();
-                        }
-                    }
+                    serverTasksClient.CloseOrAbort();
                 }
             }
             return treeList;

@@ -944,13 +944,7 @@ namespace selnoTo
                 }
                 finally
                 {
-                    if (svrClient != null)
-                    {
-                        if (svrClient.State == CommunicationState.Faulted)
-                            svrClient.Abort();
-                        else
-                            svrClient.Close();
-                    }
+                    svrClient.CloseOrAbort();
                 }
             }
             // Runs after the client is disposed, even when the finish failed or threw a handled

@@ -626,13 +626,7 @@ namespace selnoTo
                 {
                     // Close (or Abort when faulted) is called here and Dispose runs again at the end
                     // of the using block; both act on the same client.
-                    if (cln != null)
-                    {
-                        if (cln.State == CommunicationState.Faulted)
-                            cln.Abort();
-                        else
-                            cln.Close();
-                    }
+                    cln.CloseOrAbort();
                 }
             }
 
@@ -743,13 +737,7 @@ namespace selnoTo
                 }
                 finally
                 {
-                    if (cln != null)
-                    {
-                        if (cln.State == CommunicationState.Faulted)
-                            cln.Abort();
-                        else
-                            cln.Close();
-                    }
+                    cln.CloseOrAbort();
                 }
             }
 

@@ -710,13 +710,9 @@ namespace selnoTo
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        // Close runs in finally, before the using block disposes the client.
-                        // A faulted client cannot be closed, so it is aborted instead.
-                        if (client.State == CommunicationState.Faulted) client.Abort();
-                        else client.Close();
-                    }
+                    // Close runs in finally, before the using block disposes the client.
+                    // A faulted client cannot be closed, so it is aborted instead.
+                    client.CloseOrAbort();
                 }
             }
         }

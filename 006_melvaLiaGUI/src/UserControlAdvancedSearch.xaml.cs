@@ -92,17 +92,7 @@ namespace melvaLia.GUI
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            client.Close();
-                        }
-                        catch (Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
         }
@@ -147,17 +137,7 @@ namespace melvaLia.GUI
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            client.Close();
-                        }
-                        catch (Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
         }
@@ -245,17 +225,7 @@ namespace melvaLia.GUI
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            client.Close();
-                        }
-                        catch (Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
         }

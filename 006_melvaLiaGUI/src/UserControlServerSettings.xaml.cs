@@ -767,10 +767,7 @@ namespace melvaLia.GUI
 				}
 				finally
 				{
-					if(client != null && client.State == CommunicationState.Faulted)
-						client.Abort();
-					else if(client != null)
-						client.Close();
+					client.CloseOrAbort();
 					SetWaitDialogStatus(string.Empty);
 					this.ReportTestConnectionResults(result);
 				}

@@ -8,6 +8,7 @@ using System.Windows.Documents;
 using System.Windows.Threading;
 using System.ServiceModel;
 using weldeRel.Util;
+using weldeRel.Ext;
 namespace melvaLia.GUI
 {
     /// <summary>
@@ -158,13 +159,7 @@ namespace melvaLia.GUI
                     {
                         // Close (or Abort, when the channel has faulted) runs here, and the using
                         // block then also disposes the client.
-                        if (client != null)
-                        {
-                            if (client.State == CommunicationState.Faulted)
-                                client.Abort();
-                            else
-                                client.Close();
-                        }
+                        client.CloseOrAbort();
                     }
                 }
             }

@@ -102,7 +102,7 @@ namespace melvaLia.GUI.Client
                 }
                 catch (System.ServiceModel.EndpointNotFoundException ex) { DebugLogger.WriteException(ex); }
                 catch (System.ServiceModel.FaultException<AldenoServerError> err) { err.Detail.RunServerErrorHandler(); } 
-                finally { if (client.State == System.ServiceModel.CommunicationState.Faulted) client.Abort(); else client.Close(); }
+                finally { client.CloseOrAbort(); }
             }
 
             // If the drawer could not be fetched or saved, no document is touched and the progress
@@ -128,7 +128,7 @@ namespace melvaLia.GUI.Client
                             }
                             catch (System.ServiceModel.EndpointNotFoundException ex) { DebugLogger.WriteException(ex); }
                             catch (System.ServiceModel.FaultException<AldenoServerError> err){ err.Detail.RunServerErrorHandler(); } 
-                            finally { if (client.State == System.ServiceModel.CommunicationState.Faulted) client.Abort(); else client.Close(); }
+                            finally { client.CloseOrAbort(); }
                         }
                         // The counter is incremented even when the move failed, so the bar reaches
                         // 100 once every document has been tried. With 4 documents it shows 25,
@@ -163,7 +163,7 @@ namespace melvaLia.GUI.Client
                     }
                     catch (System.ServiceModel.EndpointNotFoundException ex) { DebugLogger.WriteException(ex); }
                     catch (System.ServiceModel.FaultException<AldenoServerError> err) { err.Detail.RunServerErrorHandler(); }
-                    finally { if (client.State == System.ServiceModel.CommunicationState.Faulted) client.Abort(); else client.Close(); }
+                    finally { client.CloseOrAbort(); }
                 }
                 int moved = Interlocked.Increment(ref filesMoved);
                 double percentDone = (double)moved / (double)FilesToMove.Count * 100d;

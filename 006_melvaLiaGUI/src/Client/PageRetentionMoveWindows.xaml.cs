@@ -141,10 +141,7 @@ namespace melvaLia.GUI.Client
                     }
                     finally
                     {
-                        if (tasks != null && tasks.State == System.ServiceModel.CommunicationState.Faulted)
-                            tasks.Abort();
-                        else if (tasks != null)
-                            tasks.Close();
+                        tasks.CloseOrAbort();
                     }
                 }
             });

@@ -136,10 +136,7 @@ namespace melvaLia.GUI.Client
                 }
                 finally
                 {
-                    if (tasks != null && tasks.State == System.ServiceModel.CommunicationState.Faulted)
-                        tasks.Abort();
-                    else if (tasks != null)
-                        tasks.Close();
+                    tasks.CloseOrAbort();
                 }
             }
             // Posted after the data dispatch, so the wait overlay hides only once the combo box is

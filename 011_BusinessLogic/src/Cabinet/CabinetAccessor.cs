@@ -1,6 +1,7 @@
 using weldeRel.Classes;
 using weldeRel.Commands;
 using weldeRel.Data;
+using weldeRel.Ext;
 using gardeNix;
 using gardeNix.Models;
 using ExpressApiClient;
@@ -361,17 +362,7 @@ namespace BusinessLogic.Cabinet
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
-                        }
-                        catch (Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
         }
@@ -415,17 +406,7 @@ namespace BusinessLogic.Cabinet
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
-                        }
-                        catch (Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
         }

@@ -6,6 +6,7 @@ using weldeRel.Classes;
 using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
+using weldeRel.Ext;
 using ZonalOcrLogger;
 
 namespace BusinessLogic.Drawer
@@ -46,17 +47,7 @@ namespace BusinessLogic.Drawer
                 {
                     // Close also runs from the using block's Dispose; the explicit call comes
                     // first in finally.
-                    if (client != null)
-                    {
-                        try
-                        {
-                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
-                        }
-                        catch (Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -100,17 +91,7 @@ namespace BusinessLogic.Drawer
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
-                        }
-                        catch (Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
             return aldenoDrawer;
@@ -169,17 +150,7 @@ namespace BusinessLogic.Drawer
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
-                        }
-                        catch (Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
         }
@@ -204,17 +175,7 @@ namespace BusinessLogic.Drawer
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
-                        }
-                        catch (Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
         }

@@ -12,6 +12,7 @@ using weldeRel.Classes.Util;
 using weldeRel.Commands;
 using weldeRel.Data;
 using weldeRel.Data.Profiling;
+using weldeRel.Ext;
 using ZonalOcrLogger;
 
 namespace BusinessLogic.File
@@ -116,17 +117,7 @@ namespace BusinessLogic.File
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
-                        }
-                        catch (Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
 
                 }
             }

@@ -6,6 +6,7 @@ using BusinessLogic.Profile;
 using weldeRel.Classes;
 using weldeRel.Commands;
 using weldeRel.Data;
+using weldeRel.Ext;
 using ZonalOcrLogger;
 
 namespace BusinessLogic.Folder
@@ -54,17 +55,7 @@ namespace BusinessLogic.Folder
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
-                        }
-                        catch (System.Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
             return rs;
@@ -96,17 +87,7 @@ namespace BusinessLogic.Folder
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
-                        }
-                        catch (System.Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
             return rs;
@@ -150,17 +131,7 @@ namespace BusinessLogic.Folder
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
-                        }
-                        catch (System.Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
             return rs;
@@ -202,17 +173,7 @@ namespace BusinessLogic.Folder
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
-                        }
-                        catch (System.Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
             return rs;
@@ -252,17 +213,7 @@ namespace BusinessLogic.Folder
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
-                        }
-                        catch (System.Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
             return rs;

@@ -4,6 +4,7 @@ using System.ServiceModel;
 using weldeRel.Cryptography;
 using weldeRel.Data;
 using weldeRel.Commands;
+using weldeRel.Ext;
 
 namespace BusinessLogic.Login
 {
@@ -93,14 +94,7 @@ namespace BusinessLogic.Login
                 }
                 finally
                 {
-                    try
-                    {
-                        if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
-                    }
-                    catch (Exception)
-                    {
-                        client.Abort();
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
         }

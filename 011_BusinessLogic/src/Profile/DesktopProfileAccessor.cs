@@ -5,6 +5,7 @@ using DataAccess.EntityModel;
 using weldeRel.Data;
 using System.ServiceModel.Description;
 using weldeRel.Commands;
+using weldeRel.Ext;
 using System.Linq;
 using ZonalOcrLogger;
 using System.ServiceModel;
@@ -66,17 +67,7 @@ namespace BusinessLogic.Profile
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            if (client.State == CommunicationState.Faulted) { client.Abort(); } else { client.Close(); }
-                        }
-                        catch (Exception)
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
            

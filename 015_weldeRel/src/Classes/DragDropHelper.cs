@@ -141,10 +141,7 @@ namespace weldeRel.Classes
                 }
                 finally
                 {
-                    if (client?.State == System.ServiceModel.CommunicationState.Faulted)
-                        client.Abort();
-                    else
-                        client?.Close();
+                    client.CloseOrAbort();
                 }                
             }
 
@@ -201,10 +198,7 @@ namespace weldeRel.Classes
                 }
                 finally
                 {
-                    if (client?.State == System.ServiceModel.CommunicationState.Faulted)
-                        client.Abort();
-                    else
-                        client?.Close();
+                    client.CloseOrAbort();
                 }
             }
 

@@ -278,13 +278,7 @@ namespace weldeRel.Data
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        if (client.State == CommunicationState.Faulted)
-                            client.Abort();
-                        else
-                            client.Close();
-                    }
+                    client.CloseOrAbort();
                 }
             }
         }

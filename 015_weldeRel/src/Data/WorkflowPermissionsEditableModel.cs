@@ -67,13 +67,7 @@ namespace weldeRel.Data
                     finally
                     {
                         // Close, or Abort on a faulted channel, runs here. The using block still disposes the client afterwards.
-                        if (client != null)
-                        {
-                            if (client.State == CommunicationState.Faulted)
-                                client.Abort();
-                            else
-                                client.Close();
-                        }
+                        client.CloseOrAbort();
                     }
                 }
                 XElement xml = XElement.Parse(Xml);

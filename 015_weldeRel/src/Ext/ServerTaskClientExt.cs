@@ -3,6 +3,7 @@ namespace weldeRel.Ext
     using System;
     using System.Collections.Generic;
     using System.Net;
+    using System.ServiceModel;
     using weldeRel.Settings;
     using weldeRel.Util;
     using weldeRel.Classes;
@@ -63,6 +64,32 @@ namespace weldeRel.Ext
 
             // Returns null when the client cannot be created.
             return null;
+        }
+
+        /// <summary>
+        /// Closes the client, or aborts it when a failed call left its channel faulted, as Close
+        /// throws then. A null client is left alone.
+        /// </summary>
+        public static void CloseOrAbort(this ICommunicationObject client)
+        {
+            if (client == null) return;
+            if (client.State == CommunicationState.Faulted) client.Abort();
+            else client.Close();
+        }
+
+        /// <summary>
+        /// As CloseOrAbort, and a Close that still fails aborts the client, so nothing is thrown.
+        /// </summary>
+        public static void CloseOrAbortQuietly(this ICommunicationObject client)
+        {
+            try
+            {
+                client.CloseOrAbort();
+            }
+            catch (Exception)
+            {
+                client.Abort();
+            }
         }
 
         /// <summary>

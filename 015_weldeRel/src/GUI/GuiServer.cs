@@ -54,10 +54,7 @@ namespace weldeRel.GUI
                 }
                 finally
                 {
-                    if (client != null && client.State == CommunicationState.Faulted)
-                        client.Abort();
-                    else if (client != null)
-                        client.Close();
+                    client.CloseOrAbort();
                 }
             }
             return fallback;

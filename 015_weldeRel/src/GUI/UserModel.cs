@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using weldeRel.Data;
+using weldeRel.Ext;
 
 namespace weldeRel.GUI
 {
@@ -157,14 +158,7 @@ namespace weldeRel.GUI
                 }
                 finally
                 {
-                    if (wcfClient.State == System.ServiceModel.CommunicationState.Faulted)
-                    {
-                        wcfClient.Abort();
-                    }
-                    else
-                    {
-                        wcfClient.Close();
-                    }
+                    wcfClient.CloseOrAbort();
                 }
             }
 

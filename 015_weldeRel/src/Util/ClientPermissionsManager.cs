@@ -194,17 +194,7 @@ namespace weldeRel.Util
                 }
                 finally
                 {
-                    if (serverTasksClient != null)
-                    {
-                        if (serverTasksClient.State == System.ServiceModel.CommunicationState.Faulted)
-                        {
-                            serverTasksClient.Abort();
-                        }
-                        else
-                        {
-                            serverTasksClient.Close();
-                        }
-                    }
+                    serverTasksClient.CloseOrAbort();
                 }
             }
             return null;

@@ -124,7 +124,7 @@ namespace melvaLia.GUI.Client.UserControls
                 finally
                 {
                     // Close the client cleanly if throws an exception
-                    if (client != null) { if (client.State == CommunicationState.Faulted) client.Abort(); else client.Close(); }
+                    client.CloseOrAbort();
                 }
             }
 
@@ -227,7 +227,7 @@ namespace melvaLia.GUI.Client.UserControls
                 finally
                 {
                     // Close the client cleanly if throws an exception
-                    if (client != null) { if (client.State == CommunicationState.Faulted) client.Abort(); else client.Close(); }
+                    client.CloseOrAbort();
                 }
                 return false;
             }

@@ -258,10 +258,7 @@ namespace melvaLia.GUI.Client.UserControls
         }
         finally
         {
-          if (serverTasksClient?.State == CommunicationState.Faulted)
-            serverTasksClient.Abort();
-          else
-            serverTasksClient?.Close();
+          serverTasksClient.CloseOrAbort();
         }
       }
 

@@ -222,17 +222,7 @@ namespace melvaLia.GUI.Client.UserControls
                 }
                 finally
                 {
-                    if (proxy != null)
-                    {
-                        if (proxy.State == CommunicationState.Faulted)
-                        {
-                            proxy.Abort();
-                        }
-                        else
-                        {
-                            proxy.Close();
-                        }
-                    }
+                    proxy.CloseOrAbort();
                 }
             }
         }

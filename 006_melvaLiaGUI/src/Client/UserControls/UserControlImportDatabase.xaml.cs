@@ -291,10 +291,7 @@ namespace melvaLia.GUI.Client.UserControls
                 }
                 finally
                 {
-                    if (client != null && client.State == CommunicationState.Faulted)
-                        client.Abort();
-                    else if (client != null)
-                        client.Close();
+                    client.CloseOrAbort();
                 }
             }
 

@@ -223,13 +223,7 @@ namespace melvaLia.GUI.Client.UserControls
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        if (client.State == CommunicationState.Faulted)
-                            client.Abort();
-                        else
-                            client.Close();
-                    }
+                    client.CloseOrAbort();
                 }
             }
         }

@@ -68,13 +68,7 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     // Closes the client explicitly on every path, aborting it instead when a caught
                     // fault left it faulted, before the using block disposes it.
-                    if (svc != null)
-                    {
-                        if (svc.State == System.ServiceModel.CommunicationState.Faulted)
-                            svc.Abort();
-                        else
-                            svc.Close();
-                    }
+                    svc.CloseOrAbort();
                 }
             }
         }

@@ -460,17 +460,7 @@ namespace melvaLia.GUI.Client.UserControls
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            client.Close();
-                        }
-                        catch
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -503,17 +493,7 @@ namespace melvaLia.GUI.Client.UserControls
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        try
-                        {
-                            client.Close();
-                        }
-                        catch
-                        {
-                            client.Abort();
-                        }
-                    }
+                    client.CloseOrAbortQuietly();
                 }
             }
 

@@ -876,17 +876,7 @@ namespace melvaLia.GUI.Client.UserControls
                 }
                 finally
                 {
-                    if (serverTask != null)
-                    {
-                        try
-                        {
-                            serverTask.Close();
-                        }
-                        catch
-                        {
-                            serverTask.Abort();
-                        }
-                    }
+                    serverTask.CloseOrAbortQuietly();
                 }
             }
             errorMessages.Add(StringExt.GetStringFromResource("NewMelreRaAccountsErrorLoadingProfiles"));
@@ -922,17 +912,7 @@ namespace melvaLia.GUI.Client.UserControls
                 }
                 finally
                 {
-                    if (serverTask != null)
-                    {
-                        try
-                        {
-                            serverTask.Close();
-                        }
-                        catch
-                        {
-                            serverTask.Abort();
-                        }
-                    }
+                    serverTask.CloseOrAbortQuietly();
                 }
             }
 

@@ -147,17 +147,7 @@ namespace melvaLia.GUI.Client.UserControls
                 }
                 finally
                 {
-                    if (client != null)
-                    {
-                        if (client.State == CommunicationState.Faulted)
-                        {
-                            client.Abort();
-                        }
-                        else
-                        {
-                            client.Close();
-                        }
-                    }
+                    client.CloseOrAbort();
                 }
             }
             // Reached only after a server failure. The name is then treated as a duplicate, so the

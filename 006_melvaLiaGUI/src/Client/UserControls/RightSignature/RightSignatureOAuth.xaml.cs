@@ -66,13 +66,7 @@ namespace melvaLia.GUI.Client.UserControls.RightSignature
                 catch (TimeoutException ex) { DebugLogger.WriteException(ex); }
                 finally
                 {
-                    if (client != null)
-                    {
-                        if (client.State == CommunicationState.Faulted)
-                            client.Abort();
-                        else
-                            client.Close();
-                    }
+                    client.CloseOrAbort();
                 }
             }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ServiceModel;
 using weldeRel.Commands;
 using weldeRel.Data;
+using weldeRel.Ext;
 
 namespace weldeRel.Classes.Util.MelreRa
 {
@@ -49,8 +50,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 {
                     // The finally block closes the client on every path, including the early
                     // return inside try. The using block then disposes it after that.
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -89,8 +89,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -127,8 +126,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -163,8 +161,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -210,8 +207,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
         }
@@ -251,8 +247,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -292,8 +287,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -330,8 +324,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -368,8 +361,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -416,8 +408,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -455,8 +446,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -493,8 +483,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -530,8 +519,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -568,8 +556,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -608,8 +595,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
         }
@@ -644,8 +630,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -682,8 +667,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -718,8 +702,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -753,8 +736,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -791,8 +773,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -826,8 +807,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
@@ -866,8 +846,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
         }
@@ -909,8 +888,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
         }
@@ -942,28 +920,11 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    if (eht != null)
-                        CloseOrAbort(eht);
+                    eht.CloseOrAbortQuietly();
                 }
             }
 
             return false;
-        }
-
-        /// <summary>
-        /// Closes the client. Close throws on a faulted channel, for example after the server could
-        /// not be reached; the client is then aborted, so no exception escapes.
-        /// </summary>
-        private static void CloseOrAbort(ServerTasksClient eht)
-        {
-            try
-            {
-                eht.Close();
-            }
-            catch (Exception)
-            {
-                eht.Abort();
-            }
         }
     }
 }

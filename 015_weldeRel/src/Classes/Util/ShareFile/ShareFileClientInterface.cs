@@ -50,8 +50,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteLine("ShareFileClientInterface", "Failed to talk to server in GetImportStatus");
           DebugLogger.WriteException(exception);
         } finally {
-          if (client != null)
-            CloseOrAbort(client);
+          client.CloseOrAbort();
         }
       }
       return (100);
@@ -93,8 +92,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteLine("MelreRaClientInterface", "Failed to talk to server in GetMelreRaFolder()");
           DebugLogger.WriteException(exception);
         } finally {
-          if (client != null)
-            CloseOrAbort(client);
+          client.CloseOrAbort();
         }
       }
       return (null);
@@ -117,8 +115,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteLine("MelreRaClientInterface", "Failed to talk to server in CreateMelreRaFolder()");
           DebugLogger.WriteException(exception);
         } finally {
-          if (client != null)
-            CloseOrAbort(client);
+          client.CloseOrAbort();
         }
       }
       return (false);
@@ -140,8 +137,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteLine("MelreRaClientInterface", "Failed to talk to server in DeleteMelreRaFolder()");
           DebugLogger.WriteException(exception);
         } finally {
-          if (client != null)
-            CloseOrAbort(client);
+          client.CloseOrAbort();
         }
       }
       return (false);
@@ -163,8 +159,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteLine("AldenoMelreRaFolderDecorator", "Unable to save mapping in SaveMapping()");
           DebugLogger.WriteException(exception);
         } finally {
-          if (client != null)
-            CloseOrAbort(client);
+          client.CloseOrAbort();
         }
       }
       return false;
@@ -190,8 +185,7 @@ namespace weldeRel.Classes.Util.ShareFile {
         } catch (Exception exception) {
           DebugLogger.WriteExceptionWithComments(exception, "Unable to get the drawer list in GetDrawersByAccount()");
         } finally {
-          if (client != null)
-            CloseOrAbort(client);
+          client.CloseOrAbort();
         }
       }
     }
@@ -216,8 +210,7 @@ namespace weldeRel.Classes.Util.ShareFile {
         } catch (Exception exception) {
           DebugLogger.WriteExceptionWithComments(exception, "Unable to get the admin group list in GetFolderMappingIdentifier()");
         } finally {
-          if (client != null)
-            CloseOrAbort(client);
+          client.CloseOrAbort();
         }
       }
       return string.Empty;
@@ -235,8 +228,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteLine("MelreRaClientInterface", "Failed to talk to server in GetImportError");
           DebugLogger.WriteException(exception);
         } finally {
-          if (client != null)
-            CloseOrAbort(client);
+          client.CloseOrAbort();
         }
       }
       return (null);
@@ -254,8 +246,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteLine("MelreRaClientInterface", "Failed to talk to server in GetExportError");
           DebugLogger.WriteException(exception);
         } finally {
-          if (client != null)
-            CloseOrAbort(client);
+          client.CloseOrAbort();
         }
       }
       return (null);
@@ -277,8 +268,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteLine("MelreRaClientInterface", "Failed to talk to server in GetExportStatus");
           DebugLogger.WriteException(exception);
         } finally {
-          if (client != null)
-            CloseOrAbort(client);
+          client.CloseOrAbort();
         }
       }
       return (100);
@@ -300,8 +290,7 @@ namespace weldeRel.Classes.Util.ShareFile {
           DebugLogger.WriteLine("MelreRaClientInterface", "ImportFile()");
           DebugLogger.WriteException(exception);
         } finally {
-          if (client != null)
-            CloseOrAbort(client);
+          client.CloseOrAbort();
         }
       }
     }
@@ -320,20 +309,9 @@ namespace weldeRel.Classes.Util.ShareFile {
         } catch (Exception exception) {
           DebugLogger.WriteExceptionWithComments(exception, "Unable to get the admin group list in RemapMelreRaMappingsByLogin()");
         } finally {
-          if (client != null)
-            CloseOrAbort(client);
+          client.CloseOrAbort();
         }
       return (false);
-    }
-    /// <summary>
-    /// Close throws on a faulted channel, for example after the server could not be reached, so
-    /// such a client is aborted instead and the fallback value is still returned.
-    /// </summary>
-    private static void CloseOrAbort(ServerTasksClient client) {
-      if (client.State == CommunicationState.Faulted)
-        client.Abort();
-      else
-        client.Close();
     }
   }
 }
