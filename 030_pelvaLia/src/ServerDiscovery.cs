@@ -460,21 +460,25 @@ namespace pelvaLia
 
         /// <summary>
         /// Builds a new list and swaps it in instead of removing entries from _servers while
-        /// enumerating it.
+        /// enumerating it. Holds the lock that ReceiveServerReply takes to add a reply, so a reply
+        /// cannot change the list during the loop.
         /// </summary>
         private void clearDeadServers()
         {
             var updated = new List<ServerInfo>();
-            foreach (var serverInfo in _servers)
+            lock (_servers)
             {
-                if (!((DateTime.Now - serverInfo.LastResponse).TotalSeconds > 5))
+                foreach (var serverInfo in _servers)
                 {
-                    //updated list containing all the servers that are still alive
-                    //after 5 seconds
-                    updated.Add(serverInfo);
+                    if (!((DateTime.Now - serverInfo.LastResponse).TotalSeconds > 5))
+                    {
+                        //updated list containing all the servers that are still alive
+                        //after 5 seconds
+                        updated.Add(serverInfo);
+                    }
                 }
+                _servers = updated;
             }
-            _servers = updated;
         }
 
         /////////////////////////////////////////////
