@@ -218,7 +218,7 @@ namespace selnoTo
                 {
                     // Profiles are refreshed when the dialog closes with false, which is the
                     // opposite polarity from the cabinet and user dialogs.
-                    if (!(bool)c)
+                    if (!c)
                     {
                         this.RefreshProfiles();
                     }
@@ -415,7 +415,7 @@ namespace selnoTo
                 UserControlEditProfile ucEditProfile = new UserControlEditProfile(prof.Profile.ProfileID);
                 ucEditProfile.CloseOutAction += c =>
                 {
-                    if (!(bool)c)
+                    if (!c)
                     {
                         this.RefreshProfiles();
                     }
