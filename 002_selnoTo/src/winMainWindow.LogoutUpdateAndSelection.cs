@@ -698,8 +698,7 @@ namespace selnoTo
 
         private CabinetTreeViewView GetActiveCabinet()
         {
-            CabinetTreeViewView cabView = GetActiveTreeNode() as CabinetTreeViewView;
-            return cabView;
+            return GetActiveTreeNode() as CabinetTreeViewView;
         }
 
         private DocModelBase GetActiveItem()

@@ -907,8 +907,7 @@ namespace selnoTo
         {
             // This lists only the top level of the folder, not subfolders. It throws if the folder
             // has gone, and nothing in WatchFolder catches that, so the thread ends.
-            var files = new List<string>(Directory.GetFiles(_watchedFolderPath));
-            return files;
+            return new List<string>(Directory.GetFiles(_watchedFolderPath));
         }
 
         private void CheckForAccpacFolder()
