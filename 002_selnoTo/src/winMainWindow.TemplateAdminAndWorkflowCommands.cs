@@ -229,12 +229,12 @@ namespace selnoTo
         {
             AppUsageTracker.Report("manageTemplates", "");
             // A new template is created with ID -1, meaning it has not been saved yet, and is
-            // placed in library 2. The same library number is passed to the editor so the two
+            // placed in the user library. The same library number is passed to the editor so the two
             // agree.
             var template = new AldenoTemplateModel(new weldeRel.Data.FolderTemplates.Template(), -1);
-            template.LibraryID = 2;
+            template.LibraryID = UserLibraryId;
             var title = StringExt.GetStringFromResource("ButtonManagerNewTemplateTitle");
-            melvaLia.GUI.Client.Utilities.TemplatesUtility.EditTemplate(2, template, title);
+            melvaLia.GUI.Client.Utilities.TemplatesUtility.EditTemplate(UserLibraryId, template, title);
             e.Handled = true;
         }
 
