@@ -793,13 +793,13 @@ namespace selnoTo
             AppUsageTracker.Report("activeDirectoryImport");
             // The dialog receives the current users and groups, so it can tell which entries
             // already exist.
-            UserControlActiveDirectoryImportUsers ucTNO = new UserControlActiveDirectoryImportUsers() { ExistingUsersGroups = GetUserList() };
-            ucTNO.CloseOutAction += c =>
+            UserControlActiveDirectoryImportUsers ucImportUsers = new UserControlActiveDirectoryImportUsers() { ExistingUsersGroups = GetUserList() };
+            ucImportUsers.CloseOutAction += c =>
             {
                 // The user list is refreshed on every close, whatever the result.
                 this.RefreshUsers();
             };
-            WindowModalDialog inf_dialog = new WindowModalDialog(ucTNO);
+            WindowModalDialog inf_dialog = new WindowModalDialog(ucImportUsers);
             inf_dialog.ResizeMode = ResizeMode.CanResize;
             inf_dialog.SizeToContent = SizeToContent.Manual;
             // The minimum size is also the starting size, 500 by 450, and the window can then be

@@ -228,7 +228,7 @@ namespace selnoTo.Pages
 
             // The row divider and the left column depend on this row's height, so they are
             // recomputed after it changes.
-            SetRowDividerWidth(show);
+            SetRowDividerHeight(show);
             SetColumnWidth();
         }
 
@@ -272,7 +272,7 @@ namespace selnoTo.Pages
                 }
             }
 
-            SetRowDividerWidth(show);
+            SetRowDividerHeight(show);
             SetColumnWidth();
 
             ucDetails.ShowHideProfileView(!show);
@@ -333,7 +333,7 @@ namespace selnoTo.Pages
         /// Same rule as the column divider, for the row divider between the content and profile
         /// panes.
         /// </summary>
-        private void SetRowDividerWidth(bool show)
+        private void SetRowDividerHeight(bool show)
         {
             if (show)
             {

@@ -541,11 +541,11 @@ namespace selnoTo.Pages
         double outlookPaneWidth = 0;
         public void LoadUserLayout()
         {
-            double temp = UserSettings.Instance.OutlookPaneWidth;
+            double savedWidth = UserSettings.Instance.OutlookPaneWidth;
             // A stored value of -1 or below means no saved width. Zero or any larger value is
             // applied as is.
-            if (temp > -1) 
-                outlookBar.Width = temp ;
+            if (savedWidth > -1) 
+                outlookBar.Width = savedWidth ;
             else
                 outlookBar.Width = outlookPaneWidth;
         }
@@ -574,7 +574,7 @@ namespace selnoTo.Pages
                 ucQuickSearch.SetSearchInProgress(searching);
             }));
         }
-        #region eventHandXLing
+        #region eventHandling
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
