@@ -424,7 +424,7 @@ namespace selnoTo.Pages
         }
 
         /// <summary>
-        /// New where 3a is the active area from pageContentArea.
+        /// Hands the active tree node to the content area and keeps its path as the last displayed node.
         /// </summary>
         private void SetActiveTreeNode(ClientLastActiveWorkArea wArea)
         {
