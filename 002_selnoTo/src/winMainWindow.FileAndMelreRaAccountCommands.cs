@@ -454,7 +454,7 @@ namespace selnoTo
 
             uTaggedFiles.CloseOutAction += c =>
                 {
-                    ((IRefreshable)GetActiveTreeNode()).Refresh();
+                    GetActiveTreeNode().Refresh();
                 };
             InitiateInPageDialog(uTaggedFiles);
             e.Handled = true;
@@ -846,7 +846,7 @@ namespace selnoTo
                                                 ReselectActiveTreeViewNode();
                                             }
 
-                                            (activeNode as IRefreshable)?.Refresh();
+                                            activeNode?.Refresh();
 
                                             _mainOutLookPage.RefreshOtherCabinetTreeView(selectedItems[0].CabID);
                                         }
@@ -964,7 +964,7 @@ namespace selnoTo
                                             ReselectActiveTreeViewNode();
                                         }
 
-                                        (activeNode as IRefreshable)?.Refresh();
+                                        activeNode?.Refresh();
 
                                         _mainOutLookPage.RefreshOtherCabinetTreeView(selectedItems[0].CabID);
                                     }

@@ -791,7 +791,7 @@ namespace selnoTo
 				{
 					activeTreeNode = activeTreeNode.Parent as IAldenoTreeViewContentLoadable;
 				}
-				(activeTreeNode as IRefreshable).Refresh();
+				activeTreeNode.Refresh();
 			}
 		}
 

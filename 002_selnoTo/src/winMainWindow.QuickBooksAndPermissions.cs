@@ -553,7 +553,7 @@ namespace selnoTo
                                 // The tree node is refreshed only when the edited item is the
                                 // selected folder itself.
                                 if (iParentNode.DocID == iActiveTreeNode.DocID) // parent folder
-                                    (GetActiveTreeNode() as IRefreshable)?.Refresh();
+                                    GetActiveTreeNode()?.Refresh();
                                 _mainOutLookPage.RefreshOtherCabinetTreeView(iActiveTreeNode.CabID);
                             }
                         }
@@ -573,7 +573,7 @@ namespace selnoTo
                                         iActiveTreeNode = iActiveTreeNode.Parent;
                                     else
                                         ReselectActiveTreeViewNode();
-                                    (iActiveTreeNode as IRefreshable)?.Refresh();
+                                    iActiveTreeNode?.Refresh();
                                     _mainOutLookPage.RefreshOtherCabinetTreeView(iActiveTreeNode.CabID);
                                 }
                                 else
