@@ -789,7 +789,7 @@ namespace selnoTo
 				// that drawer is refreshed.
 				while (activeTreeNode.Doc.DocType != DocType.Drawerr)
 				{
-					activeTreeNode = activeTreeNode.Parent as IAldenoTreeViewContentLoadable;
+					activeTreeNode = activeTreeNode.Parent;
 				}
 				activeTreeNode.Refresh();
 			}
