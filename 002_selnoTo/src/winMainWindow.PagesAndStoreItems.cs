@@ -789,9 +789,9 @@ namespace selnoTo
 				// that drawer is refreshed.
 				while (activeTreeNode.Doc.DocType != DocType.Drawerr)
 				{
-					activeTreeNode = activeTreeNode.Parent as IAldenoTreeViewContentLoadable;
+					activeTreeNode = activeTreeNode.Parent;
 				}
-				(activeTreeNode as IRefreshable).Refresh();
+				activeTreeNode.Refresh();
 			}
 		}
 
