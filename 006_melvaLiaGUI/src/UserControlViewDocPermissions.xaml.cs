@@ -130,7 +130,7 @@ namespace melvaLia.GUI
                         List<weldeRel.Classes.AldenoCabinetPermissions> cabinetPerms = client.CabinetGetPermissions(_permissionsInfo.Doc.CabinetID);
                         if (cabinetPerms != null)
                         {
-                            _cabinetPermissions = cabinetPerms.ConvertAll<weldeRel.GUI.Client.AldenoDocPermissionsModel>(p => {return  new weldeRel.GUI.Client.AldenoDocPermissionsModel(p as weldeRel.Classes.AldenoDocPermissions); });
+                            _cabinetPermissions = cabinetPerms.ConvertAll<weldeRel.GUI.Client.AldenoDocPermissionsModel>(p => {return  new weldeRel.GUI.Client.AldenoDocPermissionsModel(p); });
 
                             // The full user list is fetched once and matched by UserID. Entries
                             // with no matching user keep their User unchanged.

@@ -92,7 +92,7 @@ namespace melvaLia.GUI.Client
         {
             get
             {
-                return (string)ResourceUtility.RetrieveResource("RightSignatureAccountSetup");
+                return ResourceUtility.RetrieveResource("RightSignatureAccountSetup");
             }
             set { }
         }

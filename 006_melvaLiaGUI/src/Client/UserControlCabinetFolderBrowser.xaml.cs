@@ -283,7 +283,7 @@ namespace melvaLia.GUI.Client
                         if (!drawer.HasDummyChild && drawer.HasMelreRaFolder)
                         {
                             // Only the first melrera folder in each drawer is refreshed.
-                            foreach (var x in ((AldenoDirectoryTreeViewView)drawer).Children)
+                            foreach (var x in drawer.Children)
                             {
                                 if (x is AldenoMelreRaFolderTreeViewView)
                                 {
@@ -326,7 +326,7 @@ namespace melvaLia.GUI.Client
             if (CabinetCollection.Count == 0)
                 return;
 
-            CabinetTreeViewView cabView = CabinetCollection.ToList().ConvertAll(c => (CabinetTreeViewView)c).Find(c => c.CabID == cabID);
+            CabinetTreeViewView cabView = CabinetCollection.ToList().Find(c => c.CabID == cabID);
             if (cabView != null)
             {
                 // Permissions are refreshed first, then the contents.
@@ -1261,7 +1261,7 @@ namespace melvaLia.GUI.Client
                     }
                     else
                     {
-                        DocModelBase m = _targetView.Doc as DocModelBase;
+                        DocModelBase m = _targetView.Doc;
                         if (m != null)
                         {
                             aldenoCommands.StoreItems.Execute(new StoreItemsArgs(fileList, m), this);

@@ -273,7 +273,7 @@ namespace melvaLia.GUI.Client.UserControls
 
     private void RefreshTreeviewChildren()
     {
-      (selectedItem as IRefreshable).Refresh();
+      selectedItem.Refresh();
     }
 
     private void LoadChildrenIntoGrid()
@@ -309,7 +309,7 @@ namespace melvaLia.GUI.Client.UserControls
       // selected folder.
       if (iNode != null && !(iNode is AldenoMelreRaFolderTreeViewView))
       {
-        IDocPermissions hack = iNode as IDocPermissions;
+        IDocPermissions hack = iNode;
 
         e.CanExecute = hack != null && hack.Permissions.UserCanEdit;
       }
@@ -364,7 +364,7 @@ namespace melvaLia.GUI.Client.UserControls
 
       if (iNode != null)
       {
-        ICabinetPermissions hack = iNode as ICabinetPermissions;
+        ICabinetPermissions hack = iNode;
 
         // Creating a drawer requires only view permission on the cabinet.
         e.CanExecute = hack != null && hack.EffectivePermissions.UserCanViewCabinet;
@@ -473,7 +473,7 @@ namespace melvaLia.GUI.Client.UserControls
 
       if (iNode != null && !(iNode is AldenoMelreRaFolderTreeViewView))
       {
-        IDocPermissions hack = iNode as IDocPermissions;
+        IDocPermissions hack = iNode;
 
         e.CanExecute = hack != null && hack.Permissions.UserCanEdit;
       }

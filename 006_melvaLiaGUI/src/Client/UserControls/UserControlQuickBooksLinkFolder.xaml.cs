@@ -120,7 +120,7 @@ namespace melvaLia.GUI.Client.UserControls
 
         private void RefreshTreeviewChildren()
         {
-            ((IRefreshable)selectedItem).Refresh();
+            selectedItem.Refresh();
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace melvaLia.GUI.Client.UserControls
             AldenoDirectoryTreeViewView dNode = GetActiveTreeNode() as AldenoDirectoryTreeViewView;
             if (dNode != null)
             {
-                IDocPermissions fNode = dNode as IDocPermissions;
+                IDocPermissions fNode = dNode;
                 e.CanExecute = fNode != null && fNode.Permissions.UserCanEdit;
             }
             else
@@ -178,7 +178,7 @@ namespace melvaLia.GUI.Client.UserControls
             CabinetTreeViewView node = GetActiveTreeNode() as CabinetTreeViewView;
             if (node != null)
             {
-                ICabinetPermissions cNode = node as ICabinetPermissions;
+                ICabinetPermissions cNode = node;
                 e.CanExecute = cNode != null && cNode.EffectivePermissions.UserCanViewCabinet;
             }
             else
@@ -270,7 +270,7 @@ namespace melvaLia.GUI.Client.UserControls
             AldenoDirectoryTreeViewView dNode = GetActiveTreeNode() as AldenoDirectoryTreeViewView;
             if (dNode != null)
             {
-                IDocPermissions fNode = dNode as IDocPermissions;
+                IDocPermissions fNode = dNode;
                 e.CanExecute = fNode != null && fNode.Permissions.UserCanEdit;
             }
             else

@@ -323,7 +323,7 @@ namespace melvaLia.GUI.Client.UserControls
 			// LibTreeView.SelectedItem, act on the node that was right-clicked.
 			AldenoTemplateLibTreeViewView LibTreeView = ((MnuOpnd.PlacementTarget as StackPanel).DataContext as AldenoTemplateLibTreeViewView);
 			LibTreeView.IsSelected = true;
-			IActiveAware aBase = LibTreeView as IActiveAware;
+			IActiveAware aBase = LibTreeView;
 			// An inactive library offers only Activate and Shred.
 			SetMenuItemDisplayValue(aBase.IsActive ? aWaintedItems : iWintedItems, MnuOpnd, aBase);
 
