@@ -47,8 +47,7 @@ namespace melvaLia.GUI.Client.UserControls
         {
         if (this.xamDataGridWorkflows.SelectedItems.Records.Count > 0)
           {
-          WorkflowInstanceModel instance = (this.xamDataGridWorkflows.SelectedItems.Records[0] as DataRecord).DataItem as WorkflowInstanceModel;
-          return instance;
+          return (this.xamDataGridWorkflows.SelectedItems.Records[0] as DataRecord).DataItem as WorkflowInstanceModel;
           }
         else
           return null;

@@ -939,9 +939,7 @@ namespace melvaLia.GUI.Client.UserControls
         /// <returns>The created system user message.</returns>
         private AldenoSystemMessage CreateSystemUserMessage(string messageValue, long assignedUserId)
         {
-            AldenoSystemMessage newMessage = this.CreateSystemMessage(SystemMessageType.User, messageValue, assignedUserId);
-           
-            return newMessage;
+            return this.CreateSystemMessage(SystemMessageType.User, messageValue, assignedUserId);
         }
 
         /// <summary>
