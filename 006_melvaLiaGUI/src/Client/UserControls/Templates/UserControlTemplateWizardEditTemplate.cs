@@ -190,8 +190,8 @@ namespace melvaLia.GUI.Client.UserControls.Templates
             };
             var conft = new WindowModalDialog(text, text.ImpTitelText);
             conft.ShowDialog(Application.Current.MainWindow);
-            // Zero is taken as confirmation; any other code leaves DisplayName unchanged.
-            if (text.ImpResponseCode == 0)
+            // Only Ok is taken as confirmation; any other code leaves DisplayName unchanged.
+            if (text.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
                 tPlate.DisplayName = text.ImpInputText;
                 return true;
