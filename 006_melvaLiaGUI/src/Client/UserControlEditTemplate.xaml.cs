@@ -166,7 +166,7 @@ namespace melvaLia.GUI.Client
         string GetDefaultName()
         {
             string returnString = string.Empty;
-            var testGUI = new UserControlInputDialog
+            var inputDialog = new UserControlInputDialog
             {
                 ImpCancelText = StringExt.GetStringFromResource("UserControlEditTemplateAddNameImpCancelText"),
                 ImpLabelText = StringExt.GetStringFromResource("UserControlEditTemplateAddNameImpLabelText"),
@@ -176,13 +176,13 @@ namespace melvaLia.GUI.Client
                 EmptyInputErrorMessage = StringExt.GetStringFromResource("InputDialogPleaseEnterPredefinedName"),
                 AllowEmptyInput = false
             };
-            WindowModalDialog dlg = new WindowModalDialog(testGUI, testGUI.ImpTitelText);
-            testGUI.validateInput = CheckDuplicatePredefinedNames;
+            WindowModalDialog dlg = new WindowModalDialog(inputDialog, inputDialog.ImpTitelText);
+            inputDialog.validateInput = CheckDuplicatePredefinedNames;
             dlg.ShowDialog(CurentWindow);
 
-            if (testGUI.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
+            if (inputDialog.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
-                returnString = testGUI.ImpInputText;
+                returnString = inputDialog.ImpInputText;
             }
             return returnString;
         }
@@ -224,7 +224,7 @@ namespace melvaLia.GUI.Client
         string GetNewTemplateName(string InputDisp)
         {
             string returnString = string.Empty;
-            var testGUI = new UserControlInputDialog
+            var inputDialog = new UserControlInputDialog
             {
                 ImpCancelText = StringExt.GetStringFromResource("UserControlEditTemplateGetNewTemplateNameImpCancelText"),
                 ImpLabelText = StringExt.GetStringFromResource("UserControlEditTemplateGetNewTemplateNameImpLabelText"),
@@ -233,12 +233,12 @@ namespace melvaLia.GUI.Client
                 ImpInputText = InputDisp,
                 validateInput = TemplatesUtility.ValidateRenameTemplate
             };
-            WindowModalDialog dlg = new WindowModalDialog(testGUI, testGUI.ImpTitelText);
+            WindowModalDialog dlg = new WindowModalDialog(inputDialog, inputDialog.ImpTitelText);
             dlg.ShowDialog(CurentWindow);
 
-            if (testGUI.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
+            if (inputDialog.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
-                returnString = testGUI.ImpInputText;
+                returnString = inputDialog.ImpInputText;
             }
             return returnString;
         }
@@ -357,15 +357,15 @@ namespace melvaLia.GUI.Client
             }
             InsertItemToTop(toPast);
         }
-        void InsertItemToTop(BasicTreeViewBase emp)
+        void InsertItemToTop(BasicTreeViewBase item)
         {
             // Parent is cleared before the handler is attached, and the handler reacts only to a
             // non-null Parent, so this step never triggers its own removal.
-            emp.Parent = null;
+            item.Parent = null;
             // The handler lets a later move into a folder take the item out of the root list
             // automatically.
-            AtachPropertyChangeEventHander(emp);
-            _activeTemplate.ChildNodes.Add(emp);
+            AtachPropertyChangeEventHander(item);
+            _activeTemplate.ChildNodes.Add(item);
         }
         /// <summary>
         /// Validator for the rename dialog: returns an error text, or null to accept. Invalid
@@ -489,7 +489,7 @@ namespace melvaLia.GUI.Client
 
         string GetFolderName()
         {
-            var testGUI = new UserControlInputDialog
+            var inputDialog = new UserControlInputDialog
             {
                 ImpCancelText = StringExt.GetStringFromResource("UserControlEditTemplateAddFolderImpCancelText"),
                 ImpLabelText = StringExt.GetStringFromResource("UserControlEditTemplateAddFolderImpLabelText"),
@@ -499,15 +499,15 @@ namespace melvaLia.GUI.Client
                 EmptyInputErrorMessage = StringExt.GetStringFromResource("InputDialogPleaseEnterTemplateFolderName"),
                 AllowEmptyInput = false
             };
-            WindowModalDialog dlg = new WindowModalDialog(testGUI, testGUI.ImpTitelText);
-            testGUI.validateInput = CheckDuplicateFolderNames;
+            WindowModalDialog dlg = new WindowModalDialog(inputDialog, inputDialog.ImpTitelText);
+            inputDialog.validateInput = CheckDuplicateFolderNames;
             dlg.ShowDialog(CurentWindow);
 
             // Null on cancel, whereas GetDefaultName returns an empty string.
             string returnString = null;
-            if (testGUI.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
+            if (inputDialog.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
-                returnString = testGUI.ImpInputText;
+                returnString = inputDialog.ImpInputText;
             }
             return returnString;
         }
@@ -767,9 +767,9 @@ namespace melvaLia.GUI.Client
                 InsertIntoTopOfTree(newView);
                 return;
             }
-            var tDesFav = _targetDropFolderGui.Content as AldenoTemplateFolderTreeViewView;
+            var targetFolder = _targetDropFolderGui.Content as AldenoTemplateFolderTreeViewView;
 
-            InsertItemToNode(newView, tDesFav, true);
+            InsertItemToNode(newView, targetFolder, true);
         }
 
         void DoDragMove(object sender, RoutedEventArgs e)
@@ -780,11 +780,11 @@ namespace melvaLia.GUI.Client
                 return;
             }
 
-            var tDesFav = _targetDropFolderGui.Content as AldenoTemplateFolderTreeViewView;
+            var targetFolder = _targetDropFolderGui.Content as AldenoTemplateFolderTreeViewView;
             // Dropping a node onto its current parent does nothing.
-            if (_toDrop.Parent != tDesFav)
+            if (_toDrop.Parent != targetFolder)
             {
-                InsertItemToNode(_toDrop, tDesFav, false);
+                InsertItemToNode(_toDrop, targetFolder, false);
             }
         }
 
@@ -803,9 +803,9 @@ namespace melvaLia.GUI.Client
             {
                 _CutNode.IsCut = false;
             }
-            var testGUI = TemplateTreeView.SelectedItem;
+            var selectedItem = TemplateTreeView.SelectedItem;
             _CutNode = null;
-            Clipboard.SetDataObject(PackageToDataObject(testGUI, true, true));
+            Clipboard.SetDataObject(PackageToDataObject(selectedItem, true, true));
         }
         void DeleteItem(object sender, RoutedEventArgs e)
         {
@@ -825,12 +825,12 @@ namespace melvaLia.GUI.Client
             {
                 _CutNode.IsCut = false;
             }
-            var testGUI = TemplateTreeView.SelectedItem;
+            var selectedItem = TemplateTreeView.SelectedItem;
             // The node is only marked and remembered. It stays in the tree until a paste succeeds,
             // while the clipboard carries a detached clone.
-            _CutNode = testGUI as BasicTreeViewBase;
+            _CutNode = selectedItem as BasicTreeViewBase;
             _CutNode.IsCut = true;
-            Clipboard.SetDataObject(PackageToDataObject(testGUI, true, true));
+            Clipboard.SetDataObject(PackageToDataObject(selectedItem, true, true));
         }
 
         void CanPast(object sender, CanExecuteRoutedEventArgs e)
@@ -916,7 +916,7 @@ namespace melvaLia.GUI.Client
             var item = TemplateTreeView.SelectedItem as AldenoTemplateFolderTreeViewView;
             var folderName = item.DisplayName;
 
-            var testGUI = new UserControlInputDialog
+            var inputDialog = new UserControlInputDialog
             {
                 ImpCancelText = StringExt.GetStringFromResource("UserControlEditTemplateRenameFolderImpCancelText"),
                 ImpLabelText = StringExt.GetStringFromResource("UserControlEditTemplateRenameFolderImpLabelText"),
@@ -928,12 +928,12 @@ namespace melvaLia.GUI.Client
                 validateInput = ValidateRenameFolder
             };
 
-            WindowModalDialog dlg = new WindowModalDialog(testGUI, testGUI.ImpTitelText);
+            WindowModalDialog dlg = new WindowModalDialog(inputDialog, inputDialog.ImpTitelText);
             dlg.ShowDialog(CurentWindow);
 
-            if (testGUI.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
+            if (inputDialog.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
-                item.DisplayName = testGUI.ImpInputText;
+                item.DisplayName = inputDialog.ImpInputText;
             }
         }
 
@@ -942,7 +942,7 @@ namespace melvaLia.GUI.Client
             var item = TemplateTreeView.SelectedItem as AldenoTemplateDefinedNameTreeViewView;
             string predName = item.DisplayName;
 
-            var testGUI = new UserControlInputDialog
+            var inputDialog = new UserControlInputDialog
             {
                 ImpCancelText = StringExt.GetStringFromResource("UserControlEditTemplateChangeNameImpCancelText"),
                 ImpLabelText = StringExt.GetStringFromResource("UserControlEditTemplateChangeNameImpLabelText"),
@@ -950,12 +950,12 @@ namespace melvaLia.GUI.Client
                 ImpTitelText = StringExt.GetStringFromResource("UserControlEditTemplateChangeNameImpTitelText"),
                 ImpInputText = predName
             };
-            WindowModalDialog dlg = new WindowModalDialog(testGUI, testGUI.ImpTitelText);
+            WindowModalDialog dlg = new WindowModalDialog(inputDialog, inputDialog.ImpTitelText);
             dlg.ShowDialog(CurentWindow);
 
-            if (testGUI.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
+            if (inputDialog.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
-                item.DisplayName = testGUI.ImpInputText;
+                item.DisplayName = inputDialog.ImpInputText;
             }
         }
 
@@ -1010,7 +1010,7 @@ namespace melvaLia.GUI.Client
         /// <returns></returns>
         bool tempRename(AldenoTemplateModel tPlate)
         {
-            var testGUI = new UserControlInputDialog
+            var inputDialog = new UserControlInputDialog
             {
                 ImpCancelText = StringExt.GetStringFromResource("UserControlTemplateLibManagerRenameTemplateImpCancelText"),
                 ImpLabelText = StringExt.GetStringFromResource("UserControlTemplateLibManagerRenameTemplateImpLabelText"),
@@ -1019,11 +1019,11 @@ namespace melvaLia.GUI.Client
                 ImpInputText = tPlate.DisplayName,
                 validateInput = TemplatesUtility.ValidateRenameTemplate
             };
-            var dlg = new WindowModalDialog(testGUI, testGUI.ImpTitelText);
+            var dlg = new WindowModalDialog(inputDialog, inputDialog.ImpTitelText);
             dlg.ShowDialog(Application.Current.MainWindow);
-            if (testGUI.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
+            if (inputDialog.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
-                tPlate.DisplayName = testGUI.ImpInputText;
+                tPlate.DisplayName = inputDialog.ImpInputText;
                 return true;
             }
             return false;
