@@ -162,9 +162,9 @@ namespace melvaLia.GUI
             }
         }
 
-        private void EditTemplates(AldenoTemplateModel actfc, string editText)
+        private void EditTemplates(AldenoTemplateModel template, string editText)
         {
-            TemplatesUtility.EditTemplate(actfc.LibraryID, actfc, editText);
+            TemplatesUtility.EditTemplate(template.LibraryID, template, editText);
             //We need to clear access method, because Template could be changed
             ActiveNode.GetActiveTemplates();
         }
@@ -177,10 +177,10 @@ namespace melvaLia.GUI
         private bool PreviewTemplate(bool applyMode)
         {
             // The first JustFolders entry is always the root built from the current selection.
-            UserControlTemplatePreview upnl = new UserControlTemplatePreview(ActiveNode, _justFolders.First(), applyMode) { CurentWindow = CurentWindow };
-            WindowModalDialog dlg = new WindowModalDialog(upnl, StringExt.GetStringFromResource("userControlApplyTemplatePreviewTEmplateTitle")) { MaxHeight = 500 };
+            UserControlTemplatePreview preview = new UserControlTemplatePreview(ActiveNode, _justFolders.First(), applyMode) { CurentWindow = CurentWindow };
+            WindowModalDialog dlg = new WindowModalDialog(preview, StringExt.GetStringFromResource("userControlApplyTemplatePreviewTEmplateTitle")) { MaxHeight = 500 };
             dlg.ShowDialog(CurentWindow);
-            return upnl.AldenoApplyTemplate;
+            return preview.AldenoApplyTemplate;
         }
 
         private void ApplyTemplates()

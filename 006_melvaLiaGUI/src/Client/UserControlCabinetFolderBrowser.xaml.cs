@@ -465,7 +465,7 @@ namespace melvaLia.GUI.Client
 
         private List<CabinetTreeViewView> GetUsersCabinets()
         {
-            List<CabinetTreeViewView> studyCabs = new List<CabinetTreeViewView>();
+            List<CabinetTreeViewView> userCabinets = new List<CabinetTreeViewView>();
             List<AldenoCabinet> listOfCabinets = new List<AldenoCabinet>();
             ServerTasksClient c = ServerTaskClientExt.GetServerTaskClient();
             try
@@ -489,7 +489,7 @@ namespace melvaLia.GUI.Client
 
                 foreach (AldenoCabinet cabinet in listOfCabinets)
                 {
-                    studyCabs.Add(new CabinetTreeViewView(cabinet, _hideMelreRaFolders));
+                    userCabinets.Add(new CabinetTreeViewView(cabinet, _hideMelreRaFolders));
                     cabinetIDsFromServer.Add(cabinet.CabinetID, 0);
                 }
             }
@@ -515,7 +515,7 @@ namespace melvaLia.GUI.Client
                 if (c != null)
                     ((ICommunicationObject)c).Close();
             }
-            return studyCabs;
+            return userCabinets;
         }
 
         /// <summary>

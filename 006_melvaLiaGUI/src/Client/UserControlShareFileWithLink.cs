@@ -54,11 +54,11 @@ namespace melvaLia.GUI.Client
             AccessListBox.SelectedIndex = 0;
             // Index 4 is "After 30 days", the default expiry.
             ExpirationListBox.SelectedIndex = 4;
-            ShareFileApi acs = new ShareFileApi();
+            ShareFileApi api = new ShareFileApi();
             // Both calls run on the UI thread in the constructor, so the panel opens only after
             // they return.
-            ShareFileFolderModel rootFolder = acs.GetShareFileFolderWithChildren(UserSettings.Instance.ShareFileAccessToken, "top");
-            ShareFileItemModel grandparentFolder = acs.GetFolder(UserSettings.Instance.ShareFileAccessToken, ShareFileReservedItemModels.FileBox.Id);
+            ShareFileFolderModel rootFolder = api.GetShareFileFolderWithChildren(UserSettings.Instance.ShareFileAccessToken, "top");
+            ShareFileItemModel grandparentFolder = api.GetFolder(UserSettings.Instance.ShareFileAccessToken, ShareFileReservedItemModels.FileBox.Id);
             List<AldenoShareFileFolderViewModel> shareFileFolderrModels = new List<AldenoShareFileFolderViewModel>();
             rootFolder.Children.ForEach(child => {
                 shareFileFolderrModels.Add(new AldenoShareFileFolderViewModel(child));

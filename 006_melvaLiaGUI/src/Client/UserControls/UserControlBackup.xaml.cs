@@ -26,8 +26,8 @@ namespace melvaLia.GUI.Client.UserControls {
 		}
 
 		private void UserControl_Loaded(object sender, RoutedEventArgs e) {
-			bool i = DesignerProperties.GetIsInDesignMode(new DependencyObject());
-			if (!i) {
+			bool inDesignMode = DesignerProperties.GetIsInDesignMode(new DependencyObject());
+			if (!inDesignMode) {
 				// Deferred to Background priority so the control renders before the server
 				// round-trip. The designer never calls the server.
 				this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(LoadSettingsFromServer));

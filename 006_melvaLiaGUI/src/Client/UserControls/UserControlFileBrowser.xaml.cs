@@ -279,13 +279,13 @@ namespace melvaLia.GUI.Client.UserControls
     private void LoadChildrenIntoGrid()
     {
       // Nodes without grid content leave the grid unchanged.
-      IContentGridDisplayLoadable hack = selectedItem as IContentGridDisplayLoadable;
+      IContentGridDisplayLoadable loadable = selectedItem as IContentGridDisplayLoadable;
 
-      if (hack != null)
+      if (loadable != null)
       {
         // The list is read here, but the bound collection is changed only on the dispatcher
         // thread.
-        List<AldenoDocModel> childs = hack.FilesAndDirectories;
+        List<AldenoDocModel> childs = loadable.FilesAndDirectories;
 
         Dispatcher.BeginInvoke(new Action(() =>
           {
@@ -309,9 +309,9 @@ namespace melvaLia.GUI.Client.UserControls
       // selected folder.
       if (iNode != null && !(iNode is AldenoMelreRaFolderTreeViewView))
       {
-        IDocPermissions hack = iNode;
+        IDocPermissions docPermissions = iNode;
 
-        e.CanExecute = hack != null && hack.Permissions.UserCanEdit;
+        e.CanExecute = docPermissions != null && docPermissions.Permissions.UserCanEdit;
       }
       else
       {
@@ -364,10 +364,10 @@ namespace melvaLia.GUI.Client.UserControls
 
       if (iNode != null)
       {
-        ICabinetPermissions hack = iNode;
+        ICabinetPermissions cabinetPermissions = iNode;
 
         // Creating a drawer requires only view permission on the cabinet.
-        e.CanExecute = hack != null && hack.EffectivePermissions.UserCanViewCabinet;
+        e.CanExecute = cabinetPermissions != null && cabinetPermissions.EffectivePermissions.UserCanViewCabinet;
       }
       else
       {
@@ -473,9 +473,9 @@ namespace melvaLia.GUI.Client.UserControls
 
       if (iNode != null && !(iNode is AldenoMelreRaFolderTreeViewView))
       {
-        IDocPermissions hack = iNode;
+        IDocPermissions docPermissions = iNode;
 
-        e.CanExecute = hack != null && hack.Permissions.UserCanEdit;
+        e.CanExecute = docPermissions != null && docPermissions.Permissions.UserCanEdit;
       }
       else
       {

@@ -153,19 +153,19 @@ namespace melvaLia.GUI.Client.UserControls
                 AldenoDirectory newDir = new AldenoDirectory();
                 newDir.CabinetID = iNode.CabID;
                 newDir.ParentID = iNode.DocID;
-                AldenoDirectoryModel edcd = new AldenoDirectoryModel(newDir);
+                AldenoDirectoryModel directoryModel = new AldenoDirectoryModel(newDir);
                 // Runs after the save. Permissions are written before the refresh, and the
                 // listener is told the cabinet ID last.
-                edcd.OnSaveDoc += d =>
+                directoryModel.OnSaveDoc += d =>
                 {
-                    iNode.SelectedChildID = edcd.DocID;
+                    iNode.SelectedChildID = directoryModel.DocID;
                     iNode.AddDummyIfEmpty();
                     iNode.IsExpanded = true;
                     ApplyPermissionsNewItem(d);
                     iNode.Refresh();
-                    OnSaveNewItem(edcd.CabID);
+                    OnSaveNewItem(directoryModel.CabID);
                 };
-                DoEditProfile(edcd);
+                DoEditProfile(directoryModel);
             }
             e.Handled = true;
         }
@@ -195,11 +195,11 @@ namespace melvaLia.GUI.Client.UserControls
             {
                 AldenoDrawer newDrawer = new AldenoDrawer();
                 newDrawer.CabinetID = cNode.CabID;
-                AldenoDrawerModel edcd = new AldenoDrawerModel(newDrawer);
+                AldenoDrawerModel drawerModel = new AldenoDrawerModel(newDrawer);
                 // Runs after the new drawer's profile is saved.
-                edcd.OnSaveDoc += d =>
+                drawerModel.OnSaveDoc += d =>
                 {
-                    cNode.SelectedChildID = edcd.DocID;
+                    cNode.SelectedChildID = drawerModel.DocID;
                     cNode.AddDummyIfEmpty();
                     cNode.IsExpanded = true;
                     // Permissions are written before any template is applied to the drawer.
@@ -218,14 +218,14 @@ namespace melvaLia.GUI.Client.UserControls
                             {
                                 // Accepted as a AldenoDirectoryModel, so the drawer model
                                 // derives from it.
-                                ShowApplyTemplateWindow(edcd, currentWindow);
+                                ShowApplyTemplateWindow(drawerModel, currentWindow);
                             }
                         }
                         else
                         {
                             if (UserSettings.Instance.ApplyTemplateOnNewDrawer)
                             {
-                                ShowApplyTemplateWindow(edcd, GetParentWindow());
+                                ShowApplyTemplateWindow(drawerModel, GetParentWindow());
                             }
                         }
                     }));
@@ -233,10 +233,10 @@ namespace melvaLia.GUI.Client.UserControls
                     // name when expanding.
                     cNode.SearchFilter = string.Empty;
                     cNode.RefreshOnNewThread();
-                    cNode.Expand(new List<string> { edcd.DisplayName });
-                    OnSaveNewItem(edcd.CabID);
+                    cNode.Expand(new List<string> { drawerModel.DisplayName });
+                    OnSaveNewItem(drawerModel.CabID);
                 };
-                DoEditProfile(edcd);
+                DoEditProfile(drawerModel);
             }
             e.Handled = true;
         }

@@ -188,8 +188,8 @@ namespace melvaLia.GUI.Client.UserControls.Templates
                 ImpTitelText = StringExt.GetStringFromResource("UserControlTemplateLibManagerRenameTemplateImpTitelText"),
                 ImpInputText = tPlate.DisplayName
             };
-            var conft = new WindowModalDialog(text, text.ImpTitelText);
-            conft.ShowDialog(Application.Current.MainWindow);
+            var dialog = new WindowModalDialog(text, text.ImpTitelText);
+            dialog.ShowDialog(Application.Current.MainWindow);
             // Only Ok is taken as confirmation; any other code leaves DisplayName unchanged.
             if (text.ImpResponseCode == UserControlInputDialog.InputResponseCodes.Ok)
             {
