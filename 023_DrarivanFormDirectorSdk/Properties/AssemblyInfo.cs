@@ -1,4 +1,4 @@
-// Build file (not in the first commit): the one WorkerLoader copy of the maker's wrappers lives in
+// The one WorkerLoader copy of the maker's wrappers lives in
 // this assembly, and the FormFix and SmartZone wrappers use it.
 using System.Runtime.CompilerServices;
 
