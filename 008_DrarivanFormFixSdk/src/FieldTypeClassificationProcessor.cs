@@ -394,14 +394,14 @@ namespace Drarivan.FormFixSdk
 
 			// When the image is smaller than one tile, a single tile is still produced, with white
 			// filling the part that is not covered.
-			int divx = (int)(resize_width / desired_width);
+			int divx = resize_width / desired_width;
 			if (divx == 0)
 			{
 				divx = 1;
 				factor = Math.Max(scale_width, scale_height);
 			}
 
-			int divy = (int)(resize_height / desired_height);
+			int divy = resize_height / desired_height;
 			if (divy == 0)
 			{
 				divy = 1;

@@ -421,8 +421,8 @@ namespace Drarivan.FormDirectorSdk
 				info.bpp = bpp;
 				info.planes = 1;
 				info.stride = bitmapData.Stride;
-				info.xres = (float)bitmap.HorizontalResolution;
-				info.yres = (float)bitmap.VerticalResolution;
+				info.xres = bitmap.HorizontalResolution;
+				info.yres = bitmap.VerticalResolution;
 				info.width = bitmapData.Width;
 				info.height = bitmapData.Height;
 				info.zeroColor = zeroColor;

@@ -631,9 +631,9 @@ namespace App
                 // IntPtr.Size is 8 in a 64-bit process and 4 in a 32-bit one, so the process
                 // bitness picks which CLR variant string is passed to the loader.
                 if (IntPtr.Size == 8)
-                    return (string)(@"v4.0.30319_5.0.3705_AMD64"); // this is the CLR version in the AMD 64 bit
+                    return @"v4.0.30319_5.0.3705_AMD64"; // this is the CLR version in the AMD 64 bit
                 else
-                    return (string)(@"v4.0.30319_5.0.3705_x86");   // this is the CLR version in the x86 bit
+                    return @"v4.0.30319_5.0.3705_x86";   // this is the CLR version in the x86 bit
             }
 
 
