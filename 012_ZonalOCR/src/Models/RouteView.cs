@@ -286,7 +286,7 @@ namespace ZonalOCR.Models
         public bool SaveProfileFieldsInDrawer
         {
             get { return route.SaveProfileFieldsInDrawer.GetValueOrDefault(); }
-            set { route.SaveProfileFieldsInDrawer = (bool)value; NotifyPropertyChanged("SaveProfileFieldsInDrawer"); }
+            set { route.SaveProfileFieldsInDrawer = value; NotifyPropertyChanged("SaveProfileFieldsInDrawer"); }
         }
 
         public string DefaultName
