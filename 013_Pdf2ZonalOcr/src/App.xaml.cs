@@ -65,8 +65,7 @@ namespace Pdf2ZonalOcr
                 this.Shutdown();
 
             PrintManagerCode pmc = new PrintManagerCode();
-            var args_ = e.Args;
-            pmc.ProcessPrintJob(args_);
+            pmc.ProcessPrintJob(e.Args);
 
             this.Shutdown();
         }
