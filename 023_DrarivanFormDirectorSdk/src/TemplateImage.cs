@@ -459,8 +459,7 @@ namespace Drarivan.FormDirectorSdk
 				throw new System.InvalidOperationException("Cannot make a TransferInternal call on ToHdib");
 			}
 
-			IntPtr hdib = this.Hdib;
-			return hdib;
+			return this.Hdib;
 		}
 
 		/// <summary>
