@@ -6,7 +6,6 @@ using System.Xml.Schema;
 using System.Drawing;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
-using bnw = System.Drawing.Bitmap;
 using Interpolation = System.Drawing.Drawing2D.InterpolationMode;
 using Offset = System.Drawing.Drawing2D.PixelOffsetMode;
 
@@ -278,13 +277,13 @@ namespace Drarivan.FormFixSdk
 			// already a multiple of 4, so the locked rows have no padding.
 			Size desired_input = new Size() { Width = 132, Height = 96 };
 
-			using (bnw full = formImage.ToBitmap(false))
-			using (bnw original = full.Clone(Area, full.PixelFormat))
+			using (Bitmap full = formImage.ToBitmap(false))
+			using (Bitmap original = full.Clone(Area, full.PixelFormat))
 			{
 				original.SetResolution(full.HorizontalResolution, full.VerticalResolution);
-				List<bnw> splits = Split(original, desired_input.Width, desired_input.Height);
+				List<Bitmap> splits = Split(original, desired_input.Width, desired_input.Height);
 
-				foreach (bnw split in splits)
+				foreach (Bitmap split in splits)
 				{
 					// Only Scan0 is passed to native code, so the pixel format and size locked
 					// here must match what the model expects.
@@ -354,7 +353,7 @@ namespace Drarivan.FormFixSdk
 		}
 
 		// Split up the given image into virtual bitmaps
-		private List<bnw> Split(bnw image, int desired_width, int desired_height)
+		private List<Bitmap> Split(Bitmap image, int desired_width, int desired_height)
 		{
 			int width = image.Width;
 			int height = image.Height;
@@ -409,8 +408,8 @@ namespace Drarivan.FormFixSdk
 			}
 
 			// Create down scaled image from input
-			List<bnw> images = new List<bnw>();
-			using (bnw resized = new bnw(resize_width, resize_height, PixelFormat.Format24bppRgb))
+			List<Bitmap> images = new List<Bitmap>();
+			using (Bitmap resized = new Bitmap(resize_width, resize_height, PixelFormat.Format24bppRgb))
 			{
 				using (Graphics g = Graphics.FromImage(resized))
 				{
@@ -430,7 +429,7 @@ namespace Drarivan.FormFixSdk
 						{
 							for (int j = 0; j < divx; j++)
 							{
-								bnw subBitmap = new bnw(desired_width, desired_height, PixelFormat.Format24bppRgb);
+								Bitmap subBitmap = new Bitmap(desired_width, desired_height, PixelFormat.Format24bppRgb);
 								using (Graphics gg = Graphics.FromImage(subBitmap))
 								{
 									gg.FillRectangle(bg, new Rectangle(0, 0, desired_width, desired_height));
