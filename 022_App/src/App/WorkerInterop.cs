@@ -725,7 +725,7 @@ namespace App
 							// cleared either way. An extra release while registered would drive
 							// the counter below the matching count and could tear the loader down
 							// under a live user.
-							bool akugh = sm_WorkerLoader.WorkerLoaderTerminate();
+							bool terminated = sm_WorkerLoader.WorkerLoaderTerminate();
 							// Clearing the flag lets the next EnsureLoaderInitialized create a new
 							// loader instead of reusing the terminated one.
 							sm_LoaderRegistered = false;
