@@ -19,36 +19,36 @@ namespace ZonalOCR.Behaviors
         /// </summary>
         private static void OnCheckSelectedItemCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var item = d as ListBox;
-            if (item != null)
+            var listBox = d as ListBox;
+            if (listBox != null)
             {
                 var ic = e.NewValue as ICommand;
                 if (ic != null)
                 {
                     // The command is stored in Tag, so any other use of the ListBox Tag overwrites
                     // it.
-                    item.Tag = ic;
-                    item.SelectionChanged -= OnSelectionChanged;
-                    item.SelectionChanged += OnSelectionChanged;
+                    listBox.Tag = ic;
+                    listBox.SelectionChanged -= OnSelectionChanged;
+                    listBox.SelectionChanged += OnSelectionChanged;
                 }
             }
         }
 
         private static void OnSelectionChanged(object s, SelectionChangedEventArgs a)
         {
-            var lbi = s as ListBox;
+            var listBox = s as ListBox;
             // Deselections carry no added items and are ignored; only the first added item is
             // passed on.
-            if (lbi != null && a != null && a.AddedItems.Count > 0)
+            if (listBox != null && a != null && a.AddedItems.Count > 0)
             {
-                ICommand ic = lbi.Tag as ICommand;
+                ICommand ic = listBox.Tag as ICommand;
                 if (ic != null && ic.CanExecute(a.AddedItems[0]))
                 {
                     // Unhooking during Execute stops a selection change made by the command from
                     // re-entering this handler.
-                    lbi.SelectionChanged -= OnSelectionChanged;
+                    listBox.SelectionChanged -= OnSelectionChanged;
                     ic.Execute(a.AddedItems[0]);
-                    lbi.SelectionChanged += OnSelectionChanged;
+                    listBox.SelectionChanged += OnSelectionChanged;
                     a.Handled = true;
                 }
             }

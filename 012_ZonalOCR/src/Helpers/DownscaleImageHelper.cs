@@ -23,9 +23,9 @@ namespace ZonalOCR.Helpers
             }
 
             bool needScale = false;
-            using (Bitmap itmap = (Bitmap)Image.FromFile(filename))
+            using (Bitmap bitmap = (Bitmap)Image.FromFile(filename))
             {
-                needScale = itmap.Width > Settings.Default.MaxDocSideSize || itmap.Height > Settings.Default.MaxDocSideSize;
+                needScale = bitmap.Width > Settings.Default.MaxDocSideSize || bitmap.Height > Settings.Default.MaxDocSideSize;
             }
 
             return needScale;

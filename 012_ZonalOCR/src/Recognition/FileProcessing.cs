@@ -796,11 +796,11 @@ namespace ZonalOCR.Recognition
                         // The template bitmap is taken while the shared reader is locked, because
                         // the next template reload replaces its content. The task takes ownership
                         // of this bitmap and disposes it.
-                        var tmp = pagePreviewer.GetPageBitmap(templatePageNumber, true);
+                        var templateBitmap = pagePreviewer.GetPageBitmap(templatePageNumber, true);
                         LogHelper.Info("Task run for " + form.Name);
                         Task identificationTask = TasksList.Instance.StartNew(() =>
                         {
-                            PageProcessingResult pageProcessingResult = IdentifyPage(tmp, 
+                            PageProcessingResult pageProcessingResult = IdentifyPage(templateBitmap, 
                                 page, pageNumber, templatePageNumber, form, identificationConfidence, recognizeFormWithLowConfidence);
 
                             lock (lockProcessingResult)

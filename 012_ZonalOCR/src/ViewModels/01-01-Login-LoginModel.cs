@@ -164,19 +164,19 @@ namespace ZonalOCR.ViewModels
 
                 LogHelper.Info("UserSettings.Instance.MostRecentServer:" + UserSettings.Instance.MostRecentServer.AllInfo);
 
-                var dis = ServerDiscovery.GetInstance(UserSettings.Instance.MostRecentServer.Port);
+                var discovery = ServerDiscovery.GetInstance(UserSettings.Instance.MostRecentServer.Port);
                 LogHelper.Info("CreateInstancePorts finished");
-                dis.StartDiscoveringServers();
+                discovery.StartDiscoveringServers();
                 System.Threading.Thread.Sleep(100);
-                dis.StopDiscoveringServers();
+                discovery.StopDiscoveringServers();
                 LogHelper.Info("DiscoveringServers finished");
 
                 servers.Clear();
                 
 
-                dis.Servers.Sort((s1,s2) => s1.Name.CompareTo(s2.Name));
+                discovery.Servers.Sort((s1,s2) => s1.Name.CompareTo(s2.Name));
 
-                foreach (var server in dis.Servers)
+                foreach (var server in discovery.Servers)
                 {
                     if (!servers.Any(existingServer => server.AllInfo == existingServer.AllInfo))
                     {
@@ -184,8 +184,8 @@ namespace ZonalOCR.ViewModels
                         LogHelper.Info("Server is added:" + server.AllInfo);
                     }
                 }
-                dis.StopSpammers();
-                dis.StopListening();
+                discovery.StopSpammers();
+                discovery.StopListening();
                 LogHelper.Info("DoLoadServers finished");
             }
             catch (Exception ex)
@@ -277,9 +277,9 @@ namespace ZonalOCR.ViewModels
         private string GetCurrentUserGuid()
         {
             string guid = string.Empty;
-            var tmpuser = System.DirectoryServices.AccountManagement.UserPrincipal.Current;
-            if (tmpuser.Guid != null && tmpuser.Guid.HasValue)
-                guid = tmpuser.Guid.Value.ToString();
+            var currentUser = System.DirectoryServices.AccountManagement.UserPrincipal.Current;
+            if (currentUser.Guid != null && currentUser.Guid.HasValue)
+                guid = currentUser.Guid.Value.ToString();
             return guid;
         }
 
