@@ -116,7 +116,7 @@ namespace Drarivan.FormFixSdk
                 FormFixException.ThrowErrorInfo(errInfo);
             }
 
-            StringBuilder strFieldSegmentResult = new StringBuilder(512);
+            StringBuilder strFieldSegmentResult = new StringBuilder(WorkerImports.OMR_MAX_SEGMENT_RESULT_LENGTH);
             // In Reversed order the walk starts at the last worker segment, so Segments[0] and the
             // start of Text come from the highest segment index. With zero segments the loop never
             // runs, Text stays empty and Confidence stays 0.
@@ -128,13 +128,13 @@ namespace Drarivan.FormFixSdk
                 string[] multiMarks = new string[0];
                 int resultConfidence = 0;
                 int fSegError = 0;
-                if (WorkerImports.WorkerOMRProcessor_GetFieldSegmentResult(pObject, i, strFieldSegmentResult, 512, out resultConfidence, out fSegError, errInfo) != 0)
+                if (WorkerImports.WorkerOMRProcessor_GetFieldSegmentResult(pObject, i, strFieldSegmentResult, WorkerImports.OMR_MAX_SEGMENT_RESULT_LENGTH, out resultConfidence, out fSegError, errInfo) != 0)
                 {
                     FormFixException.ThrowErrorInfo(errInfo);
                 }
                 // Only segments without a worker error add to Text, receive bubbles and add
                 // confidence.
-                if (fSegError == 0)
+                if (fSegError == WorkerImports.OMR_NO_SEGMENT_ERROR)
                 {
                     fieldResult.Append(strFieldSegmentResult);
 
@@ -151,8 +151,8 @@ namespace Drarivan.FormFixSdk
                             multiMarks = new string[multiMarkResultCount];
                             for (int j = 0; j < multiMarkResultCount; j++)
                             {
-                                StringBuilder strMultiMarkResult = new StringBuilder(512);
-                                if (WorkerImports.WorkerOMRProcessor_GetFieldSegmentMultiMarkResult(pObject, i, j, strMultiMarkResult, 512, out multiMarkError, errInfo) != 0)
+                                StringBuilder strMultiMarkResult = new StringBuilder(WorkerImports.OMR_MAX_SEGMENT_RESULT_LENGTH);
+                                if (WorkerImports.WorkerOMRProcessor_GetFieldSegmentMultiMarkResult(pObject, i, j, strMultiMarkResult, WorkerImports.OMR_MAX_SEGMENT_RESULT_LENGTH, out multiMarkError, errInfo) != 0)
                                 {
                                     FormFixException.ThrowErrorInfo(errInfo);
                                 }
@@ -166,7 +166,7 @@ namespace Drarivan.FormFixSdk
                 OmrSegmentResult segResult = new OmrSegmentResult(strFieldSegmentResult.ToString(), resultConfidence, multiMarks);
 
                 // Analyze the ones that have the answers now filled in.
-                if (fSegError == 0)
+                if (fSegError == WorkerImports.OMR_NO_SEGMENT_ERROR)
                 {
                     for (int j = 0; j < numSegmentsBubbles; j++)
                     {
@@ -178,8 +178,8 @@ namespace Drarivan.FormFixSdk
                             FormFixException.ThrowErrorInfo(errInfo);
                         }
 
-                        StringBuilder strBubbleValue = new StringBuilder(512);
-                        if (WorkerImports.WorkerOMRProcessor_GetSegmentBubbleValue(pObject, i, j, strBubbleValue, 512, errInfo) != 0)
+                        StringBuilder strBubbleValue = new StringBuilder(WorkerImports.OMR_MAX_SEGMENT_RESULT_LENGTH);
+                        if (WorkerImports.WorkerOMRProcessor_GetSegmentBubbleValue(pObject, i, j, strBubbleValue, WorkerImports.OMR_MAX_SEGMENT_RESULT_LENGTH, errInfo) != 0)
                         {
                             FormFixException.ThrowErrorInfo(errInfo);
                         }

@@ -309,8 +309,8 @@ namespace Drarivan.FormFixSdk
             {
                 ErrorInfo errInfo = new ErrorInfo();
                 // 512 is both the buffer capacity and the length limit passed to the worker.
-                StringBuilder unmarkedResult = new StringBuilder(512);
-                if (WorkerImports.WorkerOMRProcessor_GetUnmarkedSegmentResultValue(pObject, unmarkedResult, 512, errInfo) != (int)ErrorCode.Ok)
+                StringBuilder unmarkedResult = new StringBuilder(WorkerImports.OMR_MAX_SEGMENT_RESULT_LENGTH);
+                if (WorkerImports.WorkerOMRProcessor_GetUnmarkedSegmentResultValue(pObject, unmarkedResult, WorkerImports.OMR_MAX_SEGMENT_RESULT_LENGTH, errInfo) != (int)ErrorCode.Ok)
                 {
                     FormFixException.ThrowErrorInfo(errInfo);
                 }
@@ -566,8 +566,8 @@ namespace Drarivan.FormFixSdk
             get
             {
                 ErrorInfo errInfo = new ErrorInfo();
-                StringBuilder tooManyResult = new StringBuilder( 512 );
-                if (WorkerImports.WorkerOMRProcessor_GetTooManyMarksSegmentResultValue(pObject, tooManyResult, 512, errInfo) != (int)ErrorCode.Ok)
+                StringBuilder tooManyResult = new StringBuilder( WorkerImports.OMR_MAX_SEGMENT_RESULT_LENGTH );
+                if (WorkerImports.WorkerOMRProcessor_GetTooManyMarksSegmentResultValue(pObject, tooManyResult, WorkerImports.OMR_MAX_SEGMENT_RESULT_LENGTH, errInfo) != (int)ErrorCode.Ok)
                 {
                     FormFixException.ThrowErrorInfo(errInfo);
                 }
@@ -758,8 +758,8 @@ namespace Drarivan.FormFixSdk
                 OmrSegmentModel segModel = new OmrSegmentModel();
                 for (int j = 0; j < numBubbles; j++)
                 {
-                    StringBuilder strBubbleValue = new StringBuilder(512);
-                    if (WorkerImports.WorkerOMRProcessor_GetSegmentBubbleValue(pObject, i, j, strBubbleValue, 512, errInfo) != 0)
+                    StringBuilder strBubbleValue = new StringBuilder(WorkerImports.OMR_MAX_SEGMENT_RESULT_LENGTH);
+                    if (WorkerImports.WorkerOMRProcessor_GetSegmentBubbleValue(pObject, i, j, strBubbleValue, WorkerImports.OMR_MAX_SEGMENT_RESULT_LENGTH, errInfo) != 0)
                     {
                         FormFixException.ThrowErrorInfo(errInfo);
                     }
