@@ -353,7 +353,7 @@ namespace ZonalOCR.DataAccess
         }
 
         /// <summary>
-        /// Only routes of type 1 or 2, action type 0 and search method 2 that pointed at the old
+        /// Only Drawer and Folder routes that Find ByProfileFields and pointed at the old
         /// profile are repointed to the new one.
         /// </summary>
         public AldenoProfile RestoreProfile(Form form, string profileNameTemplate)
@@ -367,11 +367,11 @@ namespace ZonalOCR.DataAccess
             {
                 foreach (var route in form.Routes)
                 {
-                    if (route.RouteTypeId == 1 || route.RouteTypeId == 2)
+                    if (route.RouteTypeId == (int)RouteType.Drawer || route.RouteTypeId == (int)RouteType.Folder)
                     {
-                        if (route.ActionTypeId == 0)
+                        if (route.ActionTypeId == (int)ActionType.Find)
                         {
-                            if (route.SearchMethodId == 2)
+                            if (route.SearchMethodId == (int)SearchMethod.ByProfileFields)
                             {
                                 if (route.ProfileId == form.ProfileId)
                                 {

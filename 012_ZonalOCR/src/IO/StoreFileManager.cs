@@ -97,7 +97,7 @@ namespace ZonalOCR.IO
         }
 
         /// <summary>
-        /// Reads store options from the first route with type id 3; without such a route nothing is
+        /// Reads store options from the first Store route; without such a route nothing is
         /// stored as a new version.
         /// </summary>
         private bool TryFindStoreAsNewVersion(Form form, out bool updateProfile)
@@ -105,7 +105,7 @@ namespace ZonalOCR.IO
             updateProfile = false;
             if (form == null) return false;
             foreach (Route route in form.Routes)
-                if (route.RouteTypeId == 3)
+                if (route.RouteTypeId == (int)BusinessLogic.Enums.RouteType.Store)
                 {
                     updateProfile = route.UpdateProfile;
                     return route.StoreAsNewVersion;
@@ -114,7 +114,7 @@ namespace ZonalOCR.IO
         }
 
         /// <summary>
-        /// The last type-3 route needing a rename wins; each %FieldName% placeholder is replaced by
+        /// The last Store route needing a rename wins; each %FieldName% placeholder is replaced by
         /// that field's OCR text.
         /// </summary>
         private string TryFindRenameOption(Form form, string fileName)
@@ -122,7 +122,7 @@ namespace ZonalOCR.IO
             string tmplName = null;
             if (form == null) return fileName;
             foreach (Route route in form.Routes)
-                if (route.RouteTypeId == 3)
+                if (route.RouteTypeId == (int)BusinessLogic.Enums.RouteType.Store)
                 {
                     if (route.IsRenameFileRequired.GetValueOrDefault())
                         tmplName = route.RenameTemplate;

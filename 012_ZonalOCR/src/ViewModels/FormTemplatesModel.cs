@@ -1048,12 +1048,12 @@ namespace ZonalOCR.ViewModels
         }
 
         private void FixRoutings(FormView formToEdit) {
-            // Only AldenoOnline login relinks routes. It matches the cabinet route (type 0) and then
-            // the drawer route (type 1) by name, and only for action type 1. A zero id means no
+            // Only AldenoOnline login relinks routes. It matches the cabinet route and then
+            // the drawer route by name, and only for ExactLocation actions. A zero id means no
             // match, and the route is left as it was.
             if (dataService.LoginMode == LoginMode.AldenoOnline) {
-                var cabinetRoute = formToEdit.Form.Routes.Where(c => c.RouteTypeId == 0).FirstOrDefault();
-                if (cabinetRoute == null || cabinetRoute.ActionTypeId != 1) {
+                var cabinetRoute = formToEdit.Form.Routes.Where(c => c.RouteTypeId == (int)RouteType.Cabinet).FirstOrDefault();
+                if (cabinetRoute == null || cabinetRoute.ActionTypeId != (int)ActionType.ExactLocation) {
                     return;
                 }
                 // Only the first cabinet with this name is used.
@@ -1062,8 +1062,8 @@ namespace ZonalOCR.ViewModels
                     return;
                 }
                 cabinetRoute.AldenoRouteId = cabinetId;
-                var drawerRoute = formToEdit.Form.Routes.Where(c => c.RouteTypeId == 1).FirstOrDefault();
-                if (drawerRoute == null || drawerRoute.ActionTypeId != 1) {
+                var drawerRoute = formToEdit.Form.Routes.Where(c => c.RouteTypeId == (int)RouteType.Drawer).FirstOrDefault();
+                if (drawerRoute == null || drawerRoute.ActionTypeId != (int)ActionType.ExactLocation) {
                     return;
                 }
                 // The drawer is searched only inside the cabinet that was just matched.

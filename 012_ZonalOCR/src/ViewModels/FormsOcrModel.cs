@@ -568,7 +568,7 @@ namespace ZonalOCR.ViewModels
 
             TemplateListHelper.CheckAllTemplates(dataService, ActiveFormList);
             // Any nonzero FormError value counts as a failed template.
-            var incorrectForms = ActiveFormList.Where(form => (int)form.FormError != 0).ToList();
+            var incorrectForms = ActiveFormList.Where(form => form.FormError != FormError.None).ToList();
             if(incorrectForms.Count() > 0)
             {
                 var confirmationDialog = new ConfirmationDialog(Resources.FileList_IncorrectTemplates_Caption, Resources.FileList_IncorrectTemplates_Text);
