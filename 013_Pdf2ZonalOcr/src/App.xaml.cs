@@ -134,9 +134,7 @@ namespace Pdf2ZonalOcr
             if (fi.Extension.ToLower() != pdfExt)
                 return; //this isn't a pdf
 
-            string outfile = "";
-
-            RunZonalOcr(infile, outfile);
+            RunZonalOcr(infile, "");
         }
 
         private void RunZonalOcr(string filePath, string args)
