@@ -73,14 +73,14 @@ namespace BarcodeReader
         /// Every non-null format has a dedicated reader here, so a null reader in Read means the
         /// format itself was null.
         /// </summary>
-        private static ZXing.Reader GetZxingReader(BarcodeFormat? barcodeType)
+        private static ZXing.Reader GetZxingReader(BarcodeFormat? barcodeFormat)
         {
-            if (!barcodeType.HasValue)
+            if (!barcodeFormat.HasValue)
             {
                 return null;
             }
 
-            switch (barcodeType.Value)
+            switch (barcodeFormat.Value)
             {
                 case BarcodeFormat.AZTEC: return new AztecReader();
                 case BarcodeFormat.CODABAR: return new CodaBarReader();
