@@ -86,13 +86,13 @@ namespace DrarivanOCR
                 // True only when there are more pages than the template has. Fewer or equal pages
                 // take the else branch. Every form in the results must be a key in
                 // templatePagesCount, or KeyNotFoundException is thrown.
-                var isCountNotEqualToFormPagesCount = group.Count() > templatePagesCount[group.Key];
+                var isCountAboveFormPagesCount = group.Count() > templatePagesCount[group.Key];
 
                 // Any page flagged as a first page selects a repeated-pages variant.
                 bool isRepeatedPages = group.Any(item => item.RecognitionResult.IsFirstPage);
 
                 FormIdentificationResult formIdentificationResult;
-                if (isCountNotEqualToFormPagesCount)
+                if (isCountAboveFormPagesCount)
                 {
                     if (isRepeatedPages)
                     {
