@@ -248,9 +248,7 @@ namespace ZonalOCR.Recognition
             var forms = previous.Select(item => item.Form);
             // Relies on Form equality; two pages continue one form only when the same Form
             // instance or equal Form appears on both sides.
-            var test = current.Select(item => item.Form).Intersect(forms);
-
-            return test.Any();
+            return current.Select(item => item.Form).Intersect(forms).Any();
         }
 
         private RemainderBehavior GetRemainderBehavior(List<PageProcessingResult> previousResults)
