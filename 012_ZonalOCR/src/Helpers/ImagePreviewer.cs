@@ -524,9 +524,9 @@ namespace ZonalOCR.Helpers
                 renderOptions.ResolutionY = 200;
                 renderOptions.RenderAnnotations = true;
 
-                using (Bitmap bitmap_jpg = pdfDocument.RenderPageToBitmap(pageNumber, renderOptions))
+                using (Bitmap pageBitmap = pdfDocument.RenderPageToBitmap(pageNumber, renderOptions))
                 {
-                    imageViewer.Image = ImageX.FromBitmap(imageXpress, bitmap_jpg);
+                    imageViewer.Image = ImageX.FromBitmap(imageXpress, pageBitmap);
                 }
             }
             finally

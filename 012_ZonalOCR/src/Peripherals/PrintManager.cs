@@ -25,15 +25,15 @@ namespace ZonalOCR.Peripherals
         /// <param name="path">File to be printed</param>
         private static void PrintFile(string path)
         {
-            var pInfo = new Process();
+            var process = new Process();
 
-            pInfo.StartInfo.FileName = path;
-            pInfo.StartInfo.UseShellExecute = true;
-            pInfo.StartInfo.Verb = "print";
+            process.StartInfo.FileName = path;
+            process.StartInfo.UseShellExecute = true;
+            process.StartInfo.Verb = "print";
 
             try
             {
-                pInfo.Start();
+                process.Start();
             }
             catch (Win32Exception)
             {
