@@ -698,10 +698,8 @@ namespace ZonalOCR.Recognition
                     }
                     else
                     {
-                        IdentificationResult identificationResult =
-                            IdentificationResult.GetIdentificationResult(formPageProcessingResultList, templatePagesCount,
+                        return IdentificationResult.GetIdentificationResult(formPageProcessingResultList, templatePagesCount,
                             generalSettings.OcrMode == Constants.OcrMode.Template);
-                        return identificationResult;
                     }
                 }
             }
