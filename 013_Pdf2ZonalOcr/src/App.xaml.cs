@@ -65,8 +65,7 @@ namespace Pdf2ZonalOcr
                 this.Shutdown();
 
             PrintManagerCode pmc = new PrintManagerCode();
-            var args_ = e.Args;
-            pmc.ProcessPrintJob(args_);
+            pmc.ProcessPrintJob(e.Args);
 
             this.Shutdown();
         }
@@ -135,9 +134,7 @@ namespace Pdf2ZonalOcr
             if (fi.Extension.ToLower() != pdfExt)
                 return; //this isn't a pdf
 
-            string outfile = "";
-
-            RunZonalOcr(infile, outfile);
+            RunZonalOcr(infile, "");
         }
 
         private void RunZonalOcr(string filePath, string args)

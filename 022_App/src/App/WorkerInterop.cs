@@ -631,9 +631,9 @@ namespace App
                 // IntPtr.Size is 8 in a 64-bit process and 4 in a 32-bit one, so the process
                 // bitness picks which CLR variant string is passed to the loader.
                 if (IntPtr.Size == 8)
-                    return (string)(@"v4.0.30319_5.0.3705_AMD64"); // this is the CLR version in the AMD 64 bit
+                    return @"v4.0.30319_5.0.3705_AMD64"; // this is the CLR version in the AMD 64 bit
                 else
-                    return (string)(@"v4.0.30319_5.0.3705_x86");   // this is the CLR version in the x86 bit
+                    return @"v4.0.30319_5.0.3705_x86";   // this is the CLR version in the x86 bit
             }
 
 
@@ -725,7 +725,7 @@ namespace App
 							// cleared either way. An extra release while registered would drive
 							// the counter below the matching count and could tear the loader down
 							// under a live user.
-							bool akugh = sm_WorkerLoader.WorkerLoaderTerminate();
+							bool terminated = sm_WorkerLoader.WorkerLoaderTerminate();
 							// Clearing the flag lets the next EnsureLoaderInitialized create a new
 							// loader instead of reusing the terminated one.
 							sm_LoaderRegistered = false;
