@@ -54,9 +54,8 @@ namespace BusinessLogic.Profile
             var needSave = false;
 
             List<AldenoAttribute> allAttributes = null;
-            // The cast to int truncates ids above int range before lookup.
             if (!form.ProfileId.HasValue) throw new System.Exception("Null ProfileId");
-            var profile = GetProfileById((int)form.ProfileId.Value);
+            var profile = GetProfileById(form.ProfileId.Value);
 
             if (profile == null)
             {
