@@ -129,7 +129,7 @@ namespace welnevio
                         // The dialog takes whole seconds, so the millisecond value is divided back
                         // by 1000.
                         if (TimerDialog != null)
-                            TimerDialog((int)(concatWaitMinutes / 1000));
+                            TimerDialog(concatWaitMinutes / 1000);
 
                         // Then check for additional files
                         if (getAnyNewFiles(containingDir, lastFileWrittenTime, ref filesTracked))
