@@ -15,7 +15,7 @@ namespace System.Data.Entity.SqlServerCompact
     public sealed class SqlCeProviderServices : DbProviderServices
     {
         private static readonly DbProviderServices SQLite =
-            (DbProviderServices)((IServiceProvider)SQLiteProviderFactory.Instance).GetService(typeof(DbProviderServices));
+            (DbProviderServices)SQLiteProviderFactory.Instance.GetService(typeof(DbProviderServices));
 
         public static SqlCeProviderServices Instance { get; } = new SqlCeProviderServices();
 
