@@ -9,8 +9,7 @@ namespace RegistryAndPathUtils
 
         private static string GetPdf2ZonalOcrLocation(string zonalOcrPath)
         {
-            var installLocation = Path.Combine(zonalOcrPath, Pdf2ZonalOcrExeName);
-            return installLocation;
+            return Path.Combine(zonalOcrPath, Pdf2ZonalOcrExeName);
         }
 
         /// <summary>

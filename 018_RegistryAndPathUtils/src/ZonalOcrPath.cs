@@ -50,8 +50,7 @@ namespace RegistryAndPathUtils
                 // Thrown so that a missing key and a missing InstallLocation value both reach the
                 // same fallback below.
                 if (key == null) { throw new Exception("No ZOCR key"); }
-                var installLocation = key.GetValue("InstallLocation").ToString();
-                return installLocation;
+                return key.GetValue("InstallLocation").ToString();
             }
             catch
             {
