@@ -453,9 +453,8 @@ namespace pelvaLia
             string serverName = String.IsNullOrEmpty(_serverName) ? Dns.GetHostName() : _serverName;
             string ip = ipe.Address.ToString();
             var port = ipe.Port;
-            var message = "<serverdiscovery><name>" + serverName + "</name><ip>" + ip +
-                          "</ip><port>" + port + "</port></serverdiscovery>";
-            return message;
+            return "<serverdiscovery><name>" + serverName + "</name><ip>" + ip +
+                   "</ip><port>" + port + "</port></serverdiscovery>";
         }
 
         /// <summary>
