@@ -300,8 +300,7 @@ namespace BusinessLogic.Cabinet
         {
         
             // Every online cabinet is reported as having children.
-            var cabinets = from c in onlineApiClient.GetCabinets() select new AldenoCabinet { CabinetID = c.AldenoObjectId, Name = c.Name, HasChildren = true };
-            return cabinets;
+            return from c in onlineApiClient.GetCabinets() select new AldenoCabinet { CabinetID = c.AldenoObjectId, Name = c.Name, HasChildren = true };
 
           
         }

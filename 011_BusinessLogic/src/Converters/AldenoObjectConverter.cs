@@ -43,7 +43,7 @@ namespace BusinessLogic.Converters
         {
             // A drawer's online parent is its cabinet, so ParentAldenoObjectId becomes CabinetID and
             // ParentID is set to -1.
-            var aldenoDoc = new AldenoDrawer()
+            return new AldenoDrawer()
             {
                 CabinetID = aldenoObject.ParentAldenoObjectId,
                 CreatedByUserID = aldenoObject.CreatedByUser.AldenoUserId,
@@ -54,12 +54,10 @@ namespace BusinessLogic.Converters
                 ParentID = -1,
                 HasChildren = true
             };
-
-            return aldenoDoc;
         }
         public static AldenoDirectory AldenoObjectToAldenoDirectory(AldenoObject aldenoObject)
         {
-            var aldenoDoc = new AldenoDirectory()
+            return new AldenoDirectory()
             {
                 CabinetID = OnlineApiClient.GetInstance().GetCabinetId(aldenoObject),
                 CreatedByUserID = aldenoObject.CreatedByUser.AldenoUserId,
@@ -71,12 +69,10 @@ namespace BusinessLogic.Converters
                 HasChildren = true,
                 HasSubFolders = true
             };
-
-            return aldenoDoc;
         }
         public static AldenoFile AldenoObjectToAldenoFile(AldenoObject aldenoObject, bool needCabinetId = true)
         {
-            var aldenoDoc = new AldenoFile()
+            return new AldenoFile()
             {
                 CabinetID = needCabinetId ? OnlineApiClient.GetInstance().GetCabinetId(aldenoObject) : -1,
                 CreatedByUserID = aldenoObject.CreatedByUser.AldenoUserId,
@@ -86,8 +82,6 @@ namespace BusinessLogic.Converters
                 DocID = aldenoObject.AldenoObjectId,
                 ParentID = aldenoObject.ParentAldenoObjectId
             };
-
-            return aldenoDoc;
         }
         public static weldeRel.Data.Profiling.AldenoProfile ApiAldenoProfileToCoreAldenoProfile(gardeNix.Models.AldenoProfile profile)
         {
@@ -173,7 +167,7 @@ namespace BusinessLogic.Converters
         }
         public static AldenoAttribute AldenoProfileItemToAldenoAttribute(AldenoProfileItem profileItem)
         {
-            var attr = new AldenoAttribute()
+            return new AldenoAttribute()
             {
                 AttributeID = profileItem.AldenoProfileItemId,
                 DisplayName = profileItem.Name,
@@ -182,8 +176,6 @@ namespace BusinessLogic.Converters
                 Required = profileItem.IsRequired,
                 Data = profileItem.TypeEnum == TypeEnum.List ? PresetValuesToListData(profileItem) : ""
             };
-
-            return attr;
         }
 
         public static string TypeEnumToString(TypeEnum typeEnum)

@@ -173,10 +173,9 @@ namespace BusinessLogic.Drawer
             }
 
             // Case-sensitive exact match; the first drawer wins if names repeat.
-            var expressDrawer = expressDrawers
+            return expressDrawers
                 .Where<AldenoDrawer>(d => d.DisplayName == drawerName)
                 .FirstOrDefault();
-            return expressDrawer;
         }
 
         /// <summary>
@@ -239,10 +238,9 @@ namespace BusinessLogic.Drawer
                 return null;
             }
             // Deferred query: the filter and conversion run each time the result is enumerated.
-            var drawers = nodes
+            return nodes
                 .Where(n => n.systemType == ExpressNodeType.Drawer)
                 .Select(o => ExpressObjectConverter.AldenoObjectToAldenoDrawer(o));
-            return drawers;
         }
 
         /// <summary>

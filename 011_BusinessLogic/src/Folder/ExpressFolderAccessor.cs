@@ -230,11 +230,9 @@ namespace BusinessLogic.Folder
 
             // The query is lazy: the children are fetched and converted only when the caller
             // enumerates the result, and again on each enumeration.
-            var results = apiClient.GetChildrens(parentDocID)
+            return apiClient.GetChildrens(parentDocID)
                 .Select(o => ExpressObjectConverter.AldenoObjectToAldenoDoc(o))
                 .Where(o => o != null);
-
-            return results;
         }
 
         /// <summary>

@@ -29,9 +29,7 @@ namespace BusinessLogic.Profile
 
             if (apiProfile == null) return null;
 
-            var displayProfile = ExpressObjectConverter.ApiAldenoProfileToCoreAldenoProfile(apiProfile, apiClient.CurrentAccount.accountID);
-
-            return displayProfile;
+            return ExpressObjectConverter.ApiAldenoProfileToCoreAldenoProfile(apiProfile, apiClient.CurrentAccount.accountID);
         }
 
         private Dictionary<long, AldenoProfile> DocIdToProfileCache { get; set; } = new Dictionary<long, AldenoProfile>();
@@ -96,16 +94,14 @@ namespace BusinessLogic.Profile
         public override IEnumerable<AldenoProfile> GetAllProfiles(bool skipDefault = true)
         {
             // skipDefault is ignored here; every profile of the current account is returned.
-            var profiles = apiClient.GetProfiles(apiClient.CurrentAccount.accountID).Select(p => ExpressObjectConverter.ApiAldenoProfileToCoreAldenoProfile(p, apiClient.CurrentAccount.accountID));
-            return profiles;
+            return apiClient.GetProfiles(apiClient.CurrentAccount.accountID).Select(p => ExpressObjectConverter.ApiAldenoProfileToCoreAldenoProfile(p, apiClient.CurrentAccount.accountID));
         }
 
         public override IEnumerable<AldenoAttribute> GetAllAttributes()
         {
             var profileItems = apiClient.GetProfileItems();
             if (profileItems == null) return null;
-            var profileList = profileItems.Select(item => ExpressObjectConverter.AldenoProfileItemToAldenoAttribute(item));
-            return profileList;
+            return profileItems.Select(item => ExpressObjectConverter.AldenoProfileItemToAldenoAttribute(item));
         }
 
         public override AldenoProfile GetProfileByName(string name)
@@ -116,15 +112,13 @@ namespace BusinessLogic.Profile
             var apiProfile = allProfiles.FirstOrDefault(p => p.name == name);
             if (apiProfile == null) apiProfile = allProfiles.FirstOrDefault();
             if (apiProfile == null) return null;
-            var displayProfile = ExpressObjectConverter.ApiAldenoProfileToCoreAldenoProfile(apiProfile, apiClient.CurrentAccount.accountID);
-            return displayProfile;
+            return ExpressObjectConverter.ApiAldenoProfileToCoreAldenoProfile(apiProfile, apiClient.CurrentAccount.accountID);
         }
 
         private AldenoAttribute GettAttributeByNameAndType(string name, AldenoAttributeType type)
         {
             var attributes = GetAllAttributes();
-            var attr = attributes.Where(a => a.DisplayName == name && a.Type == type).FirstOrDefault();
-            return attr;
+            return attributes.Where(a => a.DisplayName == name && a.Type == type).FirstOrDefault();
         }
 
         /// <summary>

@@ -16,8 +16,7 @@ namespace BusinessLogic.Profile
             // All profiles are fetched and filtered locally for each lookup.
             var apiProfile = onlineApiClient.GetProfiles().Where(p => p.AldenoProfileId == profileId).FirstOrDefault();
             if (apiProfile == null) return null;
-            var displayProfile = AldenoObjectConverter.ApiAldenoProfileToCoreAldenoProfile(apiProfile);
-            return displayProfile;
+            return AldenoObjectConverter.ApiAldenoProfileToCoreAldenoProfile(apiProfile);
         }
 
         private gardeNix.OnlineApiClient onlineApiClient { get { return gardeNix.OnlineApiClient.GetInstance(); } }
@@ -49,16 +48,14 @@ namespace BusinessLogic.Profile
             var apiProfiles = onlineApiClient.GetProfiles();
             // The profile with DefaultProfileId is left out unless skipDefault is false.
             if (skipDefault) apiProfiles = apiProfiles.Where(p => p.AldenoProfileId != DefaultProfileId);
-            var profiles = apiProfiles.Select(p => AldenoObjectConverter.ApiAldenoProfileToCoreAldenoProfile(p));
-            return profiles;
+            return apiProfiles.Select(p => AldenoObjectConverter.ApiAldenoProfileToCoreAldenoProfile(p));
         }
 
         public override IEnumerable<AldenoAttribute> GetAllAttributes()
         {
             var profileItems = onlineApiClient.GetProfileItems();
             if (profileItems == null) return null;
-            var profileList = profileItems.Select(item => AldenoObjectConverter.AldenoProfileItemToAldenoAttribute(item));
-            return profileList;
+            return profileItems.Select(item => AldenoObjectConverter.AldenoProfileItemToAldenoAttribute(item));
         }
 
         public override AldenoProfile GetProfileByName(string name)
@@ -68,16 +65,13 @@ namespace BusinessLogic.Profile
 
             if (apiProfile == null) return null;
 
-            var displayProfile = AldenoObjectConverter.ApiAldenoProfileToCoreAldenoProfile(apiProfile);
-
-            return displayProfile;
+            return AldenoObjectConverter.ApiAldenoProfileToCoreAldenoProfile(apiProfile);
         }
 
         private AldenoAttribute GettAttributeByNameAndType(string name, AldenoAttributeType type)
         {
             var attributes = GetAllAttributes();
-            var attr = attributes.Where(a => a.DisplayName == name && a.Type == type).FirstOrDefault();
-            return attr;
+            return attributes.Where(a => a.DisplayName == name && a.Type == type).FirstOrDefault();
         }
 
         public override void SaveProfile(AldenoProfile profile)
