@@ -540,8 +540,7 @@ namespace ExpressApiClient
             var list = new List<ExpressUploadFileReq>();
             list.Add(objin);
 
-            var objout = UploadFilePost(list);
-            return objout;
+            return UploadFilePost(list);
         }
 
         public void StoreFile(int fileId, Stream fileStream)
