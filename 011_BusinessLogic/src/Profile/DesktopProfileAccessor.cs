@@ -168,8 +168,7 @@ namespace BusinessLogic.Profile
             var profile = GetProfileByName("No profile");
             if (profile == null)
             {
-                var profileId = 2;
-                profile = GetProfileById(profileId);
+                profile = GetProfileById(DefaultProfileId);
             }
 
             return profile;

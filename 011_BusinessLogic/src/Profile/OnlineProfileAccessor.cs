@@ -136,9 +136,8 @@ namespace BusinessLogic.Profile
             AldenoProfile profile = GetProfileByName("No Profile");
             if (profile == null)
             {
-                // Fallback when no profile is named "No Profile"; id 1 equals DefaultProfileId.
-                int id = 1;
-                profile = GetProfileById(id);
+                // Fallback when no profile is named "No Profile".
+                profile = GetProfileById(DefaultProfileId);
             }
             return profile;
         }
