@@ -218,12 +218,12 @@ namespace BusinessLogic.Drawer
             }
 
             // Exact, case-sensitive name comparison handed to the base GetByName.
-            Func<string, string, bool> doesNameNNameMatch = (aDrawerName, aName) =>
+            Func<string, string, bool> compareAction = (aDrawerName, aName) =>
             {
                 return aDrawerName == aName;
             };
 
-            return GetByName(cabinet.CabinetID, drawerName, create, drawerName, doesNameNNameMatch, saveProfileFieldsInDrawer, parentProfileId, form);
+            return GetByName(cabinet.CabinetID, drawerName, create, drawerName, compareAction, saveProfileFieldsInDrawer, parentProfileId, form);
         }
 
         internal override IEnumerable<AldenoDrawer> GetDrawersByAccountId(long? accountId)

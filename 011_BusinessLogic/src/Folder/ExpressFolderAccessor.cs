@@ -100,7 +100,7 @@ namespace BusinessLogic.Folder
 
             // The id sent is the caller's DocID as text; the id the store returns replaces it
             // below.
-            var AldenoDirectory = new ExpressNode
+            var nodeToSave = new ExpressNode
             {
                 id = directory.DocID.ToString(),
                 name = directory.DisplayName,
@@ -108,8 +108,8 @@ namespace BusinessLogic.Folder
                 systemType = ExpressNodeType.Folder
             };
 
-            AldenoDirectory.createdBy = apiClient.UserName;
-            newFolder = apiClient.CreateNode(AldenoDirectory);
+            nodeToSave.createdBy = apiClient.UserName;
+            newFolder = apiClient.CreateNode(nodeToSave);
 
             //after create node
             if (newFolder != null && ShouldCache && CachedChildDirectoriesByParentId.ContainsKey(directory.ParentID))
@@ -127,18 +127,18 @@ namespace BusinessLogic.Folder
             if (directory.ProfileID == -1)
                 return directory;
 
-            var folder = apiClient.GetProfileById(directory.ProfileID, apiClient.CurrentAccount.accountID);
+            var profile = apiClient.GetProfileById(directory.ProfileID, apiClient.CurrentAccount.accountID);
             var newNodeProfile = new ExpressNodeProfile();
             // The node id is narrowed to int for the profile record; a DocID above int.MaxValue
             // would not fit.
             newNodeProfile.nodeID = (int)directory.DocID;
-            newNodeProfile.profileID = folder.id;
-            newNodeProfile.profileName = folder.name;
+            newNodeProfile.profileID = profile.id;
+            newNodeProfile.profileName = profile.name;
 
             newNodeProfile.profileItems = new List<ExpressProfileItem>();
             // Every item of the profile is sent; items whose name matches an attribute DisplayName
             // get that value, the rest keep the profile's own value.
-            foreach (var item in folder.profileItems)
+            foreach (var item in profile.profileItems)
             {
                 var attr = directory.Profile.Attributes.Where(a => a.DisplayName == item.name).FirstOrDefault();
                 if (attr != null)
