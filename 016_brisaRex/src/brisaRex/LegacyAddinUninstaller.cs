@@ -85,13 +85,13 @@ namespace brisaRex
             // Each step runs even when an earlier one fails, so as much of the older add-in as
             // possible is removed.
             if (UnregisterComDll() == false) success = false;
-            bool success2 = QuickBooksUnregister(QUICKBOOKS_XML_VERSION_STRING_9);
+            bool version9Success = QuickBooksUnregister(QUICKBOOKS_XML_VERSION_STRING_9);
             // The older add-in could have subscribed under either qbXML version, so both are
             // tried; one success is enough.
-            bool success3 = QuickBooksUnregister(QUICKBOOKS_XML_VERSION_STRING_10);
+            bool version10Success = QuickBooksUnregister(QUICKBOOKS_XML_VERSION_STRING_10);
             
             // If neither of the XML versions are registered, consider it a failure
-            if (success2 == false && success3 == false) success = false;
+            if (version9Success == false && version10Success == false) success = false;
 
             // The settings keys are deleted whatever the outcome above.
             QuickBooksSettings.DeleteRegistryKeys();

@@ -300,43 +300,43 @@ namespace brisaRex
         /// </summary>
         private static void BuildUIExtensionSubscriptionAddXml(ISubscriptionMsgSetRequest requestMsgSet)
         {
-            IUIExtensionSubscriptionAdd account = requestMsgSet.AppendUIExtensionSubscriptionAddRq();
-            account.SubscriberID.SetValue(assemblyGUID);
-            account.COMCallbackInfo.AppName.SetValue(appName);
-            account.COMCallbackInfo.ORProgCLSID.CLSID.SetValue(classGUID);
+            IUIExtensionSubscriptionAdd subscriptionAdd = requestMsgSet.AppendUIExtensionSubscriptionAddRq();
+            subscriptionAdd.SubscriberID.SetValue(assemblyGUID);
+            subscriptionAdd.COMCallbackInfo.AppName.SetValue(appName);
+            subscriptionAdd.COMCallbackInfo.ORProgCLSID.CLSID.SetValue(classGUID);
             
             // Set to use the File menu, this will ensure 'Add-ins' group
-            account.MenuExtensionSubscription.AddToMenu.SetValue(ENAddToMenu.atmFile);
+            subscriptionAdd.MenuExtensionSubscription.AddToMenu.SetValue(ENAddToMenu.atmFile);
 
             //searchAttachedDocuments
-            IMenuItem searchAttachedDocuments = account.MenuExtensionSubscription.ORMenuSubmenu.Submenu.MenuItemList.Append();
+            IMenuItem searchAttachedDocuments = subscriptionAdd.MenuExtensionSubscription.ORMenuSubmenu.Submenu.MenuItemList.Append();
             searchAttachedDocuments.MenuText.SetValue(StringExt.GetStringFromResource("SearchAttachedDocuments"));
             // EventTag is a fixed string, separate from the localized menu text; whatever handles
             // menu events sees this tag.
             searchAttachedDocuments.EventTag.SetValue("Search Attached Documents");
 
             //attachAdditionalDocuments
-            IMenuItem attachAdditionalDocuments = account.MenuExtensionSubscription.ORMenuSubmenu.Submenu.MenuItemList.Append();
+            IMenuItem attachAdditionalDocuments = subscriptionAdd.MenuExtensionSubscription.ORMenuSubmenu.Submenu.MenuItemList.Append();
             attachAdditionalDocuments.MenuText.SetValue(StringExt.GetStringFromResource("AttachAdditionalDocuments"));
             attachAdditionalDocuments.EventTag.SetValue("Attach Additional Documents");
 
             //goToDrawer
-            IMenuItem goToDrawer = account.MenuExtensionSubscription.ORMenuSubmenu.Submenu.MenuItemList.Append();
+            IMenuItem goToDrawer = subscriptionAdd.MenuExtensionSubscription.ORMenuSubmenu.Submenu.MenuItemList.Append();
             goToDrawer.MenuText.SetValue(StringExt.GetStringFromResource("GoToDrawer"));
             goToDrawer.EventTag.SetValue("Go to Drawer");
 
             //linkToDrawerOrFile
-            IMenuItem linkToDrawerOrFile = account.MenuExtensionSubscription.ORMenuSubmenu.Submenu.MenuItemList.Append();
+            IMenuItem linkToDrawerOrFile = subscriptionAdd.MenuExtensionSubscription.ORMenuSubmenu.Submenu.MenuItemList.Append();
             linkToDrawerOrFile.MenuText.SetValue(StringExt.GetStringFromResource("LinkToDrawerOrFile"));
             linkToDrawerOrFile.EventTag.SetValue("Link to Drawer/File");
 
             //settings
-            IMenuItem settings = account.MenuExtensionSubscription.ORMenuSubmenu.Submenu.MenuItemList.Append();
+            IMenuItem settings = subscriptionAdd.MenuExtensionSubscription.ORMenuSubmenu.Submenu.MenuItemList.Append();
             settings.MenuText.SetValue(StringExt.GetStringFromResource("Settings"));
             settings.EventTag.SetValue("Settings");
 
             //help
-            IMenuItem help = account.MenuExtensionSubscription.ORMenuSubmenu.Submenu.MenuItemList.Append();
+            IMenuItem help = subscriptionAdd.MenuExtensionSubscription.ORMenuSubmenu.Submenu.MenuItemList.Append();
             help.MenuText.SetValue(StringExt.GetStringFromResource("Help"));
             help.EventTag.SetValue("Help");
         }
