@@ -109,11 +109,11 @@ namespace miveRo {
                 XElement root = XElement.Parse(salesOrderXml);
                 var query = from i in root.Descendants("SalesOrderRet")
                             select i;
-                XElement purchaseOrder = query.Single();
-                AddItemAttribute("Customer:", ParseXmlElement(purchaseOrder, "CustomerRef", "FullName"));
-                AddItemAttribute("Sales Order#:", ParseXmlElement(purchaseOrder, "RefNumber"));
-                AddItemAttribute("PO Number#:", ParseXmlElement(purchaseOrder, "PONumber"));
-                AddItemAttribute("Amount:", ParseXmlElement(purchaseOrder, "TotalAmount"));
+                XElement salesOrder = query.Single();
+                AddItemAttribute("Customer:", ParseXmlElement(salesOrder, "CustomerRef", "FullName"));
+                AddItemAttribute("Sales Order#:", ParseXmlElement(salesOrder, "RefNumber"));
+                AddItemAttribute("PO Number#:", ParseXmlElement(salesOrder, "PONumber"));
+                AddItemAttribute("Amount:", ParseXmlElement(salesOrder, "TotalAmount"));
             }
             catch {
             }

@@ -95,8 +95,8 @@ namespace miveRo
 		public string GetSalesOrderById(string id)
 		{
 			var msgs = session.CreateMsgSetRequest("US", QUICKBOOKS_XML_VERSION, 0);
-			var poMsg = msgs.AppendSalesOrderQueryRq();
-			poMsg.ORTxnNoAccountQuery.TxnIDList.Add(id);
+			var soMsg = msgs.AppendSalesOrderQueryRq();
+			soMsg.ORTxnNoAccountQuery.TxnIDList.Add(id);
 			var rsXml = session.DoRequests(msgs);
 			return rsXml.ToXMLString();
 		}
