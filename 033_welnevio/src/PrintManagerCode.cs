@@ -94,8 +94,8 @@ namespace welnevio
                 Boolean concatCheck = ClientSettings.Instance.DoPauseSmall;
                 // The settings hold seconds; multiplying by 1000 gives the milliseconds
                 // Thread.Sleep expects, so 5 gives 5000.
-                int pauseWaitMinutes = ClientSettings.Instance.PauseSmallTime * 1000;
-                int concatWaitMinutes = ClientSettings.Instance.PauseBigTime * 1000;
+                int pauseWaitMilliseconds = ClientSettings.Instance.PauseSmallTime * 1000;
+                int concatWaitMilliseconds = ClientSettings.Instance.PauseBigTime * 1000;
 
                 bool doContinue;
                 // Each pass does the short repeated wait while new files keep arriving, then the
@@ -115,7 +115,7 @@ namespace welnevio
                         do
                         {
                             // Sleep for the requested time
-                            System.Threading.Thread.Sleep(pauseWaitMinutes);
+                            System.Threading.Thread.Sleep(pauseWaitMilliseconds);
                         }
                         while (getAnyNewFiles(containingDir, lastFileWrittenTime, ref filesTracked));
                     }
@@ -129,7 +129,7 @@ namespace welnevio
                         // The dialog takes whole seconds, so the millisecond value is divided back
                         // by 1000.
                         if (TimerDialog != null)
-                            TimerDialog(concatWaitMinutes / 1000);
+                            TimerDialog(concatWaitMilliseconds / 1000);
 
                         // Then check for additional files
                         if (getAnyNewFiles(containingDir, lastFileWrittenTime, ref filesTracked))
