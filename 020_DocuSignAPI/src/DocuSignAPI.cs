@@ -103,11 +103,11 @@ namespace DocuSignAPI
             try
             {
                 // Get the API client and construct the request.
-                RestClient request = new RestClient(DocuSignApiBasePath);
+                RestClient apiClient = new RestClient(DocuSignApiBasePath);
                 RestRequest revokeRequest = new RestRequest("v2/oauth2/revoke", Method.POST);
                 revokeRequest.AddParameter("token", oauth);
 
-                IRestResponse response = request.Execute(revokeRequest);
+                IRestResponse response = apiClient.Execute(revokeRequest);
                 dynamic revoke = JsonConvert.DeserializeObject(response.Content);
                 return true;
             }
@@ -263,11 +263,11 @@ namespace DocuSignAPI
 
             // Uses the default ApiClient that GetAccountId just set. It deserializes the RestSharp
             // response directly, so only the JSON shape matters.
-            var temp = DocuSign.eSign.Client.Configuration.Default.ApiClient.Deserialize(response, typeof(DocuSign.eSign.Model.FolderItemResponse));
+            var deserialized = DocuSign.eSign.Client.Configuration.Default.ApiClient.Deserialize(response, typeof(DocuSign.eSign.Model.FolderItemResponse));
 
-            ApiResponse<DocuSign.eSign.Model.FolderItemResponse> test = new ApiResponse<DocuSign.eSign.Model.FolderItemResponse>((int)response.StatusCode, response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()), (DocuSign.eSign.Model.FolderItemResponse)temp);
+            ApiResponse<DocuSign.eSign.Model.FolderItemResponse> apiResponse = new ApiResponse<DocuSign.eSign.Model.FolderItemResponse>((int)response.StatusCode, response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()), (DocuSign.eSign.Model.FolderItemResponse)deserialized);
 
-            List<FolderItemV2>  v = test.Data.FolderItems;
+            List<FolderItemV2>  v = apiResponse.Data.FolderItems;
 
             // A missing list returns null rather than an empty list. Callers must handle both.
             if (v == null) return null;
@@ -312,11 +312,11 @@ namespace DocuSignAPI
 
             CheckResponseHasError(response);
 
-            var temp = DocuSign.eSign.Client.Configuration.Default.ApiClient.Deserialize(response, typeof(DocuSign.eSign.Model.EnvelopeDocumentsResult));
+            var deserialized = DocuSign.eSign.Client.Configuration.Default.ApiClient.Deserialize(response, typeof(DocuSign.eSign.Model.EnvelopeDocumentsResult));
 
-            ApiResponse<DocuSign.eSign.Model.EnvelopeDocumentsResult> test = new ApiResponse<DocuSign.eSign.Model.EnvelopeDocumentsResult>((int)response.StatusCode, response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()), (DocuSign.eSign.Model.EnvelopeDocumentsResult)temp);
+            ApiResponse<DocuSign.eSign.Model.EnvelopeDocumentsResult> apiResponse = new ApiResponse<DocuSign.eSign.Model.EnvelopeDocumentsResult>((int)response.StatusCode, response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()), (DocuSign.eSign.Model.EnvelopeDocumentsResult)deserialized);
 
-            List<EnvelopeDocument> v = test.Data.EnvelopeDocuments; 
+            List<EnvelopeDocument> v = apiResponse.Data.EnvelopeDocuments; 
 
             if (v == null) return null;
 
