@@ -89,8 +89,8 @@ namespace pelvaLia
         /// </summary>
         public int CompareTo(object obj)
         {
-            ServerInfo temp = obj as ServerInfo;
-            return this.ToString().CompareTo(temp.ToString());
+            ServerInfo other = obj as ServerInfo;
+            return this.ToString().CompareTo(other.ToString());
         }
 
         public bool Equals(ServerInfo other)
