@@ -165,7 +165,7 @@ namespace pelvaLia
         }
 
         /// <summary>
-        /// The default instance (from 005), apart from the per-port ones. It advertises TCP port 4329
+        /// The default instance, apart from the per-port ones. It advertises TCP port 4329
         /// unless TCPPort is set.
         /// </summary>
         private static ServerDiscovery _instance = null;
