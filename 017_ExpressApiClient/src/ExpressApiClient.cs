@@ -176,9 +176,7 @@ namespace ExpressApiClient
                     return new List<ExpressAccountFeature>();
                 }
 
-                var result = response.Content.ReadAsAsync<IEnumerable<ExpressAccountFeature>>().Result;
-
-                return result;
+                return response.Content.ReadAsAsync<IEnumerable<ExpressAccountFeature>>().Result;
             }
         }
 
@@ -193,9 +191,7 @@ namespace ExpressApiClient
                     return null;
                 }
 
-                var result = response.Content.ReadAsAsync<IEnumerable<ExpressProfile>>().Result;
-
-                return result;
+                return response.Content.ReadAsAsync<IEnumerable<ExpressProfile>>().Result;
             }
         }
 
@@ -210,9 +206,7 @@ namespace ExpressApiClient
                     return null;
                 }
 
-                var result = response.Content.ReadAsAsync<ExpressProfile>().Result;
-
-                return result;
+                return response.Content.ReadAsAsync<ExpressProfile>().Result;
             }
         }
 
@@ -240,9 +234,7 @@ namespace ExpressApiClient
                     return null;
                 }
 
-                var result = response.Content.ReadAsAsync<IEnumerable<ExpressProfileItem>>().Result;
-
-                return result;
+                return response.Content.ReadAsAsync<IEnumerable<ExpressProfileItem>>().Result;
             }
         }
 
@@ -256,8 +248,7 @@ namespace ExpressApiClient
                 {
                     return null;
                 }
-                var result = response.Content.ReadAsAsync<ExpressProfileItem>().Result;
-                return result;
+                return response.Content.ReadAsAsync<ExpressProfileItem>().Result;
             }
         }
 
@@ -274,8 +265,7 @@ namespace ExpressApiClient
                 {
                     return null;
                 }
-                var result = response.Content.ReadAsAsync<ExpressProfileItem>().Result;
-                return result;
+                return response.Content.ReadAsAsync<ExpressProfileItem>().Result;
             }
         }
 
@@ -291,8 +281,7 @@ namespace ExpressApiClient
                 {
                     return null;
                 }
-                var result = response.Content.ReadAsAsync<ExpressProfile>().Result;
-                return result;
+                return response.Content.ReadAsAsync<ExpressProfile>().Result;
             }
         }
 
@@ -306,8 +295,7 @@ namespace ExpressApiClient
                 {
                     return null;
                 }
-                var result = response.Content.ReadAsAsync<ExpressProfile>().Result;
-                return result;
+                return response.Content.ReadAsAsync<ExpressProfile>().Result;
             }
         }
 
@@ -340,9 +328,7 @@ namespace ExpressApiClient
                     return null;
                 }
 
-                var result = response.Content.ReadAsAsync<ExpressNodeProfile>().Result;
-
-                return result;
+                return response.Content.ReadAsAsync<ExpressNodeProfile>().Result;
             }
 
         }
@@ -360,8 +346,7 @@ namespace ExpressApiClient
                     return null;
                 }
                 // ToList fails if the response content deserializes to null.
-                var result = response.Content.ReadAsAsync<IEnumerable<ExpressNodeProfile>>().Result.ToList();
-                return result;
+                return response.Content.ReadAsAsync<IEnumerable<ExpressNodeProfile>>().Result.ToList();
             }
         }
 
@@ -377,8 +362,7 @@ namespace ExpressApiClient
                 {
                     return null;
                 }
-                var result = response.Content.ReadAsAsync<ExpressNodeProfile>().Result;
-                return result;
+                return response.Content.ReadAsAsync<ExpressNodeProfile>().Result;
             }
         }
 
@@ -393,9 +377,7 @@ namespace ExpressApiClient
                     return null;
                 }
 
-                var result = response.Content.ReadAsAsync<IEnumerable<ExpressNode>>().Result;
-
-                return result;
+                return response.Content.ReadAsAsync<IEnumerable<ExpressNode>>().Result;
             }
         }
 
@@ -419,9 +401,7 @@ namespace ExpressApiClient
                     return null;
                 }
 
-                var result = response.Content.ReadAsAsync<IEnumerable<ExpressNode>>().Result;
-
-                return result;
+                return response.Content.ReadAsAsync<IEnumerable<ExpressNode>>().Result;
             }
         }
 
@@ -444,9 +424,7 @@ namespace ExpressApiClient
                     return null;
                 }
 
-                var result = response.Content.ReadAsAsync<ExpressNode>().Result;
-
-                return result;
+                return response.Content.ReadAsAsync<ExpressNode>().Result;
             }
         }
 
@@ -462,9 +440,7 @@ namespace ExpressApiClient
                     return null;
                 }
 
-                var result = response.Content.ReadAsAsync<ExpressNode>().Result;
-
-                return result;
+                return response.Content.ReadAsAsync<ExpressNode>().Result;
             }
         }
 
@@ -480,10 +456,7 @@ namespace ExpressApiClient
                     return null;
                 }
 
-                var result =
-                     response.Content.ReadAsAsync<List<ExpressUploadFileResp>>().Result;
-
-                return result;
+                return response.Content.ReadAsAsync<List<ExpressUploadFileResp>>().Result;
             }
         }
 
@@ -504,10 +477,7 @@ namespace ExpressApiClient
                         return null;
                     }
 
-                    var result =
-                         response.Content.ReadAsAsync<List<ExpressUploadFileResp>>().Result;
-
-                    return result;
+                    return response.Content.ReadAsAsync<List<ExpressUploadFileResp>>().Result;
                 }
             }
 
@@ -518,10 +488,7 @@ namespace ExpressApiClient
                     return null;
                 }
 
-                var result =
-                     response.Content.ReadAsAsync<List<ExpressUploadFileResp>>().Result;
-
-                return result;
+                return response.Content.ReadAsAsync<List<ExpressUploadFileResp>>().Result;
             }
         }
 
