@@ -165,7 +165,7 @@ namespace pelvaLia
         }
 
         /// <summary>
-        /// The default instance (from 005), apart from the per-port ones. It advertises TCP port 4329
+        /// The default instance, apart from the per-port ones. It advertises TCP port 4329
         /// unless TCPPort is set.
         /// </summary>
         private static ServerDiscovery _instance = null;
@@ -453,9 +453,8 @@ namespace pelvaLia
             string serverName = String.IsNullOrEmpty(_serverName) ? Dns.GetHostName() : _serverName;
             string ip = ipe.Address.ToString();
             var port = ipe.Port;
-            var message = "<serverdiscovery><name>" + serverName + "</name><ip>" + ip +
-                          "</ip><port>" + port + "</port></serverdiscovery>";
-            return message;
+            return "<serverdiscovery><name>" + serverName + "</name><ip>" + ip +
+                   "</ip><port>" + port + "</port></serverdiscovery>";
         }
 
         /// <summary>
