@@ -55,7 +55,7 @@ public partial class ServerTasksClient : ClientBase<ServerTasks>
         foreach (var op in client.Endpoint.Contract.Operations)
         {
             var dataContractBehavior =
-            op.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
+            op.Behaviors.Find<DataContractSerializerOperationBehavior>();
             if (dataContractBehavior != null)
             {
                 dataContractBehavior.MaxItemsInObjectGraph = int.MaxValue;

@@ -141,7 +141,7 @@ namespace weldeRel.GUI
             try
             {
                 List<AldenoDirectoryTreeViewView> folders = _dir.Directories
-                    .ConvertAll(d => (AldenoDirectoryTreeViewView)new AldenoDirectoryTreeViewView(d, _isInStoreDialogView));
+                    .ConvertAll(d => new AldenoDirectoryTreeViewView(d, _isInStoreDialogView));
                 folders.Sort((x, y) => LogicalStringSorter.Compare(x.DisplayName, y.DisplayName));
                 if (System.Windows.Application.Current == null)
                     return;

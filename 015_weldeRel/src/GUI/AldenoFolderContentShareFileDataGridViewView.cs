@@ -71,7 +71,7 @@ namespace weldeRel.GUI
 
         public override DocModelBase GetDoc()
         {
-            return (DocModelBase)this.doc;
+            return this.doc;
         }
 
         public String TagedFile { get { return null; } }
