@@ -23,11 +23,11 @@ namespace weldeRel.Classes.Util.MelreRa
         {
             // A new client is created per call, so these methods share no channel state and can be
             // called from separate threads.
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.DocGetMelreRaFolder(drawerId);
+                    return client.DocGetMelreRaFolder(drawerId);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -50,7 +50,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 {
                     // The finally block closes the client on every path, including the early
                     // return inside try. The using block then disposes it after that.
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -63,14 +63,14 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static bool CreateMelreRaFolder(long cabinetId, long drawerId)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
                     // Only the two ids are set. Every other field of the mapping keeps its default
                     // when sent to the server.
                     var folder = new AldenoMelreRaFolder() { ALDENODrawerID = drawerId, ALDENOCabinetID = cabinetId };
-                    folder = eht.DocSaveMelreRaFolder(folder);
+                    folder = client.DocSaveMelreRaFolder(folder);
                     return folder != null;
                 }
                 catch (EndpointNotFoundException ex)
@@ -89,7 +89,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -102,13 +102,13 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static bool DeleteMelreRaFolder(long cabinetId, long drawerId)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
                     // The server call takes the drawer id first and the cabinet id second, the
                     // reverse of this method's parameter order.
-                    return eht.DocDeleteMelreRaFolder(drawerId, cabinetId);
+                    return client.DocDeleteMelreRaFolder(drawerId, cabinetId);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -126,7 +126,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -139,11 +139,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static bool SaveMapping(AldenoMelreRaFolder folder)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.DocSaveMelreRaFolder(folder) != null;
+                    return client.DocSaveMelreRaFolder(folder) != null;
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -161,7 +161,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -175,11 +175,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static void LoadAccountDrawers(string errorId)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AccessableDrawers = eht.GetMelreRaDrawersByAccount(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken);
+                    weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AccessableDrawers = client.GetMelreRaDrawersByAccount(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken);
                     return;
                 }
                 catch (EndpointNotFoundException ex)
@@ -207,7 +207,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
         }
@@ -221,13 +221,13 @@ namespace weldeRel.Classes.Util.MelreRa
         {
             List<SdAccountLogin> accountList = new List<SdAccountLogin>();
 
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
                     // The list is replaced only when the call completes. A thrown exception leaves
                     // the empty default in place.
-                    accountList = eht.GetMelreRaAccountsByCredentials(username, password);
+                    accountList = client.GetMelreRaAccountsByCredentials(username, password);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -247,7 +247,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -263,11 +263,11 @@ namespace weldeRel.Classes.Util.MelreRa
         {
             AldenoMelreRaAccountData accountData = new AldenoMelreRaAccountData();
 
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    accountData = eht.GetAldenoMelreRaAccountData(login);
+                    accountData = client.GetAldenoMelreRaAccountData(login);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -287,7 +287,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -300,11 +300,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static List<SdUserGroupInfo> GetAccountAdminGroups(string errorId)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetMelreRaAccountAdminGroups(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken);
+                    return client.GetMelreRaAccountAdminGroups(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -324,7 +324,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -337,11 +337,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static SdGuestUser CreateGuestUser(string errorId, SdNewGuestUser newGuestUser)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.CreateMelreRaGuestUser(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, newGuestUser);
+                    return client.CreateMelreRaGuestUser(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, newGuestUser);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -361,7 +361,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -379,11 +379,11 @@ namespace weldeRel.Classes.Util.MelreRa
             // false.
             success = false;
 
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    var value = eht.GetMelreRaFolderMappingIdentifier(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, folderId);
+                    var value = client.GetMelreRaFolderMappingIdentifier(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, folderId);
                     // Set only after the server call returns, so an exception thrown by the call
                     // leaves it false.
                     success = true;
@@ -408,7 +408,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -422,11 +422,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static SdFile CreateFile(string errorId, SdFileUpload fileUpload)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.MelreRaCreateFile(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, fileUpload);
+                    return client.MelreRaCreateFile(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, fileUpload);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -446,7 +446,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -459,11 +459,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static SdFolder GetFolderByMappingIdentifier(string errorId, string mappingUid)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetMelreRaFolderByMappingIdentifier(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, mappingUid);
+                    return client.GetMelreRaFolderByMappingIdentifier(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, mappingUid);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -483,7 +483,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -495,11 +495,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static SdFolder GetFolderById(string errorId, int folderId)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetMelreRaFolderById(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, folderId);
+                    return client.GetMelreRaFolderById(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, folderId);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -519,7 +519,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -532,11 +532,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static List<SdFolder> GetFoldersByParentId(string errorId, int folderId)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetMelreRaFoldersByParentId(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, folderId);
+                    return client.GetMelreRaFoldersByParentId(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, folderId);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -556,7 +556,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -570,11 +570,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static void ExportToMelreRa(FileToSend fileToSend, AldenoFile file)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    eht.ExportFileToMelreRa(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, file, fileToSend.fileID, fileToSend.password, fileToSend.fileUniqueId);
+                    client.ExportFileToMelreRa(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, file, fileToSend.fileID, fileToSend.password, fileToSend.fileUniqueId);
                     return;
                 }
                 catch (EndpointNotFoundException ex)
@@ -595,7 +595,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
         }
@@ -605,11 +605,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static List<SdGuestUser> GetGuestUsersByAccount(string errorId)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetMelreRaGuestUsersByAccount(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken);
+                    return client.GetMelreRaGuestUsersByAccount(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -630,7 +630,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -642,11 +642,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static SdGuestUser GetGuestUserByLoginId(string errorId, int loginId)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetMelreRaGuestUserByLoginId(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, loginId);
+                    return client.GetMelreRaGuestUserByLoginId(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, loginId);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -667,7 +667,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -680,11 +680,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static string GetImportError(string fileId)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetImportFromMelreRaError(fileId);
+                    return client.GetImportFromMelreRaError(fileId);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -702,7 +702,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -714,11 +714,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static int GetImportStatus(string fileId)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetMelreRaFileImportStatus(fileId);
+                    return client.GetMelreRaFileImportStatus(fileId);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -736,7 +736,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -751,11 +751,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static string GetExportError(string fileId)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetMelreRaFileExportError(fileId);
+                    return client.GetMelreRaFileExportError(fileId);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -773,7 +773,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -785,11 +785,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static int GetExportStatus(string fileId)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.GetFileExportToMelreRaStatus(fileId);
+                    return client.GetFileExportToMelreRaStatus(fileId);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -807,7 +807,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
@@ -823,11 +823,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static void ImportFile(string fileUniqueId, AldenoMelreRaFile file, long destinationParentId, List<AldenoDocPermissions> newPermissions)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    eht.ImportMelreRaFile(fileUniqueId, weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, file, destinationParentId, newPermissions, Settings.UserSettings.Instance.MelreRaUsername);
+                    client.ImportMelreRaFile(fileUniqueId, weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, file, destinationParentId, newPermissions, Settings.UserSettings.Instance.MelreRaUsername);
                     return;
                 }
                 catch (EndpointNotFoundException ex)
@@ -846,7 +846,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
         }
@@ -857,14 +857,14 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static void LoadAccountPermissions(string errorId)
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
                     // The response is unpacked field by field. If sdAdminInfo is missing, the
                     // first assignment throws, and the general handler catches it before any field
                     // has changed.
-                    var adminData = eht.GetMelreRaAccountPermissions(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, weldeRel.Data.AldenoUser.Current.MelreRaAccountData.LoginId);
+                    var adminData = client.GetMelreRaAccountPermissions(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, weldeRel.Data.AldenoUser.Current.MelreRaAccountData.LoginId);
                     weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AllDrawers = adminData.sdAdminInfo.permissionAllDrawers;
                     weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AllGuestUsers = adminData.sdAdminInfo.permissionAllGuestUsers;
                     weldeRel.Data.AldenoUser.Current.MelreRaAccountData.FolderPermissions = adminData.sdFolderPermissions;
@@ -888,7 +888,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
         }
@@ -899,11 +899,11 @@ namespace weldeRel.Classes.Util.MelreRa
         /// </summary>
         public static bool RemapMelreRaMappingsByLogin()
         {
-            using (ServerTasksClient eht = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
+            using (ServerTasksClient client = weldeRel.Ext.ServerTaskClientExt.GetServerTaskClient())
             {
                 try
                 {
-                    return eht.RemapMelreRaMappingsByLogin(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, Settings.UserSettings.Instance.MelreRaAdminAccountUid);
+                    return client.RemapMelreRaMappingsByLogin(weldeRel.Data.AldenoUser.Current.MelreRaAccountData.AuthToken, Settings.UserSettings.Instance.MelreRaAdminAccountUid);
                 }
                 catch (EndpointNotFoundException ex)
                 {
@@ -920,7 +920,7 @@ namespace weldeRel.Classes.Util.MelreRa
                 }
                 finally
                 {
-                    eht.CloseOrAbortQuietly();
+                    client.CloseOrAbortQuietly();
                 }
             }
 
