@@ -192,14 +192,14 @@ namespace weldeRel.Ext
                                                     // Only the first element's date is checked for null;
                                                     // a second element without a date child throws here,
                                                     // and long.Parse throws on a non-numeric value.
-                                                    long fd = long.Parse(second.Element("date").Value);
-                                                    long sd = long.Parse(fdate.Value);
-                                                    if (fd == sd)
+                                                    long secondDate = long.Parse(second.Element("date").Value);
+                                                    long firstDate = long.Parse(fdate.Value);
+                                                    if (secondDate == firstDate)
                                                     {
                                                         return 0;
                                                     }
                                                     else 
-                                                        if (sd < fd)
+                                                        if (firstDate < secondDate)
                                                         {
                                                             return 1;
                                                         }
@@ -223,14 +223,14 @@ namespace weldeRel.Ext
                                                 XElement fdate = first.Element("date");
                                                 if (fdate != null)
                                                 {
-                                                    long fd = long.Parse(second.Element("date").Value);
-                                                    long sd = long.Parse(fdate.Value);
-                                                    if (fd == sd)
+                                                    long secondDate = long.Parse(second.Element("date").Value);
+                                                    long firstDate = long.Parse(fdate.Value);
+                                                    if (secondDate == firstDate)
                                                     {
                                                         return 0;
                                                     }
                                                     else 
-                                                        if (sd > fd)
+                                                        if (firstDate > secondDate)
                                                         {
                                                             return 1;
                                                         }

@@ -62,7 +62,7 @@ namespace weldeRel.GUI
             return base.GetHashCode();
         }
 
-        public override bool IsAncestor(AldenoTemplateFolderTreeViewView emp)
+        public override bool IsAncestor(AldenoTemplateFolderTreeViewView folder)
         {
             return false;
         }

@@ -28,13 +28,13 @@ namespace weldeRel.Install
                 {
                     var shell = new IWshShell_ClassClass();
                     var scLnk = SENDTO_LNK;
-                    var fk = (IWshShortcut)((IWshShell) shell).CreateShortcut(scLnk);
+                    var shortcut = (IWshShortcut)((IWshShell) shell).CreateShortcut(scLnk);
                     // Target and icon paths are built by appending the file names directly to the
                     // client install directory string.
-                    fk.TargetPath = AldenoInstalls.Instance.Client.InstallDir + SENDTO_EXE;
-                    fk.Description = SENDTO_DESCRIPT;
-                    fk.IconLocation = AldenoInstalls.Instance.Client.InstallDir + SENDTO_ICO;
-                    fk.Save();
+                    shortcut.TargetPath = AldenoInstalls.Instance.Client.InstallDir + SENDTO_EXE;
+                    shortcut.Description = SENDTO_DESCRIPT;
+                    shortcut.IconLocation = AldenoInstalls.Instance.Client.InstallDir + SENDTO_ICO;
+                    shortcut.Save();
                     return true;
                 } 
                 catch (Exception e) 

@@ -26,7 +26,7 @@ namespace weldeRel.Data.Evrinix
             }
         }
 
-        private List<EvriNixInfo> _sfbo;
+        private List<EvriNixInfo> _billingOrgs;
 
         public string UserName { get; set; }
         public bool isLogedIn { get; set; }
@@ -36,13 +36,13 @@ namespace weldeRel.Data.Evrinix
         {
             get 
             {
-                if (_sfbo == null)
+                if (_billingOrgs == null)
                     UpdateCounties(false);
-                return _sfbo;
+                return _billingOrgs;
             }
             set 
             {
-                _sfbo = value;
+                _billingOrgs = value;
             }
         }
         public List<string> Counties { get; set; }

@@ -94,12 +94,12 @@ namespace weldeRel.Data.Evrinix
             return new List<EvriNixInfo>();
         }
 
-        private static EvriNixInfo GetActiveCountiesForEvriNixInfo(EvriNixInfo kp, string userName, string passWord)
+        private static EvriNixInfo GetActiveCountiesForEvriNixInfo(EvriNixInfo info, string userName, string passWord)
         {
             urlMethod method = urlMethod.GET;
             HttpWebRequest request = BuildWebRequestObject(
                 string.Format("https://{0}/api/organizations/{1}/counties?key={2}&api_login_username={3}&api_login_password={4}&accept=text/xml",
-                GetWebHost(), kp.SubmitterID,eFileSig, Uri.EscapeDataString(userName ?? string.Empty), Uri.EscapeDataString(passWord ?? string.Empty)), method, null);
+                GetWebHost(), info.SubmitterID,eFileSig, Uri.EscapeDataString(userName ?? string.Empty), Uri.EscapeDataString(passWord ?? string.Empty)), method, null);
             string response = string.Empty;
             try
             {
@@ -118,10 +118,10 @@ namespace weldeRel.Data.Evrinix
             {
                 XElement xDoc = XElement.Parse(response);
                 var xLdoc = xDoc.Descendants("CountyList").First();
-                kp.Counties = xLdoc.ToString();
+                info.Counties = xLdoc.ToString();
 
             }
-            return kp;
+            return info;
         }
     }
 }
