@@ -363,8 +363,7 @@ namespace weldeRel.Ext
         /// </summary>
         public static int ElementCount(this XElement parentElement)
         {
-            List<XElement> chs = new List<XElement>(parentElement.Elements());
-            return chs.Count;
+            return new List<XElement>(parentElement.Elements()).Count;
         }
 
     }

@@ -520,8 +520,7 @@ namespace weldeRel.GUI
                 c.IsSelected = true;
                 if (Children.Count == 1 && UserSettings.Instance.AutoExpandDrawerSearchResult)
                 {
-                    var o = c as AldenoDrawerTreeViewView;
-                    o?.ExpandAllChildren(true);
+                    c.ExpandAllChildren(true);
                 }
             }
         }

@@ -27,8 +27,7 @@ namespace weldeRel.Install
                 try 
                 {
                     var shell = new IWshShell_ClassClass();
-                    var scLnk = SENDTO_LNK;
-                    var shortcut = (IWshShortcut)((IWshShell) shell).CreateShortcut(scLnk);
+                    var shortcut = (IWshShortcut)((IWshShell) shell).CreateShortcut(SENDTO_LNK);
                     // Target and icon paths are built by appending the file names directly to the
                     // client install directory string.
                     shortcut.TargetPath = AldenoInstalls.Instance.Client.InstallDir + SENDTO_EXE;

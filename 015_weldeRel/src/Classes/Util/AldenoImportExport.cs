@@ -569,8 +569,7 @@ namespace weldeRel.Classes.Util
                     var numberOfDirectories = (int)Math.Round((directoryCount - currentIndex) / bracket, 0);
                     var rangeToWorkOn = directories.GetRange(currentIndex, numberOfDirectories);
                     currentIndex += numberOfDirectories;
-                    var t1 = Task.Factory.StartNew(method, rangeToWorkOn);
-                    tasks[i] = t1;
+                    tasks[i] = Task.Factory.StartNew(method, rangeToWorkOn);
                 }
 
                 // An exception escaping a task comes out of WaitAll as an AggregateException. The

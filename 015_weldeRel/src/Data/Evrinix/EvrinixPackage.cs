@@ -296,8 +296,7 @@ namespace weldeRel.Data.Evrinix
                 XElement status = xDoc.Element("object").Element("status");
                 if (status != null)
                 {
-                    string sRep = status.Value;
-                    Status = (EvrinixStatus)Enum.Parse(typeof(EvrinixStatus), sRep, true);
+                    Status = (EvrinixStatus)Enum.Parse(typeof(EvrinixStatus), status.Value, true);
                     if (Status == EvrinixStatus.Rejected)
                     {
                         ErrorMessage = xDoc.Element("object").Element("documents").Element("rejection_reasons").Value;

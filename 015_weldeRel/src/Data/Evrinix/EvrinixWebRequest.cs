@@ -117,8 +117,7 @@ namespace weldeRel.Data.Evrinix
             if (!string.IsNullOrEmpty(response))
             {
                 XElement xDoc = XElement.Parse(response);
-                var xLdoc = xDoc.Descendants("CountyList").First();
-                info.Counties = xLdoc.ToString();
+                info.Counties = xDoc.Descendants("CountyList").First().ToString();
 
             }
             return info;
