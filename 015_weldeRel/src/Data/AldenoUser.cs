@@ -100,7 +100,7 @@ namespace weldeRel.Data
         {
             get
             {
-                if (this.UserID == 1)
+                if (this.UserID == UserID_Admin)
                     return true;
                 else if (this.Name == "x-Link")
                     return true;
@@ -406,7 +406,7 @@ namespace weldeRel.Data
 
         public static AldenoUser GetRootUser()
         {
-            return new AldenoUser() { Name = "root", UserID = 1 };
+            return new AldenoUser() { Name = "root", UserID = UserID_Admin };
         }
 
         /// <summary>

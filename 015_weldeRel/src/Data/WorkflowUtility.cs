@@ -20,10 +20,10 @@ namespace weldeRel.Data
                 {
                     return false;
                 }
-                if (currentUserID == 1)
+                if (currentUserID == AldenoUser.UserID_Admin)
                     return true;
             }
-            else if (doc.UserAssignedID == -1 || currentUserID == 1)
+            else if (doc.UserAssignedID == -1 || currentUserID == AldenoUser.UserID_Admin)
             {
                 return true;
             }

@@ -140,9 +140,7 @@ namespace weldeRel.Classes.Util.Online
             wr.ContentType = "application/json";
             wr.ContentLength = 0;
             wr.Headers.Add("AldenoAuthToken", AuthToken);
-            // The flag value 15 is sent as a fixed number here, as it is in GetChildren and
-            // SimpleSearch.
-            wr.Headers.Add("AldenoObjectTypeFlag", 15L.ToString());
+            wr.Headers.Add("AldenoObjectTypeFlag", ((long)AldenoObject.AldenoObjectTypeFlag.All).ToString());
 
             var webResponse = (HttpWebResponse)wr.GetResponse();
             using (StreamReader reader = new StreamReader(webResponse.GetResponseStream()))
@@ -168,7 +166,7 @@ namespace weldeRel.Classes.Util.Online
             // for large folders.
             wr.Timeout = 600000; //10 mins
             wr.Headers.Add("AldenoObjectId", AldenoObjectId.ToString());
-            wr.Headers.Add("AldenoObjectTypeFlag", 15L.ToString());
+            wr.Headers.Add("AldenoObjectTypeFlag", ((long)AldenoObject.AldenoObjectTypeFlag.All).ToString());
 
             var webResponse = (HttpWebResponse)wr.GetResponse();
             using (StreamReader reader = new StreamReader(webResponse.GetResponseStream()))
@@ -531,7 +529,7 @@ namespace weldeRel.Classes.Util.Online
             wr.ContentType = "application/json";
             wr.ContentLength = 0;
             wr.Headers.Add("AldenoAuthToken", AuthToken);
-            wr.Headers.Add("AldenoObjectTypeFlag", 15L.ToString());
+            wr.Headers.Add("AldenoObjectTypeFlag", ((long)AldenoObject.AldenoObjectTypeFlag.All).ToString());
             wr.Headers.Add("SearchString", SearchCriteria);
 
             var webResponse = (HttpWebResponse)wr.GetResponse();

@@ -11,15 +11,15 @@ namespace weldeRel.Classes.Util.MelreRa.Utopia {
     /// or an enum-backed SystemType.
     /// </summary>
     public static bool IsCabinet(this Node node) {
-      return (Convert.ToInt32(node.SystemType) == 4);
+      return (Convert.ToInt32(node.SystemType) == (int)NodeEnum.Cabinet);
     }
 
     public static bool IsDrawer(this Node node) {
-      return (Convert.ToInt32(node.SystemType) == 5);
+      return (Convert.ToInt32(node.SystemType) == (int)NodeEnum.Drawer);
     }
 
     public static bool IsFile(this Node node) {
-      return (Convert.ToInt32(node.SystemType) == 7); 
+      return (Convert.ToInt32(node.SystemType) == (int)NodeEnum.File); 
     }
 
     /// <summary>
