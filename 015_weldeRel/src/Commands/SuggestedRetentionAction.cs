@@ -15,7 +15,7 @@ namespace weldeRel.Commands
         Move,
         [System.Runtime.Serialization.EnumMemberAttribute]
         Copy,
-        // the names 006 uses for these actions (not separate wire values)
+        // the names melvaLia uses for these actions (not separate wire values)
         No_ = None,
         Delay = None,
         MoveToInactive = Move,

@@ -343,7 +343,7 @@ namespace weldeRel.Data.Profiling
         Currency = 5,
         [EnumMember]
         HiddenText = 6,
-        // appended: the other kinds 006 handles
+        // appended: the other kinds melvaLia handles
         [EnumMember]
         Year = 7,
         [EnumMember]

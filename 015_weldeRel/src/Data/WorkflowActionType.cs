@@ -3,9 +3,8 @@ using System.Runtime.Serialization;
 namespace weldeRel.Data
 {
     /// <summary>
-    /// Nothing = 0 is the default, so an unset action field means no action. The two copies the
-    /// tree had are merged here; Assign, Process, If, Finish and Wait take their values (2 and 13
-    /// to 16) from their place.
+    /// Nothing = 0 is the default, so an unset action field means no action. Assign, Process, If,
+    /// Finish and Wait take their values (2 and 13 to 16) from their place.
     /// </summary>
     [DataContract(Name = "WorkflowActionType", Namespace = "ServerTasks")]
     public enum WorkflowActionType
@@ -36,7 +35,7 @@ namespace weldeRel.Data
         Comment = 11,
         [EnumMember]
         SetAlerts = 12,
-        // appended: the members of the second copy and the names 006 reads
+        // appended: the other actions, and the names melvaLia reads
         [EnumMember]
         Process,
         [EnumMember]
