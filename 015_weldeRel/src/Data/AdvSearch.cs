@@ -35,13 +35,13 @@ namespace weldeRel.Data
                 // Sizes round down to whole kilobytes, except that any non-zero size under 1024
                 // bytes shows as 1 KB. For example, 500 gives 1 KB, 2047 gives 1 KB and 2048 gives
                 // 2 KB. Zero shows as 0 KB.
-                long lf = _size % 1024;
-                long lr = _size / 1024;
-                if (lf != 0 && lr == 0)
+                long remainder = _size % 1024;
+                long kilobytes = _size / 1024;
+                if (remainder != 0 && kilobytes == 0)
                 {
-                    lr = 1;
+                    kilobytes = 1;
                 }
-                return lr.ToString("D") + " KB";
+                return kilobytes.ToString("D") + " KB";
             }
         }
 

@@ -175,9 +175,9 @@ namespace weldeRel.Data.Evrinix
 
         public void SetBillingOrg(string p)
         {
-            EvriNixInfo re = EvrinixBillingOrgs.Find(c => c.DisplayName == p);
-            if(re != null)
-                CurrentSIFO = re;
+            EvriNixInfo billingOrg = EvrinixBillingOrgs.Find(c => c.DisplayName == p);
+            if(billingOrg != null)
+                CurrentSIFO = billingOrg;
             else
                 CurrentSIFO = EvrinixBillingOrgs[0];
         }
