@@ -189,8 +189,7 @@ namespace weldeRel.Install
                     // An exception while starting or waiting for the installer gives false.
                     try
                     {
-                        Process p = Ext.ProcessExt.RunAndWaiteForExit(fileName, arguments);
-                        return p.ExitCode == 0;
+                        return Ext.ProcessExt.RunAndWaiteForExit(fileName, arguments).ExitCode == 0;
                     }
                     catch (Exception)
                     {

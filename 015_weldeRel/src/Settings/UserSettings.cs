@@ -2006,8 +2006,7 @@ namespace weldeRel.Settings
                                 // Only pull local settings from db
                                 if (!localSettings.Contains((SettingsUser)i)) { continue; }
                                 setting.Value = i;
-                                string s = cmd.ExecuteScalar() as string;
-                                _cache[(SettingsUser)i] = s;
+                                _cache[(SettingsUser)i] = cmd.ExecuteScalar() as string;
                             }
                         }
                     }
