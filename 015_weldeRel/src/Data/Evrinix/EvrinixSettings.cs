@@ -26,7 +26,7 @@ namespace weldeRel.Data.Evrinix
             }
         }
 
-        private List<EvriNixInfo> _sfbo;
+        private List<EvriNixInfo> _billingOrgs;
 
         public string UserName { get; set; }
         public bool isLogedIn { get; set; }
@@ -36,13 +36,13 @@ namespace weldeRel.Data.Evrinix
         {
             get 
             {
-                if (_sfbo == null)
+                if (_billingOrgs == null)
                     UpdateCounties(false);
-                return _sfbo;
+                return _billingOrgs;
             }
             set 
             {
-                _sfbo = value;
+                _billingOrgs = value;
             }
         }
         public List<string> Counties { get; set; }
@@ -175,9 +175,9 @@ namespace weldeRel.Data.Evrinix
 
         public void SetBillingOrg(string p)
         {
-            EvriNixInfo re = EvrinixBillingOrgs.Find(c => c.DisplayName == p);
-            if(re != null)
-                CurrentSIFO = re;
+            EvriNixInfo billingOrg = EvrinixBillingOrgs.Find(c => c.DisplayName == p);
+            if(billingOrg != null)
+                CurrentSIFO = billingOrg;
             else
                 CurrentSIFO = EvrinixBillingOrgs[0];
         }
