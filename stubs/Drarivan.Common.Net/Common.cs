@@ -1,4 +1,4 @@
-// Stand-in for the SDK maker's shared helper types that its wrappers (023, 008, 022, 025) use and
+// Stand-in for the SDK maker's shared helper types that its wrappers (Drarivan.FormDirector3.Net, Drarivan.FormFix5.Net, Drarivan.SmartZoneICR.Net, Drarivan.SmartZoneOCR.Net) use and
 // the tree lacks: the about box, the HDIB transfer contract, the loader and PicTools exceptions.
 // Written from the callers only.
 using System;

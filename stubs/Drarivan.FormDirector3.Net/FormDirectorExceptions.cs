@@ -1,5 +1,5 @@
 // Stand-in for the FormDirector wrapper's own exception base and read-error types, which the
-// wrapper (023) throws but the tree lacks. Compiled into Drarivan.FormDirector3.Net itself, since
+// wrapper (Drarivan.FormDirector3.Net) throws but the tree lacks. Compiled into Drarivan.FormDirector3.Net itself, since
 // they are part of that assembly's public namespace. Written from the callers only.
 using System;
 using System.Runtime.Serialization;

@@ -1,7 +1,7 @@
-// Stand-in for the FormFix wrapper's own types that 008 uses and the tree lacks (error info and
+// Stand-in for the FormFix wrapper's own types that Drarivan.FormFix5.Net uses and the tree lacks (error info and
 // numbers, enums, FormImage, FormModel, their collections, event args). Compiled into
 // Drarivan.FormFix5.Net itself, since the wrapper reaches their internal handles. Written from the
-// callers and from the native entry points declared in 008's WorkerImports; the engine behind
+// callers and from the native entry points declared in Drarivan.FormFix5.Net's WorkerImports; the engine behind
 // them (the native worker) is, off Windows, the stand-in of stubs/DrarivanWorkers.
 using System;
 using System.Collections;

@@ -1,8 +1,8 @@
 // Stand-in for the maker's Forms API layer (namespaces Drarivan.Forms and DrarivanFormsApi), which
-// 028 (OCRManager, converters, results) and 012 use and the tree lacks, in the form the product
+// DrarivanOCR (OCRManager, converters, results) and ZonalOCR use and the tree lacks, in the form the product
 // calls it: a four-argument Processor.ProcessImage. Written from the callers. It runs its steps
 // through the maker's wrappers: FormFix identifies the page against the form set and registers it,
-// drops out each field, SmartZone OCR/ICR reads text zones and BarcodeReader (024) reads barcode
+// drops out each field, SmartZone OCR/ICR reads text zones and BarcodeReader reads barcode
 // zones. Off Windows the wrappers' native workers are the stand-ins of stubs/DrarivanWorkers.
 using System;
 using System.Collections.Generic;

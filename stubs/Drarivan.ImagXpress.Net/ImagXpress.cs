@@ -1,4 +1,4 @@
-// Stand-in for the maker's ImagXpress imaging SDK, which 028 (BitmapConverter,
+// Stand-in for the maker's ImagXpress imaging SDK, which DrarivanOCR (BitmapConverter,
 // ImageXpressLicenseExt) uses and the tree lacks. Only the called members; the imaging engine
 // itself is not available here, so loading an image into it fails and the caller falls back.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the maker's NotateXpress annotation SDK, which ZonalOCR (012 ImagePreviewer) uses to
+// Stand-in for the maker's NotateXpress annotation SDK, which ZonalOCR (ImagePreviewer) uses to
 // draw, move and select the rectangular zones of a template over the image viewer, and which the
 // tree lacks. Only the members the product calls. The layers keep their elements and raise the
 // added/deleted events when the product changes them; drawing with the mouse on the viewer's window

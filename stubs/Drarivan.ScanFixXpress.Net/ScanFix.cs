@@ -1,4 +1,4 @@
-// Stand-in for the maker's ScanFix image clean-up SDK, which 028 (BitmapConverter, through the
+// Stand-in for the maker's ScanFix image clean-up SDK, which DrarivanOCR (BitmapConverter, through the
 // Forms API ComponentManager) uses and the tree lacks. Only the called members; the clean-up
 // engine is not available here, so loading an image fails and the caller falls back.
 using System;

@@ -1,7 +1,7 @@
 // Stand-in for the public part of the SDK maker's SmartZone ICR and SmartZone OCR wrappers
-// (Drarivan.SmartZoneICRSdk, Drarivan.SmartZoneOCRSdk): the classes and exceptions that 028 and the
-// wrapper fragments in 022_App (ICR) and 025_ErrorHandling (OCR) use and the tree lacks. The two
-// wrappers have the same public shape, so this one file is compiled into both: 022's project defines
+// (Drarivan.SmartZoneICRSdk, Drarivan.SmartZoneOCRSdk): the classes and exceptions that DrarivanOCR and the
+// wrapper fragments in Drarivan.SmartZoneICR.Net (ICR) and Drarivan.SmartZoneOCR.Net (OCR) use and the tree lacks. The two
+// wrappers have the same public shape, so this one file is compiled into both: Drarivan.SmartZoneICR.Net's project defines
 // SMARTZONE_ICR. Written from the callers. The recognition settings are kept and written as an
 // instruction string in managed code; the reading itself is handed to the native SmartZone worker
 // through the fragment's worker interop (WorkerInterop / WorkerNative); off Windows that is the

@@ -1,4 +1,4 @@
-// Stand-in for the string table of the SmartZone OCR wrapper (025 looks its texts and worker names
+// Stand-in for the string table of the SmartZone OCR wrapper (Drarivan.SmartZoneOCR.Net looks its texts and worker names
 // up by number). The table itself is hidden in the maker's build and is not in the tree; it is not
 // decoded or replaced here: GetString gives the entry of a "ResourceStrings" resource when the
 // assembly carries one, else the number itself.

@@ -1,5 +1,5 @@
 /* Stand-in for the imaging SDK's FormDirector worker (Drarivan.FormDirector3.Common.*.ssm, a
- * Windows engine that 023_DrarivanFormDirectorSdk P/Invokes; it is not in the tree and not
+ * Windows engine that Drarivan.FormDirector3.Net P/Invokes; it is not in the tree and not
  * served). Mono reaches it through the dllmap in Drarivan.FormDirector3.Net.dll.config. Only the
  * entry points that OCR of a page calls are here: the workspace with its reference count (the
  * template image and form set share FormDirector's handle), evaluation mode (recorded; nothing
@@ -20,7 +20,7 @@ typedef struct
     float xres, yres;
 } Header;
 
-/* BitmapInfo of the wrapper (023 src/BitmapInfo.cs) */
+/* BitmapInfo of the wrapper (Drarivan.FormDirector3.Net src/BitmapInfo.cs) */
 typedef struct
 {
     int bpp, planes, stride;

@@ -1,5 +1,5 @@
 /* Stand-in for the imaging SDK's FormFix worker (Drarivan.FormFix5.Common.*.ssm, a Windows engine
- * that 008_DrarivanFormFixSdk P/Invokes; it is not in the tree and not served). Mono reaches it
+ * that Drarivan.FormFix5.Net P/Invokes; it is not in the tree and not served). Mono reaches it
  * through the dllmap in Drarivan.FormFix5.Net.dll.config. Only the entry points that OCR of a page
  * calls are here, with the wrapper's signatures (strings UTF-16, ErrorInfo filled on failure).
  * It does the work plainly: images and settings are kept as given; identification scores each

@@ -1,5 +1,5 @@
-/* Stand-in for the imaging SDK's SmartZone workers (Drarivan.SmartZoneOCR5.Common.*.ssm for 025,
- * and, compiled with -DSMARTZONE_ICR, Drarivan.SmartZoneICR5.Common.*.ssm for 022): Windows
+/* Stand-in for the imaging SDK's SmartZone workers (Drarivan.SmartZoneOCR5.Common.*.ssm for Drarivan.SmartZoneOCR.Net,
+ * and, compiled with -DSMARTZONE_ICR, Drarivan.SmartZoneICR5.Common.*.ssm for Drarivan.SmartZoneICR.Net): Windows
  * engines that are not in the tree and not served. Mono reaches them through the dllmaps in
  * Drarivan.SmartZoneOCR.Net.dll.config and Drarivan.SmartZoneICR.Net.dll.config. Only the entry
  * points that reading a zone calls are here. The settings are kept as given (evaluation mode is

@@ -1,6 +1,6 @@
 /* Stand-in for the Windows system calls that the imaging SDK's wrappers make (kernel32
- * GetNativeSystemInfo and GetSystemDirectory in 023's WorkerLoader, gdi32 DeleteObject in 008 and
- * 023), which Mono does not provide; the wrappers' dllmaps send them here. GetSystemDirectory gives
+ * GetNativeSystemInfo and GetSystemDirectory in Drarivan.FormDirector3.Net's WorkerLoader, gdi32 DeleteObject in Drarivan.FormFix5.Net and
+ * Drarivan.FormDirector3.Net), which Mono does not provide; the wrappers' dllmaps send them here. GetSystemDirectory gives
  * the folder of this library, where the loader's own PicWorkerLoaderDebug.txt switch lies, so the
  * loader skips extracting and loading the (absent) embedded workers and the DllImports resolve by
  * name. DeleteObject releases the libgdiplus bitmap that stands for an HBITMAP under Mono. */

@@ -1,9 +1,9 @@
-# Writes src/ServerTasksService.NotImplemented.cs: every ServerTasks operation (015_weldeRel/src/ServerTasks.cs)
+# Writes src/ServerTasksService.NotImplemented.cs: every ServerTasks operation (weldeRel/src/ServerTasks.cs)
 # not named in implemented.txt, throwing NotImplementedException. Run it again when the contract changes:
 #   python3 stubs/ProductServer/gen-not-implemented.py
 import os,re,sys
 here=os.path.dirname(os.path.abspath(__file__))
-src=open(os.path.join(here,'..','..','015_weldeRel','src','ServerTasks.cs')).read()
+src=open(os.path.join(here,'..','..','weldeRel','src','ServerTasks.cs')).read()
 body=src[src.index('public interface ServerTasks {')+len('public interface ServerTasks {'):src.rindex('}')]
 body=re.sub(r'(?m)^\s*\[.*\]\s*$','',body)
 impl=set(open(os.path.join(here,'implemented.txt')).read().split())

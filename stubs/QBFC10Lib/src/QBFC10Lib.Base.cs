@@ -1,5 +1,5 @@
 // Stand-in for QuickBooks' QBFC10 interop library (QBFC10Lib): the base interfaces and the response
-// interface that the embedded interfaces of 016_brisaRex and 029_miveRo name but do not hold.
+// interface that the embedded interfaces of brisaRex and miveRo name but do not hold.
 // QuickBooks is a host program that cannot run here, so only the members the code calls are declared.
 namespace QBFC10Lib
 {
@@ -24,7 +24,7 @@ namespace QBFC10Lib
     }
 
     /// <summary>
-    /// The session with QuickBooks. 029 creates it with new, 016 through its CLSID.
+    /// The session with QuickBooks. miveRo creates it with new, brisaRex through its CLSID.
     /// </summary>
     [ComImport, Guid("94FFC39A-326A-479C-8261-BC6DAFF9AFCB")]
     [CoClass(typeof(QBSessionManagerClass))]
