@@ -1,5 +1,5 @@
 // Stand-in for TasksList of the maker's Forms API layer (namespace DrarivanFormsApi), which ZonalOCR
-// (012: FileProcessing, ProgressDialogModel, ClearResourcesHelper) uses and the tree lacks. Written
+// (FileProcessing, ProgressDialogModel, ClearResourcesHelper) uses and the tree lacks. Written
 // from those callers: one shared pool of recognition tasks with one cancellation token, so a single
 // Cancel stops every running task that checks it.
 using System;

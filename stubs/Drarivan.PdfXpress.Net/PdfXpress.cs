@@ -1,4 +1,4 @@
-// Stand-in for the maker's PdfXpress PDF SDK, which ZonalOCR (012: PDF loaders, splitters, page
+// Stand-in for the maker's PdfXpress PDF SDK, which ZonalOCR (PDF loaders, splitters, page
 // readers, the image previewer) uses and the tree lacks. Only the members the product calls. The
 // SDK's engine can't be had, so the work is handed on to served packages: PDFsharp 6.2.4 opens,
 // builds (new pages, images drawn over them, pages imported from another document) and saves the
