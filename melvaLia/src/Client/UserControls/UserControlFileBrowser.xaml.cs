@@ -366,8 +366,8 @@ namespace melvaLia.GUI.Client.UserControls
       {
         ICabinetPermissions cabinetPermissions = iNode;
 
-        // Creating a drawer requires only view permission on the cabinet.
-        e.CanExecute = cabinetPermissions != null && cabinetPermissions.EffectivePermissions.UserCanViewCabinet;
+        // Creating a drawer requires edit permission on the cabinet, as in the main window.
+        e.CanExecute = cabinetPermissions != null && cabinetPermissions.EffectivePermissions.UserCanEdit;
       }
       else
       {
