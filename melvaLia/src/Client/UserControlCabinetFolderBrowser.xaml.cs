@@ -177,13 +177,13 @@ namespace melvaLia.GUI.Client
             txtSearchDrawer.ItemsSource = UserSettings.Instance.GetAutoCompleteDrawerSearch();
         }
 
-        public CabinetTreeViewView FindNode(long cabID, long docID)
+        public TreeViewViewBase FindNode(long cabID, long docID)
         {
             IEnumerable<CabinetTreeViewView> result = from c in CabinetCollection where c.CabID == cabID select c;
             if (result.Count() > 0)
             {
                 CabinetTreeViewView cab = result.First<CabinetTreeViewView>();
-                cab.FindNode(docID);
+                return cab.FindNode(docID);
             }
             return null;
         }
@@ -737,8 +737,8 @@ namespace melvaLia.GUI.Client
                     this.Dispatcher.Invoke(new Action(() =>
                     {
                         treeViewCabinetAndFolders.ActiveNode = null;
+                        SelectNode();
                     }));
-                    SelectNode();
                 }
 
                 // The first match is selected automatically only when exactly one cabinet has
