@@ -266,7 +266,7 @@ namespace melvaLia.GUI.Client.UserControls
                         long ownerUserID = doc.UserOwnerID == -1L ? AldenoUser.Current.UserID : doc.UserOwnerID;
                         // A false result adds one message for that document and skips its comment.
                         // An exception instead stops the loop, so the remaining documents are not
-                        // processed and no per-document message is added.
+                        // processed; a connection or unexpected error adds one message for the run.
                         if (client.DocAssignWorkflowItem(ownerUserID, selectedUser, doc, TrackProcess))
                         {
                             string commentHeader = string.Empty;
@@ -298,6 +298,7 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     DebugLogger.WriteLine("UserControlAssignToUser", "Failed to talk to server in bgwAssignDocuments_DoWork()");
                     DebugLogger.WriteException(ex);
+                    AddErrorMessage(StringExt.GetStringFromResource("UserControlAssignToUserUnableToAssignDocument"));
                 }
                 catch (FaultException<AldenoServerError> serverEx) // Got a raised server error, handle it
                 {
@@ -307,6 +308,7 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     DebugLogger.WriteLine("UserControlAssignToUser", "Unhandled exception in bgwAssignDocuments_DoWork()");
                     DebugLogger.WriteException(ex);
+                    AddErrorMessage(StringExt.GetStringFromResource("UserControlAssignToUserUnableToAssignDocument"));
                 }
                 finally
                 {
