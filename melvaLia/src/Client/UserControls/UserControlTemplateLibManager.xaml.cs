@@ -622,12 +622,12 @@ namespace melvaLia.GUI.Client.UserControls
 			// If the server call fails the list stays empty, and every folder permission in the
 			// import is then dropped.
 			List<AldenoUser> allUsersAndGroups = new List<AldenoUser>();
-			//get users 
+			//get users and groups
 			using (ServerTasksClient tasks = ServerTaskClientExt.GetServerTaskClient())
 			{
 				try
 				{
-					allUsersAndGroups = new List<AldenoUser>(tasks.UserGetList(GetUserOptions.UserOnly,false));
+					allUsersAndGroups = new List<AldenoUser>(tasks.UserGetList(GetUserOptions.Both,false));
 				}
 				catch (EndpointNotFoundException exFault)
 				{
