@@ -171,7 +171,7 @@ namespace melvaLia.GUI.Client.UserControls
         }
 
         /// <summary>
-        /// New drawer is offered only on cabinet nodes the user can view.
+        /// New drawer is offered only on cabinet nodes the user can edit, as in the main window.
         /// </summary>
         public void CanExecuteNewDrawerCommand(object sender, CanExecuteRoutedEventArgs e)
         {
@@ -179,7 +179,7 @@ namespace melvaLia.GUI.Client.UserControls
             if (node != null)
             {
                 ICabinetPermissions cNode = node;
-                e.CanExecute = cNode != null && cNode.EffectivePermissions.UserCanViewCabinet;
+                e.CanExecute = cNode != null && cNode.EffectivePermissions.UserCanEdit;
             }
             else
             {
