@@ -3,6 +3,7 @@ using System.Linq;
 using weldeRel.Classes;
 using weldeRel.Data;
 using weldeRel.Data.FolderTemplates;
+using weldeRel.Data.Profiling;
 using weldeRel.GUI;
 using Xunit;
 
@@ -170,6 +171,35 @@ namespace weldeRel.Tests
             model.SelectedCabinets = new List<AldenoCabinet>(cabinets);
             model.PrepareSearchValues();
             Assert.Empty(model.Search.CabinetIDs);
+        }
+
+        [Fact]
+        public void ProfileCloneKeepsEveryAttributeSetting()
+        {
+            var profile = new AldenoProfile { DisplayName = "Invoice" };
+            profile.Attributes.Add(new AldenoAttribute(4, "12.50")
+            {
+                DisplayName = "Total",
+                MaxDecimal = "2",
+                Constraint = 3,
+                ShowHiddenText = true,
+                IsCurrency = "True",
+                IsPercentage = "False",
+                Data = "<list />",
+                Language = "de-DE"
+            });
+
+            AldenoAttribute copy = profile.Clone().Attributes.Single();
+
+            Assert.NotSame(profile.Attributes[0], copy);
+            Assert.Equal("12.50", copy.Value);
+            Assert.Equal("2", copy.MaxDecimal);
+            Assert.Equal(3, copy.Constraint);
+            Assert.True(copy.ShowHiddenText);
+            Assert.Equal("True", copy.IsCurrency);
+            Assert.Equal("False", copy.IsPercentage);
+            Assert.Equal("<list />", copy.Data);
+            Assert.Equal("de-DE", copy.Language);
         }
 
         [Fact]

@@ -127,7 +127,14 @@ namespace weldeRel.Data.Profiling
                     Required = att.Required,
                     Type = att.Type,
                     TypeInt = att.TypeInt,
-                    Value = att.Value
+                    Value = att.Value,
+                    MaxDecimal = att.MaxDecimal,
+                    Constraint = att.Constraint,
+                    ShowHiddenText = att.ShowHiddenText,
+                    IsCurrency = att.IsCurrency,
+                    IsPercentage = att.IsPercentage,
+                    Data = att.Data,
+                    Language = att.Language
                 });
             }
             return val;
