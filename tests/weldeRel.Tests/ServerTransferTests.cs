@@ -1,18 +1,24 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
+using System.Threading;
+using pelvaLia;
 using weldeRel.Classes;
 using weldeRel.Commands;
 using weldeRel.Data;
+using weldeRel.GUI;
+using weldeRel.Settings;
 using Xunit;
 
 namespace weldeRel.Tests
 {
     /// <summary>
     /// Storing a file on the server: the file and its contents go over the product's binding as an
-    /// AldenoFileStream and the stored file comes back as an AldenoFileMessage.
+    /// AldenoFileStream and the stored file comes back as an AldenoFileMessage. A ShareFile import
+    /// goes to the server over the same binding.
     /// </summary>
     public class ServerTransferTests
     {
@@ -34,6 +40,33 @@ namespace weldeRel.Tests
                 data.File.SizeInBytes = contents.Length;
                 data.File.DisplayName += "|" + data.Action + "|" + data.UserID;
                 return new AldenoFileMessage { File = data.File };
+            }
+        }
+
+        [ServiceContract(Name = "ServerTasks")]
+        public interface IShareFileImportService
+        {
+            [OperationContract(Action = "http://tempuri.org/ServerTasks/DocImportShareFile", ReplyAction = "http://tempuri.org/ServerTasks/DocImportShareFileResponse")]
+            void DocImportShareFile(long currentUserID, string fileGuid, long destinationID);
+
+            [OperationContract(Action = "http://tempuri.org/ServerTasks/DocGetShareFileImportStatus", ReplyAction = "http://tempuri.org/ServerTasks/DocGetShareFileImportStatusResponse")]
+            int DocGetShareFileImportStatus(long currentUserID, string fileID);
+        }
+
+        /// <summary>
+        /// Refuses every import, so it has no progress to report for any file.
+        /// </summary>
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+        public class RefusingShareFileImportService : IShareFileImportService
+        {
+            public void DocImportShareFile(long currentUserID, string fileGuid, long destinationID)
+            {
+                throw new FaultException("The file cannot be imported.");
+            }
+
+            public int DocGetShareFileImportStatus(long currentUserID, string fileID)
+            {
+                return 0;
             }
         }
 
@@ -67,6 +100,35 @@ namespace weldeRel.Tests
                 Assert.Equal(70000, stored.File.SizeInBytes);
                 Assert.Equal(7, stored.File.ParentID);
                 Assert.Equal("scan.pdf|NewVersion|5", stored.File.DisplayName);
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+
+        [Fact]
+        public void AShareFileImportTheServerRefusesReturnsAtOnce()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var uri = new Uri(string.Format("net.tcp://127.0.0.1:{0}/ServerTasks", port));
+
+            var host = new ServiceHost(new RefusingShareFileImportService());
+            host.AddServiceEndpoint(typeof(IShareFileImportService), AldenoBindingFactory.CreateCustomEncryptionBinding(), uri);
+            host.Open();
+            try
+            {
+                AldenoUser.Current = new AldenoUser();
+                UserSettings.Instance.MostRecentServer = new ServerInfo("127.0.0.1", port, "TestServer");
+                var item = new AldenoShareFileDocModel(new AldenoFile { DisplayName = "scan.pdf" }, Guid.NewGuid().ToString());
+
+                var import = new Thread(() => item.Import(7, true, new List<AldenoDocPermissions>())) { IsBackground = true };
+                import.Start();
+
+                Assert.True(import.Join(TimeSpan.FromSeconds(10)));
             }
             finally
             {

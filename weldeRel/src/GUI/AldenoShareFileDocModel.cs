@@ -46,22 +46,23 @@ namespace weldeRel.GUI
             // ShareFileGUID.
             var batchId = Guid.NewGuid().ToString();
 
+            bool started;
             if (this.DocType == DocType.ShareFileFolder)
             {
                 // Folder
-                ShareFileClientInterface.ImportShareFileFolder(ShareFileGUID, destinationParentId);   
+                started = ShareFileClientInterface.ImportShareFileFolder(ShareFileGUID, destinationParentId);   
             }
             else
             {
                 // File
-                ShareFileClientInterface.ImportShareFileFile(ShareFileGUID, destinationParentId); 
+                started = ShareFileClientInterface.ImportShareFileFile(ShareFileGUID, destinationParentId); 
             }
 
             // Get the overall status
             int overallStatus;
-            // Blocks the calling thread, polling once a second until the reported status reaches
-            // 100; if the status never reaches 100 this loop never ends.
-            while (true)
+            // When the server took the import, blocks the calling thread, polling once a second
+            // until the reported status reaches 100; an import the server refused is not polled.
+            while (started)
             {
                 overallStatus = ShareFileClientInterface.GetImportStatus(ShareFileGUID);
                 UpdateStatusBar(overallStatus);
