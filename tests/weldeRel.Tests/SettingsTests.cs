@@ -37,6 +37,18 @@ namespace weldeRel.Tests
         }
 
         [Fact]
+        public void ChangingTheTreeLevelsLockLeavesTheCheckOutReminderAsSet()
+        {
+            var settings = new UserSettings();
+            settings.ShowCheckOutReminder = true;
+
+            settings.LockLevelsToDisplay = false;
+
+            Assert.True(settings.ShowCheckOutReminder);
+            Assert.False(settings.LockLevelsToDisplay);
+        }
+
+        [Fact]
         public void UserSettingsTravelToTheServerAsXml()
         {
             var settings = new UserSettings();

@@ -182,11 +182,11 @@ namespace weldeRel.Settings
         {
             get
             {
-                return boolGet(SettingsUser.ShowCheckOutReminder, false);
+                return boolGet(SettingsUser.LockLevelsToDisplay, false);
             }
             set
             {
-                boolSet(SettingsUser.ShowCheckOutReminder, value);
+                boolSet(SettingsUser.LockLevelsToDisplay, value);
             }
         }
 
