@@ -43,8 +43,7 @@ namespace weldeRel.Classes.Util.Online
             wr.Headers.Add("AldenoUserPassword", password);
 
             // The returned string becomes the shared token that every later call sends in its
-            // AldenoAuthToken header. That happens even when the string holds an error message
-            // from GetResponseRaw.
+            // AldenoAuthToken header. A failed sign-in gives null.
             AuthToken = GetResponseString(wr);
             return AuthToken;
         }
@@ -1120,8 +1119,7 @@ namespace weldeRel.Classes.Util.Online
             wr.Headers.Add("AldenoAuthToken", AuthToken);
             wr.Headers.Add("AldenoObjectId", AldenoObjectId.ToString());
 
-            // The URL is returned with its quotes removed. Any error text is returned as though it
-            // were a URL.
+            // The URL is returned with its quotes removed, or null when the request fails.
             return GetResponseString(wr);
         }
 
@@ -1425,8 +1423,9 @@ namespace weldeRel.Classes.Util.Online
         private static string GetResponseString(HttpWebRequest w)
         {
             // Strips every double quote, not only the outer pair, so a JSON string body such as
-            // "abc" comes back as abc. Any quote inside the value is lost as well.
-            return GetResponseRaw(w).Replace("\"", "");
+            // "abc" comes back as abc. Any quote inside the value is lost as well. A failed
+            // request stays null.
+            return GetResponseRaw(w)?.Replace("\"", "");
         }
 
         /// <summary>
@@ -1447,12 +1446,11 @@ namespace weldeRel.Classes.Util.Online
                 }
                 s.Close();
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                // Any failure, including a rejected sign-in, is turned into the exception text and
-                // returned as if it were the response body. Callers that store the result get that
-                // text instead of a token and see no exception.
-                resp = e.ToString();
+                // Any failure, including a rejected sign-in, is returned as null, so callers never
+                // take the exception text for a token or URL.
+                resp = null;
             }
 
             return resp;

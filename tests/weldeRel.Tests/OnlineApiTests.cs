@@ -1,0 +1,32 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using weldeRel.Classes.Util.Online;
+using Xunit;
+
+namespace weldeRel.Tests
+{
+    public class OnlineApiTests
+    {
+        [Fact]
+        public void ASignInThatCannotReachTheServerGivesNoToken()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            FieldInfo baseUrl = typeof(AldenoOnlineApi).GetField("BaseUrl", BindingFlags.NonPublic | BindingFlags.Static);
+            object address = baseUrl.GetValue(null);
+            baseUrl.SetValue(null, "http://127.0.0.1:" + port + "/");
+            try
+            {
+                Assert.Null(AldenoOnlineApi.GenerateUserAuthToken("ann", "secret", AldenoOnlineApi.ApplicationId));
+                Assert.Null(AldenoOnlineApi.AuthToken);
+            }
+            finally
+            {
+                baseUrl.SetValue(null, address);
+            }
+        }
+    }
+}
