@@ -87,7 +87,7 @@ namespace pelvoVex
         }
 
         /// <summary>
-        /// Set Registry Key Permissions to everyone and apply inheritance to all subfolders and files for both Current Config and CurrentUser
+        /// Give everyone read and write access to the registry key, added to its existing permissions, and apply inheritance to all subfolders and files for both Current Config and CurrentUser
         /// </summary>
         public static void SetRegKeyPermissions(string printerName)
         {
@@ -101,9 +101,9 @@ namespace pelvoVex
                     {
                         var everyone = new SecurityIdentifier(WellKnownSidType.WorldSid,
                                                           null);
-                        var sec = new RegistrySecurity();
+                        var sec = key.GetAccessControl();
                         sec.AddAccessRule(new RegistryAccessRule(everyone,
-                                                                  RegistryRights.FullControl,
+                                                                  RegistryRights.ReadKey | RegistryRights.WriteKey,
                                                                   InheritanceFlags.ContainerInherit |
                                                                   InheritanceFlags.ObjectInherit,
                                                                   PropagationFlags.None,
@@ -118,9 +118,9 @@ namespace pelvoVex
                     {
                         var everyone = new SecurityIdentifier(WellKnownSidType.WorldSid,
                                                           null);
-                        var sec = new RegistrySecurity();
+                        var sec = key.GetAccessControl();
                         sec.AddAccessRule(new RegistryAccessRule(everyone,
-                                                                  RegistryRights.FullControl,
+                                                                  RegistryRights.ReadKey | RegistryRights.WriteKey,
                                                                   InheritanceFlags.ContainerInherit |
                                                                   InheritanceFlags.ObjectInherit,
                                                                   PropagationFlags.None,
