@@ -866,12 +866,16 @@ namespace selnoTo
                 if (newFiles.Count > 0)
                 {
                     var storeFinished = false;
+                    var storeCompleted = false;
                     // The store dialog needs the UI thread. This thread then polls until the
-                    // dialog closes, which blocks further watching while the user works.
+                    // dialog closes, which blocks further watching while the user works. The
+                    // dialog closes itself inside StoreComplete, before the handler added here
+                    // runs, so the close is marked once the dispatcher has finished that event.
                     this.Dispatcher.Invoke((Action)(() =>
                     {
                         WindowStoreDialog storeDialog = new WindowStoreDialog(newFiles);
-                        storeDialog.Closed += (a, b) => { storeFinished = true; };
+                        storeDialog.ucStoreDialog.StoreComplete += (a, b) => { storeCompleted = true; };
+                        storeDialog.Closed += (a, b) => { this.Dispatcher.BeginInvoke((Action)(() => { storeFinished = true; })); };
                         ShowStoreDialog(storeDialog);
                     }));
                     while (!storeFinished)
@@ -884,9 +888,11 @@ namespace selnoTo
                     {
                         try
                         {
-                            // Each file is deleted after the dialog closes, whether or not it was
-                            // stored. A file that cannot be deleted stays in the folder and is
-                            // treated as known.
+                            // The files are deleted only when the dialog completed the store; a
+                            // cancelled or closed dialog leaves them in the folder. A file that is
+                            // not deleted stays in the folder and is treated as known.
+                            if (!storeCompleted)
+                                continue;
                             File.Delete(file);
                             toRemove.Add(file);
                         }
