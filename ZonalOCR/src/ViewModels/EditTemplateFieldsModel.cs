@@ -276,6 +276,8 @@ namespace ZonalOCR.ViewModels
             PreviewerModel.ControlMode = ControlMode.EditMode;
             PreviewerModel.AnnotationCreated += ZoneAdded;
             PreviewerModel.AnnotationMoved += ZoneMoved;
+            PreviewerModel.AnnotationSelected += ZoneSelected;
+            PreviewerModel.AnnotationDeleted += ZoneDeleted;
 
             PreviewerModel.UpdateFields(FieldList);
             if (FieldList != null && FieldList.Count > 0)
@@ -287,6 +289,8 @@ namespace ZonalOCR.ViewModels
             PreviewerModel.ControlMode = ControlMode.ViewMode;
             PreviewerModel.AnnotationCreated -= ZoneAdded;
             PreviewerModel.AnnotationMoved -= ZoneMoved;
+            PreviewerModel.AnnotationSelected -= ZoneSelected;
+            PreviewerModel.AnnotationDeleted -= ZoneDeleted;
 
             PreviewerModel.UpdateFields(FieldList);
             if (FieldList.Count > 0)

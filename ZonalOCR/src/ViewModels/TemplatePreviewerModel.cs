@@ -24,6 +24,8 @@ namespace ZonalOCR.ViewModels
             ControlMode = controlMode;
             imagePreviewer.AnnotationCreated += ZoneCreated;
             imagePreviewer.AnnotationMoved += ZoneMoved;
+            imagePreviewer.AnnotationSelected += ZoneSelected;
+            imagePreviewer.AnnotationDeleted += ZoneDeleted;
         }
 
         /// <summary>
@@ -33,6 +35,13 @@ namespace ZonalOCR.ViewModels
         public event Action<RectangleTool, bool> AnnotationCreated;
 
         public event Action<RectangleTool> AnnotationMoved;
+
+        public event Action<RectangleTool> AnnotationSelected;
+
+        /// <summary>
+        /// A zone deleted on the image, with its ZoneGuid.
+        /// </summary>
+        public event Action<string> AnnotationDeleted;
 
         public ControlMode ControlMode { get; set; }
 
@@ -135,7 +144,11 @@ namespace ZonalOCR.ViewModels
         {
             if (field.Zone != null)
             {
+                // Removed from code, so not reported as deleted: the previewer would report the
+                // zone last selected, which need not be this one.
+                imagePreviewer.AnnotationDeleted -= ZoneDeleted;
                 imagePreviewer.RemoveZone(field.Zone);
+                imagePreviewer.AnnotationDeleted += ZoneDeleted;
             }
 
             field.Zone = null;
@@ -186,10 +199,22 @@ namespace ZonalOCR.ViewModels
             AnnotationMoved?.Invoke(zone);
         }
 
+        private void ZoneSelected(RectangleTool zone)
+        {
+            AnnotationSelected?.Invoke(zone);
+        }
+
+        private void ZoneDeleted(string zoneGuid)
+        {
+            AnnotationDeleted?.Invoke(zoneGuid);
+        }
+
         public override void Cleanup()
         {
             imagePreviewer.AnnotationCreated -= ZoneCreated;
             imagePreviewer.AnnotationMoved -= ZoneMoved;
+            imagePreviewer.AnnotationSelected -= ZoneSelected;
+            imagePreviewer.AnnotationDeleted -= ZoneDeleted;
             base.Cleanup();
         }
     }
