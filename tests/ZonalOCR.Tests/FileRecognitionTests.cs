@@ -306,5 +306,27 @@ namespace ZonalOCR.Tests
                 Assert.Equal(2, stored.PageCount);
             }
         }
+
+        [Fact]
+        public void APartWhoseFormExcludesTheFirstPageIsStoredWithItsOtherPagesOnly()
+        {
+            Form receipt = Template(2, "Receipt", Pdf(Receipt()), ".pdf", new List<Field>());
+            Form order = Template(1, "Order", Pdf(OrderForm()), ".pdf", new List<Field>());
+            order.ExcludeFirstPage = true;
+            string printed = Save("printed.pdf", Pdf(Receipt(), OrderForm(), Blank()));
+
+            PageProcessingResult first = Process(printed, 0, receipt), form = Process(printed, 1, order), unknown = Process(printed, 2, order);
+
+            Assert.True(form.IsIdentified);
+            Assert.False(unknown.IsIdentified);
+            // The order form's part is pages 2 and 3 of the file; without its first page only the blank page is left.
+            using (var stored = new DocumentPageReader(CommonParameters.Instance.License))
+            {
+                Assert.True(stored.LoadFile(StorePart(printed, 1, new List<PageProcessingResult> { first }, new List<PageProcessingResult> { form, unknown })));
+                Assert.Equal(1, stored.PageCount);
+                using (Bitmap page = stored.GetPageBitmap(0))
+                    Assert.False(IsDark(page, 80, 1000));
+            }
+        }
     }
 }
