@@ -74,8 +74,8 @@ namespace ExpressApiClient
         private int RequestTimeout = 3600000;
 
         /// <summary>
-        /// This overload creates no RequestsExecutor, and every request method goes through
-        /// requestExecutor. Only the token-taking constructor sets one up.
+        /// Sets up the RequestsExecutor that every request method goes through. Only the
+        /// token-taking constructor adds a token refresh to it.
         /// </summary>
         private ExpressApiClient(string apiUrl, string userName, string password, string applicationId)
         {
@@ -90,6 +90,8 @@ namespace ExpressApiClient
             this.userName = userName;
             this.password = password;
             this.applicationId = applicationId;
+            requestExecutor = new RequestsExecutor(this.httpClient);
+            requestExecutor.ShowError += ErrorMessageHelper.ShowErrorMessage;
         }
 
         private ExpressApiClient(string apiUrl, string userName, string password, string applicationId, string token, string refreshToken, ExpressAccount currentAccount, string secret) : this(apiUrl, userName, password, applicationId)
@@ -102,8 +104,6 @@ namespace ExpressApiClient
             // The refresh handler writes the new token pair back into this instance. Later calls,
             // which pass the token field, then pick up the refreshed value. Returning null on any
             // failure tells the executor that refresh was not possible.
-            requestExecutor = new RequestsExecutor(this.httpClient);
-            requestExecutor.ShowError += ErrorMessageHelper.ShowErrorMessage;
             requestExecutor.TryRefreshToken += () =>
             {
                 var authentication = new Authentication(Url);

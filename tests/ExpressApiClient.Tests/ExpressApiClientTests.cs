@@ -67,6 +67,40 @@ namespace ExpressApiClient.Tests
         }
 
         [Fact]
+        public void ClientFromTheFourArgumentGetInstance_SendsRequests()
+        {
+            server.Handler = q => q.Path == "/api/Node/Data" ? Reply.Json("[{\"id\":\"5\",\"name\":\"Acme\",\"systemType\":1}]") : new Reply { Status = 404 };
+            // The process-wide instance is set aside so that this overload creates a new one.
+            var instance = typeof(Client).GetField("expressApiClient", BindingFlags.NonPublic | BindingFlags.Static);
+            var shared = instance.GetValue(null);
+            instance.SetValue(null, null);
+            try
+            {
+                using (var plain = Client.GetInstance(server.BaseUrl, "ann", "pw", "6"))
+                {
+                    Assert.Equal("Acme", plain.GetNodes().Single().name);
+                }
+            }
+            finally
+            {
+                instance.SetValue(null, shared);
+            }
+        }
+
+        [Fact]
+        public void StreamPost_SendsEachExtraHeaderOnce()
+        {
+            server.Handler = q => Reply.Json("{}");
+            using (var http = new System.Net.Http.HttpClient { BaseAddress = new Uri(server.BaseUrl) })
+            using (var response = new Helpers.RequestsExecutor(http).ExecutePostRequest("api/FileUpload", new Dictionary<string, string> { { "X-Batch", "b1" } }, new MemoryStream(new byte[] { 1, 2, 3 }), "T1"))
+            {
+                Assert.NotNull(response);
+            }
+
+            Assert.Equal("b1", server.Requests.Single().Headers["X-Batch"]);
+        }
+
+        [Fact]
         public void CreateNode()
         {
             server.Handler = q =>

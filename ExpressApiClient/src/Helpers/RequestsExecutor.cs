@@ -190,11 +190,9 @@ namespace ExpressApiClient.Helpers
             var bytes = new System.IO.MemoryStream();
             try
             {
-                // Set headers
-                SetRequestHeaders(headers, authToken);
+                // Set headers; the extra headers are added once, by the loop below.
+                SetRequestHeaders(null, authToken);
                 httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/octet-stream"));
-                // Extra headers were already added by SetRequestHeaders; adding them again gives
-                // each key two values.
                 if (headers != null)
                 {
                     foreach (var key in headers.Keys)
