@@ -156,9 +156,8 @@ namespace DocuSignAPI
 
         public string CreateNewTemplate(string oauth)
         {
-            // Also sets up the shared default configuration that TemplatesApi relies on below.
             string accountId = GetAccountId(oauth);
-            TemplatesApi templatesApi = new TemplatesApi();
+            TemplatesApi templatesApi = new TemplatesApi(GetConfiguration(oauth));
             EnvelopeTemplate newTemplateDefinition = new EnvelopeTemplate()
             {
                 Status = "created",
@@ -196,9 +195,9 @@ namespace DocuSignAPI
             return searchItemsResponse.Folders.SelectMany(folder => folder.FolderItems).Select(folders => folders.EnvelopeId).ToList();
         }
 
-        public string GetTemplateCreateUrl(string accountId, string templateId)
+        public string GetTemplateCreateUrl(string accountId, string templateId, string OAuth2Key)
         {
-            TemplatesApi templatesApi = new TemplatesApi();
+            TemplatesApi templatesApi = new TemplatesApi(GetConfiguration(OAuth2Key));
             // An empty return URL is passed to the edit view.
             ReturnUrlRequest returnUrl = new ReturnUrlRequest("");
             return templatesApi.CreateEditView(accountId, templateId, returnUrl).Url;
@@ -224,10 +223,8 @@ namespace DocuSignAPI
         {
             string accountId = GetAccountId(oAuth);
 
-            EnvelopesApi envelopesApi = new EnvelopesApi();
+            EnvelopesApi envelopesApi = new EnvelopesApi(GetConfiguration(oAuth));
 
-            // This overload uses the default configuration set by GetAccountId above, not a
-            // per-call configuration.
             return envelopesApi.CreateSenderView(accountId, envelope.EnvelopeId, new ReturnUrlRequest() { ReturnUrl = callbackUrl }).Url.Replace("&send=1", "&send=0");
         }
 
@@ -261,8 +258,8 @@ namespace DocuSignAPI
 
             CheckResponseHasError(response);
 
-            // Uses the default ApiClient that GetAccountId just set. It deserializes the RestSharp
-            // response directly, so only the JSON shape matters.
+            // Uses the default ApiClient, which each new ApiClient sets to itself. It deserializes
+            // the RestSharp response directly, so only the JSON shape matters.
             var deserialized = DocuSign.eSign.Client.Configuration.Default.ApiClient.Deserialize(response, typeof(DocuSign.eSign.Model.FolderItemResponse));
 
             ApiResponse<DocuSign.eSign.Model.FolderItemResponse> apiResponse = new ApiResponse<DocuSign.eSign.Model.FolderItemResponse>((int)response.StatusCode, response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()), (DocuSign.eSign.Model.FolderItemResponse)deserialized);
@@ -428,35 +425,9 @@ namespace DocuSignAPI
         public string GetAccountId(string OAuth2Key)
         {
 
-            ApiClient apiClient = new ApiClient(DocuSignApiBasePath);
-            // Replaces the client on the process-wide default configuration. TemplatesApi and
-            // EnvelopesApi objects created without a configuration, and the deserializers used
-            // below, all rely on this, so GetAccountId must run before them.
-            DocuSign.eSign.Client.Configuration.Default.ApiClient = apiClient;
-
-            if (!string.IsNullOrEmpty(OAuth2Key))
-            {
-                try
-                {
-                    // A key may already be stored from an earlier call. Removing it first lets a
-                    // new key replace it instead of the old token being reused.
-                    DocuSign.eSign.Client.Configuration.Default.DefaultHeader.Remove("Authorization");
-                }
-                catch { }
-            }
-
-            // Count is 0 only when no default header at all is set, so the bearer header is added
-            // when the Authorization header was just removed for a non-empty key or the
-            // configuration started empty. Any other default header on the shared configuration
-            // keeps the bearer header from being added, and the login call below then goes out
-            // without it.
-            if (DocuSign.eSign.Client.Configuration.Default.DefaultHeader.Count == 0)  //First time around we authorize through the Auth api call
-            {
-                DocuSign.eSign.Client.Configuration.Default.AddDefaultHeader("Authorization", "bearer " + OAuth2Key);
-            }
-
-            // Get user info
-            AuthenticationApi authApi = new AuthenticationApi();
+            // Get user info, with a configuration of this call's own, so that concurrent calls for
+            // other users neither see nor replace this key.
+            AuthenticationApi authApi = new AuthenticationApi(GetConfiguration(OAuth2Key));
             LoginInformation loginInfo = authApi.Login();
 
             string accountId = null;

@@ -48,6 +48,33 @@ namespace DocuSignAPI.Tests
         }
 
         [Fact]
+        public void TwoUsersAtOnce_EachTemplateGoesOutWithItsOwnKey()
+        {
+            Func<RecordedRequest, Reply> templates = q => Reply.Json("{\"templateId\":\"t-1\"}", 201);
+            using (var other = new LoopbackServer(q => q.Path.EndsWith("/login_information") ? Reply.Json(Accounts) : templates(q)))
+            using (var server = new LoopbackServer())
+            {
+                server.Handler = q =>
+                {
+                    if (q.Path.EndsWith("/login_information"))
+                    {
+                        // A second user signs in while the first user's request is under way.
+                        if (q.Headers["Authorization"] == "bearer ANN")
+                            new DocuSignApi(other.BaseUrl).GetAccountId("BO");
+                        return Reply.Json(Accounts);
+                    }
+                    return templates(q);
+                };
+
+                Assert.Equal("t-1", new DocuSignApi(server.BaseUrl).CreateNewTemplate("ANN"));
+
+                var template = server.Requests.Concat(other.Requests).Single(r => r.Path.EndsWith("/accounts/200/templates"));
+                Assert.Equal("bearer ANN", template.Headers["Authorization"]);
+                Assert.Contains(template, server.Requests);
+            }
+        }
+
+        [Fact]
         public void NoDefaultAccount_TakesTheFirst()
         {
             using (var server = new LoopbackServer(q => Reply.Json(Accounts.Replace("\"true\"", "\"false\""))))
