@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 
 using Drarivan.FormDirectorSdk;
 
@@ -235,6 +236,7 @@ namespace Drarivan.FormDirectorSdk
 			IntPtr hbitmap = IntPtr.Zero;
 
 			int error = WorkerImports.WorkerGetCropRectangleFromImage(workspace.Worker, ref bitmapInfo, colorTable, ref hbitmap, Location.X, Location.Y, Location.Width, Location.Height);
+			Marshal.FreeHGlobal(bitmapInfo.buf);
 			if (error != 0)
 				ErrorHandler.HandleFormDirectorError(error);
 

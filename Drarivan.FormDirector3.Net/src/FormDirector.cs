@@ -380,6 +380,7 @@ namespace Drarivan.FormDirectorSdk
 		/// <summary>
 		/// This accepts only Format1bppIndexed bitmaps and throws UnsupportedImageFormatException
 		/// for any other format. It reads the geometry and resolution from locked bitmap data.
+		/// The caller frees the returned buf with Marshal.FreeHGlobal once the engine has read it.
 		/// </summary>
 		internal static BitmapInfo GetBitmapInfo(Bitmap bitmap)
 		{
@@ -426,9 +427,12 @@ namespace Drarivan.FormDirectorSdk
 				info.width = bitmapData.Width;
 				info.height = bitmapData.Height;
 				info.zeroColor = zeroColor;
-				// buf points into memory that UnlockBits releases in the finally block below. The
-				// caller receives this pointer only after the bitmap has already been unlocked.
-				info.buf = bitmapData.Scan0;
+				// UnlockBits in the finally block below releases the locked memory, so buf gets a
+				// copy of the bits in memory of its own.
+				byte[] bits = new byte[bitmapData.Stride * bitmapData.Height];
+				Marshal.Copy(bitmapData.Scan0, bits, 0, bits.Length);
+				info.buf = Marshal.AllocHGlobal(bits.Length);
+				Marshal.Copy(bits, 0, info.buf, bits.Length);
 				info.nColors = bitmap.Palette.Entries.GetLength(0);
 			}
 			finally

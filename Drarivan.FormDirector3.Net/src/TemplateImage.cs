@@ -295,6 +295,7 @@ namespace Drarivan.FormDirectorSdk
 				// The native call writes width, height and resolution straight into the fields by
 				// ref, bypassing the setters. hasChanged is set once at the end.
 				retVal = WorkerImports.WorkerImportFromImage(worker, ref temp, ref length, ref imageWidth, ref imageHeight, ref horizontalResolution, ref verticalResolution, ref bmi, palette);
+				Marshal.FreeHGlobal(bmi.buf);
 				if (retVal != 0)
 				{
 					ErrorHandler.HandleFormDirectorError(retVal);
