@@ -50,6 +50,9 @@ namespace pelvaLia
 
 
         private List<ServerInfo> _servers;
+        // Guards _servers. clearDeadServers replaces the list with a new one, so a lock taken on
+        // the list itself would not keep out a thread that reads the field after the swap.
+        private readonly object serversLock = new object();
         public List<ServerInfo> Servers
         {
 
@@ -305,7 +308,7 @@ namespace pelvaLia
                             var ser = _servers.Find(s => s.Address.ToString() == serverInfo.Address.ToString() && s.Port == serverInfo.Port);
                             if (ser == null)
                             {
-                                lock (_servers)
+                                lock (serversLock)
                                 {
                                     _servers.Add(serverInfo);
                                 }
@@ -465,7 +468,7 @@ namespace pelvaLia
         private void clearDeadServers()
         {
             var updated = new List<ServerInfo>();
-            lock (_servers)
+            lock (serversLock)
             {
                 foreach (var serverInfo in _servers)
                 {
@@ -619,7 +622,7 @@ namespace pelvaLia
             if (host.AddressList.Length == 1 && host.AddressList[0].Equals(IPAddress.Loopback))
             {
                 var sin = new ServerInfo(IPAddress.Loopback.ToString(), 4329, Dns.GetHostName());
-                lock (_servers)
+                lock (serversLock)
                 {
                     _servers.Add(sin);
                 }
