@@ -258,8 +258,8 @@ namespace DocuSignAPI
 
             CheckResponseHasError(response);
 
-            // Uses the default ApiClient, which each new ApiClient sets to itself. It deserializes
-            // the RestSharp response directly, so only the JSON shape matters.
+            // Uses the default ApiClient that GetAccountId just set. It deserializes the RestSharp
+            // response directly, so only the JSON shape matters.
             var deserialized = DocuSign.eSign.Client.Configuration.Default.ApiClient.Deserialize(response, typeof(DocuSign.eSign.Model.FolderItemResponse));
 
             ApiResponse<DocuSign.eSign.Model.FolderItemResponse> apiResponse = new ApiResponse<DocuSign.eSign.Model.FolderItemResponse>((int)response.StatusCode, response.Headers.ToDictionary(x => x.Name, x => x.Value.ToString()), (DocuSign.eSign.Model.FolderItemResponse)deserialized);
@@ -425,8 +425,33 @@ namespace DocuSignAPI
         public string GetAccountId(string OAuth2Key)
         {
 
-            // Get user info, with a configuration of this call's own, so that concurrent calls for
-            // other users neither see nor replace this key.
+            ApiClient apiClient = new ApiClient(DocuSignApiBasePath);
+            // Replaces the client on the process-wide default configuration, which the
+            // deserializers used below rely on. The API calls each take a configuration of their
+            // own, so concurrent calls for other users neither see nor use this key.
+            DocuSign.eSign.Client.Configuration.Default.ApiClient = apiClient;
+
+            if (!string.IsNullOrEmpty(OAuth2Key))
+            {
+                try
+                {
+                    // A key may already be stored from an earlier call. Removing it first lets a
+                    // new key replace it instead of the old token being reused.
+                    DocuSign.eSign.Client.Configuration.Default.DefaultHeader.Remove("Authorization");
+                }
+                catch { }
+            }
+
+            // Count is 0 only when no default header at all is set, so the bearer header is added
+            // when the Authorization header was just removed for a non-empty key or the
+            // configuration started empty. Any other default header on the shared configuration
+            // keeps the bearer header from being added.
+            if (DocuSign.eSign.Client.Configuration.Default.DefaultHeader.Count == 0)  //First time around we authorize through the Auth api call
+            {
+                DocuSign.eSign.Client.Configuration.Default.AddDefaultHeader("Authorization", "bearer " + OAuth2Key);
+            }
+
+            // Get user info
             AuthenticationApi authApi = new AuthenticationApi(GetConfiguration(OAuth2Key));
             LoginInformation loginInfo = authApi.Login();
 
