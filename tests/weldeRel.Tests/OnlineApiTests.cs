@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using weldeRel.Classes.Util.Online;
 using Xunit;
@@ -11,10 +9,7 @@ namespace weldeRel.Tests
         [Fact]
         public void ASignInThatCannotReachTheServerGivesNoToken()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = TestEnvironment.FreeLoopbackPort();
             FieldInfo baseUrl = typeof(AldenoOnlineApi).GetField("BaseUrl", BindingFlags.NonPublic | BindingFlags.Static);
             object address = baseUrl.GetValue(null);
             baseUrl.SetValue(null, "http://127.0.0.1:" + port + "/");

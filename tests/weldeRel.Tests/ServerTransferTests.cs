@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using pelvaLia;
@@ -73,10 +71,7 @@ namespace weldeRel.Tests
         [Fact]
         public void AStoredFileReachesTheServerAndComesBackAsStored()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = TestEnvironment.FreeLoopbackPort();
             var uri = new Uri(string.Format("net.tcp://127.0.0.1:{0}/ServerTasks", port));
 
             var host = new ServiceHost(new StoreService());
@@ -110,10 +105,7 @@ namespace weldeRel.Tests
         [Fact]
         public void AShareFileImportTheServerRefusesReturnsAtOnce()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = TestEnvironment.FreeLoopbackPort();
             var uri = new Uri(string.Format("net.tcp://127.0.0.1:{0}/ServerTasks", port));
 
             var host = new ServiceHost(new RefusingShareFileImportService());
