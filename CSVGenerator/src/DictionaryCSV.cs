@@ -41,10 +41,10 @@ namespace CSVGenerator
 
                 foreach (var record in Records)
                 {
-                    // Columns follow the Headers order. A key missing from a record gives an empty
-                    // field, and keys not listed in Headers are dropped, so every row has as many
-                    // fields as Headers.
-                    csvStr.AppendLine(String.Join(",", Headers.Select(key => record.ContainsKey(key) ? Escape(record[key]) : "")));
+                    // Columns follow the Headers order. A key missing from a record or holding null
+                    // gives an empty field, and keys not listed in Headers are dropped, so every row
+                    // has as many fields as Headers.
+                    csvStr.AppendLine(String.Join(",", Headers.Select(key => record.ContainsKey(key) ? Escape(record[key] ?? "") : "")));
                 }
                 return csvStr;
             }

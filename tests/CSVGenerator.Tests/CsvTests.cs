@@ -23,7 +23,7 @@ namespace CSVGenerator.Tests
             var records = new[]
             {
                 new Dictionary<string, string> { { "Note", "says \"hi\"" }, { "Name", "Bob" }, { "Amount, USD", "1,5" }, { "Extra", "dropped" } },
-                new Dictionary<string, string> { { "Name", "two\nlines" } },
+                new Dictionary<string, string> { { "Name", "two\nlines" }, { "Note", null } },
             };
 
             var csv = new DictionaryCSV(headers, records).GetCsvString();
