@@ -34,9 +34,7 @@ namespace melvaLia.GUI
                     case AldenoAttributeType.String:
                         return this.AttributeString;
                     case AldenoAttributeType.Number:
-                        // Number attributes are shown with the currency template; AttributeNumber
-                        // is never returned by this method.
-                        return this.AttributeCurrency;
+                        return this.AttributeNumber;
                     case AldenoAttributeType.Date:
                         return this.AttributeDate;
                     case AldenoAttributeType.KeyValue:

@@ -43,10 +43,8 @@ namespace ZonalOCR.ViewModels
                         return AttributeList;
                     case AldenoAttributeType.Percentage:
                         return AttributePercentage;
-                    // Number attributes share the currency template; AttributeNumber is never
-                    // returned here.
                     case AldenoAttributeType.Number:
-                        return AttributeCurrency;
+                        return AttributeNumber;
                 }
 
             return AttributeString;

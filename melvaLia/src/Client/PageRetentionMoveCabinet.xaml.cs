@@ -36,6 +36,7 @@ namespace melvaLia.GUI.Client
         private Object lockSaveDrawer = new Object();        
         private Thread _moveThread;
         private bool _moveStarted;
+        private bool _moveFailed;
         
         public PageRetentionMoveCabinet()
         {
@@ -53,10 +54,12 @@ namespace melvaLia.GUI.Client
         /// <summary>
         /// Runs on the background thread started by BeginMove, so every UI change is marshalled
         /// through Dispatcher.BeginInvoke. A WCF fault or missing endpoint for one document is
-        /// caught per item, so the loop still finishes and WorkEnded always receives true.
+        /// caught per item, so the loop still finishes; WorkEnded receives false if any server
+        /// call failed.
         /// </summary>
         private void MoveFiles()
         {
+            _moveFailed = false;
             IsWorking = true;
             Dispatcher.BeginInvoke(new Action(() => { 
                 WorkStarted();
@@ -77,7 +80,7 @@ namespace melvaLia.GUI.Client
             IsWorking = false;
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                WorkEnded(true);
+                WorkEnded(!_moveFailed);
             }));
         }
         
@@ -100,8 +103,8 @@ namespace melvaLia.GUI.Client
                         archiveDrawer = client.DocSaveDrawerToDB(archiveDrawer);
                     }
                 }
-                catch (System.ServiceModel.EndpointNotFoundException ex) { DebugLogger.WriteException(ex); }
-                catch (System.ServiceModel.FaultException<AldenoServerError> err) { err.Detail.RunServerErrorHandler(); } 
+                catch (System.ServiceModel.EndpointNotFoundException ex) { _moveFailed = true; DebugLogger.WriteException(ex); }
+                catch (System.ServiceModel.FaultException<AldenoServerError> err) { _moveFailed = true; err.Detail.RunServerErrorHandler(); } 
                 finally { client.CloseOrAbort(); }
             }
 
@@ -126,8 +129,8 @@ namespace melvaLia.GUI.Client
 
                                 DetermineNewRetention(doc, client, movedDoc);
                             }
-                            catch (System.ServiceModel.EndpointNotFoundException ex) { DebugLogger.WriteException(ex); }
-                            catch (System.ServiceModel.FaultException<AldenoServerError> err){ err.Detail.RunServerErrorHandler(); } 
+                            catch (System.ServiceModel.EndpointNotFoundException ex) { _moveFailed = true; DebugLogger.WriteException(ex); }
+                            catch (System.ServiceModel.FaultException<AldenoServerError> err){ _moveFailed = true; err.Detail.RunServerErrorHandler(); } 
                             finally { client.CloseOrAbort(); }
                         }
                         // The counter is incremented even when the move failed, so the bar reaches
@@ -161,8 +164,8 @@ namespace melvaLia.GUI.Client
                         }
                         DetermineNewRetention(doc, client, movedDoc);
                     }
-                    catch (System.ServiceModel.EndpointNotFoundException ex) { DebugLogger.WriteException(ex); }
-                    catch (System.ServiceModel.FaultException<AldenoServerError> err) { err.Detail.RunServerErrorHandler(); }
+                    catch (System.ServiceModel.EndpointNotFoundException ex) { _moveFailed = true; DebugLogger.WriteException(ex); }
+                    catch (System.ServiceModel.FaultException<AldenoServerError> err) { _moveFailed = true; err.Detail.RunServerErrorHandler(); }
                     finally { client.CloseOrAbort(); }
                 }
                 int moved = Interlocked.Increment(ref filesMoved);
@@ -267,7 +270,7 @@ namespace melvaLia.GUI.Client
                     }
                 }
             }
-            catch (System.ServiceModel.FaultException<AldenoServerError> err) { err.Detail.RunServerErrorHandler(); }
+            catch (System.ServiceModel.FaultException<AldenoServerError> err) { _moveFailed = true; err.Detail.RunServerErrorHandler(); }
             return null;
         }
         

@@ -472,7 +472,7 @@ namespace melvaLia.GUI.Client.UserControls
                 {
                     #region Cabinets
 
-                    foreach (AldenoCabinet item in client.CabinetGetList(false, weldeRel.Commands.GetCabinetsOption.IncludeDeletedOnly))
+                    foreach (AldenoCabinet item in client.CabinetGetList(false, weldeRel.Commands.GetCabinetsOption.NonDeleted))
                     {
                         if (name == item.Name.ToLower())
                         {
