@@ -242,9 +242,9 @@ namespace pelvaLia
 
         private void ReceiveServerReply(object arg)
         {
-            // True once this interface has an entry in ports. StartDiscoveringServers spins until
-            // ports.Count changes. On an early failure, the catch blocks therefore add a
-            // String.Empty entry so that wait can end.
+            // True once this interface has an entry in ports. StartDiscoveringServers waits until
+            // ports.Count changes or this thread has ended. On an early failure, the catch blocks
+            // add a String.Empty entry and the thread ends.
             bool bindToDefaultPort = false;
             IPAddress ip = (IPAddress)arg;
             try
@@ -638,12 +638,13 @@ namespace pelvaLia
                         if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                         {
                             var clientListeningThread = new Thread(ReceiveServerReply);
+                            clientListeningThread.IsBackground = true;
                             clientListening.Add(clientListeningThread);
                             // Each listener must publish its port in ports before the broadcasting
                             // threads start, because they read ports[ip] on every round.
                             var portCount = ports.Count;
                             clientListeningThread.Start(ip);
-                            while (ports.Count == portCount) Thread.Sleep(1);
+                            while (ports.Count == portCount && clientListeningThread.IsAlive) Thread.Sleep(1);
                         }
                     }
                 }
@@ -654,6 +655,7 @@ namespace pelvaLia
                         if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                         {
                             var clientBroadcastingThread = new Thread(SpamRequestInfo);
+                            clientBroadcastingThread.IsBackground = true;
                             clientBroadcasting.Add(clientBroadcastingThread);
                             clientBroadcastingThread.Start(ip);
                         }

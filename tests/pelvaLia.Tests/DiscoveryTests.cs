@@ -14,10 +14,10 @@ namespace pelvaLia.Tests
     /// <summary>
     /// Discovery on this machine only. StartListening / StartDiscoveringServers start one thread per
     /// IPv4 address of the host name and broadcast to 255.255.255.255; the code has no setting for
-    /// either. So each test starts the same per-address thread methods itself, on 127.0.0.1 only, and
-    /// for the test's duration IPAddress.Broadcast holds 127.0.0.1: the queries then go straight to
-    /// the loopback server and nothing is broadcast (a socket bound to 127.0.0.1 would not hear a
-    /// broadcast on Linux anyway).
+    /// either. So each test that looks for a server starts the same per-address thread methods
+    /// itself, on 127.0.0.1 only, and for each test's duration IPAddress.Broadcast holds 127.0.0.1:
+    /// the queries then go straight to the loopback server and nothing is broadcast (a socket bound
+    /// to 127.0.0.1 would not hear a broadcast on Linux anyway).
     /// </summary>
     public class DiscoveryTests : IDisposable
     {
@@ -116,6 +116,22 @@ namespace pelvaLia.Tests
                 var listed = client.Servers.ToList();
                 return listed.Any(s => s.Name == "Live server") && !listed.Any(s => s.Name == "Gone server");
             }, 3));
+        }
+
+        /// <summary>
+        /// The real start, on the host's own IPv4 addresses (a loopback-only host starts no thread);
+        /// its queries go to the patched broadcast address too. A foreground thread among them would
+        /// keep the process alive when it ends without StopDiscoveringServers.
+        /// </summary>
+        [Fact]
+        public void TheClientThreadsDoNotKeepTheProcessAlive()
+        {
+            var client = ServerDiscovery.Instance;
+            _started.Add(client);
+            client.StartDiscoveringServers();
+
+            var threads = ((List<Thread>)Field(client, "clientListening")).Concat((List<Thread>)Field(client, "clientBroadcasting")).ToList();
+            Assert.All(threads, t => Assert.True(t.IsBackground));
         }
     }
 }
