@@ -57,5 +57,30 @@ namespace jaldaRel.Tests
 
             Assert.Equal(version, new QuickBooksSettings().Version);
         }
+
+        [Fact]
+        public void SavingAfterTheKeyWasDeletedWritesTheSettings()
+        {
+            var original = new QuickBooksSettings();
+            try
+            {
+                var settings = new QuickBooksSettings();
+                QuickBooksSettings.DeleteRegistryKeys();
+                SetAll(settings, false, true, false, true, false, true, false, true);
+                settings.SaveSettings();
+
+                var loaded = new QuickBooksSettings();
+
+                Assert.False(loaded.NotifyBill);
+                Assert.True(loaded.NotifyCustomer);
+                Assert.False(loaded.NotifySalesOrder);
+                Assert.True(loaded.NotifyVendor);
+            }
+            finally
+            {
+                QuickBooksSettings.CreateRegistryKeys();
+                original.SaveSettings();
+            }
+        }
     }
 }

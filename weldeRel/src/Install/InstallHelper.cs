@@ -251,8 +251,8 @@ namespace weldeRel.Install
 
         public static void InstallBackupService(string serverDirectory)
         {
-            // Every failure is swallowed, including the start failure thrown below, so callers
-            // never learn whether the service was installed or started.
+            // Every failure, including the start failure thrown below, is logged but not thrown,
+            // so the rest of the conversion still runs.
             try
             {
                 //check to see if the backup service is installed
@@ -275,9 +275,9 @@ namespace weldeRel.Install
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                //do nothing
+                Util.DebugLogger.WriteExceptionWithComments(ex, "InstallHelper: Unable to install or start the backup service");
             }
         }
 

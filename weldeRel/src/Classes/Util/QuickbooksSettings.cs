@@ -265,12 +265,13 @@ namespace weldeRel.Classes.Util
         {
             try
             {
-                // Opening for write under HKLM usually needs elevated rights; on failure, or if
-                // the key is absent, the exception is swallowed and nothing is saved.
-                using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(@"Software\sybeLix\QuickBooksAddin\", true))
+                // Writing under HKLM usually needs elevated rights; without them the exception is
+                // logged and nothing is saved. A missing key is created, as in CreateRegistryKeys.
+                using (RegistryKey regKey = Registry.LocalMachine.CreateSubKey(@"Software\sybeLix\QuickBooksAddin\"))
                 {
                     // Version is not written back, so saving never changes the stored version;
-                    // only CreateRegistryKeys sets it.
+                    // only CreateRegistryKeys sets it, and a key created here has none, which
+                    // IsAddinOutdated reports as outdated.
                     regKey.SetValue("IsRegistered", IsRegistered ? 1 : 0);
                     regKey.SetValue("ShowOnTop", ShowOnTop ? 1 : 0);
                     regKey.SetValue("NotifyBill", NotifyBill ? 1 : 0);
@@ -283,7 +284,10 @@ namespace weldeRel.Classes.Util
                     regKey.SetValue("NotifyVendor", NotifyVendor ? 1 : 0);
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                DebugLogger.WriteExceptionWithComments(ex, "Could not save QuickBooks settings to the registry");
+            }
         }
 
         #endregion
